@@ -1,0 +1,715 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using CAR.Tools;
+using DG.Tweening;
+using FluffyUnderware.Curvy;
+using DalbeNix.AudioManager;
+using Ketchapp.Mayo;
+using PaintIn3D;
+using Sirenix.OdinInspector;
+using Unity.Mathematics;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Rendering;
+using Random = UnityEngine.Random;
+
+namespace CAR
+{
+    public class Car : MonoBehaviour
+    {
+        #region SERIALIZABLE STRUCTURES
+        [Serializable]
+        public struct SRepairZone
+        {
+            public CarData.ERepairType RepairType;
+            public TriggerEvent Trigger;
+            public CarPart Part;
+            public GameObject GreyPart;
+            public GameObject HealthyPart;
+            public GameObject BrokenPart;
+            public Transform BrokenPartPivot;
+            public Vector2 MinAndMaxRotations;
+            public ParticleSystem PartMissingFX;
+            public bool IsActive;
+            public bool Repaired;
+            public bool IsInteracting;
+            public CharacterController Character;
+            public Transform TutoTarget;
+        }
+
+        [Serializable]
+        public struct SBubble
+        {
+            public ParticleSystem _mainBubble;
+            public ParticleSystem _emojiWin;
+            public ParticleSystem _emojiOk;
+            public ParticleSystem _emojiLose;
+            public ParticleSystem _emojiWaiting;
+
+            public ParticleSystem _redFuel;
+            public ParticleSystem _yellowFuel;
+            public ParticleSystem _greenFuel;
+            
+            public ParticleSystem _bluePaint;
+            public ParticleSystem _greenPaint;
+            public ParticleSystem _redPaint;
+            public ParticleSystem _yellowPaint;
+        }
+        #endregion
+        
+        #region ENUMS
+        public enum CarModel
+        {
+            Model1,
+            Model2,
+            Model3, 
+            Model4,
+            ModelVIP
+        }
+        [Serializable]
+        public enum BubbleRequest
+        {
+            FuelRed,
+            FuelGreen, 
+            FuelYellow,
+            PaintBlue, 
+            PaintGreen, 
+            PaintRed, 
+            PaintYellow
+        }
+        [Serializable]
+        public enum BubbleFeedback
+        {
+            Happy, 
+            Ok, 
+            Angry, 
+            Waiting
+        }
+        [field: SerializeField]
+        public CarModel ModelType { get; private set; }
+        #endregion
+
+        #region VARIABLES
+        [SerializeField] private BoxCollider _collider;
+        [SerializeField] private float _exitStantDelay;
+        private float _actualDelay;
+        [SerializeField] private CurvySpline _playerSpline;
+        [SerializeField] [Space(20)] private SRepairZone[] _repairZones;
+        [SerializeField] [Space] private MeshRenderer _bodyMeshRenderer;
+        [SerializeField] private MeshRenderer[] _otherMeshRenderers;
+        
+        [SerializeField] private P3dPaintableTexture _paintableTexture;
+        [SerializeField] [Space] private Color _cleanColor;
+        [SerializeField] private Texture2D _cleanTexture;
+        
+        [SerializeField] [Space] private Transform _moneySpawnTarget;
+        [SerializeField] [Space(20)] private ParticleSystem _readyFX;
+        [SerializeField] [Space(20)] protected SBubble _bubble;
+        [SerializeField] [Space(20)] protected Transform _tutoTarget;
+        [SerializeField] [Space(20)] protected AudioObject _audioObjectStarting;
+        [SerializeField] protected AudioObject _audioObjectDetachPart;
+        [SerializeField] protected AudioObject _audioObjectFixPart;
+        [SerializeField] protected AudioObject _audioObjectDriving;
+        [SerializeField] protected AudioObject _audioObjectStopping;
+        [SerializeField] protected AudioObject _audioObjectWaiting;
+        [SerializeField] [Space(20)] protected float _audioWaitingDelay;
+        
+        private CarData _data;
+
+        private int _nbRepairParts;
+        private float _startWashTime;
+        private bool _isMoving;
+        private CharacterController _currentCharacter;
+        private CarSpec[] _specs;
+
+        private UnityEvent<Car> _dataUpdatedEvent;
+
+        public Action<CarData.ERepairType> OnPartRemoved;
+        public Action<CarData.ERepairType> OnPartFixed;
+
+        public bool IsMoving
+        {
+            get => _isMoving;
+            set => _isMoving = value;
+        }
+        public bool IsRepaired { get; private set; }
+        public CarZone CurrentCarZone { get; set; }
+        public Lane CurrentLane { get; set; }
+        public SRepairZone[] RepairZones => _repairZones;
+        public CarSplineController SplineController
+        {
+            get
+            {
+                // The controller is fetched once and cached. It is looked up again only if the
+                // cached reference compares equal to null.
+                if (_currentSplineController == null)
+                    _currentSplineController = GetComponent<CarSplineController>();
+                
+                return _currentSplineController;
+            }
+        }
+        public CarSplineController _currentSplineController;
+        public CurvySpline PlayerSpline => _playerSpline;
+        public Transform MoneySpawnTarget => _moneySpawnTarget;
+        /// <summary>
+        /// The wash duration and length are fixed for every car, whatever the model.
+        /// </summary>
+        public float WashDuration => 1f;
+        public float ExitStandDelay => _exitStantDelay;
+        public float Length => 5;
+        public Transform FuelTank
+        {
+            get
+            {
+                // The first EmptyTank zone wins. A car with no such zone returns null, so callers
+                // must handle a missing tank.
+                foreach (SRepairZone zone in _repairZones)
+                {
+                    if (zone.RepairType == CarData.ERepairType.EmptyTank)
+                        return zone.Part.transform;
+                }
+                
+                return null;
+            }
+        }
+        public CarData Data => _data;
+        public Collider Collider => _collider;
+        public MeshRenderer BodyMeshRenderer => _bodyMeshRenderer;
+        public MeshRenderer[] OtherMeshRenderers => _otherMeshRenderers;
+        #endregion
+
+        #region EVENTS
+        public event Action<Lane> ParkedEvent;
+        public event Action ExitEvent;
+        #endregion
+
+        #region UNITY CALLBACKS
+        /// <summary>
+        /// Listeners are notified only when the spec reports it is done. Partial updates are
+        /// ignored.
+        /// </summary>
+        public void DataUpdatedByCarSpec(bool carSpecIsDone)
+        {
+            if(carSpecIsDone)
+                _dataUpdatedEvent?.Invoke(this);
+        }
+
+        public void AddDataUpdatedListener(UnityAction<Car> callback)
+        {
+            // The event is created on the first listener, so a car with no listeners never
+            // allocates one.
+            _dataUpdatedEvent = _dataUpdatedEvent ?? new UnityEvent<Car>();
+            
+            _dataUpdatedEvent.AddListener(callback);
+        }
+
+        public void RemoveDataUpdatedListener(UnityAction<Car> callback)
+        {
+            // Removing a listener before any was added does nothing.
+            _dataUpdatedEvent?.RemoveListener(callback);
+        }
+
+        private void Awake()
+        {
+            // Every zone needs its Trigger assigned, or Awake throws. The handlers find their zone
+            // by comparing the trigger instance, so triggers should not be shared between zones.
+            for (int i = 0; i < _repairZones.Length; i++)
+            {
+                _repairZones[i].Trigger.TriggerEnterEvent += OnRepairZoneTriggerEnter;
+                _repairZones[i].Trigger.TriggerExitEvent += OnRepairZoneTriggerExit;
+            }
+            
+            // Specs are gathered once here. Specs added under the car later are not in this array.
+            _specs = GetComponentsInChildren<CarSpec>();
+        }
+
+        /// <summary>
+        /// This searches this object and its children, so a spec on the root wins over one on a
+        /// child.
+        /// </summary>
+        public T TryGetCarSpec<T>()
+        {
+            return GetComponentInChildren<T>();
+        }
+        #endregion
+
+        #region METHODS
+        /// <summary>
+        /// CurrentLane is stored before the event is raised, so handlers can already read it.
+        /// </summary>
+        public void Parked(Lane lane)
+        {
+            CurrentLane = lane;
+            ParkedEvent?.Invoke(lane);
+        }
+
+        public void ExitStand(float additionalDelay, Action callback)
+        {
+            // The coroutine is owned by this component. Disabling or destroying the car stops it
+            // before the exit events fire.
+            StartCoroutine(ExitStandRoutine(additionalDelay, callback));
+        }
+
+        private IEnumerator ExitStandRoutine(float additionalDelay, Action callback)
+        {
+            // The waits are skipped for zero or negative delays. When both are skipped, the events
+            // fire synchronously inside the StartCoroutine call, in the same frame.
+            if(ExitStandDelay > 0)
+                yield return new WaitForSeconds(ExitStandDelay);
+            
+            if(additionalDelay > 0)
+                yield return new WaitForSeconds(additionalDelay);
+            
+            // Subscribers to ExitEvent always run before the caller's own callback.
+            ExitEvent?.Invoke();
+            callback?.Invoke();
+        }
+
+        public void SetExitStandDelay(float delay)
+        {
+            _actualDelay = delay;
+        }
+
+        public void DisplayRepairZones()
+        {
+            // The integer overload of Random.Range excludes the max, so this is only ever 0 or 1.
+            int nbActiveLights = Random.Range(0, 2);
+            // This draws from 0 to Length - 1. With no zones it returns 0, and the modulo below
+            // would then divide by zero, so at least one zone is expected.
+            int actualBeginningLightIndex = Random.Range(0, _repairZones.Length);
+
+            for (int i = 0; i < _nbRepairParts; i++)
+            {
+                // The start index is offset by 0 or 1 and wrapped by the zone count. For example,
+                // start 4 plus offset 1 with 5 zones gives index 0.
+                int newIndex = (nbActiveLights + actualBeginningLightIndex) % _repairZones.Length;
+                float rotation = Random.Range(_repairZones[newIndex].MinAndMaxRotations.x,
+                    _repairZones[newIndex].MinAndMaxRotations.y);
+                
+                _repairZones[newIndex].Part.DisplayBroken(rotation);
+                
+                if(_data.ContainsBurnedCarPart(_repairZones[newIndex].RepairType))
+                    _repairZones[newIndex].Part.DisplayBurned();
+            }
+        }
+
+        private void ActivateRepairZone(SRepairZone zone)
+        {
+            zone.IsActive = true;
+            
+            if(_data.ContainsBrokenCarPart(zone.RepairType))
+                zone.Part.DisplayBroken();
+            else if(_data.ContainsBurnedCarPart(zone.RepairType))
+                zone.Part.DisplayBurned();
+            else
+                zone.Part.DisplayHealthy();
+
+            if (zone.RepairType == CarData.ERepairType.BrokenPaint)
+            {
+                zone.Part.HideBrush();
+            }
+            
+            // A zone counts as interacting only while the data still lists its part as broken or
+            // burned.
+            zone.IsInteracting = _data.ContainsBrokenCarPart(zone.RepairType) ||
+                                 _data.ContainsBurnedCarPart(zone.RepairType);
+            
+            // During a repair the body collider becomes solid, and its center is raised to 2.5
+            // units on Y.
+            _collider.isTrigger = false;
+            _collider.center = new Vector3(0, 2.5f, 0); 
+            
+            _nbRepairParts++;
+        }
+
+        public void DisplayBubbleRequest(CarData.EFuelType fuelType)
+        {
+            // Red fuel is the fallback when the fuel type matches none of the cases.
+            BubbleRequest bubbleRequest = BubbleRequest.FuelRed;
+            
+            switch (fuelType)
+            {
+                case CarData.EFuelType.Red:
+                    bubbleRequest = BubbleRequest.FuelRed;
+                    break;
+                case CarData.EFuelType.Yellow:
+                    bubbleRequest = BubbleRequest.FuelYellow;
+                    break;
+                case CarData.EFuelType.Green:
+                    bubbleRequest = BubbleRequest.FuelGreen;
+                    break;
+            }
+            
+            DisplayBubble(bubbleRequest);
+        }
+
+        public void DisplayBubbleRequest(CarData.EPaintType paintColor)
+        {
+
+            // Blue paint is the fallback when the colour matches none of the cases.
+            BubbleRequest bubbleRequest = BubbleRequest.PaintBlue;
+            
+            switch (paintColor)
+            {
+                case CarData.EPaintType.Red:
+                    bubbleRequest = BubbleRequest.PaintRed;
+                    break;
+                case CarData.EPaintType.Yellow:
+                    bubbleRequest = BubbleRequest.PaintYellow;
+                    break;
+                case CarData.EPaintType.Green:
+                    bubbleRequest = BubbleRequest.PaintGreen;
+                    break;
+                case CarData.EPaintType.Blue:
+                    bubbleRequest = BubbleRequest.PaintBlue;
+                    break;
+            }
+
+            DisplayBubble(bubbleRequest);
+        }
+
+        public void DisplayBubbleRequest(Station station)
+        {
+            // Station colours not listed below fall back to the red fuel request.
+            BubbleRequest bubbleRequest = BubbleRequest.FuelRed;
+            
+            switch (station.Color)
+            {
+                case Station.ECarColor.Blue:
+                    bubbleRequest = BubbleRequest.PaintBlue;
+                    break;
+                case Station.ECarColor.Red:
+                    bubbleRequest = BubbleRequest.PaintRed;
+                    break;
+                case Station.ECarColor.Green:
+                    bubbleRequest = BubbleRequest.PaintGreen;
+                    break;
+                case Station.ECarColor.Yellow:
+                    bubbleRequest = BubbleRequest.PaintYellow;
+                    break;
+                case Station.ECarColor.Red_Fuel:
+                    bubbleRequest = BubbleRequest.FuelRed;
+                    break;
+                case Station.ECarColor.Yellow_Fuel:
+                    bubbleRequest = BubbleRequest.FuelYellow;
+                    break;
+                case Station.ECarColor.Green_Fuel:
+                    bubbleRequest = BubbleRequest.FuelGreen;
+                    break;
+            }
+
+            DisplayBubble(bubbleRequest);
+        }
+
+        public void HideBubble()
+        {
+            _bubble._mainBubble?.gameObject.SetActive(false);
+        }
+
+        public void DisplayBubbleReaction(BubbleFeedback bubbleFeedback)
+        {
+            switch (bubbleFeedback)
+            {
+                case BubbleFeedback.Happy:
+                    AudioManager.I.Play("FEEDBACK_POSITIVE_SOUND");
+                    // Emojis are spawned as separate objects at the bubble's pose, not parented to
+                    // it, so they stay where they appeared if the car moves.
+                    Instantiate(_bubble._emojiWin, _bubble._mainBubble.transform.position, _bubble._mainBubble.transform.rotation);
+                    break;
+                case BubbleFeedback.Ok:
+                    AudioManager.I.Play("FEEDBACK_OK_SOUND");
+                    Instantiate(_bubble._emojiOk, _bubble._mainBubble.transform.position, _bubble._mainBubble.transform.rotation);
+                    break;
+                case BubbleFeedback.Angry:
+                    AudioManager.I.Play("FEEDBACK_NEGATIVE_SOUND");
+                    Instantiate(_bubble._emojiLose, _bubble._mainBubble.transform.position, _bubble._mainBubble.transform.rotation);
+                    break;
+                case BubbleFeedback.Waiting:
+                    Instantiate(_bubble._emojiWaiting, _bubble._mainBubble.transform.position, _bubble._mainBubble.transform.rotation);
+                    // The waiting emoji appears at once. Its sound is delayed by
+                    // _audioWaitingDelay seconds through the shared timer.
+                    CAR.Tools.Timer.StartTimer(_audioWaitingDelay, PlayWaitingSound);
+                    break;
+            }
+        }
+
+        private void PlayWaitingSound()
+        {
+            AudioManager.I.Play("WAITING_CLIENT_SOUND");
+        }
+
+        /// <summary>
+        /// The main bubble is activated first, because a particle system on an inactive object does
+        /// not play.
+        /// </summary>
+        private void DisplayBubble(BubbleRequest bubbleRequest)
+        {
+            _bubble._mainBubble.gameObject.SetActive(true);
+            
+            switch (bubbleRequest)
+            {
+                case BubbleRequest.FuelRed:
+                    _bubble._redFuel.Play();
+                    break;
+                case BubbleRequest.FuelYellow:
+                    _bubble._yellowFuel.Play();
+                    break;
+                case BubbleRequest.FuelGreen:
+                    _bubble._greenFuel.Play();
+                    break;
+                case BubbleRequest.PaintRed:
+                    _bubble._redPaint.Play();
+                    break;
+                case BubbleRequest.PaintYellow:
+                    _bubble._yellowPaint.Play();
+                    break;
+                case BubbleRequest.PaintGreen:
+                    _bubble._greenPaint.Play();
+                    break;
+                // Any request not matched above, including PaintBlue, shows the blue paint icon.
+                default:
+                    _bubble._bluePaint.Play();
+                    break;
+            }
+            
+        }
+
+        public void SetStartWash(float time)
+        {
+            _startWashTime = time;
+        }
+        
+        /// <summary>
+        /// The result is in world space, on the spline the player walks along beside the car.
+        /// </summary>
+        public Vector3 GetNearestPosition(Vector3 position)
+        {
+            return _playerSpline.GetNearestPoint(position, Space.World);
+        }
+        #endregion
+
+        #region FUNCTIONS
+        public void SetData(CarData carDataRef)
+        {
+            _data = carDataRef;
+
+            // Unity's materials property returns a per-renderer array. Wrapping the model index by
+            // its length keeps it in range: model 4 with 3 materials picks index 1. The chosen
+            // entry then becomes the single body material.
+            int meshIndex = (int)_data.Model % _bodyMeshRenderer.materials.Length;
+            
+            _bodyMeshRenderer.material = _bodyMeshRenderer.materials[meshIndex];
+            
+        }
+
+        /// <summary>
+        /// Only colliders tagged "Character" count. The first zone whose trigger matches handles
+        /// the event, and the loop stops there.
+        /// </summary>
+        private void OnRepairZoneTriggerEnter(Collider collider, TriggerEvent triggerEvent)
+        {
+            if (collider.CompareTag("Character"))
+            {
+                for (int i = 0; i < _repairZones.Length; i++)
+                {
+                    if (_repairZones[i].Trigger == triggerEvent)
+                    {
+                        // The character comes from the trigger, not from the collider that
+                        // entered. The last character to enter any zone becomes the current one.
+                        _currentCharacter = triggerEvent.CharacterController;
+                        _repairZones[i].Character = _currentCharacter;
+                        
+                        switch (_repairZones[i].RepairType)
+                        {
+                            case CarData.ERepairType.EmptyTank:
+                            {
+                                if (_data.EmptyTank)
+                                {
+                                    // Each case turns the character's skin to face the part before
+                                    // firing its animation trigger. A case does nothing when the
+                                    // data no longer lists that repair.
+                                    Animator animator = _currentCharacter.SkinAnimator;
+                                    animator.transform.LookAt(_repairZones[i].Part.transform.position);
+                                    animator.SetTrigger(Animator.StringToHash("PumpFuel"));
+
+                                    _repairZones[i].Part.StartFeedbackUsage();
+
+                                }
+                                break;
+                            }
+                            case CarData.ERepairType.BrokenPaint:
+                                if (_data.BrokenPaint)
+                                {
+
+                                    Animator animator = _currentCharacter.SkinAnimator;
+                                    Vector3 lookTarget = _repairZones[i].Part.transform.position;
+                                    animator.transform.LookAt(lookTarget);
+
+                                    // The painting animation variant is picked from the car
+                                    // model's integer value.
+                                    animator.SetInteger(Animator.StringToHash("PaintType"), (int)_data.Model);
+                                    animator.SetTrigger(Animator.StringToHash("Painting"));
+
+                                    _repairZones[i].Part.HideBrush();
+                                }
+
+                                break; 
+                            case CarData.ERepairType.BrokenPart:
+                                if (_data.BrokenPart)
+                                {
+                                    Animator animator = _currentCharacter.SkinAnimator;
+                                    animator.transform.LookAt(_repairZones[i].Part.transform.position);
+                                    animator.SetTrigger(Animator.StringToHash("PartBroken"));
+                                    _repairZones[i].Part.HideRepairPart();
+                                }
+
+                                break;
+                            case CarData.ERepairType.BurnedPart:
+                                if (_data.BurnedPart)
+                                {
+                                    Animator animator = _currentCharacter.SkinAnimator;
+                                    animator.transform.LookAt(_repairZones[i].Part.transform.position);
+                                    animator.SetTrigger(Animator.StringToHash("IntriguerOut"));
+                                    
+                                    _repairZones[i].Part.InteractWithRefuelPart(true);
+                                }
+
+                                break;
+                        }
+                        // The character is locked into interacting only if the car still needs
+                        // this repair type. Entering an already fixed zone leaves it free.
+                        if(_data.ContainsCarPart(_repairZones[i].RepairType))
+                            _currentCharacter.IsInteracting = true;
+                        break;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A returned broken part frees the zone and clears the car's broken-part flag before the
+        /// part handles the return.
+        /// </summary>
+        private void OnBrokenPartReturn(int partIndex, CarPart part)
+        {
+            _repairZones[partIndex].IsInteracting = false;
+            
+            if (_data.BrokenPart)
+                _data.BrokenPart = false;
+            
+            _repairZones[partIndex].Part.BrokenPartReturn(part);
+        }
+
+        private void OnCarPartRepaired(int partIndex)
+        {
+            // Only a burned part clears its own data flag here. Other repair types must be cleared
+            // in the data elsewhere before IsRepaired can become true.
+            if (_repairZones[partIndex].RepairType == CarData.ERepairType.BurnedPart)
+            {
+                _data.BurnedPart = false;
+            }
+            _repairZones[partIndex].Repaired = true;
+
+            // The car is assumed repaired, then reset as soon as any zone's type is still broken
+            // or burned. The first such zone found also has its interacting flag dropped.
+            IsRepaired = true;
+            
+            for (int indexo = 0; indexo < _repairZones.Length; indexo++)
+            {
+                if (_data.ContainsBrokenCarPart(_repairZones[indexo].RepairType) ||
+                    _data.ContainsBurnedCarPart(_repairZones[indexo].RepairType))
+                {
+                    _repairZones[indexo].IsInteracting = false;
+                    IsRepaired = false;
+                    break;
+                }
+
+            }
+
+            // The manager is looked up on this object or its children on every repair. The ready
+            // effect plays only when that manager reports it is ready for the next car.
+            if(transform.GetComponentInChildren<CarManager>().ReadyForNextCar)
+                _readyFX.Play();
+        }
+
+        public void DisableCollider()
+        {
+            _collider.enabled = false;
+        }
+
+        private void OnRepairZoneTriggerExit(Collider collider, TriggerEvent triggerEvent)
+        {
+            if (collider.CompareTag("Character"))
+            {
+                for (int i = 0; i < _repairZones.Length; i++)
+                {
+                    if (_repairZones[i].Trigger == triggerEvent)
+                    {
+                        // Exits take their character from the trigger, just as entries do, so the
+                        // stop animation goes to that trigger's character.
+                        _currentCharacter = triggerEvent.CharacterController;
+                        switch (_repairZones[i].RepairType)
+                        {
+                            case CarData.ERepairType.EmptyTank:
+                            {
+                                Animator animator = _currentCharacter.SkinAnimator;
+                                animator.SetTrigger(Animator.StringToHash("StopInteraction"));
+                                
+                                _repairZones[i].Part.FinishFeedbackUsage();
+                                
+
+                                break;
+                            }
+                            case CarData.ERepairType.BrokenPaint:
+                            {
+                                Animator animator = _currentCharacter.SkinAnimator;
+                                animator.SetTrigger(Animator.StringToHash("StopInteraction"));
+                                
+                                _repairZones[i].Part.ShowBrush();
+
+                                break; 
+                            }
+                            case CarData.ERepairType.BrokenPart:
+                            {
+                                Animator animator = _currentCharacter.SkinAnimator;
+                                animator.SetTrigger(Animator.StringToHash("StopInteraction"));
+                                break;
+                            }
+                            case CarData.ERepairType.BurnedPart:
+                            {
+                                Animator animator = _currentCharacter.SkinAnimator;
+                                animator.SetTrigger(Animator.StringToHash("StopInteraction"));
+                                // The burned-part zone calls the same interaction toggle with the
+                                // same argument on exit as on entry.
+                                _repairZones[i].Part.InteractWithRefuelPart(true);
+                                
+                                break;
+                            }
+                        }
+                        // Interaction is always released on exit, even when the entry did not set
+                        // it.
+                        _currentCharacter.IsInteracting = false;
+                        _repairZones[i].Character = null;
+                        break;
+                    }
+                    else
+                    {
+                        _repairZones[i].Character = null;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// This replaces the paintable texture's contents with the given texture and tint,
+        /// discarding any painted strokes.
+        /// </summary>
+        public void ClearMaskController(Texture texture, Color color)
+        {
+            _paintableTexture.Clear(texture, color);
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace CAR
+{
+    /// <summary>
+    /// Unity adds a Rigidbody automatically when this component is attached, so the car always has
+    /// one.
+    /// </summary>
+    [RequireComponent(typeof(Rigidbody))]
+    public class CarSplineController : MonoBehaviour
+    {
+        [field: SerializeField] public float Speed { get; set; }
+        [field: SerializeField] public float Length { get; set; }
+        [field: SerializeField] public float SmoothDuration { get; set; }
+
+        [field: SerializeField] public Road Road { get; private set; }
+        [field: SerializeField] public float Distance { get; private set; }
+
+        /// <summary>
+        /// Minimum gap kept from the car ahead on the same road.
+        /// </summary>
+        public float DistanceBetweenCars { get; set; }
+
+        private bool IsMoving { get; set; }
+        public Car Car => _car;
+
+        public event System.Action<CarSplineController> EndReachedEvent;
+
+        public UnityAction<Car> OnExitStation;
+
+        private Car _car;
+
+        private Transform _transform;
+
+        private Vector3 _positionToFollow;
+        /// <summary>
+        /// These velocity fields keep state between frames and must not be reset each frame, or
+        /// smoothing restarts.
+        /// </summary>
+        private Vector3 _currentPositionVelocity;
+
+        private Vector3 _rotationToFollow;
+        private Vector3 _currentRotationVelocity;
+
+        /// <summary>
+        /// Stored when StartMove is called so it can be invoked once the road's end is reached.
+        /// </summary>
+        private System.Action<CarSplineController> _onEndReachedCallback;
+
+        private List<CarSplineController> _carSplineControllers;
+        private CarSplineController _nearestCar;
+        private float _endReachedTime;
+
+        private void Awake()
+        {
+        }
+
+        public void StartMove(Road road, System.Action<CarSplineController> onEndReachedCallback)
+        {
+        }
+
+        private void Update()
+        {
+        }
+
+        private CarSplineController GetNearestCar()
+        {
+            return default;
+        }
+
+        public void StopMove()
+        {
+        }
+    }
+}

@@ -1,0 +1,154 @@
+using System;
+using CAR.Entity;
+using KetchappLib.SignalsSystem;
+using UnityEngine;
+
+namespace CAR.Tools;
+
+/// <summary>
+/// Spare part shown on a bench; tracks whether it is broken, fixed, carried or binned, and can
+/// return itself to its starting place.
+/// </summary>
+public class CarPart : MonoBehaviour
+{
+	public CarData.ERepairType RepairType
+	{
+		get;
+		private set;
+	}
+
+	public bool IsBroken
+	{
+		get;
+		private set;
+	}
+
+	public bool IsFixed
+	{
+		get;
+		private set;
+	}
+
+	public bool IsInBin
+	{
+		get;
+		private set;
+	}
+
+	public bool IsTaken
+	{
+		get;
+		private set;
+	}
+
+	public Action<int> OnThrownInBin;
+
+	public Action<int, CarPart> OnBrokenReturnToCar;
+
+	private int brokenPartIndex;
+
+	private Transform _initialParent;
+
+	private Vector3 _initialLocalPosition;
+
+	private Quaternion _initialRotation;
+
+	public Action OnReturnToInitialPosition;
+
+	public Car Car
+	{
+		get;
+		private set;
+	}
+
+	/// <summary>
+	/// Starting parent, local position and world rotation are captured once here, before anything
+	/// can move the part.
+	/// </summary>
+	private void Awake()
+	{
+		_initialParent = base.transform.parent;
+		_initialLocalPosition = base.transform.localPosition;
+		_initialRotation = base.transform.rotation;
+	}
+
+	public void SetRepairType(CarData.ERepairType t)
+	{
+		RepairType = t;
+	}
+
+	/// <summary>
+	/// Car and index are only replaced when a car is passed, so a call without one keeps the
+	/// previous car's index.
+	/// </summary>
+	public void Initialize(bool broken, int index = 0, Car car = null)
+	{
+		IsBroken = broken;
+		IsFixed = false;
+		IsInBin = false;
+		IsTaken = false;
+		if (car != null)
+		{
+			Car = car;
+			brokenPartIndex = index;
+		}
+	}
+
+	public void Hide()
+	{
+		base.gameObject.SetActive(value: false);
+	}
+
+	public void Show()
+	{
+		base.gameObject.SetActive(value: true);
+	}
+
+	public void OnPick()
+	{
+		IsTaken = true;
+	}
+
+	/// <summary>
+	/// Only a part that was taken reacts; a broken part put back unfixed reports its broken-part
+	/// index so the car can take it back.
+	/// </summary>
+	public void OnPutBackOnBench()
+	{
+		if (IsTaken)
+		{
+			IsTaken = false;
+			if (!IsFixed && OnBrokenReturnToCar != null)
+			{
+				OnBrokenReturnToCar(brokenPartIndex, this);
+			}
+		}
+	}
+
+	public void ThrowInBin(Vector3 binPosition, Quaternion rotation)
+	{
+		IsInBin = true;
+	}
+
+	public void SetFixed(bool isFixed)
+	{
+		IsFixed = isFixed;
+		if (IsFixed)
+		{
+			SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartFixFinished, RepairType);
+		}
+	}
+
+	/// <summary>
+	/// Deactivation clears bin and carry state, so hiding a part also resets it for the next car.
+	/// </summary>
+	private void OnDisable()
+	{
+		IsInBin = false;
+		IsTaken = false;
+		if (OnReturnToInitialPosition != null)
+		{
+			OnReturnToInitialPosition();
+		}
+	}
+}

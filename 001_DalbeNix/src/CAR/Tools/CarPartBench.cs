@@ -1,0 +1,277 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using CAR.Entity;
+using DG.Tweening;
+using KetchappLib.SignalsSystem;
+using UnityEngine;
+
+namespace CAR.Tools;
+
+/// <summary>
+/// Bench holding one spare part per car model; it shows the part matching the assigned car and
+/// decides whether the bench can be used.
+/// </summary>
+public class CarPartBench : TakableToolBench
+{
+	[Serializable]
+	public struct ModelPart
+	{
+		public Car.CarModel ModelType;
+
+		public CarPart Part;
+	}
+
+	private CarPart _displayedPart;
+
+	[SerializeField]
+	private ParticleSystem PoofFX;
+
+	[SerializeField]
+	private ModelPart[] _modelParts;
+
+	private bool _canBeUsed;
+
+	public Action<CarData.ERepairType> OnPartTaken;
+
+	[SerializeField]
+	private GameObject _disk;
+
+	[field: SerializeField]
+	public CarData.ERepairType RepairType
+	{
+		get;
+		private set;
+	}
+
+	[field: SerializeField]
+	public CarPart Part
+	{
+		get;
+		private set;
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+	}
+
+	private void OnEnable()
+	{
+		if (Part != null)
+		{
+			// Subtracting a delegate from itself leaves the handler empty, dropping every
+			// subscriber.
+			Part.OnBrokenReturnToCar -= Part.OnBrokenReturnToCar;
+		}
+		SignalSystem<MapSignals>.AddListener(MapSignals.OnCarUpdated, OnCarUpdate);
+		StartCoroutine(CheckIfCarIncoming());
+	}
+
+	private IEnumerator CheckIfCarIncoming()
+	{
+		yield break;
+	}
+
+	public override bool IsUsable()
+	{
+		bool flag = true;
+		if (base.ReservedFor != null)
+		{
+			flag = RepairType switch
+			{
+				CarData.ERepairType.Front => base.ReservedFor.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => base.ReservedFor.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => base.ReservedFor.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => base.ReservedFor.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => base.ReservedFor.RightCanAccessBackCar, 
+				_ => true, 
+			};
+		}
+		return _canBeUsed && flag;
+	}
+
+	public override bool IsUsable(CharacterController character)
+	{
+		bool flag = true;
+		if (character.GetCarInRange() != null)
+		{
+			flag = RepairType switch
+			{
+				CarData.ERepairType.Front => base.ReservedFor.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => base.ReservedFor.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => base.ReservedFor.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => base.ReservedFor.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => base.ReservedFor.RightCanAccessBackCar, 
+				_ => true, 
+			};
+		}
+		return _canBeUsed && flag;
+	}
+
+	public override void OnCarAssigned(Car car)
+	{
+		base.OnCarAssigned(car);
+		// Only the first entry whose model matches is used; if none matches, the displayed part
+		// stays as before.
+		foreach (ModelPart modelPart in _modelParts)
+		{
+			if (modelPart.ModelType != car.Model)
+			{
+				continue;
+			}
+			_displayedPart = modelPart.Part;
+			// A part already fixed is not reinitialized, so its fixed state carries over.
+			if (!_displayedPart.IsFixed)
+			{
+				_displayedPart.Initialize(broken: true, car.GetBrokenPartIndex(_displayedPart.RepairType), car);
+			}
+			if (_displayedPart.IsBroken && !_displayedPart.IsFixed)
+			{
+				// Until the tool tutorial is over every broken part is shown; after it, only the
+				// one matching this bench's repair type.
+				if (!LevelManager.I.IsToolTutorialOver || _displayedPart.RepairType == RepairType)
+				{
+					_displayedPart.Show();
+				}
+				else
+				{
+					_displayedPart.Hide();
+				}
+			}
+			else
+			{
+				_displayedPart.Hide();
+			}
+			// Registered on every assignment that finds a match, so repeated cars add the listener
+			// again.
+			SignalSystem<CarSignals>.AddListener(CarSignals.OnCarDepart, _modelParts[0].Part.Hide);
+			base.AssistToolBench.OnStartUseToolBench += _disk.SetActive;
+			break;
+		}
+		// Usable only if the car has a broken part of this bench's type and its model value is
+		// below 5.
+		_canBeUsed = car.GetBrokenPartIndex(RepairType) != -1 && (int)car.Model < 5;
+		if (!_canBeUsed)
+		{
+			// Neighbouring part benches are released too, so an unusable bench does not leave
+			// assist slots held.
+			LeaveUsableSlot();
+			if (base.LeftAssistSlot is CarPartBench leftBench)
+			{
+				leftBench.LeaveUsableSlot();
+			}
+			if (base.RightAssistSlot is CarPartBench rightBench)
+			{
+				rightBench.LeaveUsableSlot();
+			}
+		}
+	}
+
+	private CarPart GetPartAssociatedToModel(Car.CarModel model)
+	{
+		ModelPart[] modelParts = _modelParts;
+		for (int i = 0; i < modelParts.Length; i++)
+		{
+			ModelPart modelPart = modelParts[i];
+			if (modelPart.ModelType == model)
+			{
+				return modelPart.Part;
+			}
+		}
+		return null;
+	}
+
+	private void OnCarUpdate(Car car)
+	{
+		// Reacts only to the current level car, and only once a part has been displayed.
+		if (!(car != LevelManager.I.Car) && !(_displayedPart == null))
+		{
+			CarData.ERepairType repairType = RepairType;
+			if (repairType != CarData.ERepairType.Side)
+			{
+				if (repairType == CarData.ERepairType.SideFront || repairType == CarData.ERepairType.DeepFront || repairType == CarData.ERepairType.SideBack || repairType == CarData.ERepairType.Back)
+				{
+					// SideFront and DeepFront report as Front; SideBack and Back report as Back.
+					CarData.ERepairType repairType2 = ((RepairType == CarData.ERepairType.SideFront || RepairType == CarData.ERepairType.DeepFront) ? CarData.ERepairType.Front : CarData.ERepairType.Back);
+					OnPartTaken?.Invoke(repairType2);
+				}
+			}
+			else
+			{
+				// Side resolves by car versus character x position: car to the right gives
+				// SideRight, otherwise SideLeft.
+				CarData.ERepairType repairType3 = ((!(LevelManager.I.Car.transform.position.x > CharacterController.I.transform.position.x)) ? CarData.ERepairType.SideLeft : CarData.ERepairType.SideRight);
+				OnPartTaken?.Invoke(repairType3);
+			}
+		}
+	}
+
+	protected override void OnCharacterStartTool()
+	{
+		if (CharacterController.I.IsCarryingTool && base.LeftAssistSlot != null && (CharacterController.I.ToolSlot.LeftAssistSlot == null || CharacterController.I.ToolSlot.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == base.AssistToolBench.RepairType)
+		{
+			base.AssistToolBench = null;
+		}
+		_displayedPart?.Show();
+	}
+
+	protected override void OnCharacterReturnTool(bool withToolBenchTrigger)
+	{
+		if (CharacterController.I.IsCarryingTool && (CharacterController.I.ToolSlot.LeftAssistSlot != this || CharacterController.I.ToolSlot.RightAssistSlot != null) && Part.IsBroken)
+		{
+			base.AssistToolBench = this;
+		}
+		if (_displayedPart != null)
+		{
+			_displayedPart.Hide();
+		}
+		if (withToolBenchTrigger)
+		{
+			Vector3 vector = (CharacterController.I.HasATool ? CharacterController.I.transform.position : CharacterController.I.GetLastToolPosition());
+			// The trigger is reset only when the character, or the last tool position if
+			// empty-handed, is within 4 units.
+			if (Vector3.Distance(base.transform.position, vector) < 4f)
+			{
+				StartCoroutine(ResetDetectorTrigger());
+			}
+		}
+	}
+
+	/// <summary>
+	/// Waits about half a second, then shows the trigger only if the bench is still usable.
+	/// </summary>
+	private IEnumerator ResetDetectorTrigger()
+	{
+		float timer = 0.5f;
+		while (timer >= 0f)
+		{
+			timer -= Time.deltaTime;
+			if (timer <= 0f && _canBeUsed)
+			{
+				SetTriggerVisibility(visible: true);
+			}
+			yield return null;
+		}
+	}
+
+	protected override bool IsCharacterToolStateDifferent(CharacterController character)
+	{
+		return base.IsCharacterToolStateDifferent(character) || (base.LastInteractingTool != RepairType && !character.IsCarryingGeneric);
+	}
+
+	protected override bool CheckIfIsInteractible(CharacterController characterTrigger)
+	{
+		return true;
+	}
+
+	protected override void OnCharacterStopTool(ToolBench lastToolBench)
+	{
+		base.OnCharacterStopTool(lastToolBench);
+		// With no previous bench, the character takes this bench's tool type.
+		if (lastToolBench == null)
+		{
+			characterInRange.CarryTool(RepairType);
+		}
+	}
+}

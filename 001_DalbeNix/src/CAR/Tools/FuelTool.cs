@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using DG.Tweening;
+using DalbeNix.Utility;
+using UnityEngine;
+#if DEBUG
+using Debug = UnityEngine.Debug;
+#endif
+
+namespace CAR.Tools
+{
+    public partial class FuelTool : MonoBehaviour
+    {
+        [Header("Visual")]
+        [Space]
+        [SerializeField]
+        private Transform _gunVisual;
+
+        [SerializeField] private ParticleSystem _startFX;
+
+        [SerializeField] private float _waterDisplayDuration;
+        [SerializeField] private Ease _waterDisplayEaseStart;
+        [SerializeField] private Ease _waterDisplayEaseEnd;
+
+        [SerializeField]
+        protected DalbeNix.AudioManager.AudioObject _audioObject;
+
+        public Transform VisualTransform => _gunVisual;
+
+        public float FuelDisplayDuration => _waterDisplayDuration;
+
+        private Tweener _currentTweener;
+
+        private bool _isTurningOn;
+
+        public void SetActive(bool value, CarData.EFuelType gunType)
+        {
+            if (value)
+            {
+                if (!_isTurningOn)
+                {
+                    _isTurningOn = true;
+                    _gunVisual.localScale = Vector3.zero;
+                    _gunVisual.gameObject.SetActive(true);
+                    RoutineHelper.StartCoroutine(TurnAnimation(true, null));
+                }
+            }
+            else
+            {
+                if (!_isTurningOn)
+                {
+                    _isTurningOn = false;
+                }
+                else
+                {
+                    _gunVisual.localScale = Vector3.one;
+                    _gunVisual.gameObject.SetActive(true);
+                    _isTurningOn = false;
+                    DisableTool();
+                }
+            }
+        }
+
+        public void Fill(Vector3 localEulerRotation)
+        {
+            _gunVisual.localEulerAngles = localEulerRotation;
+            _startFX.Play();
+        }
+        
+        private IEnumerator TurnAnimation(bool value, Action callback = null)
+        {
+            yield return _gunVisual.DOScale(value ? Vector3.one : Vector3.zero, _waterDisplayDuration)
+                .SetEase(value ? _waterDisplayEaseStart : _waterDisplayEaseEnd)
+                .OnKill(() =>
+                {
+                    if (value)
+                        callback?.Invoke();
+                    else
+                        DisableTool();
+                }).WaitForCompletion();
+
+            if (callback != null)
+                callback.Invoke();
+            else
+                _isTurningOn = false;
+        }
+
+        private void Awake()
+        {
+            _gunVisual.gameObject.SetActive(false);
+        }
+    }
+}

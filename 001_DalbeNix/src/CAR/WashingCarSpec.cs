@@ -1,0 +1,401 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+using FluffyUnderware.Curvy;
+using Lofelt.NiceVibrations;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+namespace CAR
+{
+    public class WashingCarSpec : CarSpec
+    {
+        // BASE VARIABLES
+        [SerializeField] private CurvySpline _waterJetSpline;
+
+        [SerializeField] private SWashingZone[] _washingZone;
+
+        [SerializeField] private float _rotationSpeed;
+        [SerializeField] private float _foamHideDuration;
+        [SerializeField] private float _chechWaterJetUsefulDelay;
+
+        // FINAL WASH
+        [Space] [SerializeField] private Texture _defaultMaskController;
+        [SerializeField] private string _maskControllerName;
+        [SerializeField] private string _dirtMaskName;
+        [SerializeField] private string _dirtOffsetName;
+        [SerializeField] private Vector2 _dirtRange;
+        [SerializeField] private Color _cleanColor;
+        [SerializeField] private Texture2D _cleanTexture;
+        [SerializeField] [Space] private float _foamMinReduceSpeed;
+        [SerializeField] private float _foamReduceSpeedDelay;
+        [SerializeField] [Space] private ParticleSystem _waterFX;
+        [SerializeField] private ParticleSystem _cleanFX;
+
+        private int _nbDirt;
+        private int _nbSoap;
+
+        public bool ThereIsDirt { get; private set; }
+        public bool ThereIsSoap { get; private set; }
+
+        /// <summary>
+        /// True only when RandomDirt rolled zero dirt zones; this does not track washing progress.
+        /// </summary>
+        public bool IsFullSoap => _nbDirt < 1;
+
+        /// <summary>
+        /// Scans every zone each call, so the cost grows with the zone count.
+        /// </summary>
+        public bool IsWaterJetUseful
+        {
+            get
+            {
+                foreach (var washingZone in _washingZone)
+                {
+                    if (washingZone.IsWaterJet) return true;
+                }
+
+                return false;
+            }
+        }
+
+        public CurvySpline WaterJetSpline => _waterJetSpline;
+
+        [Serializable]
+        public struct SWashingZone
+        {
+            public TriggerEvent Trigger;
+            public Transform VisualFoam;
+            public MeshRenderer[] OptionalMeshRenderers;
+            [HideInInspector] public int Id;
+            [HideInInspector] public bool IsDirt;
+            [HideInInspector] public FoamPresence IsFoam;
+            [HideInInspector] public bool IsWaterJet;
+            [HideInInspector] public float FoamHideStartTime;
+            [HideInInspector] public float FoamHideEndTime;
+            [HideInInspector] public Vector3 VisualFoamInitialScale;
+        }
+
+        [Serializable]
+        public enum FoamPresence
+        {
+            No,
+            InTransition,
+            Yes
+        }
+
+        public override void Init(Car car)
+        {
+            base.Init(car);
+
+            // SET ALL WASHING PARTS
+            foreach (var washingPart in _washingZone)
+            {
+                washingPart.Trigger.Collider.isTrigger = true;
+                washingPart.Trigger.TriggerEnterEvent += OnWashingTriggerPartEnter;
+                washingPart.Trigger.TriggerExitEvent += OnWashingTriggerPartExit;
+                washingPart.Trigger.TriggerStayEvent += OnWashingTriggerPartStay;
+            }
+
+            // Ids and initial foam scales are written back through the array index. The foreach
+            // above works on struct copies and could not store them.
+            var nbPart = _washingZone.Length;
+            for (int i = 0; i < nbPart; i++)
+            {
+                _washingZone[i].Id = i;
+                _washingZone[i].VisualFoamInitialScale = _washingZone[i].VisualFoam.localScale;
+
+                // An empty renderer list falls back to every MeshRenderer under the foam visual.
+                if (_washingZone[i].OptionalMeshRenderers.Length <= 0)
+                    _washingZone[i].OptionalMeshRenderers =
+                        _washingZone[i].VisualFoam.GetComponentsInChildren<MeshRenderer>();
+            }
+
+            // RANDOM THE THINGS TO WASH
+            RandomDirt();
+        }
+
+        protected override void OnCarParked(Lane lane)
+        {
+            base.OnCarParked(lane);
+
+            // START WATER FX
+            _waterFX.Play();
+        }
+
+        protected override void OnCarExit()
+        {
+            base.OnCarExit();
+
+            _waterFX.Stop();
+        }
+
+        private void OnWashingTriggerPartEnter(Collider collider, TriggerEvent triggerEvent)
+        {
+            // CHID IF IS A DIRT
+            if (_washingZone[triggerEvent.Zone.Part.Index].IsDirt)
+            {
+                if (collider.CompareTag(ETag.TagFoam.ToString()))
+                {
+                    // START THE SEQUENCE FOAM
+                    SetActiveFoamFX(_washingZone[triggerEvent.Zone.Part.Index], true);
+                }
+            }
+            else
+            {
+                // CHECK IF IS A CHARACTER
+                if (collider.TryGetComponent(out CharacterController character))
+                    CheckOnSpongeEnter(character, triggerEvent);
+            }
+        }
+
+        private void RandomDirt()
+        {
+            // Zone count 0 or 1 gives 1, otherwise count minus 2. With 6 zones this is 4, so
+            // Random.Range(0, 4) yields 0 to 3 dirt zones, because the int upper bound is
+            // exclusive.
+            var sumDirtAndSoap = _washingZone.Length < 2 ? 1 : _washingZone.Length - 2;
+            _nbDirt = Random.Range(0, sumDirtAndSoap);
+            // Water-jet zones fill what dirt leaves, capped at 2. With 4 and 1 dirt, that is
+            // min(2, 3) = 2.
+            _nbSoap = Mathf.Min(2, sumDirtAndSoap - _nbDirt);
+
+            var nbPart = _washingZone.Length;
+            // Zones are assigned in array order: dirt first, then water jet, then plain.
+            // Reordering _washingZone in the inspector changes which parts get dirt.
+            for (int i = 0; i < nbPart; i++)
+            {
+                // DIRT
+                if (i < _nbDirt)
+                {
+                    _washingZone[i].IsDirt = true;
+                    _washingZone[i].IsWaterJet = false;
+                    continue;
+                }
+
+                // WATER JET
+                if (i < _nbDirt + _nbSoap)
+                {
+                    _washingZone[i].IsDirt = false;
+                    _washingZone[i].IsWaterJet = true;
+                    continue;
+                }
+
+                _washingZone[i].IsDirt = false;
+                _washingZone[i].IsWaterJet = false;
+            }
+
+            ThereIsDirt = _nbDirt > 0;
+            ThereIsSoap = _nbSoap > 0;
+        }
+
+        private void CheckOnSpongeEnter(CharacterController character, TriggerEvent triggerEvent)
+        {
+            // Only the player starts a sponge; other characters entering a clean zone are ignored.
+            if (character.CharacterType != ECharacterType.Player) return;
+
+            // SORT CHARACTERS
+            if (Characters.Contains(character) == false)
+            {
+                Characters.Add(character);
+                character.transform.parent = null;
+                character.CurrentCar = this;
+                character.Controller.SetControlledByCar(LanePart.PositionOnPart.Percentage());
+            }
+
+            if (IsGrouped)
+            {
+                // When grouped, each secondary car gets the sponge effect too.
+                SecondaryCars.ForEach(StartSponge);
+            }
+
+            StartSponge(character);
+        }
+
+        private static void StartSponge(CharacterController character)
+        {
+            // Kills any running tweens on the character root before the looping effect starts.
+            DOTween.Kill(character.transform);
+
+            // The sponge effect is taken to be the character's last child; adding children after
+            // it would animate the wrong object.
+            var effect = character.transform.GetChild(character.transform.childCount - 1);
+            effect.gameObject.SetActive(true);
+            effect.DOLocalRotate(new Vector3(0f, 0f, -360f), .35f, RotateMode.FastBeyond360)
+                .SetLoops(-1, LoopType.Restart);
+            // Both tweens loop forever (-1) until StopSoap kills them.
+            effect.DOLocalMoveY(1.2f, .35f).SetLoops(-1, LoopType.Yoyo);
+        }
+
+
+        private void CheckOnWaterJetEnter(Collider collider, TriggerEvent triggerEvent)
+        {
+            // START WASHING JET
+            _washingZone[triggerEvent.Zone.Part.Index].VisualFoam.localScale =
+                _washingZone[triggerEvent.Zone.Part.Index].VisualFoamInitialScale;
+
+            SetActiveFoamFX(_washingZone[triggerEvent.Zone.Part.Index], true);
+        }
+
+        private void OnWashingTriggerPartExit(Collider collider, TriggerEvent triggerEvent)
+        {
+            // Only dirt zones hide their foam on exit.
+            if (!_washingZone[triggerEvent.Zone.Part.Index].IsDirt) return;
+
+            // STOP FOAM
+            SetActiveFoamFX(_washingZone[triggerEvent.Zone.Part.Index], false);
+        }
+
+        private void OnWashingTriggerPartStay(Collider collider, TriggerEvent triggerEvent)
+        {
+            // GO FORWARD IF NO DIRT AND NO SOAP
+            if (ThereIsDirt == false && ThereIsSoap == false)
+            {
+                // Once nothing is left to wash, the car drives on as soon as anything stays in the
+                // last zone.
+                if (FindWashingZoneIndex(triggerEvent) == _washingZone.Length - 1)
+                {
+                    DrivingMode = EDrivingMode.GoToCompletionPoint;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The zone arrives by value, so IsFoam and other field writes here never reach
+        /// _washingZone. Only the Unity objects it references change.
+        /// </summary>
+        private void SetActiveFoamFX(SWashingZone washingZone, bool value)
+        {
+            washingZone.IsFoam = value == true ? FoamPresence.Yes : FoamPresence.No;
+
+            // CORRECTION BUG SOAP DIRT
+            if (value)
+                washingZone.VisualFoam.DOKill();
+
+            foreach (var mr in washingZone.OptionalMeshRenderers)
+            {
+                // For dirt zones IsFoam was just set from value, so this evaluates to false for
+                // both values.
+                mr.enabled = washingZone.IsDirt == true ? value == true && washingZone.IsFoam == FoamPresence.No : value;
+            }
+
+            // Foam shows or hides by scaling X alone to full or zero over _foamHideDuration.
+            washingZone.VisualFoam.DOScaleX(washingZone.VisualFoamInitialScale.x * (value ? 1f : 0f), _foamHideDuration);
+
+            // SET FOAM FX
+            FoamUpdateSpeed(washingZone.VisualFoam.GetComponentInChildren<ParticleSystem>(),
+                value == false);
+        }
+
+        /// <summary>
+        /// Counts the zones before the trigger's zone in Part.Zones. If the zone is absent, this
+        /// returns Zones.Count.
+        /// </summary>
+        private int FindWashingZoneIndex(TriggerEvent triggerEvent)
+        {
+            var index = 0;
+            for (int i = 0; i < triggerEvent.Zone.Part.Zones.Count; i++)
+            {
+                if (triggerEvent.Zone.Part.Zones[i] != triggerEvent.Zone)
+                {
+                    index++;
+                }
+                else
+                {
+                    // Pushing i to Count stops the loop after the match.
+                    i = triggerEvent.Zone.Part.Zones.Count;
+                }
+            }
+
+            return index;
+        }
+
+        private void StopSoap(SWashingZone washingZone)
+        {
+            washingZone.IsWaterJet = false;
+            ThereIsSoap = false;
+
+            // STOP FOAM
+            SetActiveFoamFX(washingZone, false);
+
+            // KICK CHARACTERS
+            var nbChar = Characters.Count;
+            // After each removal i and nbChar both step back, so index 0 is read every pass until
+            // the list is empty.
+            for (var i = 0; i < nbChar; i++)
+            {
+                CharacterController character = Characters[i];
+
+                // CHARACTER EFFECT
+                Transform effect = character.transform.GetChild(character.transform.childCount - 1);
+                effect.gameObject.SetActive(false);
+                DOTween.Kill(effect);
+
+                // Characters leave with zero delay at the car's current lane-part percentage.
+                character.End(0f, LanePart.PositionOnPart.Percentage(), ECharacterState.Exiting);
+
+                // REMOVE THIS CHARACTER
+                Characters.Remove(character);
+                i--;
+                nbChar--;
+            }
+        }
+
+        private IEnumerator FoamUpdateSpeedWithDelay(ParticleSystem particle, bool reduceSpeed)
+        {
+            // The speed change lands _foamReduceSpeedDelay seconds later, not right away.
+            yield return new WaitForSeconds(_foamReduceSpeedDelay);
+
+            var main = particle.main;
+            main.startSpeed =
+                reduceSpeed == true ? _foamMinReduceSpeed : main.startSpeed.constant * 2f;
+        }
+
+        private void FoamUpdateSpeed(ParticleSystem particle, bool reduceSpeed)
+        {
+            StartCoroutine(FoamUpdateSpeedWithDelay(particle, reduceSpeed));
+        }
+
+        private void FinalWashedTexture()
+        {
+            // GOT TEXTURE FROM FIRST MESH RENDERER WITH DEFAULT MASK CONTROLLER
+            Texture controllerTexture = _defaultMaskController;
+            // The controller texture comes from the first direct child with a MeshRenderer;
+            // _defaultMaskController is kept only when no child has one.
+            int nbChildren = transform.childCount;
+            for (int i = 0; i < nbChildren; i++)
+            {
+                MeshRenderer mr = transform.GetChild(i).GetComponent<MeshRenderer>();
+                if (mr == null) continue;
+                controllerTexture = mr.material.GetTexture(_maskControllerName);
+                break;
+            }
+
+            // WASH EACH MESH RENDERER
+            for (int i = 0; i < nbChildren; i++)
+            {
+                MeshRenderer mr = transform.GetChild(i).GetComponent<MeshRenderer>();
+                if (mr == null) continue;
+
+                // UPDATE MASK CONTROLLER VALUE
+                mr.material.SetColor("_NormalColor", _cleanColor);
+                mr.material.SetTexture("_NormalTex", _cleanTexture);
+                mr.material.SetTexture(_maskControllerName, controllerTexture);
+                // Property names are built from the _dirtRange numbers turned to strings.
+                mr.material.SetFloat(_dirtRange.x.ToString(), 1f);
+                mr.material.SetFloat(_dirtRange.y.ToString(), 0f);
+                mr.material.SetFloat(_dirtOffsetName, 0f);
+            }
+
+            // PLAY CLEAN FX
+            _cleanFX.Play();
+
+            // UPDATE WATER FX
+            _waterFX.transform.localPosition = new Vector3(0f, 1.5f, 1f);
+            FoamUpdateSpeed(_waterFX, true);
+            // Only the first zone's foam particles are slowed here.
+            FoamUpdateSpeed(_washingZone[0].VisualFoam.GetComponentInChildren<ParticleSystem>(), true);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace DalbeNix.RemoteConfigs
+{
+    /// <summary>
+    /// Fields only, and the master reads them as static fields through field.GetValue(null).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class RemoteConfigAttribute : Attribute
+    {
+        private string key;
+        public string Key => key;
+
+        private string description;
+        public string Description => description;
+    }
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Linq;
+using DalbeNix.Vault;
+using UnityEngine;
+
+namespace DalbeNix.UnlockZone
+{
+    [CreateAssetMenu(fileName = "UnlockConditionsByPrice",
+        menuName = "UnlockZone/UnlockConditions/UnlockConditionsByPrice", order = 0)]
+    public class UnlockConditionsByPriceData : UnlockConditionsData
+    {
+        /// <summary>
+        /// ByLevels and the looping mode both read _conditionsBySimplePrices; only ByFormula reads
+        /// the formula prices.
+        /// </summary>
+        public enum ConditionsFlowType
+        {
+            ByLevels,
+            ByLevelsWithLoopOnLastCondition,
+            ByFormula
+        }
+
+        [Serializable]
+        public class UnlockPriceConditionArgs : UnlockConditionArgs
+        {
+            public ICollecter Collecter;
+            public UnlockZone UnlockZone;
+            public float StackPercent;
+        }
+
+        [SerializeField] private ConditionsFlowType _conditionsFlow = ConditionsFlowType.ByLevels;
+        [SerializeField] private LevelPriceConditions[] _conditionsBySimplePrices;
+        [SerializeField] private Vault.Vault.FormulaPrice[] _conditionsByFormulaPrices = new Vault.Vault.FormulaPrice[0];
+
+        public ConditionsFlowType ConditionsFlow => _conditionsFlow;
+
+        private bool _useByFormula => _conditionsFlow == ConditionsFlowType.ByFormula;
+
+        [Serializable]
+        public struct LevelPriceConditions
+        {
+            public Vault.Vault.SimplePrice[] Prices;
+        }
+
+        public void SetConditions(ConditionsFlowType type, LevelPriceConditions[] prices)
+        {
+            _conditionsFlow = type;
+            _conditionsBySimplePrices = prices;
+        }
+
+        public void SetConditions(ConditionsFlowType type, Vault.Vault.FormulaPrice[] formulaPrices)
+        {
+            _conditionsFlow = type;
+            _conditionsByFormulaPrices = formulaPrices;
+        }
+
+        public override EReturnCondition TryExecute(UnlockConditionArgs unlockCondition)
+        {
+            // Formula prices are restarted on each attempt, so GetPriceAndUpdate state starts
+            // fresh for every execution.
+            if (_useByFormula)
+            {
+                for (int i = 0; i < _conditionsByFormulaPrices.Length; i++)
+                {
+                    _conditionsByFormulaPrices[i].Restart();
+                }
+            }
+
+            return base.TryExecute(unlockCondition);
+        }
+
+        public override EReturnCondition CheckCurrentCondition(UnlockConditionArgs unlockCondition)
+        {
+            var createConditionDebitArgs = (UnlockPriceConditionArgs) unlockCondition;
+
+            var index = createConditionDebitArgs.UnlockZone.State.CurrentCondition;
+            // A condition index past the end of the active list means every level is paid, so it
+            // reports Finished instead of indexing out of range.
+            if (index >= GetConditionsLenght())
+            {
+                return EReturnCondition.Finished;
+            }
+
+            return Check(createConditionDebitArgs, index);
+        }
+
+        private int GetConditionsLenght()
+        {
+            return _useByFormula ? _conditionsByFormulaPrices.Length : _conditionsBySimplePrices.Length;
+        }
+
+        private EReturnCondition Check(UnlockPriceConditionArgs unlockPriceCondition, int index)
+        {
+            var tmpCollecterBag = unlockPriceCondition.Collecter.Vault;
+            var tmpUnlockLevelBag = unlockPriceCondition.UnlockZone.Vault;
+
+            EReturnCondition result;
+            if (_useByFormula)
+            {
+                var byFormulaArgs = new Vault.Vault.FormulaPriceArgs()
+                {
+                    ProgressInPercentage = unlockPriceCondition.StackPercent,
+                    Times = unlockPriceCondition.UnlockZone.State.EnterTimes,
+                    StackTimes = Mathf.CeilToInt(unlockPriceCondition.StackPercent * 100.0f)
+                };
+                // The zone vault withdraws the price from the collecter's vault; a failed
+                // withdrawal reports Failed and the level stays the same.
+                result = tmpUnlockLevelBag.Withdraw(_conditionsByFormulaPrices[index].GetPriceAndUpdate(byFormulaArgs), tmpCollecterBag) ?
+                    EReturnCondition.Executed : EReturnCondition.Failed;
+            }
+            else
+            {
+                // Prepares each configured price for this attempt before it is withdrawn.
+                var simplePrice = _conditionsBySimplePrices[index].Prices.Select(p => p.Prepare()).ToArray();
+                var widthdrawSimplePrice = tmpUnlockLevelBag.Withdraw(simplePrice, tmpCollecterBag);
+                result = widthdrawSimplePrice ?
+                    EReturnCondition.Executed : EReturnCondition.Failed;
+            }
+
+            return result;
+        }
+
+        public Vault.Vault.Price[] GetPrices(UnlockZone unlockZone)
+        {
+            if (_useByFormula)
+            {
+                // Shows every formula price for a fixed middle progress of 0.5 and zero times, so
+                // the displayed price may differ from the one charged in Check.
+                return _conditionsByFormulaPrices.Select(p =>
+                        new
+                        {
+                            p,
+                            f = p.GetPriceAndUpdate(
+                                new Vault.Vault.FormulaPriceArgs { ProgressInPercentage = 0.5f, Times = 0 })
+                        })
+                    .Select(pair => new Vault.Vault.Price(pair.f.Currency, pair.f.Amount)).ToArray();
+            }
+
+            // In level mode only the prices of the current condition are returned.
+            return _conditionsBySimplePrices[unlockZone.State.CurrentCondition].Prices;
+        }
+
+        public float GetAmount(UnlockZone unlockZone, int index)
+        {
+            // In formula mode, index chooses a formula; in level mode, it chooses a price inside
+            // the current condition.
+            return _useByFormula
+                ? _conditionsByFormulaPrices[index].GetPriceAndUpdate(
+                        new Vault.Vault.FormulaPriceArgs { ProgressInPercentage = 0.5f, Times = 0 }).Amount
+                : _conditionsBySimplePrices[unlockZone.State.CurrentCondition].Prices[index].Amount;
+        }
+
+        public Currency GetCurrency(UnlockZone unlockZone, int index)
+        {
+            return _useByFormula
+                ? _conditionsByFormulaPrices[index].Currency
+                : _conditionsBySimplePrices[unlockZone.State.CurrentCondition].Prices[index].Currency;
+        }
+    }
+}

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using DalbeNix.Vault;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DalbeNix.UnlockZone
+{
+	/// <summary>
+	/// Older display bound to UnlockZone_OLD. It scales the fill bar's transform instead of setting
+	/// Image.fillAmount.
+	/// </summary>
+	public class VisualZone_OLD : MonoBehaviour
+	{
+		[SerializeField]
+		private GameObject _levelDisplay;
+
+		[SerializeField]
+		private TextMeshProUGUI _levelText;
+
+		[SerializeField]
+		private GameObject _priceRenderer;
+
+		[SerializeField]
+		private Transform _parentTransform;
+
+		[SerializeField]
+		private Image _visualFillAmount;
+
+		[SerializeField]
+		private GameObject _enterTimerDisplay;
+
+		private UnlockZone_OLD _unlockZoneScript;
+
+		private List<PriceRender> _priceDisplayList;
+
+		private void Start()
+		{
+			// Init comes before the subscriptions and SetDisplay, because both need the price
+			// list.
+			this.Init();
+			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged += delegate(bool _value)
+			{
+				if (_value)
+				{
+					this.PlayerEnter();
+					return;
+				}
+				this.PlayerExit();
+			};
+			this._unlockZoneScript.PlayerInteracted += new Action(this.PlayerInteracted);
+			this.SetDisplay(this._unlockZoneScript.IsPlayerInsideZone.Value);
+			// This call overrides the one above, so the display stays visible while the zone is
+			// not unlocked.
+			this.SetDisplay(!this._unlockZoneScript.Data.IsUnlocked);
+			if (this._levelDisplay)
+			{
+				this._levelDisplay.SetActive(this._unlockZoneScript.Level != null || this._unlockZoneScript.AreaLevel != null);
+				if (this._unlockZoneScript.Level != null)
+				{
+					this._levelText.text = "LVL" + this._unlockZoneScript.Level;
+				}
+				else if (this._unlockZoneScript.AreaLevel != null)
+				{
+					this._levelText.text = "LVL" + this._unlockZoneScript.AreaLevel.Level;
+				}
+			}
+			this._enterTimerDisplay.SetActive(this._unlockZoneScript.EnterTimer > 0f);
+		}
+
+		public void Init()
+		{
+			this._priceDisplayList = new List<PriceRender>(this._unlockZoneScript.PriceList.Count);
+			foreach (Price price in this._unlockZoneScript.PriceList)
+			{
+				GameObject gameObject = MonoBehaviour.Instantiate<GameObject>(this._priceRenderer);
+				gameObject.name = string.Format("{0}Text", price.Currency.ToString());
+				gameObject.transform.SetParent((this._parentTransform != null) ? this._parentTransform : base.transform);
+				// Clones get an identity local pose under their parent, not the template's pose.
+				gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+				gameObject.transform.localRotation = new Quaternion(0f, 0f, 0f, 1f);
+				gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+				gameObject.SetActive(false);
+				PriceRender component = gameObject.GetComponent<PriceRender>();
+				if (component)
+				{
+					component.Render(price.Currency, 0, false);
+					this._priceDisplayList.Add(component);
+				}
+			}
+		}
+
+		public void OnDisable()
+		{
+			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged += delegate(bool _value)
+			{
+				if (_value)
+				{
+					this.PlayerEnter();
+					return;
+				}
+				this.PlayerExit();
+			};
+			// This pairs with the += on PlayerInteracted in Start.
+			this._unlockZoneScript.PlayerInteracted -= new Action(this.PlayerInteracted);
+		}
+
+		private void SetDisplay(bool _value)
+		{
+			if (this._levelDisplay)
+			{
+				this._levelDisplay.SetActive(_value);
+			}
+			for (int i = 0; i < this._priceDisplayList.Count; i++)
+			{
+				this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.Data.displayMode == UnlockZone.UnlinkZoneDisplayMode.Price && _value);
+			}
+			this._visualFillAmount.transform.parent.gameObject.SetActive(_value);
+			if (_value)
+			{
+				base.StartCoroutine(this.DirtyRebuild(this._visualFillAmount.GetComponent<RectTransform>()));
+			}
+		}
+
+		private void PlayerEnter()
+		{
+			if (this._levelDisplay)
+			{
+				this._levelDisplay.SetActive(false);
+			}
+			for (int i = 0; i < this._priceDisplayList.Count; i++)
+			{
+				// Prices show on entry only in Price mode. They also need the zone not to unlock
+				// on exit, unless activation is AtAnyTime.
+				this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.Data.displayMode == UnlockZone.UnlinkZoneDisplayMode.Price && (!this._unlockZoneScript.UnlockOnExit || this._unlockZoneScript.ActivationType == UnlockZone.UnlockActivationType.AtAnyTime));
+			}
+			this._enterTimerDisplay.SetActive(true);
+		}
+
+		/// <summary>
+		/// The level and prices come back only while the zone is locked. The timer is always
+		/// hidden.
+		/// </summary>
+		private void PlayerExit()
+		{
+			if (!this._unlockZoneScript.Data.IsUnlocked)
+			{
+				if (this._levelDisplay)
+				{
+					this._levelDisplay.SetActive(true);
+				}
+				for (int i = 0; i < this._priceDisplayList.Count; i++)
+				{
+					this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.Data.displayMode == UnlockZone.UnlinkZoneDisplayMode.Price);
+				}
+			}
+			this._enterTimerDisplay.SetActive(false);
+		}
+
+		private void UpdateTimer(float _value)
+		{
+			if (!this._unlockZoneScript.IsPlayerInsideZone.Value && !this._unlockZoneScript.IsDisplayed.Value)
+			{
+				return;
+			}
+			// Timer progress drives the x scale. A NormalizedTime of 0.25 sets x to 0.25 and keeps
+			// y and z.
+			Vector3 localScale = this._visualFillAmount.transform.localScale;
+			localScale.x = this._unlockZoneScript.NormalizedTime;
+			this._visualFillAmount.transform.localScale = localScale;
+		}
+
+		private void PlayerInteracted()
+		{
+			Vector3 localScale = this._visualFillAmount.transform.localScale;
+			// Hard-lock progress drives the y scale, so it is independent of the timer's x scale.
+			localScale.y = this._unlockZoneScript.NormalizedHardLockAmount;
+			this._visualFillAmount.transform.localScale = localScale;
+			base.StartCoroutine(this.DirtyRebuild(this._visualFillAmount.GetComponent<RectTransform>()));
+		}
+
+		private void UpdatePrice(Currency currency, int _value)
+		{
+			Vector3 localScale = this._visualFillAmount.transform.localScale;
+			localScale.y = this._unlockZoneScript.NormalizedHardLockAmount;
+			this._visualFillAmount.transform.localScale = localScale;
+			base.StartCoroutine(this.DirtyRebuild(this._visualFillAmount.GetComponent<RectTransform>()));
+		}
+
+		private void ZoneUnlocked(bool _value)
+		{
+			// The parameter is ignored. Unlocking always sets x to full scale.
+			this._enterTimerDisplay.SetActive(false);
+			Vector3 localScale = this._visualFillAmount.transform.localScale;
+			localScale.x = 1f;
+			this._visualFillAmount.transform.localScale = localScale;
+		}
+	}
+}

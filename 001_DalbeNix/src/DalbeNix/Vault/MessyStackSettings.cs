@@ -1,0 +1,142 @@
+using Unity.Mathematics;
+using UnityEngine;
+using Random = Unity.Mathematics.Random;
+
+namespace DalbeNix.Vault
+{
+    public class MessyStackSettings : StackSettings
+    {
+        public enum StackingZoneType { Square, Circle }
+        [Header("Zone")][SerializeField] private StackingZoneType _stackingZone;
+        [SerializeField] private Vector3 _offset;
+        [SerializeField] private float _radius;
+        [SerializeField] private Vector2 _squareBound;
+
+        [SerializeField] private int _max;
+
+        [SerializeField] private float _minDistance;
+        [SerializeField] private bool _randomRotation;
+
+        private Vector3[] _allPositions;
+        private Quaternion[] _allRotations;
+
+        /// <summary>
+        /// Replaced in Awake with a per-instance random seed, so each stack gets a different
+        /// layout.
+        /// </summary>
+        private Random _rand = Random.CreateFromIndex(0);
+
+        protected VaultStack _stack;
+        private int _randomIndex;
+        private const int MAX_ITERATION_DISTANCE = 5;
+
+        protected override void Awake()
+        {
+            _stack = GetComponentInParent<VaultStack>();
+            _randomIndex = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+            _rand = Random.CreateFromIndex((uint)_randomIndex);
+
+             PreprocessStackData();
+
+        }
+
+        protected virtual void PreprocessStackData()
+        {
+            // Positions are fixed once for all _max slots; GetLocalPosition indexes beyond _max
+            // throw.
+            _allPositions = new Vector3[_max];
+            _allRotations = new Quaternion[_max];
+
+            // Each candidate is checked against every array entry, including slots not yet filled,
+            // which still hold the zero vector.
+            for (int i = 0; i < _max; i++)
+            {
+                _allPositions[i] = GetRandomPosition();
+                _allRotations[i] = _randomRotation ? Quaternion.Euler(0, _rand.NextFloat(0, 360), 0) : Quaternion.identity;
+            }
+        }
+
+
+        private Vector3 GetRandomPosition()
+        {
+            int iteration = 0;
+            bool tooClose = true;
+            Vector3 candidate = default;
+
+            // Up to MAX_ITERATION_DISTANCE attempts to find a spot at least _minDistance from the
+            // center and from other items.
+            while (tooClose && iteration < MAX_ITERATION_DISTANCE)
+            {
+                iteration++;
+
+
+                float q=0;
+                switch (_stackingZone)
+                {
+                    case StackingZoneType.Square:
+                        candidate = new Vector3(_rand.NextFloat(-_squareBound.x, _squareBound.x), 0, _rand.NextFloat(-_squareBound.y, _squareBound.y));
+                        break;
+                    case StackingZoneType.Circle:
+
+                        // Both axes share one magnitude q with random signs, so circle candidates
+                        // lie on the diagonals; e.g. q 2 gives (±2, 0, ±2).
+                        q = _rand.NextFloat(0, 1 * _radius);
+                        candidate = new Vector3(_rand.NextFloat(0, 1) < .5f ? q : -q, 0, _rand.NextFloat(0, 1) < .5f ? q : -q);
+
+                        break;
+                    default:
+                        break;
+                }
+
+
+
+
+                candidate += _offset;
+
+
+                // A candidate too close to the zone center ends the attempts at once and falls
+                // through to the fallback.
+                if (tooClose = Vector3.Distance(candidate, _offset) < _minDistance)
+                {
+                    break;
+                }
+
+                foreach (Vector3 pos in _allPositions)
+                {
+                    if (tooClose = Vector3.Distance(candidate, pos) < _minDistance)
+                    {
+                        break;
+                    }
+                }
+            }
+
+            // The fallback always samples the square bounds, even in circle mode, and ignores
+            // spacing.
+            if (tooClose)
+            {
+                candidate = new Vector3(_rand.NextFloat(-_squareBound.x, _squareBound.x), 0, _rand.NextFloat(-_squareBound.y, _squareBound.y));
+                candidate += _offset;
+            }
+
+            return candidate;
+        }
+
+
+
+
+        public override int Max() => _max;
+
+        public override Vector3 GetLocalPosition(int index)
+        {
+            return _allPositions[index];
+        }
+
+        public override Quaternion GetLocalRotation(int index)
+        {
+            return _allRotations[index];
+        }
+
+
+    }
+
+}

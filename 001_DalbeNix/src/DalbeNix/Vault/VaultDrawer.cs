@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DalbeNix.Vault {
+    public class VaultDrawer : MonoBehaviour {
+        [Header("GameObject")]
+        public RectTransform self;
+        public TMPro.TMP_Text noun;
+        public Image background;
+        
+        public VerticalLayoutGroup layout;
+        
+        public GameObject prefab;
+
+        /// <summary>
+        /// Set in the inspector; nothing in this panel reads it.
+        /// </summary>
+        public int _maxVisualMoney;
+        
+        private List<AccountCurrencyDrawer> items = new List<AccountCurrencyDrawer>();
+        private Account account;
+
+        public Color _greenColor;
+
+        public void Initialize() {
+            // Every Link call adds another handler, and each Link is only undone by one Unlink.
+            // Linking twice without unlinking makes every change bump twice.
+            CurrencyEventBus.OnCurrencyChangedInWorld += OnCurrencyChangedInWorld;
+        }
+
+        public void Link(Account _account) {
+            Initialize();
+            account = _account;
+            Create();
+        }
+
+        public void Unlink() {
+            CurrencyEventBus.OnCurrencyChangedInWorld -= OnCurrencyChangedInWorld;
+            account = null;
+            Clear();
+        }
+
+        /// <summary>
+        /// Any currency change in the world is treated as this panel's own, whichever account
+        /// caused it.
+        /// </summary>
+        private void OnCurrencyChangedInWorld(Currency currency, float amount, Vector3 position) => TryBump(currency, amount);
+
+        public void TryBump(Currency _currency, float amount) {
+            foreach (var acd in items) {
+                if(acd.currency == _currency) Bump(acd, _currency, amount);
+            }
+        }
+
+        public void Bump(AccountCurrencyDrawer _acd, Currency _currency, float amount) {
+            // The shown amount follows the events rather than re-reading the account balance.
+            _acd.amount += amount;
+            var j = _acd.line._anims[1];
+            // The flash text truncates toward zero, so a gain of 2.7 shows "+2" and a loss of 2.7
+            // shows "-2".
+            j.data = amount > 0 ? $"+{(int)amount}" : $"{(int)amount}";
+            j.jiggleColor = amount > 0 ? _greenColor : Color.red;
+            // A briefer flash is used when the running total lands exactly on zero.
+            j.lifetime = _acd.amount == 0f ? 0.5f : 1f;
+            _acd.line._anims[1] = j;
+            _acd.line.Pop(0.1f, 0.2f, 0f);
+        }
+
+        public AccountCurrencyDrawer Create() {
+            var container = Instantiate(prefab, layout.transform);
+            var acd = container.GetComponent<AccountCurrencyDrawer>();
+            acd.line.Link(account.vault);
+            // Only the first whitelisted currency of the account's vault gets a line, and the list
+            // must hold at least one entry.
+            acd.currency = account.vault.whitelistedCurrencies[0];
+            acd.amount = account.Get(acd.currency);
+            acd.line.UpdateDisplay(acd.currency);
+            items.Add(acd);
+
+            return acd;
+        }
+
+        public void Clear() {
+            // Goes backwards so that RemoveAt does not shift the entries that are still left to
+            // visit.
+            for (int i = items.Count - 1; i >= 0; --i) {
+                Object.Destroy(items[i].gameObject);
+                items.RemoveAt(i);
+            }
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using DalbeNix.Menus.Utils;
+using Mayo.Core.Managers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Menus
+{
+    /// <summary>
+    /// Base for rewarded-video offers; forwards the button's results as one event carrying the
+    /// menu.
+    /// </summary>
+    public class RVMenu : DalbeNix.Menus.Menu
+    {
+        private static RVMenu m_instance = null;
+
+        public static RVMenu Instance => m_instance;
+
+        [SerializeField]
+        protected RewardedVideoButton _rewardedVideoButton;
+
+        /// <summary>
+        /// Listeners receive the sending menu, so one handler can tell the magnet, speed and money
+        /// offers apart.
+        /// </summary>
+        public event Action<RVMenu> RewardedVideoSuccessEvent;
+        
+        protected virtual void Awake()
+        {
+            m_instance = this;
+            // The button field must be assigned in the inspector, since Awake subscribes to it
+            // straight away.
+            _rewardedVideoButton.SuccessCompleted += OnRvSuccess;
+            _rewardedVideoButton.FailCompleted += OnRvSuccess;
+        }
+
+        private void OnRvSuccess()
+        {
+            RewardedVideoSuccessEvent?.Invoke(this);
+        }
+
+        private void OnDestroy()
+        {
+            _rewardedVideoButton.SuccessCompleted -= OnRvSuccess;
+        }
+
+        protected override void OnShowStart()
+        {
+        }
+
+
+        protected override void OnShowEnd()
+        {
+        }
+
+        protected override void OnHideStart()
+        {
+        }
+
+        protected override void OnHideEnd()
+        {
+        }
+    }
+}

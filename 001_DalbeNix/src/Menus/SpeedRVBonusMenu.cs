@@ -1,0 +1,51 @@
+using DG.Tweening;
+using DalbeNix.Core.Managers;
+using Mayo;
+using Mayo.Core.Managers;
+using Mayo.Gameplay.Gameplay.Players;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Menus
+{
+    /// <summary>
+    /// Speed offer; after it finishes showing it opens the speed gauge and plays its sound.
+    /// </summary>
+    public class SpeedRVBonusMenu : RVMenu
+    {
+        private static SpeedRVBonusMenu m_instance = null;
+        
+        public static SpeedRVBonusMenu Instance => m_instance;
+
+        protected override void Awake()
+        {
+            // Set before base.Awake so this instance is stored even if base setup throws.
+            m_instance = this;
+
+            base.Awake();
+        }
+
+        protected override void OnShowStart()
+        {
+        }
+
+
+        protected override void OnShowEnd()
+        {
+            // The gauge menu reads its TimerDuration when it starts showing, so that value must be
+            // set before this point.
+            UIManager.Instance.Show<SpeedBonusTimerMenu>();
+
+            AudioManager.Instance.Play("speedBonus", SoundCategory.SFX);
+        }
+
+        protected override void OnHideStart()
+        {
+        }
+
+        protected override void OnHideEnd()
+        {
+        }
+    }
+}

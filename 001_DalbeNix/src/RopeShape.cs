@@ -1,0 +1,176 @@
+using System;
+using FluffyUnderware.Curvy;
+using UnityEngine;
+
+/// <summary>
+/// Holds the same settings and members as Rope, plus a serialized polyline curve.
+/// </summary>
+public class RopeShape : MonoBehaviour
+{
+	[SerializeField]
+	private Curve.PolylineCurve _polylineCurve;
+
+	[SerializeField]
+	private Transform _target;
+
+	[SerializeField]
+	private Transform _start;
+
+	[SerializeField]
+	private CurvySpline _spline;
+
+	[SerializeField]
+	private float _tensionParameter;
+
+	/// <summary>
+	/// Serialized under this spelling; renaming it drops values already saved in scenes and prefabs
+	/// unless FormerlySerializedAs is added.
+	/// </summary>
+	[SerializeField]
+	private float _maxLenght;
+
+	[SerializeField]
+	private int _segmentCount;
+
+	[SerializeField]
+	private float _gravityFactor;
+
+	[SerializeField]
+	private bool _wrapOnStart;
+
+	[SerializeField]
+	private int wrapTurnCount;
+
+	private float _lengthBetweenSegments;
+
+	private float _currentLength;
+
+	private bool _isMaxLength;
+
+	/// <summary>
+	/// Subscribers must unsubscribe before being destroyed, since the event keeps a reference to
+	/// each handler.
+	/// </summary>
+	public event Action OnReachMaxlenght;
+	public event Action OnExitMaxlenght;
+
+	public Transform Target
+	{
+		get
+		{
+			return null;
+		}
+		set
+		{
+		}
+	}
+
+	public float CurrentLength
+	{
+		get
+		{
+			float result = default(float);
+			return result;
+		}
+	}
+
+	public float Thickness
+	{
+		get
+		{
+			float result = default(float);
+			return result;
+		}
+	}
+
+	private void OnEnable()
+	{
+	}
+
+	/// <summary>
+	/// Runs on the fixed physics step, not once per rendered frame.
+	/// </summary>
+	private void FixedUpdate()
+	{
+	}
+
+	private void UpdateStartEnd()
+	{
+	}
+
+	private void CheckCollision(CurvySplineSegment segment)
+	{
+	}
+
+	private void UpdateDisplay()
+	{
+	}
+
+	private void Wrap()
+	{
+	}
+
+	private CurvySplineSegment FirstPoint
+	{
+		get
+		{
+			return null;
+		}
+	}
+
+	private CurvySplineSegment BeforeLastPoint
+	{
+		get
+		{
+			return null;
+		}
+	}
+
+	private CurvySplineSegment LastPoint
+	{
+		get
+		{
+			return null;
+		}
+	}
+
+	public Vector3 BeforeLastPointPosition
+	{
+		get
+		{
+			return default(Vector3);
+		}
+	}
+
+	public CurvySplineSegment[] AllPoints
+	{
+		get
+		{
+			return null;
+		}
+	}
+
+	public float MaxLength
+	{
+		get
+		{
+			float result = default(float);
+			return result;
+		}
+		set
+		{
+		}
+	}
+
+	public int SegmentCount
+	{
+		get
+		{
+			int result = default(int);
+			return result;
+		}
+		set
+		{
+		}
+	}
+}
