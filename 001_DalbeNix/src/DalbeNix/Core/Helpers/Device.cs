@@ -119,17 +119,21 @@ namespace DalbeNix.Core.Helpers
         {
             base.Awake();
 
-            OnRatioChanged?.Invoke();
             ratio = (FixedTargetDpi - Screen.dpi) / 1000;
 
             b_ratio = (700 * ResolutionDownScale) / (Screen.dpi * 1000f);
+            OnRatioChanged?.Invoke();
         }
 
         private void Update()
         {
             float r_ratio = (700 * ResolutionDownScale) / (Screen.dpi * 1000f);
             if (b_ratio != r_ratio)
+            {
+                b_ratio = r_ratio;
                 ratio = (FixedTargetDpi - Screen.dpi) / 1000;
+                OnRatioChanged?.Invoke();
+            }
         }
     }
 }
