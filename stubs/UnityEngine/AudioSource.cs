@@ -3,6 +3,6 @@ namespace UnityEngine
 {
     public partial class AudioSource : Behaviour
     {
-        [field: SerializeField] public float pitch { get; set; } = 1f;
+        public float pitch = 1f;
     }
 }

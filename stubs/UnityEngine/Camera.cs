@@ -3,10 +3,10 @@ namespace UnityEngine
 {
     public partial class Camera : Behaviour
     {
-        [field: SerializeField] public float fieldOfView { get; set; } = 60f;
-        [field: SerializeField] public bool orthographic { get; set; }
-        [field: SerializeField] public float orthographicSize { get; set; } = 5f;
-        [field: SerializeField] public int cullingMask { get; set; } = -1;
+        public float fieldOfView = 60f;
+        public bool orthographic;
+        public float orthographicSize = 5f;
+        public int cullingMask = -1;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main

@@ -3,6 +3,6 @@ namespace UnityEngine
 {
     public partial class Light : Behaviour
     {
-        [field: SerializeField] public float intensity { get; set; } = 1f;
+        public float intensity = 1f;
     }
 }
