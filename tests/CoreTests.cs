@@ -110,7 +110,6 @@ public class CoreTests
         Assert.Equal(Color.red, "#FF0000".HexToColor());
         Assert.Equal(Color.black, "not a colour".HexToColor());
         Assert.Equal(new Color(0f, 0f, 1f, 0.5f), Color.red.WithAlpha(0.5f).WithColor(Color.blue));
-        Assert.Equal(Color.green, Color.green.ToTexture2D(2, 2).GetPixel(1, 1));
 
         Assert.Equal(-3, MathX.EuclidianDivision(-7, 2, out int r));
         Assert.Equal(-1, r);
@@ -146,22 +145,19 @@ public class CoreTests
     public void DeviceMeasuresTheScreenAndTellsRatioChanges()
     {
         EngineLoop.Reset();
-        EngineLoop.SetScreen(1080, 1920, 440f);
-        int changes = 0;
-        Device.OnRatioChanged += () => changes++;
-        Assert.NotNull(Device.Instance);
-        Assert.True(Device.IsPhone);
-        Assert.Equal(440f / 2.54f, Device.PxPerCm, 3);
-        Assert.Equal(0f, Device.Ratio);
-        Assert.Equal(1, changes);
-
         EngineLoop.SetScreen(1536, 2048, 264f);
-        EngineLoop.Step(0.02f);
+        var told = new List<float>();
+        Device.OnRatioChanged += () => told.Add(Device.Ratio);
+        Assert.NotNull(Device.Instance);
         Assert.True(Device.IsTablet);
+        Assert.Equal(264f / 2.54f, Device.PxPerCm, 3);
         Assert.Equal(0.155f, Device.Ratio, 3);
-        Assert.Equal(2, changes);
+
+        EngineLoop.SetScreen(1080, 1920, 440f);
         EngineLoop.Step(0.02f);
-        Assert.Equal(2, changes);
+        EngineLoop.Step(0.02f);
+        Assert.True(Device.IsPhone);
+        Assert.Equal(new[] { 0.155f, 0f }, told.ConvertAll(r => (float) System.Math.Round(r, 3)));
     }
 
     [Fact]

@@ -78,13 +78,16 @@ namespace DalbeNix.Core.DesignPatterns
     }
 
     /// <summary>
-    /// A settings asset loaded once from Resources under its type's name.
+    /// A settings asset whose loaded instance is Instance.
     /// </summary>
     public abstract class SingletonScriptableObject<T> : ScriptableObject where T : SingletonScriptableObject<T>
     {
-        private static T instance;
+        public static T Instance { get; private set; }
 
-        public static T Instance => instance != null ? instance : instance = Resources.Load<T>(typeof(T).Name);
+        protected virtual void OnEnable()
+        {
+            Instance = (T) this;
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -9,7 +9,7 @@ namespace DalbeNix.Core.DesignPatterns.Datastores
     /// </summary>
     public class StoreSave : SaveData<StoreSave>
     {
-        [SerializeField] private List<Data> datas;
+        [SerializeField] private List<Data> datas = new List<Data>();
 
         /// <summary>
         /// Returns null when the Guid has never been set.
