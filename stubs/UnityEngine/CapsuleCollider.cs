@@ -1,0 +1,27 @@
+// Stand-in for Unity's CapsuleCollider: a capsule of the given radius and height along its
+// direction axis (0 = X, 1 = Y, 2 = Z).
+namespace UnityEngine
+{
+    public partial class CapsuleCollider : Collider
+    {
+        private Vector3 m_Center;
+        private float m_Radius = 0.5f;
+        private float m_Height = 2f;
+        private int m_Direction = 1;
+
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public float radius { get => m_Radius; set => m_Radius = value; }
+        public float height { get => m_Height; set => m_Height = value; }
+        public int direction { get => m_Direction; set => m_Direction = value; }
+
+        internal override Bounds LocalBounds
+        {
+            get
+            {
+                Vector3 size = Vector3.one * (2f * m_Radius);
+                size[m_Direction] = Mathf.Max(m_Height, 2f * m_Radius);
+                return new Bounds(m_Center, size);
+            }
+        }
+    }
+}

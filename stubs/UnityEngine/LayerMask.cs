@@ -1,0 +1,52 @@
+// Stand-in for Unity's LayerMask: a 32-bit layer mask, and the project's layer names
+// (Unity's built-in ones, plus those the host sets through EngineLoop.SetLayerName).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public partial struct LayerMask
+    {
+        internal static readonly string[] LayerNames = new string[32];
+
+        static LayerMask() => ResetLayerNames();
+
+        internal static void ResetLayerNames()
+        {
+            Array.Clear(LayerNames, 0, LayerNames.Length);
+            LayerNames[0] = "Default";
+            LayerNames[1] = "TransparentFX";
+            LayerNames[2] = "Ignore Raycast";
+            LayerNames[4] = "Water";
+            LayerNames[5] = "UI";
+        }
+
+        [SerializeField] private int m_Mask;
+
+        public int value { get => m_Mask; set => m_Mask = value; }
+
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? LayerNames[layer] ?? "" : "";
+
+        public static int NameToLayer(string layerName)
+        {
+            for (int i = 0; i < 32; i++)
+                if (LayerNames[i] == layerName) return i;
+            return -1;
+        }
+
+        public static int GetMask(params string[] layerNames)
+        {
+            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
+            int mask = 0;
+            foreach (string name in layerNames)
+            {
+                int layer = NameToLayer(name);
+                if (layer != -1) mask |= 1 << layer;
+            }
+            return mask;
+        }
+    }
+}
