@@ -42,19 +42,6 @@ namespace UnityEngine
             return list.IndexOf(key);
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            RemoveKey(index);
-            return AddKey(key);
-        }
-
-        public void RemoveKey(int index)
-        {
-            var list = new List<Keyframe>(m_Curve);
-            list.RemoveAt(index);
-            m_Curve = list.ToArray();
-        }
-
         public float Evaluate(float time)
         {
             int n = m_Curve.Length;

@@ -7,19 +7,9 @@ namespace UnityEngine
     [Serializable]
     public partial struct LayerMask
     {
-        internal static readonly string[] LayerNames = new string[32];
-
-        static LayerMask() => ResetLayerNames();
-
-        internal static void ResetLayerNames()
-        {
-            Array.Clear(LayerNames, 0, LayerNames.Length);
-            LayerNames[0] = "Default";
-            LayerNames[1] = "TransparentFX";
-            LayerNames[2] = "Ignore Raycast";
-            LayerNames[4] = "Water";
-            LayerNames[5] = "UI";
-        }
+        internal static readonly string[] LayerNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI",
+            null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+            null, null, null, null, null, null, null, null };
 
         [SerializeField] private int m_Mask;
 

@@ -42,9 +42,7 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion rotation => rotationUniform;
-
-        public static Quaternion rotationUniform
+        public static Quaternion rotation
         {
             get
             {
