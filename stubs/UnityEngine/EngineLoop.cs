@@ -209,7 +209,11 @@ namespace UnityEngine
         internal static void EnabledChanged(Behaviour b)
         {
             if (b.m_enabled) Wake(b);
-            else Disable(b);
+            else
+            {
+                Disable(b);
+                if (b is MonoBehaviour mb) Coroutine.StopAll(mb, null);
+            }
         }
 
         internal static void ActiveChanged(GameObject go, bool was)
