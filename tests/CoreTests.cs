@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using DalbeNix.Core.DesignPatterns.Datastores;
 using DalbeNix.Core.Extensions;
 using DalbeNix.Core.Helpers;
@@ -19,14 +18,11 @@ public class CoreTests
         [SerializeField] private string label;
     }
 
-    private static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-
     private static ContactPoint Contact(Vector3 point, Vector3 normal)
     {
         object contact = new ContactPoint();
-        Set(contact, "m_Point", point);
-        Set(contact, "m_Normal", normal);
+        TestUtil.Set(contact, "m_Point", point);
+        TestUtil.Set(contact, "m_Normal", normal);
         return (ContactPoint) contact;
     }
 
@@ -63,7 +59,7 @@ public class CoreTests
         var door = ScriptableObject.CreateInstance<Part>();
         door.name = "Door";
         var store = ScriptableObject.CreateInstance<Store<Part>>();
-        Set(store, "elements", new List<Part> { wheel, door });
+        TestUtil.Set(store, "elements", new List<Part> { wheel, door });
 
         Assert.Same(door, store.GetElementByGuid(door.Guid));
         Assert.Same(wheel, store.GetElementByName("Wheel"));
@@ -103,7 +99,7 @@ public class CoreTests
         Assert.True(cam.LayerCullingIncludes(0b0011));
 
         var collision = new Collision();
-        Set(collision, "m_Contacts", new[] { Contact(Vector3.zero, Vector3.up), Contact(new Vector3(2, 0, 4), Vector3.right) });
+        TestUtil.Set(collision, "m_Contacts", new[] { Contact(Vector3.zero, Vector3.up), Contact(new Vector3(2, 0, 4), Vector3.right) });
         Assert.Equal(new Vector3(0.5f, 0.5f, 0f), collision.GetAverageNormal());
         Assert.Equal(new Vector3(1f, 0f, 2f), collision.GetAverageCenter());
 
@@ -128,10 +124,10 @@ public class CoreTests
         var marker = root.GetOrAddComponent<Marker>();
         Assert.Same(marker, root.GetOrAddComponent<Marker>());
         marker.value = 5;
-        Set(marker, "label", "copied");
+        TestUtil.Set(marker, "label", "copied");
         var copy = child.CopyComponent(marker);
         Assert.Equal(5, copy.value);
-        Assert.Equal("copied", copy.GetType().GetField("label", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(copy));
+        Assert.Equal("copied", TestUtil.Get<string>(copy, "label"));
         Assert.Null(cam.CopyFieldsOf(marker));
         child.transform.position = new Vector3(10, 0, 0);
         Assert.Same(copy, GameObjectX.FindClosestObjectsOfType<Marker>(new Vector3(9, 0, 0)));
