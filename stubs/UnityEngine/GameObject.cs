@@ -49,7 +49,7 @@ namespace UnityEngine
 
         internal Component AddRaw(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = (Component)Serialized.Fill(Activator.CreateInstance(type, true));
             c.m_gameObject = this;
             m_components.Add(c);
             return c;

@@ -132,6 +132,22 @@ namespace UnityEngine
             => t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 
+        // Unity's serializer leaves no serialized string, list or data field null.
+        internal static object Fill(object obj, int depth = 0)
+        {
+            if (depth > 7) return obj;
+            foreach (FieldInfo f in Fields(obj.GetType(), false))
+            {
+                Type t = f.FieldType;
+                if (t.IsPrimitive || t.IsEnum || typeof(Object).IsAssignableFrom(t) || !Supported(t)) continue;
+                object v = f.GetValue(obj);
+                if (v == null) v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(Element(t), 0) : Create(t);
+                if (!IsList(t) && t != typeof(string)) v = Fill(v, depth + 1);
+                f.SetValue(obj, v);
+            }
+            return obj;
+        }
+
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
             foreach (FieldInfo f in Fields(src.GetType(), true))

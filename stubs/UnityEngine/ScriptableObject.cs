@@ -8,7 +8,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)
         {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            var so = (ScriptableObject)Serialized.Fill(Activator.CreateInstance(type, true));
             EngineLoop.Enable(so);
             return so;
         }
