@@ -1,7 +1,7 @@
+using System.Collections.Generic;
 using DalbeNix.Vault;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityEngine.AI;
 
 public class VaultCharacter : MonoBehaviour, ICollecter
 {
@@ -13,13 +13,27 @@ public class VaultCharacter : MonoBehaviour, ICollecter
 
     public Vault.SimplePrice _price;
 
+    /// <summary>
+    /// The account factions this character pays for (UnlockZone_OLD).
+    /// </summary>
+    public FactionList Factions;
+
+    [System.Serializable]
+    public class FactionList
+    {
+        public List<string> factions;
+
+        public bool HasFaction(string _faction) => factions.Contains(_faction);
+    }
+
     public Vault.Account account
     {
-        get { return null; }
+        get { return _characterAccount; }
     }
 
     void Start()
     {
+        _characterAccount = Vault.Open(_id);
     }
 
     void Update()
@@ -29,37 +43,57 @@ public class VaultCharacter : MonoBehaviour, ICollecter
     [Command]
     public void Gain(float _amount = 1f)
     {
+        _characterAccount.Gain(_currency, _amount, transform.position);
     }
 
+    /// <summary>
+    /// Buys _price with the character's account, when it holds enough.
+    /// </summary>
     [Command]
     public void Store()
     {
+        _characterAccount.TryBuyPrice(_price);
     }
 
     public void GainCurrency(Currency currency, int amount)
     {
+        _characterAccount.Gain(currency, amount, transform.position);
     }
     /// interface
     public bool Active()
     {
-        // Always false as written, so callers that check Active treat this character as inactive.
-        bool l_e_result = default(bool);
+        bool l_e_result = isActiveAndEnabled;
         return l_e_result;
     }
     public void OnCollect(Collectible collectible)
     {
+        if (collectible is CurrencyCollectible currencyCollectible)
+            GainCurrency(currencyCollectible.currency, currencyCollectible.amount);
     }
     public void OnSpend()
     {
     }
     public Vector3 Position()
     {
-        // Returns Vector3.zero, the world origin, whatever the transform.
-        return default;
+        return transform.position;
     }
     public Vault.Account Account()
     {
-        // Returns null, as the account property does, so callers must handle a missing account.
-        return default;
+        return _characterAccount;
+    }
+
+    // It pays zones while it stands in them, and is never penalized.
+    public bool IsNull => this == null;
+    public GameObject Components => gameObject;
+    public bool CanInteraction => Active();
+    public bool IsInteracting => Active();
+    public bool InteractWithZone => Active();
+    public int ResourceCount => (int)_characterAccount.Get(_currency);
+    Vault.Account ICollecter.Vault => _characterAccount;
+    public void PenalizeCollecterPaymant()
+    {
+    }
+    public void StopPenalize()
+    {
     }
 }

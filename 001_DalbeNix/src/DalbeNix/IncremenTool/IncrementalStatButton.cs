@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Ketchapp.Mayo;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,6 +49,7 @@ namespace DalbeNix.IncremenTool {
                 // Listeners get the cost read before the click, because this class never changes
                 // money itself.
                 OnUpgrade?.Invoke(cost);
+                stat.CurrentLevel++;
 
                 foreach (ParticleSystem particleSystem in upgradeEffectsToInstantiate) {
                     var obj  = Instantiate(particleSystem.gameObject, transform);

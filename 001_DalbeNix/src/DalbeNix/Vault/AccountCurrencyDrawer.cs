@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using DalbeNix.Menus.Animations;
-using Ketchapp.Mayo;
 using DalbeNix.Vault;
 using TMPro;
 using UnityEngine;
@@ -33,10 +32,10 @@ namespace DalbeNix.Vault {
         private float _value;
         private Camera m_camera;
         /// <summary>
-        /// Cached after the first lookup; it needs a UiMenu with a Canvas in the scene on first
-        /// access.
+        /// Cached after the first lookup; it needs a Menu (which has a Canvas) in the scene on
+        /// first access.
         /// </summary>
-        public Camera Camera => m_camera ?? (m_camera = GameObject.FindObjectOfType<UiMenu>()
+        public Camera Camera => m_camera ?? (m_camera = GameObject.FindObjectOfType<Menus.Menu>()
                                     .GetComponent<Canvas>()
                                     .worldCamera);
         public void Refresh(float amount, Vector3 fromWorldPosition)
@@ -64,6 +63,7 @@ namespace DalbeNix.Vault {
             // Time can overshoot REFRESH_TIME by one frame, so the exact final value is written
             // here.
             Txt.text = ((int)value).ToString();
+            _value = value;
             Bounce();
         }
         

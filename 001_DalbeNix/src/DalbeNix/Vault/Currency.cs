@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace DalbeNix.Vault
@@ -17,5 +18,37 @@ namespace DalbeNix.Vault
 		public Color color;
 
 		public bool hideIfZero;
+
+		/// <summary>
+		/// Currencies sharing one anim are the same kind of pickup (see Vault.TryGetCurrency).
+		/// </summary>
+		public GameObject anim;
+
+		/// <summary>
+		/// Called by accounts with where it happened and the new balance; OnEmpty replaces OnSpent
+		/// when the balance reaches zero.
+		/// </summary>
+		public Action<Vector3, int> OnGain;
+		public Action<Vector3, int> OnSpent;
+		public Action<Vector3> OnEmpty;
+
+		/// <summary>
+		/// The currency the older zone code calls Karma (an enum value in that version); the game
+		/// sets it.
+		/// </summary>
+		public static Currency Karma;
+
+		[Serializable]
+		public struct Item
+		{
+			public Currency currency;
+			public int amount;
+
+			public Item(Currency _currency, int _amount)
+			{
+				currency = _currency;
+				amount = _amount;
+			}
+		}
 	}
 }

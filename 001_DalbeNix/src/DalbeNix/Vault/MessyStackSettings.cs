@@ -47,17 +47,16 @@ namespace DalbeNix.Vault
             _allPositions = new Vector3[_max];
             _allRotations = new Quaternion[_max];
 
-            // Each candidate is checked against every array entry, including slots not yet filled,
-            // which still hold the zero vector.
+            // Each candidate is checked against the slots already placed.
             for (int i = 0; i < _max; i++)
             {
-                _allPositions[i] = GetRandomPosition();
+                _allPositions[i] = GetRandomPosition(i);
                 _allRotations[i] = _randomRotation ? Quaternion.Euler(0, _rand.NextFloat(0, 360), 0) : Quaternion.identity;
             }
         }
 
 
-        private Vector3 GetRandomPosition()
+        private Vector3 GetRandomPosition(int placed)
         {
             int iteration = 0;
             bool tooClose = true;
@@ -78,10 +77,10 @@ namespace DalbeNix.Vault
                         break;
                     case StackingZoneType.Circle:
 
-                        // Both axes share one magnitude q with random signs, so circle candidates
-                        // lie on the diagonals; e.g. q 2 gives (±2, 0, ±2).
+                        // A random distance q from the center in a random direction.
                         q = _rand.NextFloat(0, 1 * _radius);
-                        candidate = new Vector3(_rand.NextFloat(0, 1) < .5f ? q : -q, 0, _rand.NextFloat(0, 1) < .5f ? q : -q);
+                        float angle = _rand.NextFloat(0, 2 * Mathf.PI);
+                        candidate = new Vector3(Mathf.Cos(angle) * q, 0, Mathf.Sin(angle) * q);
 
                         break;
                     default:
@@ -94,16 +93,15 @@ namespace DalbeNix.Vault
                 candidate += _offset;
 
 
-                // A candidate too close to the zone center ends the attempts at once and falls
-                // through to the fallback.
+                // A candidate too close to the zone center is dropped and another one is tried.
                 if (tooClose = Vector3.Distance(candidate, _offset) < _minDistance)
                 {
-                    break;
+                    continue;
                 }
 
-                foreach (Vector3 pos in _allPositions)
+                for (int j = 0; j < placed; j++)
                 {
-                    if (tooClose = Vector3.Distance(candidate, pos) < _minDistance)
+                    if (tooClose = Vector3.Distance(candidate, _allPositions[j]) < _minDistance)
                     {
                         break;
                     }

@@ -32,16 +32,15 @@ namespace DalbeNix.Vault
         {
             _c = index / _limitA;
             // Example with _max.x 3: index 7 gives _a 2, _b 1, _c depending on the layer size.
-            _a = Mathf.FloorToInt((index / (float)_max.x) % _max.x);
+            _a = Mathf.FloorToInt((index / (float)_max.x) % _max.z);
             _b = index % _max.x;
             _pos = new Vector3(_a * _itemBoundSize.x, _c * _itemBoundSize.y, _b * _itemBoundSize.z) + _offset;
 
             // In height mode odd rows shift by half an item along x.
             if (!_isSurfaceStacking && (_a % 2) != 0)
             {
-                // This shifted x does not add _offset.
-                _pos.x = ((_a + .5f) * _itemBoundSize.x);
-                _pos.y = _c * _itemBoundSize.y;
+                _pos.x = ((_a + .5f) * _itemBoundSize.x) + _offset.x;
+                _pos.y = _c * _itemBoundSize.y + _offset.y;
             }
 
             return _pos;

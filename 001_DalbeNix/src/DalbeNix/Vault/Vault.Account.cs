@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace DalbeNix.Vault
 {
@@ -24,6 +23,29 @@ namespace DalbeNix.Vault
             public event Action<int, float> Stored;
 
             public bool BlockEvents { get; set; }
+
+            public string AccountName => Id;
+
+            /// <summary>
+            /// The stat this account's owner levels: ApplyStats raises its level and GetValue reads
+            /// its value at that level.
+            /// </summary>
+            public IncremenTool.IncrementalStat stats;
+
+            public Account(string _id)
+            {
+                Id         = _id;
+                Currencies = new List<float>();
+            }
+
+            public Account(string _id, Currency _currency, int _amount) : this(_id)
+            {
+                if (TryGetCurrencyIndex(_currency, out int index)) Store(index, _amount);
+            }
+
+            public void ApplyStats() => stats.CurrentLevel++;
+
+            public int GetValue() => stats.RoundedValue(stats.CurrentLevel);
 
             /// <summary>
             /// Pads the list with zeros so any index can be written, for example index 3 on an
@@ -55,6 +77,7 @@ namespace DalbeNix.Vault
                     _currency.OnGain?.Invoke(_position, (int)Get(index));
 
                 Changed?.Invoke(_currency, _amount, _position);
+                CurrencyEventBus.Raise(_currency, _amount, _position);
                 Stored?.Invoke(index, _amount);
             }
 
@@ -77,6 +100,7 @@ namespace DalbeNix.Vault
                 }
 
                 Changed?.Invoke(_currency, -_amount, _position);
+                CurrencyEventBus.Raise(_currency, -_amount, _position);
                 Stored?.Invoke(index, -_amount);
             }
 
@@ -105,10 +129,33 @@ namespace DalbeNix.Vault
                     }
 
                     Changed?.Invoke(Items[i], -l, _position);
+                    CurrencyEventBus.Raise(Items[i], -l, _position);
                     Stored?.Invoke(i, -l);
                 }
 
                 return dicci;
+            }
+
+            public void Push(Currency _currency, float _amount) => Gain(_currency, _amount);
+
+            /// <summary>
+            /// Spends only when the balance covers the amount; otherwise nothing changes.
+            /// </summary>
+            public bool Pull(Currency _currency, float _amount)
+            {
+                if (!Enough(_currency, _amount)) return false;
+                Spend(_currency, _amount);
+                return true;
+            }
+
+            /// <summary>
+            /// Moves the amount from this account to the other one, if this account holds it.
+            /// </summary>
+            public bool Push(Account _account, Currency _currency, float _amount)
+            {
+                if (!Pull(_currency, _amount)) return false;
+                _account.Gain(_currency, _amount);
+                return true;
             }
 
             public bool CanBuyPrice(Price _price, int level = 0)
@@ -195,11 +242,10 @@ namespace DalbeNix.Vault
         {
             public Currency currency;
 
+            public Currency Currency => currency;
+
             public virtual string Print(int level = 0)                       => $"{Get(level)} {currency.name}";
-            /// <summary>
-            /// Uses the account's current balance as the level.
-            /// </summary>
-            public virtual string Print(Account _account, int level = 0)    => $"{Get((int)_account.Get(currency))}";
+            public virtual string Print(Account _account, int level = 0)    => $"{Get(level)}";
             /// <summary>
             /// The base price costs nothing; subclasses supply the real amount.
             /// </summary>
@@ -211,6 +257,13 @@ namespace DalbeNix.Vault
         public class SimplePrice : Price
         {
             public float amount;
+
+            public float Amount => amount;
+            public float Price  => amount;
+            /// <summary>
+            /// What the payer holds of this currency, set by whoever checks the price.
+            /// </summary>
+            public float CurrentAmount { get; set; }
 
             public SimplePrice(Currency _currency, float _amount)
             {

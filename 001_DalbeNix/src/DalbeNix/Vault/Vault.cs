@@ -37,6 +37,8 @@ namespace DalbeNix.Vault
         private static string[]  Formats;
         public static Vector2    JumpAnimationForceInterval;
 
+        public static Vault Instance { get; private set; }
+
         private static Action onInitialized;
         
         private static bool initialized = false;
@@ -47,6 +49,7 @@ namespace DalbeNix.Vault
         /// </summary>
         public void Awake()
         {
+            Instance                   = this;
             Items                      = items;
             Format                     = format;
             Formats                    = formats;
@@ -130,13 +133,12 @@ namespace DalbeNix.Vault
         /// </summary>
         public static Account Open(string _id)
         {
-            if (Get(_id, out Account account))
-                return account;
-            account = new Account(_id);
-            data.accounts.Add(account);
+            if (!Get(_id, out Account account))
+            {
+                account = new Account(_id);
+                data.accounts.Add(account);
+            }
 
-            // Only a newly created "player" account is stored here; an account loaded from save
-            // data stays unassigned until something sets it.
             if (_id == "player")
                 mainAccount = account;
 
@@ -171,6 +173,12 @@ namespace DalbeNix.Vault
             DataManager.Save(SaveType.Json, GameInfo.Name + "_Data");
         }
 
+        public void AddCurrency(Currency _currency, int _amount, Account _account) =>
+            Open(_account.Id).Gain(_currency, _amount);
+
+        public (Currency Currency, float Balance) FindAccount(string _id, Currency _currency) =>
+            (_currency, Open(_id).Get(_currency));
+
         /// <summary>
         /// Returns null for a currency not in Items or for a VirtualCurrency, which has no pickup
         /// to spawn.
@@ -182,7 +190,7 @@ namespace DalbeNix.Vault
             if (_currency is VirtualCurrency)
                 return null;
 
-            GameObject currency = _currency.prefab.Instantiate(_position);
+            GameObject currency = Instantiate(_currency.prefab, _position, Quaternion.identity);
             return currency;
         }
 

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using DG.Tweening.Core;
-using Ketchapp.Mayo;
 using UnityEngine;
 using UnityEngine.Events;
-using Vault;
 using Random = UnityEngine.Random;
 
 namespace DalbeNix.Vault {
@@ -33,19 +31,20 @@ namespace DalbeNix.Vault {
         protected override void Start() {
             base.Start();
             _dictIndex = new List<ItemIndex>();
+            _items = new List<GameObject>(new GameObject[Max()]);
             for (var i = 0; i < Max(); i++) {
                 var item = new ItemIndex {index = i};
                 _dictIndex.Add(item);
             }
         }
 
-        public override void Link(Account account) {
+        public override void Link(Vault.Account account) {
             CurrencyEventBus.OnCurrencyChangedInWorld += OnAccountChange;
             _account = account;
             _testWithDummyAccount = false;
             // Replays the current balance as one gain from the stack's own position, so the stack
             // is filled right after linking.
-            if(_account) OnAccountChange(_currency, _account.Get(_currency), transform.position);
+            if(_account != null) OnAccountChange(_currency, _account.Get(_currency), transform.position);
         }
         public override void Unlink() {
             CurrencyEventBus.OnCurrencyChangedInWorld -= OnAccountChange;
@@ -141,6 +140,11 @@ namespace DalbeNix.Vault {
             _lastCreationIndex = 0;
         }
         
+        /// <summary>
+        /// The pickup prefab of the stack's currency.
+        /// </summary>
+        private GameObject GetItem() => _currency.prefab;
+
         public CurrencyCollectible CreateCollectible(Currency currency, int index, int amountGain, bool enableCollider = true) {
             var item = Instantiate(GetItem(), transform);
             item.transform.localPosition = GetLocalPosition(index);
@@ -157,7 +161,7 @@ namespace DalbeNix.Vault {
                 var collectedIndex = _dictIndex.FindIndex(x => x.collectible == collectible);
                 if (collectedIndex != -1) _dictIndex[collectedIndex] = new ItemIndex {index = collectedIndex};
                 Destroy(collectible.gameObject);
-                if(_account is PlayerAccount playerAccount) playerAccount.Profile.Create(currency, ItemValue);
+                if(_account is PlayerAccount playerAccount) playerAccount.Profile.Gain(currency, ItemValue);
             });
             
             // Every item slot above the new one is set to null without being destroyed.
@@ -189,11 +193,10 @@ namespace DalbeNix.Vault {
                     return i;
                 }
             }
-            // Once the last used index is at the top, the search wraps back to slot 0, even if
-            // that slot is still taken.
-            if (_lastCreationIndex >= Max() - 1) {
+            // Once the last used index is at the top, the search starts again from slot 0.
+            if (_lastCreationIndex > 0 && _lastCreationIndex >= Max() - 1) {
                 _lastCreationIndex = 0;
-                return 0;
+                return FindFirstAvailableIndex(out order);
             }
             return -1;
         }

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 namespace DalbeNix.Vault {
     public class VaultDemo : MonoBehaviour {
-        public Account account1;
-        public Account account2;
+        public Vault.Account account1;
+        public Vault.Account account2;
         public VaultCanvas canvas;
         public VaultDrawer drawer1;
         public VaultDrawer drawer2;

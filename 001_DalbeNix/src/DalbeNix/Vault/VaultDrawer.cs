@@ -19,7 +19,7 @@ namespace DalbeNix.Vault {
         public int _maxVisualMoney;
         
         private List<AccountCurrencyDrawer> items = new List<AccountCurrencyDrawer>();
-        private Account account;
+        private Vault.Account account;
 
         public Color _greenColor;
 
@@ -29,10 +29,10 @@ namespace DalbeNix.Vault {
             CurrencyEventBus.OnCurrencyChangedInWorld += OnCurrencyChangedInWorld;
         }
 
-        public void Link(Account _account) {
+        public void Link(Vault.Account _account) {
             Initialize();
             account = _account;
-            Create();
+            foreach (var currency in Vault.Items) Create(currency);
         }
 
         public void Unlink() {
@@ -56,26 +56,15 @@ namespace DalbeNix.Vault {
         public void Bump(AccountCurrencyDrawer _acd, Currency _currency, float amount) {
             // The shown amount follows the events rather than re-reading the account balance.
             _acd.amount += amount;
-            var j = _acd.line._anims[1];
-            // The flash text truncates toward zero, so a gain of 2.7 shows "+2" and a loss of 2.7
-            // shows "-2".
-            j.data = amount > 0 ? $"+{(int)amount}" : $"{(int)amount}";
-            j.jiggleColor = amount > 0 ? _greenColor : Color.red;
-            // A briefer flash is used when the running total lands exactly on zero.
-            j.lifetime = _acd.amount == 0f ? 0.5f : 1f;
-            _acd.line._anims[1] = j;
-            _acd.line.Pop(0.1f, 0.2f, 0f);
+            _acd.Refresh(_acd.amount);
         }
 
-        public AccountCurrencyDrawer Create() {
+        public AccountCurrencyDrawer Create(Currency currency) {
             var container = Instantiate(prefab, layout.transform);
             var acd = container.GetComponent<AccountCurrencyDrawer>();
-            acd.line.Link(account.vault);
-            // Only the first whitelisted currency of the account's vault gets a line, and the list
-            // must hold at least one entry.
-            acd.currency = account.vault.whitelistedCurrencies[0];
+            acd.currency = currency;
             acd.amount = account.Get(acd.currency);
-            acd.line.UpdateDisplay(acd.currency);
+            acd.UpdateDisplay(acd.currency);
             items.Add(acd);
 
             return acd;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using DG.Tweening.Core;
-using Ketchapp.Mayo;
 using UnityEngine;
 using UnityEngine.Events;
-using Vault;
 using Random = UnityEngine.Random;
 
 namespace DalbeNix.Vault {
@@ -32,7 +30,7 @@ namespace DalbeNix.Vault {
         protected int _testAmount;
 
         [SerializeField, Header("Object References"),]
-        protected Account _account;
+        protected Vault.Account _account;
         [SerializeField]
         protected int _ghost;
 
@@ -76,12 +74,11 @@ namespace DalbeNix.Vault {
         }
 
         /// <summary>
-        /// Slot count is the stack size divided by the item spacing, rounded. A size of 5 with
-        /// spacing 0.5 gives 10 slots.
+        /// Slot count comes from the layout on the same GameObject.
         /// </summary>
-        public int Max() => Mathf.RoundToInt(_stackSettings.Size / _stackSettings.ItemSpace);
+        public int Max() => _stackSettings.Max();
 
-        public virtual void Link(Account account) {
+        public virtual void Link(Vault.Account account) {
             CurrencyEventBus.OnCurrencyChangedInWorld += OnAccountChange;
             _account = account;
             // Linking a real account turns off the dummy-account test mode.
@@ -102,9 +99,9 @@ namespace DalbeNix.Vault {
 
         protected abstract void OnCurrencyChanged(Currency currency, float amount, Vector3 position);
 
-        public virtual Vector3 GetLocalPosition(int index) => _stackSettings.GetStackStartPosition(index);
+        public virtual Vector3 GetLocalPosition(int index) => _stackSettings.GetLocalPosition(index);
 
-        public virtual Quaternion GetLocalRotation(int index) => _stackSettings.GetItemRotation(index);
+        public virtual Quaternion GetLocalRotation(int index) => _stackSettings.GetLocalRotation(index);
 
         public abstract GameObject SpawnOne(Currency currency);
         
@@ -126,33 +123,33 @@ namespace DalbeNix.Vault {
                 case SpawnMode.Jump: {
                     // Targets the slot after lastIndex, so lastIndex + 1 must be a valid position
                     // in _indexes.
-                    Vector3 endPos = _stackSettings.GetStackStartPosition(_indexes[lastIndex + 1]);
+                    Vector3 endPos = _stackSettings.GetLocalPosition(_indexes[lastIndex + 1]);
             
                     return item.DOLocalJump(endPos, 1.5f, 1, _duration).SetEase(_ease);
                 }
                 
                 case SpawnMode.Move: {
-                    return item.DOLocalMove(_stackSettings.GetStackStartPosition(_indexes[lastIndex + 1]), _duration).SetEase(_ease);
+                    return item.DOLocalMove(_stackSettings.GetLocalPosition(_indexes[lastIndex + 1]), _duration).SetEase(_ease);
                 }
             }
 
             // Scale mode, or any other value, falls back to the same straight move as Move.
-            return item.DOLocalMove(_stackSettings.GetStackStartPosition(_indexes[lastIndex + 1]), _duration).SetEase(_ease);
+            return item.DOLocalMove(_stackSettings.GetLocalPosition(_indexes[lastIndex + 1]), _duration).SetEase(_ease);
         }
 
         #endregion
 
         #region Getters & Setters
 
-        public Vector3 GetFirstExistingPosition() => _stackSettings.GetStackStartPosition(0);
+        public Vector3 GetFirstExistingPosition() => _stackSettings.GetLocalPosition(0);
 
-        public Vector3 GetLastExistingPosition() => _stackSettings.GetStackStartPosition(Max() - 1);
+        public Vector3 GetLastExistingPosition() => _stackSettings.GetLocalPosition(Max() - 1);
 
         /// <summary>
         /// With no active items, FindLastIndex returns -1, and that -1 is passed on as the slot
         /// index.
         /// </summary>
-        public virtual Vector3 GetNextExistingPosition() => _stackSettings.GetStackStartPosition(
+        public virtual Vector3 GetNextExistingPosition() => _stackSettings.GetLocalPosition(
             _items.FindLastIndex(x => x != null && x.activeSelf)
         );
 

@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using DalbeNix.Bags;
-using DalbeNix.Pooling;
 using UnityEngine;
 
 namespace DalbeNix.Vault
 {
     /// <summary>
-    /// Visual stack that keeps one pooled object per currency unit held, skipping currencies listed
-    /// in _currencies and unit positions listed in _filters.
+    /// Visual stack that keeps one object per currency unit held, skipping currencies listed in
+    /// _currencies and unit positions listed in _filters.
     /// </summary>
     public class VaultVisualStack : VaultStack
     {
@@ -17,20 +15,22 @@ namespace DalbeNix.Vault
 
         private float _accountChangeBuffer;
 
+        private readonly Dictionary<Currency, List<GameObject>> _instances = new Dictionary<Currency, List<GameObject>>();
+
         protected override void Start()
         {
             base.Start();
         }
 
-        public override void Link(Account account)
+        public override void Link(Vault.Account account)
         {
             base.Link(account);
 
             // Builds one object per unit already held when linking, so the stack matches the
             // account before any change events arrive.
-            foreach (var currency in account.Currencies)
+            foreach (var currency in Vault.Items)
             {
-                var qty = account.GetCurrency(currency);
+                var qty = account.Get(currency);
 
                 for (int i = 0; i < qty; i++)
                 {
@@ -61,9 +61,8 @@ namespace DalbeNix.Vault
                 return;
             }
 
-            // Turns a signed change into a zero-based unit index: +3 checks index 2, -3 checks
-            // index -2.
-            if (IsFiltered((int)(amount > 0 ? amount - 1 : amount + 1)))
+            // Turns a signed change into a zero-based unit index: +3 or -3 checks index 2.
+            if (IsFiltered((int)Mathf.Abs(amount) - 1))
             {
                 return;
             }
@@ -87,11 +86,9 @@ namespace DalbeNix.Vault
 
             // The new object's index is the current instance count, so objects are numbered in the
             // order they are added.
-            var count = Vault.Account.GetAllInstances(currency).Length;
+            var count = GetAllInstances(currency).Count;
 
-            // A count of 0 checks index 1, not 0, so a filter on index 0 does not stop the first
-            // unit from spawning.
-            if (!IsFiltered(count > 0 ? count - 1 : count + 1))
+            if (!IsFiltered(count))
             {
                 return Create(currency, count);
             }
@@ -106,9 +103,9 @@ namespace DalbeNix.Vault
                 return null;
             }
 
-            var count = Vault.Account.GetAllInstances(currency).Length;
+            var count = GetAllInstances(currency).Count;
 
-            if (!IsFiltered(count > 0 ? count - 1 : count + 1))
+            if (!IsFiltered(count))
             {
                 var instance = Create(currency, count);
 
@@ -122,11 +119,11 @@ namespace DalbeNix.Vault
 
         public override void DeSpawnOne(Currency currency)
         {
-            var instances = Vault.Account.GetAllInstances(currency);
+            var instances = GetAllInstances(currency);
 
             // Walks from the newest instance back and removes only the first unfiltered one, so
             // filtered positions keep their objects.
-            for (int i = instances.Length - 1; i >= 0; i--)
+            for (int i = instances.Count - 1; i >= 0; i--)
             {
                 if (IsFiltered(i))
                 {
@@ -135,10 +132,9 @@ namespace DalbeNix.Vault
 
                 var instance = instances[i];
 
-                // Delinks before handing the object back through Content.Dematerialize.
-                DeLink(instance);
+                instances.RemoveAt(i);
 
-                Content.Dematerialize(instance);
+                Destroy(instance);
 
                 return;
             }
@@ -146,25 +142,29 @@ namespace DalbeNix.Vault
 
         public override void Clear()
         {
-            Content.Clear();
+            foreach (var instances in _instances.Values)
+                foreach (var instance in instances)
+                    Destroy(instance);
+            _instances.Clear();
+        }
+
+        /// <summary>
+        /// This stack's objects of a currency, oldest first.
+        /// </summary>
+        private List<GameObject> GetAllInstances(Currency currency)
+        {
+            if (!_instances.TryGetValue(currency, out var instances))
+                _instances[currency] = instances = new List<GameObject>();
+            return instances;
         }
 
         private GameObject Create(Currency currency, int index)
         {
-            var go = PoolManager.Instance.GetGameObject(Child);
-            // Keeps the pooled object's scale, because SetParent with worldPositionStays false can
-            // still leave a different local scale from the new parent.
-            var buffer = go.transform.localScale;
+            var go = Instantiate(currency.prefab, transform);
+            go.transform.localPosition = GetLocalPosition(index);
+            go.transform.localRotation = GetLocalRotation(index);
 
-            if (Id.MergeType == MergeType.AddNewItemsAtIndex)
-            {
-                go.transform.SetParent(Content.Parent, false);
-                go.transform.localScale = buffer;
-            }
-
-            Content.Add(go, new ElementData(index, currency, Vault.Account));
-
-            Link(go, currency, index, Vault.Account);
+            GetAllInstances(currency).Add(go);
 
             return go;
         }
