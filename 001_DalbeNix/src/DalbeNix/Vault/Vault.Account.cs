@@ -77,7 +77,6 @@ namespace DalbeNix.Vault
                     _currency.OnGain?.Invoke(_position, (int)Get(index));
 
                 Changed?.Invoke(_currency, _amount, _position);
-                CurrencyEventBus.Raise(_currency, _amount, _position);
                 Stored?.Invoke(index, _amount);
             }
 
@@ -100,7 +99,6 @@ namespace DalbeNix.Vault
                 }
 
                 Changed?.Invoke(_currency, -_amount, _position);
-                CurrencyEventBus.Raise(_currency, -_amount, _position);
                 Stored?.Invoke(index, -_amount);
             }
 
@@ -129,7 +127,6 @@ namespace DalbeNix.Vault
                     }
 
                     Changed?.Invoke(Items[i], -l, _position);
-                    CurrencyEventBus.Raise(Items[i], -l, _position);
                     Stored?.Invoke(i, -l);
                 }
 

@@ -39,7 +39,7 @@ namespace DalbeNix.Vault {
         }
 
         public override void Link(Vault.Account account) {
-            CurrencyEventBus.OnCurrencyChangedInWorld += OnAccountChange;
+            account.Changed += OnAccountChange;
             _account = account;
             _testWithDummyAccount = false;
             // Replays the current balance as one gain from the stack's own position, so the stack
@@ -47,7 +47,7 @@ namespace DalbeNix.Vault {
             if(_account != null) OnAccountChange(_currency, _account.Get(_currency), transform.position);
         }
         public override void Unlink() {
-            CurrencyEventBus.OnCurrencyChangedInWorld -= OnAccountChange;
+            _account.Changed -= OnAccountChange;
             _account = null;
         }
 

@@ -26,25 +26,21 @@ namespace DalbeNix.Vault {
         public void Initialize() {
             // Every Link call adds another handler, and each Link is only undone by one Unlink.
             // Linking twice without unlinking makes every change bump twice.
-            CurrencyEventBus.OnCurrencyChangedInWorld += OnCurrencyChangedInWorld;
+            account.Changed += OnCurrencyChangedInWorld;
         }
 
         public void Link(Vault.Account _account) {
-            Initialize();
             account = _account;
+            Initialize();
             foreach (var currency in Vault.Items) Create(currency);
         }
 
         public void Unlink() {
-            CurrencyEventBus.OnCurrencyChangedInWorld -= OnCurrencyChangedInWorld;
+            account.Changed -= OnCurrencyChangedInWorld;
             account = null;
             Clear();
         }
 
-        /// <summary>
-        /// Any currency change in the world is treated as this panel's own, whichever account
-        /// caused it.
-        /// </summary>
         private void OnCurrencyChangedInWorld(Currency currency, float amount, Vector3 position) => TryBump(currency, amount);
 
         public void TryBump(Currency _currency, float amount) {

@@ -79,14 +79,14 @@ namespace DalbeNix.Vault {
         public int Max() => _stackSettings.Max();
 
         public virtual void Link(Vault.Account account) {
-            CurrencyEventBus.OnCurrencyChangedInWorld += OnAccountChange;
+            account.Changed += OnAccountChange;
             _account = account;
             // Linking a real account turns off the dummy-account test mode.
             _testWithDummyAccount = false;
         }
 
         public virtual void Unlink() {
-            CurrencyEventBus.OnCurrencyChangedInWorld -= OnAccountChange;
+            _account.Changed -= OnAccountChange;
             _account = null;
         }
 
