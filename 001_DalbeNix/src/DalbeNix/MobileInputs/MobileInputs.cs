@@ -108,15 +108,20 @@ namespace DalbeNix.MobileInputs
 
 
         /// <summary>
-        /// Call once per frame. While a press is active, it follows the first touch, or the mouse
-        /// when there are no touches, and clears down once neither a touch nor the left button is
-        /// held.
+        /// Call once per frame (the touch input manager does). A press starts on a new first touch
+        /// or left click; while it is active, it follows the first touch, or the mouse when there
+        /// are no touches, and ends (Up) once neither a touch nor the left button is held.
         /// </summary>
         public static void Tick()
         {
+            if (!down && (Input.touchCount > 0 ? Input.GetTouch(0).phase == TouchPhase.Began : Input.GetMouseButtonDown(0)))
+            {
+                Down(Input.touchCount > 0 ? Input.GetTouch(0).position : (Vector2)Input.mousePosition);
+            }
 
             if(down)
             {
+                swipeTimer += Time.deltaTime;
                 if (Input.touchCount > 0)
                 {
                     var touch = Input.GetTouch(0);
@@ -140,12 +145,12 @@ namespace DalbeNix.MobileInputs
                         hold = true;
                     }
                 }
-                if (!hold) down = false;
+                if (!hold) Up(position);
             }
 
             if(up)
             {
-                if(Input.touchCount < 0) up = false; 
+                if(Input.touchCount > 0) up = false; 
                 else if(!Input.GetMouseButton(0)) up = false;
             }
         }
@@ -182,7 +187,7 @@ namespace DalbeNix.MobileInputs
         }
         /// <summary>
         /// A release classifies the press as a swipe (quick and long), a tap (short), or neither
-        /// when the length equals swipeMinLength exactly.
+        /// (slow and long, or a length of exactly swipeMinLength).
         /// </summary>
         private static void Up([Optional] Vector2 pos)
         {
@@ -190,11 +195,14 @@ namespace DalbeNix.MobileInputs
             up = true;
             
             swipe.End(pos);
+            Vector2 l_delta = swipe.end - swipe.start;
+            if (Mathf.Abs(l_delta.x) > Mathf.Abs(l_delta.y)) swipe.direction = l_delta.x > 0 ? SwipeInfo.Direction.RIGHT : SwipeInfo.Direction.LEFT;
+            else swipe.direction = l_delta.y > 0 ? SwipeInfo.Direction.UP : SwipeInfo.Direction.DOWN;
+            swipe.ended = true;
 
             //Swipe Check
             if (swipeTimer < swipeMaxDuration && swipe.Length() > swipeMinLength)
             {
-                swipe.ended = true;
 
                 if (log) Debug.Log($"Mobile Inputs - End swipe : {swipe.Length()} {swipe.Angle()}");
                 if (onSwipe != null)

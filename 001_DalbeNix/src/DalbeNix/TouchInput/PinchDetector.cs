@@ -32,11 +32,37 @@ namespace DalbeNix.TouchInput
 
 		public static void CalculatePinch()
 		{
+			turnAngle = turnAngleDelta = 0f;
+			pinchDistance = pinchDistanceDelta = 0f;
+
+			if (Input.touchCount != 2) return;
+
+			Touch touch1 = Input.GetTouch(0);
+			Touch touch2 = Input.GetTouch(1);
+			if (touch1.phase != TouchPhase.Moved && touch2.phase != TouchPhase.Moved) return;
+
+			pinchDistance = Vector2.Distance(touch1.position, touch2.position);
+			pinchDistanceDelta = pinchDistance - Vector2.Distance(touch1.position - touch1.deltaPosition, touch2.position - touch2.deltaPosition);
+			if (Mathf.Abs(pinchDistanceDelta) > minPinchDistance)
+				pinchDistanceDelta *= pinchRatio;
+			else
+				pinchDistance = pinchDistanceDelta = 0f;
+
+			turnAngle = Angle(touch1.position, touch2.position);
+			turnAngleDelta = Mathf.DeltaAngle(Angle(touch1.position - touch1.deltaPosition, touch2.position - touch2.deltaPosition), turnAngle);
+			if (Mathf.Abs(turnAngleDelta) > minTurnAngle)
+				turnAngleDelta *= pinchTurnRatio;
+			else
+				turnAngle = turnAngleDelta = 0f;
 		}
 
+		/// <summary>
+		/// Counter-clockwise angle in degrees (0..360) of the line from pos1 to pos2.
+		/// </summary>
 		private static float Angle(Vector2 pos1, Vector2 pos2)
 		{
-			return default(float);
+			Vector2 from = pos2 - pos1;
+			return Mathf.Repeat(Mathf.Atan2(from.y, from.x) * Mathf.Rad2Deg, 360f);
 		}
 	}
 }

@@ -279,19 +279,16 @@ namespace DalbeNix.VirtualJoysticks
                     // sits exactly movementRadius away along the same direction.
                     if (deltaFingerPosition.sqrMagnitude > (movementRadius + fixedExtraRadius) * (movementRadius + fixedExtraRadius))
                     {
-                        currentPosition += (startPosition - currentPosition).normalized * deltaFingerPosition.magnitude;
-                        startPosition = currentPosition - (deltaFingerPosition.normalized * movementRadius);
+                        startPosition += deltaFingerPosition - (deltaFingerPosition.normalized * movementRadius);
+                        deltaFingerPosition = deltaFingerPosition.normalized * movementRadius;
                     }
                 }
                 else if (joystickType == JoystickTypes.Reset)
                 {
                     if (deltaFingerPosition.sqrMagnitude > (movementRadius + fixedExtraRadius) * (movementRadius + fixedExtraRadius))
                     {
-                        // Resetting first makes the next direction term zero, so only the anchor
-                        // moves.
-                        currentPosition = startPosition;
-                        currentPosition += (startPosition - currentPosition).normalized * deltaFingerPosition.magnitude;
-                        startPosition = currentPosition - (deltaFingerPosition.normalized * movementRadius);
+                        startPosition += deltaFingerPosition - (deltaFingerPosition.normalized * movementRadius);
+                        deltaFingerPosition = deltaFingerPosition.normalized * movementRadius;
                     }
                 }
 
@@ -342,20 +339,19 @@ namespace DalbeNix.VirtualJoysticks
                 else if (deadZoneType == DeadZoneTypes.Every)
                 {
                     // Each axis is shrunk toward zero by the dead zone and rescaled while keeping
-                    // its sign; an axis inside the dead zone can flip sign because nothing clamps
-                    // it at zero.
+                    // its sign; an axis inside the dead zone stays at zero.
                     if (l_input.x < 0f)
                     {
                         l_input.x = -l_input.x;
 
-                        l_input.x -= deadZoneRadius / movementRadius;
+                        l_input.x = Mathf.Max(l_input.x - deadZoneRadius / movementRadius, 0f);
                         l_input.x /= 1f - (deadZoneRadius / movementRadius);
 
                         l_input.x = -l_input.x;
                     }
                     else
                     {
-                        l_input.x -= deadZoneRadius / movementRadius;
+                        l_input.x = Mathf.Max(l_input.x - deadZoneRadius / movementRadius, 0f);
                         l_input.x /= 1f - (deadZoneRadius / movementRadius);
                     }
 
@@ -363,14 +359,14 @@ namespace DalbeNix.VirtualJoysticks
                     {
                         l_input.y = -l_input.y;
 
-                        l_input.y -= deadZoneRadius / movementRadius;
+                        l_input.y = Mathf.Max(l_input.y - deadZoneRadius / movementRadius, 0f);
                         l_input.y /= 1f - (deadZoneRadius / movementRadius);
 
                         l_input.y = -l_input.y;
                     }
                     else
                     {
-                        l_input.y -= deadZoneRadius / movementRadius;
+                        l_input.y = Mathf.Max(l_input.y - deadZoneRadius / movementRadius, 0f);
                         l_input.y /= 1f - (deadZoneRadius / movementRadius);
                     }
                 }

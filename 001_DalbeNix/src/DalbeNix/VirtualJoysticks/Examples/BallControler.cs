@@ -14,7 +14,7 @@ namespace DalbeNix.VirtualJoysticks.Examples
         {
             // Velocity is Direction times movementFactor per second; scaling by deltaTime keeps
             // speed independent of frame rate.
-            transform.position += (Vector3)virtualJoystick.Direction * movementFactor * Time.deltaTime;
+            transform.position += (Vector3)virtualJoystick.Input * movementFactor * Time.deltaTime;
         }
 
 

@@ -42,19 +42,18 @@ namespace DalbeNix.VirtualJoysticks.Skins
 
         protected override void OnInitialize()
         {
-
-        }
-
-        public override void OnActivate()
-        {
-            // Children are scaled in place each activation, so activating twice compounds the
-            // scale.
+            // Children are scaled in place once, when the joystick takes this skin.
             Vector2 l_factorScreenSize = new Vector2(Screen.width / 1920f, Screen.height / 1080f);
 
             for (int i = 0; i < rootRectTransfrom.childCount; i++)
             {
                 rootRectTransfrom.GetChild(i).localPosition = rootRectTransfrom.GetChild(i).localPosition * l_factorScreenSize;
             }
+        }
+
+        public override void OnActivate()
+        {
+            Vector2 l_factorScreenSize = new Vector2(Screen.width / 1920f, Screen.height / 1080f);
 
             Vector2 l_newPosition = new Vector2(Screen.width / 1920f, Screen.height / 1080f) * 85f;
 
@@ -101,6 +100,7 @@ namespace DalbeNix.VirtualJoysticks.Skins
 
         public override void OnUp()
         {
+            OnUpdate();
         }
 
         public override void OnDeactivate()

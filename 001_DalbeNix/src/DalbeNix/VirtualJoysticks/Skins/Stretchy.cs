@@ -16,9 +16,14 @@ namespace DalbeNix.VirtualJoysticks.Skins
         protected Sequence displaySequence;
         [SerializeField] float displayAnimationDuration = 0.25f;
 
+        protected RectTransform rect => (RectTransform)transform;
+        protected Vector2 LocalPosition;
+        protected Vector3 Center;
+
         protected override void OnInitialize()
         {
-
+            LocalPosition = rect.anchoredPosition;
+            Center = rootRectTransfrom.position;
         }
         public override void OnActivate()
         {
@@ -44,11 +49,12 @@ namespace DalbeNix.VirtualJoysticks.Skins
         }
         public override void OnUpdate()
         {
-
+            rootRectTransfrom.position = virtualJoystick.StartPosition;
+            centerRectTransfrom.position = virtualJoystick.CurrentPosition;
         }
         public override void OnUp()
         {
-
+            OnUpdate();
         }
         public override void OnDeactivate()
         {

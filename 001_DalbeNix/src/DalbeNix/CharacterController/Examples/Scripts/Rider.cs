@@ -20,13 +20,13 @@ namespace DalbeNix.CharacterController.Examples.Scripts
             // The rider inherits the scooter's speed and keeps it after GetOff, since it is never
             // restored.
             _riderCharacterController.Speed = Scooter.GetComponent<DalbeNix.CharacterController.Scripts.Runtime.SimpleJoystickCharacterController>().Speed;
-            GetComponent<DalbeNix.CharacterController.Scripts.Runtime.CharacterStateHandler>().SetState<RidingState>(false);
+            GetComponent<DalbeNix.CharacterController.Scripts.Runtime.CharacterStateManager>().SetState<RidingState>(false);
         }
 
         public void GetOff()
         {
-            // Returns to walking, though the rider stays parented to the scooter.
-            GetComponent<DalbeNix.CharacterController.Scripts.Runtime.CharacterStateHandler>().SetState<DalbeNix.CharacterController.Scripts.Runtime.SimpleMovementState>(false);
+            // Returns to walking; leaving RidingState unparents the rider.
+            GetComponent<DalbeNix.CharacterController.Scripts.Runtime.CharacterStateManager>().SetState<DalbeNix.CharacterController.Scripts.Runtime.SimpleMovementState>(false);
         }
     }
 }

@@ -22,5 +22,10 @@ namespace DalbeNix.CharacterController.Examples.Scripts
             // Parenting makes the rider follow the scooter's transform.
             transform.SetParent(_rider.Scooter.transform);
         }
+
+        public override void ExitState(float dt, CharacterStateBase toState)
+        {
+            transform.SetParent(null);
+        }
     }
 }

@@ -12,10 +12,9 @@ namespace DalbeNix.CharacterController.Scripts.Runtime
       [SerializeField] private RuntimeAnimatorController runtimeAnimatorController;
       
       /// <summary>
-      /// Must equal the hash of this class's name, or EnqueueTransition for this type never finds
-      /// it.
+      /// Hash of this class's name, the key EnqueueTransition looks the state up by.
       /// </summary>
-      [field: SerializeField] public int StateNameHash { get; protected set; }
+      public int StateNameHash => Animator.StringToHash(GetType().Name);
 
       public bool OverrideAnimator => overrideAnimator;
       public CharacterAnimator CharacterAnimator { get; set; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -61,8 +62,7 @@ namespace DalbeNix.CharacterController.Scripts.Runtime
          CheckTransitions();
          
          currentState.CheckExitTransition();
-         currentState.ExitState(Time.deltaTime, currentState);
-         currentState.EnterState(Time.deltaTime, currentState);
+         (currentState as IUpdatable)?.UpdateState(Time.deltaTime);
       }
 
       private void InitStates()
@@ -81,10 +81,20 @@ namespace DalbeNix.CharacterController.Scripts.Runtime
       public void EnqueueTransition(System.Type transitionType)
       {
          // Types without a registered state are ignored.
-         _states.TryGetValue(transitionType.Name.GetHashCode(), out var transition);
+         _states.TryGetValue(Animator.StringToHash(transitionType.Name), out var transition);
 
          if (null != transition)
             _transitionsQueue.Enqueue(transition);
+      }
+
+      /// <summary>
+      /// Queues the state of type T; immediate applies the next queued transition at once.
+      /// </summary>
+      public void SetState<T>(bool immediate) where T : CharacterStateBase
+      {
+         EnqueueTransition(typeof(T));
+         if (immediate)
+            CheckTransitions();
       }
 
       private bool CheckTransitions()

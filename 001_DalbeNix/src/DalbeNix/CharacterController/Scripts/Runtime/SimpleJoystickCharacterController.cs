@@ -24,7 +24,7 @@ namespace DalbeNix.CharacterController.Scripts.Runtime
         {
             // Joystick y maps to world -x and x to world z, so stick up moves along -x; Direction
             // stays unnormalized, keeping partial tilt.
-            Direction = new Vector3(-this.joystick.Value.y, 0, this.joystick.Value.x);
+            Direction = new Vector3(-this.joystick.Input.y, 0, this.joystick.Input.x);
             // Velocity scales with tilt, e.g. Speed 4 at half tilt gives length 2.
             Velocity = Speed * Direction;
         }
