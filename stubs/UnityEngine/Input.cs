@@ -14,6 +14,8 @@ namespace UnityEngine
         private static int touchFrame = -1;
         private static readonly Dictionary<KeyCode, int> keyFrames = new Dictionary<KeyCode, int>();
 
+        static Input() => EngineLoop.OnReset += Clear;
+
         public static Vector3 mousePosition => mouse;
 
         public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
@@ -61,10 +63,11 @@ namespace UnityEngine
 
         internal static void PressKey(KeyCode key) => keyFrames[key] = Time.frameCount + 1;
 
-        internal static void Clear()
+        private static void Clear()
         {
             mouse = Vector3.zero;
             mouseHeld = false;
+            mouseFrame = touchFrame = -1;
             setTouches = new Touch[0];
             keyFrames.Clear();
         }
