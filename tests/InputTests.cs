@@ -1,4 +1,4 @@
-using System.Reflection;
+using System.Collections.Generic;
 using DalbeNix.CharacterController.Examples.Scripts;
 using DalbeNix.CharacterController.Scripts.Runtime;
 using DalbeNix.MobileInputs;
@@ -9,29 +9,20 @@ using DalbeNix.VirtualJoysticks.Skins;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
+using static TestUtil;
 using JT = DalbeNix.VirtualJoysticks.VirtualJoystick.JoystickTypes;
 using DZ = DalbeNix.VirtualJoysticks.VirtualJoystick.DeadZoneTypes;
 
 public class InputTests
 {
-    static void Set(object target, string field, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (info != null) { info.SetValue(target, value); return; }
-        }
-        throw new System.MissingFieldException(field);
-    }
-
     static RectTransform Rect(string name, Transform parent)
     {
-        var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+        var rect = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
         rect.SetParent(parent, false);
         return rect;
     }
 
-    // A joystick resting at (200,200) with radius 100, its skin's knob (center) under the root.
+    // A joystick of radius 100 resting at (200,200): its skin's knob (Center) sits under Root.
     static VirtualJoystick Joystick(JT type = JT.Default, DZ deadZone = DZ.None, bool stretchy = false)
     {
         var joystick = new GameObject("Joystick", typeof(RectTransform)).AddComponent<VirtualJoystick>();
@@ -52,6 +43,28 @@ public class InputTests
         return joystick;
     }
 
+    // A character walking with SimpleMovementState, driven by the joystick, built as a scene loads
+    // it: every component in place before it wakes.
+    static CharacterStateManager Character(VirtualJoystick joystick, params System.Type[] extras)
+    {
+        var character = new GameObject("Character");
+        character.SetActive(false);
+        var controller = character.AddComponent<SimpleJoystickCharacterController>();
+        Set(controller, "joystick", joystick);
+        Set(controller, "turnSpeed", 10f);
+        controller.Speed = 5f;
+        character.AddComponent<SimpleMover>();
+        var walking = character.AddComponent<SimpleMovementState>();
+        character.AddComponent<MotionlessState>();
+        foreach (var extra in extras) character.AddComponent(extra);
+        var manager = character.AddComponent<CharacterStateManager>();
+        Set(controller, "_characterStateManager", manager);
+        Set(manager, "currentState", walking);
+        Set(manager, "onStateChange", new UnityEvent<CharacterStateBase, CharacterStateBase>());
+        character.SetActive(true);
+        return manager;
+    }
+
     static void Mouse(float x, float y, bool down)
     {
         EngineLoop.SetMouse(new Vector3(x, y, 0), down);
@@ -61,36 +74,36 @@ public class InputTests
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void DragMovesKnobAndReleaseRecentresIt(bool stretchy)
+    public void DragMovesKnobReleaseRecentresItShortPressTaps(bool stretchy)
     {
         EngineLoop.Reset();
         var joystick = Joystick(stretchy: stretchy);
         int taps = 0;
         joystick.OnTap += _ => taps++;
-        EngineLoop.Step(0.02f);
+        EngineLoop.Run(0.2f);
+        Assert.Equal(1f, joystick.GetComponentInChildren<CanvasGroup>().alpha);
+
         Mouse(200, 200, true);
         Mouse(260, 200, true);
         Mouse(260, 200, true);
-        var knob = joystick.transform.Find("Skin/Root/Center");
-
+        var knob = joystick.transform.GetChild(0).GetChild(0).GetChild(0);
         Assert.Equal(0.6f, joystick.Input.x, 3);
         Assert.Equal(new Vector3(260, 200, 0), knob.position);
+
         Mouse(260, 200, false);
         Assert.Equal(Vector2.zero, joystick.Input);
         Assert.Equal(new Vector3(200, 200, 0), knob.position);
         Assert.Equal(0, taps);
-
         Mouse(200, 200, true);
         Mouse(200, 200, false);
         Assert.Equal(1, taps);
-        EngineLoop.Run(0.2f);
-        Assert.Equal(1f, joystick.GetComponentInChildren<CanvasGroup>().alpha);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Theory]
     [InlineData(JT.Fixed)]
     [InlineData(JT.Reset)]
-    public void AnchorFollowsFingerPastTheRadius(JT type)
+    public void AnchorIsPulledToRadiusFromFinger(JT type)
     {
         EngineLoop.Reset();
         var joystick = Joystick(type);
@@ -99,6 +112,7 @@ public class InputTests
         for (int i = 0; i < 5; i++) Mouse(450, 200, true);
 
         Assert.Equal(new Vector2(350, 200), joystick.StartPosition);
+        Assert.Equal(new Vector2(450, 200), joystick.CurrentPosition);
         Assert.Equal(1f, joystick.Input.x, 3);
     }
 
@@ -114,101 +128,128 @@ public class InputTests
         Mouse(210, 200, true);
         Assert.Equal(Vector2.zero, first.Input);
 
-        Mouse(250, 210, true);
-        Mouse(250, 210, true);
-        Assert.True(first.Input.x > 0f);
+        Mouse(260, 210, true);
+        Mouse(260, 210, true);
+        Assert.Equal(0.51f, first.Input.magnitude, 2);
         Assert.Equal(0f, every.Input.y);
     }
 
     [Fact]
-    public void JoystickDrivesCharacterAndBall()
+    public void JoystickWalksAndTurnsCharacterAndRollsBall()
     {
         EngineLoop.Reset();
         var joystick = Joystick();
-        var character = new GameObject("Character");
-        var controller = character.AddComponent<SimpleJoystickCharacterController>();
-        Set(controller, "joystick", joystick);
-        Set(controller, "turnSpeed", 10f);
-        controller.Speed = 5f;
-        character.AddComponent<SimpleMover>();
-        var walking = character.AddComponent<SimpleMovementState>();
-        var manager = character.AddComponent<CharacterStateManager>();
-        Set(manager, "currentState", walking);
+        var character = Character(joystick).transform;
         var ball = new GameObject("Ball").AddComponent<BallControler>();
         Set(ball, "virtualJoystick", joystick);
         Set(ball, "movementFactor", 2f);
-
         EngineLoop.Step(0.02f);
-        Mouse(200, 200, true);
-        for (int i = 0; i < 20; i++) Mouse(300, 200, true);
 
-        Assert.True(character.transform.position.z > 1f);
-        Assert.True(Vector3.Dot(character.transform.forward, Vector3.forward) > 0.9f);
-        Assert.True(ball.transform.position.x > 0.5f);
+        Mouse(200, 200, true);
+        for (int i = 0; i < 25; i++) Mouse(300, 200, true);
+        Assert.Equal(2.4f, character.position.z, 3);
+        Assert.True(Vector3.Dot(character.forward, Vector3.forward) > 0.99f);
+        Assert.Equal(1f, ball.transform.position.x, 3);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
-    static CharacterStateManager Rider(out GameObject scooter)
+    [Fact]
+    public void RiderGetsOnScooterWithItsStateAndControllerThenOff()
     {
-        var rider = new GameObject("Rider");
-        rider.AddComponent<CapsuleCollider>();
-        var controller = rider.AddComponent<SimpleJoystickCharacterController>();
-        Set(controller, "joystick", Joystick());
-        rider.AddComponent<SimpleMover>();
-        rider.AddComponent<Rider>();
-        var walking = rider.AddComponent<SimpleMovementState>();
-        rider.AddComponent<RidingState>();
-        rider.AddComponent<Animator>();
-        rider.AddComponent<CharacterAnimator>();
-        var manager = rider.AddComponent<CharacterStateManager>();
-        Set(manager, "currentState", walking);
-        Set(manager, "onStateChange", new UnityEvent<CharacterStateBase, CharacterStateBase>());
+        EngineLoop.Reset();
+        var manager = Character(Joystick(), typeof(Animator), typeof(CharacterAnimator), typeof(RidingState), typeof(Rider));
+        var animator = manager.GetComponent<CharacterAnimator>();
+        Set(animator, "animations", new List<AnimationClip>());
+        Set(animator, "parameters", new List<string>());
+        var riding = manager.GetComponent<RidingState>();
+        var rideController = new RuntimeAnimatorController();
+        Set(riding, "overrideAnimator", true);
+        Set(riding, "runtimeAnimatorController", rideController);
+        var changes = new List<CharacterStateBase>();
+        manager.OnStateChange.AddListener((to, from) => changes.Add(to));
 
-        scooter = new GameObject("Scooter");
+        var scooter = new GameObject("Scooter");
         scooter.transform.position = new Vector3(10, 0, 0);
-        scooter.AddComponent<SimpleJoystickCharacterController>().Speed = 9f;
+        var scooterController = scooter.AddComponent<SimpleJoystickCharacterController>();
+        scooterController.Speed = 9f;
+        scooterController.enabled = false;
         scooter.AddComponent<Scooter>();
         var trigger = new GameObject("Trigger");
         trigger.transform.SetParent(scooter.transform, false);
         trigger.AddComponent<BoxCollider>().isTrigger = true;
         trigger.AddComponent<RideTrigger>();
-        return manager;
-    }
-
-    [Fact]
-    public void RiderGetsOnScooterAndOff()
-    {
-        EngineLoop.Reset();
-        var manager = Rider(out var scooter);
-        var controllerAsset = ScriptableObject.CreateInstance<RuntimeAnimatorController>();
-        var riding = manager.GetComponent<RidingState>();
-        Set(riding, "overrideAnimator", true);
-        Set(riding, "runtimeAnimatorController", controllerAsset);
-        CharacterStateBase changedTo = null;
-        manager.OnStateChange.AddListener((to, from) => changedTo = to);
         EngineLoop.Step(0.02f);
 
         manager.transform.position = scooter.transform.position;
         EngineLoop.Run(0.1f);
         Assert.Same(riding, manager.CurrentState);
-        Assert.Same(riding, changedTo);
+        Assert.Equal(new[] { riding }, changes);
         Assert.Same(scooter.transform, manager.transform.parent);
-        Assert.Same(controllerAsset, manager.GetComponent<Animator>().runtimeAnimatorController);
+        Assert.Same(rideController, manager.GetComponent<Animator>().runtimeAnimatorController);
         Assert.Equal(9f, manager.GetComponent<SimpleJoystickCharacterController>().Speed);
 
         manager.GetComponent<Rider>().GetOff();
         EngineLoop.Step(0.02f);
         Assert.IsType<SimpleMovementState>(manager.CurrentState);
         Assert.Null(manager.transform.parent);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
     public void TwoTransitionsInOneFrameApplyOnePerFrame()
     {
         EngineLoop.Reset();
-        var manager = Rider(out _);
+        var manager = Character(Joystick());
         EngineLoop.Step(0.02f);
-        manager.EnqueueTransition(typeof(RidingState));
+        manager.GetComponent<SimpleJoystickCharacterController>().SetState(typeof(MotionlessState));
         manager.EnqueueTransition(typeof(SimpleMovementState));
-        ...
+
+        EngineLoop.Step(0.02f);
+        Assert.IsType<MotionlessState>(manager.CurrentState);
+        EngineLoop.Step(0.02f);
+        Assert.IsType<SimpleMovementState>(manager.CurrentState);
+        Assert.IsType<MotionlessState>(manager.PreviousState);
+    }
+
+    static void Touches(params (float x, float y, float dx, float dy)[] fingers)
+    {
+        var touches = new Touch[fingers.Length];
+        for (int i = 0; i < fingers.Length; i++)
+            touches[i] = new Touch { fingerId = i, position = new Vector2(fingers[i].x, fingers[i].y), deltaPosition = new Vector2(fingers[i].dx, fingers[i].dy), phase = TouchPhase.Moved };
+        EngineLoop.SetTouches(touches);
+        EngineLoop.Step(0.02f);
+    }
+
+    [Fact]
+    public void MobileInputsRaiseSwipeTapAndUpAndPinchReportsPinchAndTurn()
+    {
+        EngineLoop.Reset();
+        new GameObject("Touch").AddComponent<TouchInputManager>();
+        MobileInputs.down = false;
+        MobileInputs.SwipeInfo swipe = null;
+        var taps = new List<Vector2>();
+        int ups = 0;
+        MobileInputs.onSwipe = s => swipe = s;
+        MobileInputs.onTap = taps.Add;
+        MobileInputs.onUp = _ => ups++;
+        EngineLoop.Step(0.02f);
+
+        Mouse(100, 100, true);
+        Mouse(100, 300, true);
+        Mouse(110, 300, false);
+        Assert.Equal(MobileInputs.SwipeInfo.Direction.UP, swipe.direction);
+        Assert.Empty(taps);
+        Mouse(100, 100, true);
+        Mouse(100, 130, false);
+        Assert.Equal(new[] { new Vector2(100, 130) }, taps);
+        Assert.Equal(2, ups);
+
+        Touches((100, 100, 0, 0), (200, 100, 20, 0));
+        Assert.Equal(100f, PinchDetector.pinchDistance, 3);
+        Assert.Equal(20f, PinchDetector.pinchDistanceDelta, 3);
+        Touches((100, 100, 0, 0), (100, 200, -100, 100));
+        Assert.Equal(90f * 1.5707964f, PinchDetector.turnAngleDelta, 2);
+        MobileInputs.onSwipe = null;
+        MobileInputs.onTap = MobileInputs.onUp = null;
     }
 }

@@ -37,8 +37,6 @@ namespace UnityEngine
 
         public void SetTrigger(int id) => values[id] = true;
 
-        public bool GetBool(int id) => values.TryGetValue(id, out object value) && (bool)value;
-
         public void Play(string stateName) { }
     }
 
