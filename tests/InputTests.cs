@@ -211,17 +211,15 @@ public class InputTests
         Assert.IsType<MotionlessState>(manager.PreviousState);
     }
 
-    static void Touches(params (float x, float y, float dx, float dy)[] fingers)
+    static void Fingers(Vector2 second, Vector2 moved)
     {
-        var touches = new Touch[fingers.Length];
-        for (int i = 0; i < fingers.Length; i++)
-            touches[i] = new Touch { fingerId = i, position = new Vector2(fingers[i].x, fingers[i].y), deltaPosition = new Vector2(fingers[i].dx, fingers[i].dy), phase = TouchPhase.Moved };
-        EngineLoop.SetTouches(touches);
+        EngineLoop.SetTouches(new Touch { position = new Vector2(100, 100), phase = TouchPhase.Moved },
+            new Touch { fingerId = 1, position = second, deltaPosition = moved, phase = TouchPhase.Moved });
         EngineLoop.Step(0.02f);
     }
 
     [Fact]
-    public void MobileInputsRaiseSwipeTapAndUpAndPinchReportsPinchAndTurn()
+    public void MobileInputsRaiseSwipeThenTapForSwipeShorterThanMinAndPinchReportsPinchAndTurn()
     {
         EngineLoop.Reset();
         new GameObject("Touch").AddComponent<TouchInputManager>();
@@ -239,15 +237,17 @@ public class InputTests
         Mouse(110, 300, false);
         Assert.Equal(MobileInputs.SwipeInfo.Direction.UP, swipe.direction);
         Assert.Empty(taps);
+        swipe = null;
         Mouse(100, 100, true);
         Mouse(100, 130, false);
+        Assert.Null(swipe);
         Assert.Equal(new[] { new Vector2(100, 130) }, taps);
         Assert.Equal(2, ups);
 
-        Touches((100, 100, 0, 0), (200, 100, 20, 0));
+        Fingers(new Vector2(200, 100), new Vector2(20, 0));
         Assert.Equal(100f, PinchDetector.pinchDistance, 3);
         Assert.Equal(20f, PinchDetector.pinchDistanceDelta, 3);
-        Touches((100, 100, 0, 0), (100, 200, -100, 100));
+        Fingers(new Vector2(100, 200), new Vector2(-100, 100));
         Assert.Equal(90f * 1.5707964f, PinchDetector.turnAngleDelta, 2);
         MobileInputs.onSwipe = null;
         MobileInputs.onTap = MobileInputs.onUp = null;
