@@ -174,7 +174,7 @@ namespace CAR
                     if (intervalTimer <= 0.0f)
                     {
                         _audioManager.Play(_useMoneyAudio);
-                        intervalTimer = _useMoneyAudio.Clip.length;
+                        intervalTimer = _useMoneyAudio.clip.length;
                     }
 
                     // The UI owns the progress value, so the loop reads it back each frame instead

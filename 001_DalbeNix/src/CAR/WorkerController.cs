@@ -48,7 +48,7 @@ namespace CAR
     {
         [SerializeField] protected Transform _idleTarget = null;
         [SerializeField] protected ToolBench[] _toolBenches = null;
-        [SerializeField] protected AudioManager.AudioObject _audioObjectReaction = null;
+        [SerializeField] protected AudioObject _audioObjectReaction = null;
 
         protected AIMover _aiMover;
         protected Transform _lastTarget;

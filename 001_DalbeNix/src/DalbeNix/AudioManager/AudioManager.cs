@@ -26,6 +26,7 @@ namespace DalbeNix.AudioManager
         {
             public Channels          channel;
             public Queue<AudioObject> audioObjects;
+            public bool              canOverride;
         }
         
         [Space]
@@ -74,7 +75,7 @@ namespace DalbeNix.AudioManager
 
                 // The channel is matched by its name string, so the entry name must match a
                 // Channels value.
-                _channels.Add(new Channel{channel = Channels.GetWithName(channel.name), audioObjects = queue});
+                _channels.Add(new Channel{channel = Channels.GetWithName(channel.name), audioObjects = queue, canOverride = channel.canOverride});
             }
         }
 
@@ -144,10 +145,10 @@ namespace DalbeNix.AudioManager
                             }
 
                             // With no idle source, the front one, the oldest played, is taken
-                            // again; canOverride is not checked here.
+                            // again if the channel can override.
                             if (freeAudioObject == null)
                             {
-                                if (queue.Count <= 0) return;
+                                if (queue.Count <= 0 || !channel.canOverride) return;
                                 freeAudioObject = queue.Dequeue();
                             }
                             AudioObject audioObject = freeAudioObject;
@@ -322,9 +323,8 @@ namespace DalbeNix.AudioManager
             {
                 foreach (AudioObject audioObject in channel.audioObjects)
                 {
-                    // Every pooled source is set to the global volume, replacing any volume given
-                    // to a single sound.
-                    audioObject.source.volume = globalVolume;
+                    // Every pooled source keeps its sound's own volume, scaled by the global volume.
+                    audioObject.source.volume = audioObject.Volume * globalVolume;
                 }
             }
         }
