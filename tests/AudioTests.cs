@@ -131,8 +131,6 @@ public class AudioTests
     public void VibratesOnlyWhileTheSavedSettingIsOn()
     {
         EngineLoop.Reset();
-        PlayerPrefs.DeleteKey("VibrationEnabled");
-        HapticPatterns.LastHaptic = null;
         VibrationManager vibration = new GameObject("VibrationManager").AddComponent<VibrationManager>();
 
         vibration.Vibrate(HapticPatterns.PresetType.Success);

@@ -6,8 +6,13 @@ namespace Lofelt.NiceVibrations
     {
         public enum PresetType { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact, RigidImpact, SoftImpact, None }
 
-        /// <summary>Host-only: the last haptic played, e.g. "Success" or "Emphasis 0.5 1".</summary>
-        public static string LastHaptic { get; set; }
+        /// <summary>Host-only: the last haptic played since EngineLoop.Reset, e.g. "Success" or "Emphasis 0.5 1".</summary>
+        public static string LastHaptic { get; private set; }
+
+        static HapticPatterns()
+        {
+            UnityEngine.EngineLoop.OnReset += () => LastHaptic = null;
+        }
 
         public static void PlayPreset(PresetType presetType)
         {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's AudioSource: a data holder that plays nothing; it reports playing from
-// Play until Stop, Pause or the end of a clip that doesn't loop (by Time.time).
+// Play until Stop, Pause or the end of a clip that doesn't loop (in unscaled time).
 namespace UnityEngine
 {
     public partial class AudioSource : Behaviour
@@ -13,19 +13,19 @@ namespace UnityEngine
         private bool _playing, _paused;
         private float _end, _left;
 
-        public bool isPlaying => _playing && (loop || Time.time < _end);
+        public bool isPlaying => _playing && (loop || Time.unscaledTime < _end);
 
         public void Play()
         {
             _playing = clip != null;
             _paused = false;
-            _end = Time.time + (_playing ? clip.length : 0f);
+            _end = Time.unscaledTime + (_playing ? clip.length : 0f);
         }
 
         public void Pause()
         {
             if (!isPlaying) return;
-            _left = _end - Time.time;
+            _left = _end - Time.unscaledTime;
             _playing = false;
             _paused = true;
         }
@@ -33,7 +33,7 @@ namespace UnityEngine
         public void UnPause()
         {
             if (!_paused) return;
-            _end = Time.time + _left;
+            _end = Time.unscaledTime + _left;
             _playing = true;
             _paused = false;
         }
