@@ -12,15 +12,17 @@ namespace DOTweenAnimations
 		public Vector3 endPosition;
 		public override Tweener DOTween(bool forward=true)
 		{
-			return null;
+			return transform.DOLocalMove(forward ? endPosition : startPosition, duration);
 		}
 		
 		public override void SetToStartValue(bool forward=true)
 		{
+			transform.localPosition = forward ? startPosition : endPosition;
 		}
 		
 		public override void MoveToStartValue(float duration)
 		{
+			transform.DOLocalMove(startPosition, duration).SetEase(ease);
 		}
 		
 	}

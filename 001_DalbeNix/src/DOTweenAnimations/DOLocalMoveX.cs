@@ -1,4 +1,5 @@
 using DG.Tweening;
+using UnityEngine;
 
 namespace DOTweenAnimations
 {
@@ -11,15 +12,19 @@ namespace DOTweenAnimations
 
         public override Tweener DOTween(bool forward = true)
         {
-            return null;
+            return transform.DOLocalMoveX(forward ? endX : startX, duration);
         }
 
         public override void SetToStartValue(bool forward = true)
         {
+            Vector3 position = transform.localPosition;
+            position.x = forward ? startX : endX;
+            transform.localPosition = position;
         }
 
         public override void MoveToStartValue(float duration)
         {
+            transform.DOLocalMoveX(startX, duration).SetEase(ease);
         }
     }
 }

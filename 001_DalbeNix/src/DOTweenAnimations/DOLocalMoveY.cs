@@ -1,4 +1,5 @@
 using DG.Tweening;
+using UnityEngine;
 
 namespace DOTweenAnimations
 {
@@ -11,15 +12,19 @@ namespace DOTweenAnimations
 
         public override Tweener DOTween(bool forward = true)
         {
-            return null;
+            return transform.DOLocalMoveY(forward ? endY : startY, duration);
         }
 
         public override void SetToStartValue(bool forward = true)
         {
+            Vector3 position = transform.localPosition;
+            position.y = forward ? startY : endY;
+            transform.localPosition = position;
         }
 
         public override void MoveToStartValue(float duration)
         {
+            transform.DOLocalMoveY(startY, duration).SetEase(ease);
         }
     }
 }

@@ -15,15 +15,17 @@ namespace DOTweenAnimations
 
         public override Tweener DOTween(bool forward = true)
         {
-            return null;
+            return transform.DOLocalRotate(forward ? endRotation : startRotation, duration, rotateMode);
         }
 
         public override void SetToStartValue(bool forward = true)
         {
+            transform.localRotation = Quaternion.Euler(forward ? startRotation : endRotation);
         }
 
         public override void MoveToStartValue(float duration)
         {
+            transform.DOLocalRotate(startRotation, duration, rotateMode).SetEase(ease);
         }
     }
 }

@@ -343,6 +343,8 @@ namespace DOTweenAnimations {
 			tweener.SetLoops(loops);
 			// This call overrides the previous SetLoops and adds loopType.
 			tweener.SetLoops(loops, loopType);
+			if (playRandomDelay)
+				tweener.SetDelay(UnityEngine.Random.Range(randomMinValue, randomMaxValue));
 		}
 
 #endregion

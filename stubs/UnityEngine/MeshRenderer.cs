@@ -1,0 +1,5 @@
+// Stand-in for Unity's MeshRenderer: a Renderer.
+namespace UnityEngine
+{
+    public partial class MeshRenderer : Renderer { }
+}
