@@ -115,7 +115,7 @@ namespace DG.Tweening
             Apply(Evaluate(loopType == LoopType.Yoyo && loop % 2 == 1 ? 1 - f : f), loop);
             onUpdate?.Invoke();
             for (int now = done ? loops : loop; completedLoops < now && active; completedLoops++) onStepComplete?.Invoke();
-            if (!done || complete) return;
+            if (!done || complete || !active) return;
             complete = true;
             playing = false;
             onComplete?.Invoke();
@@ -210,7 +210,7 @@ namespace DG.Tweening
                 if (!active) return;
                 if (callback != null)
                 {
-                    if (previous < at && at <= now || at == 0 && previous < 0) callback();
+                    if (previous < at && at <= now) callback();
                     continue;
                 }
                 float full = tween.duration * tween.loops;
