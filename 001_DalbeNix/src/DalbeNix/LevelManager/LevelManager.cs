@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
+using UnityEngine.Events;
 using DalbeNix.Core.DesignPatterns;
 using DalbeNix.LevelManager.Levels;
 using DalbeNix.LevelManager.Levels.LevelSequences;
@@ -36,6 +37,8 @@ namespace DalbeNix.LevelManager
 		[SerializeField] private Transform m_prefabsParent;
 		[Space]
 		[SerializeField] private ESceneSetupMode m_sceneSetupMode;
+		[SerializeField] private bool m_useOdinSerialization;
+		[SerializeField] private bool m_allowSceneActivation = true;
 		#endregion
 
 		/// <summary>
@@ -49,11 +52,15 @@ namespace DalbeNix.LevelManager
 		/// </summary>
 		private List<sLoadingLevelInfos> m_loadingLevelsInfo;
 		private string m_dynamicABTestButtonName;
+		/// <summary>Sequence index chosen on start; kept with the save once its level is active.</summary>
+		private int m_levelIndex;
+		private const string LEVEL_INDEX_SAVE_KEY = "LevelManager_LevelIndex";
 		#endregion
 
 		#region Properties
 		/// <summary>Current active level</summary>
-		public Level ActiveLevel => default;
+		public Level ActiveLevel => ActiveLevelData != null ? ActiveLevelData.Level : null;
+		public Level CurrentLevel => ActiveLevel;
 		/// <summary><see cref="Level"/> data associated with the current active level.</summary>
 		public LevelData ActiveLevelData { get; private set; }
 		public LevelSequence LevelSequence
@@ -64,6 +71,10 @@ namespace DalbeNix.LevelManager
 			internal set => m_levelSequence = value;
         }
 		public int LoadedLevelDataCount => m_loadedLevels.Count;
+		public bool UseOdinSerialization => m_useOdinSerialization;
+		public bool AllowSceneActivation => m_allowSceneActivation;
+		/// <summary>Raised each time a level has finished loading.</summary>
+		public UnityEvent LevelLoadedEvent { get; } = new UnityEvent();
 
 		/// <summary>
 		/// When the custom parent option is off, the inspector parent is ignored and prefabs go
@@ -122,6 +133,18 @@ namespace DalbeNix.LevelManager
 			return m_loadedLevels.Find(x => x.Index == _index);
 		}
 
+		/// <summary>Chooses the level to start with: the one kept with the save, else the first.</summary>
+		public void ChooseLevelOnStart() => m_levelIndex = PlayerPrefs.GetInt(LEVEL_INDEX_SAVE_KEY, 0);
+
+		/// <summary>Loads the chosen level unless it is already loaded or loading.</summary>
+		public void TryLoadLastLevel()
+		{
+			if (GetLoadedLevelDataAt(m_levelIndex) != null || m_loadingLevelsInfo.Exists(x => x._index == m_levelIndex))
+				return;
+
+			LoadLevel(m_levelIndex);
+		}
+
 		/// <summary>Load the level prefab. But don't make it the active level.
 		/// <br></br><br></br>See <see cref="LevelData.ActiveLevel"/> to make a level the active one.
 		/// </summary>
@@ -139,7 +162,13 @@ namespace DalbeNix.LevelManager
 			bool _autoUnload = true,
 			bool _autoActive = true)
 		{
+			var levelData = m_levelSequence.GetLevel(_index);
+			// Past the end of a sequence that does not wrap: there is no level to load.
+			if (levelData == null)
+				return;
 
+			levelData.Index = _index;
+			LoadLevel(levelData, _onStartLoad, _onProgressLoad, _onFinishLoad, _autoUnload, _autoActive);
 		}
 
 		/// <summary>Load the level prefab. But don't make it the active level. <br></br><br></br>See <see cref="LevelData.ActiveLevel"/>
@@ -155,7 +184,8 @@ namespace DalbeNix.LevelManager
 			[Optional] Action<float> _onProgressLoad, 
 			[Optional] Action _onFinishLoad, 
 			bool _autoUnload = true,
-			bool _autoActive = true) { }
+			bool _autoActive = true)
+			=> Instance.LoadLevel(_index, _onStartLoad, _onProgressLoad, _onFinishLoad, _autoUnload, _autoActive);
 
 		/// <summary>Load the level prefab. But don't make it the active level.
 		/// <br>See <see cref="LevelData.ActiveLevel"/> to make a level the active one.</br>
@@ -172,7 +202,13 @@ namespace DalbeNix.LevelManager
 			[Optional] Action<float> _onProgressLoad, 
 			[Optional] Action _onFinishLoad, 
 			bool _autoUnload = true,
-			bool _autoActive = true) { }
+			bool _autoActive = true)
+		{
+			var loadingLevelInfos = new sLoadingLevelInfos(_levelData.Index, _autoActive, _onStartLoad, _onProgressLoad, _onFinishLoad);
+			m_loadingLevelsInfo.Add(loadingLevelInfos);
+			_onStartLoad?.Invoke();
+			_levelData.LoadLevel(_onProgressLoad, () => AddLevel(loadingLevelInfos, _levelData), _autoActive);
+		}
 
 		/// <summary>Load the level prefab. But don't make it the active level.
 		/// <br>See <see cref="LevelData.ActiveLevel"/> to make a level the active one.</br>
@@ -187,33 +223,43 @@ namespace DalbeNix.LevelManager
 			[Optional] Action _onStartLoad, 
 			[Optional] Action<float> _onProgressLoad,
 			[Optional] Action _onFinishLoad,
-			bool _autoUnload = true) { }
+			bool _autoUnload = true)
+			=> Instance.LoadLevel(_levelData, _onStartLoad, _onProgressLoad, _onFinishLoad, _autoUnload);
 
 		/// <summary>Unload all loaded level from <see cref="LoadLevel(int, Action, Action{float}, Action, bool, bool)"/></summary>
 		/// <param name="_index">The index of the level to unload</param>
 		public void Unload(int _index, Action<string> _onFinishUnload)
-		{
-
-		}
+			=> Unload(GetLoadedLevelDataAt(_index), _onFinishUnload);
 
 		/// <summary>Unload all loaded level from <see cref="LoadLevel(int, Action, Action{float}, Action, bool, bool)"/></summary>
 		/// <param name="_index">The index of the level to unload</param>
-		public void SUnload(int _index, Action<string> _onFinishUnload) { }
+		public void SUnload(int _index, Action<string> _onFinishUnload) => Instance.Unload(_index, _onFinishUnload);
 
 		/// <summary>Unload all loaded level from <see cref="LoadLevel(LevelData, Action, Action{float}, Action, bool, bool)"/></summary>
 		/// <param name="_levelData">Level data</param>
 		public void Unload(LevelData _levelData, Action<string> _onFinishUnload)
 		{
+			m_loadedLevels.Remove(_levelData);
+			if (ActiveLevelData == _levelData)
+				ActiveLevelData = null;
 
+			_levelData.UnloadLevel(_onFinishUnload);
 		}
 
 		/// <summary>Unload all loaded level from <see cref="LoadLevel(LevelData, Action, Action{float}, Action, bool, bool)"/></summary>
 		/// <param name="_levelData">Level data</param>
-		public static void SUnload(LevelData _levelData, Action<string> _onFinishUnload) { }
+		public static void SUnload(LevelData _levelData, Action<string> _onFinishUnload) => Instance.Unload(_levelData, _onFinishUnload);
 
 		/// <summary>Unload all level prefabs load by the level manager.</summary>
 		public void UnloadAllLevels(Action _onFinishUnload)
 		{
+			var levels = new List<LevelData>(m_loadedLevels);
+			int remaining = levels.Count;
+			if (remaining == 0)
+				_onFinishUnload?.Invoke();
+
+			foreach (var levelData in levels)
+				Unload(levelData, _ => { if (--remaining == 0) _onFinishUnload?.Invoke(); });
 		}
 
 		/// <summary>
@@ -222,6 +268,26 @@ namespace DalbeNix.LevelManager
 		/// </summary>
 		private void AddLevel(sLoadingLevelInfos loadingLevelInfos, [Optional] LevelData p_levelData)
 		{
+			m_loadingLevelsInfo.Remove(loadingLevelInfos);
+			m_loadedLevels.Add(p_levelData);
+
+			if (loadingLevelInfos._autoActive)
+			{
+				var previous = ActiveLevelData;
+				ActiveLevelData = p_levelData;
+				PlayerPrefs.SetInt(LEVEL_INDEX_SAVE_KEY, loadingLevelInfos._index);
+				// The level it replaces is no longer used by the sequence.
+				if (previous != null && previous != p_levelData)
+				{
+					if (m_sceneSetupMode == ESceneSetupMode.REMOVE_UNUSED_SCENE)
+						Unload(previous, null);
+					else
+						previous.Level.SetActive(false);
+				}
+			}
+
+			loadingLevelInfos._onFinishLoad?.Invoke();
+			LevelLoadedEvent.Invoke();
 		}
 
 		#endregion
@@ -232,6 +298,9 @@ namespace DalbeNix.LevelManager
 		/// </summary>
 		protected override void Awake()
 		{
+			base.Awake();
+			m_loadedLevels = new List<LevelData>();
+			m_loadingLevelsInfo = new List<sLoadingLevelInfos>();
 		}
 
 		/// <summary>
@@ -239,6 +308,7 @@ namespace DalbeNix.LevelManager
 		/// </summary>
 		protected override void OnDestroy()
 		{
+			base.OnDestroy();
 		}
 		#endregion
 		#region Types

@@ -24,6 +24,14 @@ namespace DalbeNix.RemoteConfigs
     	
     	FieldInfo field;
     	public FieldInfo Field { get => field; }
+
+		public RemoteConfig(string _key, string _type, string _value, FieldInfo _field)
+		{
+			this.key = _key;
+			this.type = _type;
+			this.value = _value;
+			this.field = _field;
+		}
 		
 		public void SetValue(string _value)
 		{

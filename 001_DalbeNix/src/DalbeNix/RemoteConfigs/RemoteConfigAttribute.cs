@@ -13,5 +13,12 @@ namespace DalbeNix.RemoteConfigs
 
         private string description;
         public string Description => description;
+
+        /// <summary>Without a key the field's name is used.</summary>
+        public RemoteConfigAttribute(string key = null, string description = null)
+        {
+            this.key = key;
+            this.description = description;
+        }
     }
 }

@@ -6,6 +6,7 @@ using System.Reflection;
 using DalbeNix.Core.CSharp;
 using DalbeNix.Core.DesignPatterns;
 using DalbeNix.Core.Attributes;
+using DalbeNix.Core.BuildHelpers;
 
 namespace DalbeNix.RemoteConfigs
 {
@@ -75,6 +76,8 @@ namespace DalbeNix.RemoteConfigs
 	    protected void RemoteConfigFetched()
 	    {
     		this.isRemoteConfigFetched = true;
+    		// Each field takes its fetched value, converted to the field's type, before callbacks run.
+    		foreach (RemoteConfig _remoteConfig in remoteConfigs) _remoteConfig.ResetToPlayerPrefValue();
 
     		// The delegate is kept after firing, so calling this again invokes the same callbacks
     		// again.
@@ -107,7 +110,7 @@ namespace DalbeNix.RemoteConfigs
 		        string key = field.Name;
 		        var _attribute = pair.Value;
 	   	        // The attribute key takes precedence; the field name is only the fallback.
-	   	        if(_attribute != null) key = _attribute.Key;
+	   	        if(_attribute != null && _attribute.Key != null) key = _attribute.Key;
 	   	        
 		        // 如果其中有一个变量不含有 RemoteConfig，生成
 		        if (RemoteSettings.HasKey(key) == false)

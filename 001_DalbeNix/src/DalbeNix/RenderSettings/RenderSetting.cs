@@ -15,10 +15,12 @@ namespace DalbeNix.RenderSettings
 
 		protected void Start()
 		{
+			if(this.applyAtStart) this.Apply();
 		}
 
 		protected void Apply()
 		{
+			this.renderSettingsData.Apply();
 		}
 	}
 }

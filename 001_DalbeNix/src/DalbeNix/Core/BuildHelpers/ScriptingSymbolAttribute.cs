@@ -11,5 +11,7 @@ namespace DalbeNix.Core.BuildHelpers
       private string value;
 
       public string Value => value;
+
+      public ScriptingSymbolAttribute(string value) => this.value = value;
    }
 }

@@ -22,6 +22,11 @@ namespace DalbeNix.LevelManager.Levels
         /// </summary>
         public virtual void SetActive(bool value) => IsActivated = value;
 
+        /// <summary>
+        /// Called by the game once the level's loading is reported; overrides start the level.
+        /// </summary>
+        public virtual void LevelLoaded() { }
+
         #endregion
     }
 }

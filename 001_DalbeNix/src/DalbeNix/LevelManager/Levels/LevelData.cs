@@ -20,6 +20,8 @@ namespace DalbeNix.LevelManager.Levels
 
         public Level  Level { get; protected set; }
         public string Id    => m_id;
+        /// <summary>Index within the level sequence, set by the LevelManager when it loads the level.</summary>
+        public int    Index { get; internal set; }
 
         #endregion
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DalbeNix.LevelManager.Levels.Objectives;
 using DalbeNix.LevelManager.Levels.Scenes;
 using UnityEngine;
 using UnityEngine.SceneManagement;

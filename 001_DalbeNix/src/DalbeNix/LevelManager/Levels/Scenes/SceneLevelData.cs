@@ -117,6 +117,13 @@ namespace DalbeNix.LevelManager.Levels.Scenes
 
         protected virtual void OnLevelCreated(Level level) { }
 
+        protected virtual void OnLevelCreatedDelayed(Level level) { }
+
+        /// <summary>
+        /// Runs a coroutine on the shared runner, since a ScriptableObject cannot start it itself.
+        /// </summary>
+        protected void StartCoroutine(IEnumerator routine) => Coroutine.Start(routine);
+
         /// <summary>
         /// The settings are stored in fields because OnSceneLoaded runs later from the sceneLoaded
         /// event.
