@@ -138,11 +138,17 @@ public class LevelTests
         Assert.Equal(0, loads);
     }
 
-    static RemoteConfigMaster Master()
+    static void Defaults()
     {
         RemoteSettingsKey.autoAdsEnable = false;
         RemoteSettingsKey.autoAdsEvery = 120;
         RemoteSettingsKey.checkAdsAvailablityEvery = 10f;
+    }
+
+    // Inactive until the test has set its fields and fetched values.
+    static RemoteConfigMaster Master()
+    {
+        Defaults();
         var go = new GameObject("RemoteConfigMaster");
         go.SetActive(false);
         var master = go.AddComponent<RemoteConfigMaster>();
@@ -172,7 +178,7 @@ public class LevelTests
     public void RemoteConfigResetsToItsSavedValue()
     {
         EngineLoop.Reset();
-        Master();
+        Defaults();
         RemoteSettings.SetInt("autoAdsEvery", 60);
         var config = new RemoteConfig("autoAdsEvery", typeof(int).ToString(), "60", typeof(RemoteSettingsKey).GetField("autoAdsEvery"));
         config.SetValue("45");
