@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DalbeNix.Vault;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using Command = DalbeNix.Orion.Orion.Command;
 
 public class VaultCharacter : MonoBehaviour, ICollecter
 {

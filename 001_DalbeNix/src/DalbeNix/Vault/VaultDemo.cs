@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Command = DalbeNix.Orion.Orion.Command;
 
 namespace DalbeNix.Vault {
     public class VaultDemo : MonoBehaviour {
