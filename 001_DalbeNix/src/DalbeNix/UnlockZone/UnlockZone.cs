@@ -95,7 +95,7 @@ namespace DalbeNix.UnlockZone
 		{
 			base.Awake();
 			if (_account.stats == null)
-				throw new ArgumentNullException($"Item Stats is null for Account {_account.id} !");
+				throw new ArgumentNullException($"Item Stats is null for Account {_account.Id} !");
 		}
 		void Start()
 		{
