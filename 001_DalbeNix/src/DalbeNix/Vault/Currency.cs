@@ -33,8 +33,8 @@ namespace DalbeNix.Vault
 		public Action<Vector3> OnEmpty;
 
 		/// <summary>
-		/// The currency the older zone code calls Karma (an enum value in that version); the game
-		/// sets it.
+		/// The currency the older zone code calls Karma (an enum value in that version); nothing in
+		/// this version sets it.
 		/// </summary>
 		public static Currency Karma;
 
