@@ -72,7 +72,7 @@ namespace DalbeNix.Vault {
             _bounceTransform.localScale = Vector3.one;
             var setting = _bouncerAnimation;
             // Yoyo with 2 loops scales up to one plus from and back, ending at its rest scale.
-            _bounceTransform.DOScale(setting.from + Vector3.one, setting.duration).SetEase(setting.ease).SetLoops(2, LoopType.Yoyo);
+            _bounceTransform.DOScale(setting.From.Scale + Vector3.one, setting.Duration).SetEase(setting.Curve).SetLoops(2, LoopType.Yoyo);
         }
 
         public void StopRefresh()

@@ -6,26 +6,23 @@ namespace DalbeNix.Menus.Animations
     public static class AnimationExtends
     {
         /// <summary>
-        /// Creates a new GameObject for each call to host the animation. The starting position and
-        /// size are captured now, and the delay comes from the settings.
+        /// Adds the preset's instance to the element. The starting position and size are captured
+        /// now, and the delay comes from the settings.
         /// </summary>
         public static AnimationInstance PlayAnimation(this RectTransform rt, AnimationSettings animationToPlay, Action onEnd = null)
         {
-            GameObject animatorGo = new GameObject("Animation_" + rt.name);
-            var instance = animatorGo.AddComponent<AnimationInstance>();
+            var instance = animationToPlay.CreateInstance(null, rt);
 
             instance.onEnd = onEnd;
-            instance.Target = rt;
             instance.target = (Vector2)rt.transform.localPosition;
             instance.pos = instance.target;
             // Offset from local position to anchored position. For example, local (100, 50) and
             // anchored (120, 40) give (20, -10).
             instance.anchor = (Vector2)rt.anchoredPosition - instance.target;
             instance.size = rt.sizeDelta;
-            instance.animationSettings = animationToPlay;
             instance.Delay = animationToPlay.Delay;
 
-            instance.Play();
+            instance.Play(instance.Delay, instance.onEnd);
 
             return instance;
         }
@@ -35,19 +32,16 @@ namespace DalbeNix.Menus.Animations
         /// </summary>
         public static AnimationInstance PlayAnimation(this RectTransform rt, AnimationSettings animationToPlay, float delay, Action onEnd = null)
         {
-            GameObject animatorGo = new GameObject("Animation_" + rt.name);
-            var instance = animatorGo.AddComponent<AnimationInstance>();
+            var instance = animationToPlay.CreateInstance(null, rt);
 
             instance.onEnd = onEnd;
-            instance.Target = rt;
             instance.target = (Vector2)rt.transform.localPosition;
             instance.pos = instance.target;
             instance.anchor = (Vector2)rt.anchoredPosition - instance.target;
             instance.size = rt.sizeDelta;
-            instance.animationSettings = animationToPlay;
             instance.Delay = delay;
 
-            instance.Play();
+            instance.Play(instance.Delay, instance.onEnd);
 
             return instance;
         }
@@ -101,6 +95,35 @@ namespace DalbeNix.Menus.Animations
             }
 
             return animations;
+        }
+    
+        public static AnimationSequence Animate(this AnimationSettings[] animationsToPlay, RectTransform rt) =>
+            rt.PlayAnimationSequence(animationsToPlay);
+
+        /// <summary>
+        /// Stops and removes every animation instance on the element; the element keeps its pose.
+        /// </summary>
+        public static void ResetAnimations(this RectTransform rt)
+        {
+            foreach (var instance in rt.GetComponents<AnimationInstance>())
+                UnityEngine.Object.Destroy(instance.Stop());
+        }
+
+        /// <summary>
+        /// Progress (0-1) of the pose animation on the element, 0 when there is none.
+        /// </summary>
+        public static float GetLocalTime(this RectTransform rt) =>
+            rt.TryGetComponent(out AnimationInstance instance) ? instance.LocalTime : 0f;
+
+        /// <summary>
+        /// Applies the matrix to the element's local pose (the matrix acts first).
+        /// </summary>
+        public static void ApplyMatrix(this RectTransform rt, Matrix4x4 matrix)
+        {
+            var m = Matrix4x4.TRS(rt.localPosition, rt.localRotation, rt.localScale) * matrix;
+            rt.localPosition = m.GetColumn(3);
+            rt.localRotation = m.rotation;
+            rt.localScale = m.lossyScale;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DalbeNix.MenuManagement;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,21 +28,9 @@ namespace DalbeNix.Menus.Animations
             AnimationSettings animation)
         {
             // Translate keeps identity rotation and scale and only writes the position column.
-            var a = new AnimationInstance
-            {
-                _settings = animation,
-                _caster = caster,
-                _rt = rt,
-                _fromMatrix = Matrix4x4.identity,
-                _toMatrix = Matrix4x4.identity,
-                FromPos = from,
-                ToPos = to,
-            };
-
-            // The CanvasGroup is looked up only when fading is enabled; without one on the element
-            // the field stays null.
-            if (animation.Fade.Enabled)
-                a._canvasGroup = rt.GetComponent<CanvasGroup>();
+            var a = Posed(caster, rt, Matrix4x4.identity, Matrix4x4.identity, animation);
+            a.FromPos = from;
+            a.ToPos = to;
 
             return a;
         }
@@ -51,34 +38,26 @@ namespace DalbeNix.Menus.Animations
         public static AnimationInstance Rotate(MonoBehaviour caster, RectTransform rt, Quaternion from, Quaternion to,
             AnimationSettings animation)
         {
-            var a = new AnimationInstance
-            {
-                _settings = animation,
-                _caster = caster,
-                _rt = rt,
-                _fromMatrix = Matrix4x4.Rotate(from),
-                _toMatrix = Matrix4x4.Rotate(to)
-            };
-
-            if (animation.Fade.Enabled)
-                a._canvasGroup = rt.GetComponent<CanvasGroup>();
-
-            return a;
+            return Posed(caster, rt, Matrix4x4.Rotate(from), Matrix4x4.Rotate(to), animation);
         }
 
         public static AnimationInstance Scale(MonoBehaviour caster, RectTransform rt, Vector3 from, Vector3 to,
             AnimationSettings animation)
         {
-            var a = new AnimationInstance
-            {
-                _settings = animation,
-                _caster = caster,
-                _rt = rt,
-                _fromMatrix = Matrix4x4.Scale(from),
-                _toMatrix = Matrix4x4.Scale(to)
-            };
+            return Posed(caster, rt, Matrix4x4.Scale(from), Matrix4x4.Scale(to), animation);
+        }
 
-            if (animation.Fade.Enabled)
+        private static AnimationInstance Posed(MonoBehaviour caster, RectTransform rt, Matrix4x4 from, Matrix4x4 to,
+            AnimationSettings animation)
+        {
+            var a = Create<AnimationInstance>(caster, animation, rt);
+            a._posed = true;
+            a._fromMatrix = from;
+            a._toMatrix = to;
+
+            // The CanvasGroup is looked up only when fading is enabled; without one on the element
+            // the field stays null.
+            if (animation.Fade)
                 a._canvasGroup = rt.GetComponent<CanvasGroup>();
 
             return a;

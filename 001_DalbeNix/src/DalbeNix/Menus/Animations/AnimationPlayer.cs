@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DalbeNix.MenuManagement;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -67,22 +66,30 @@ namespace DalbeNix.Menus.Animations
             var r = rt.localRotation;
             var s = rt.localScale;
 
-            // Each valid curve replaces the previous instance, so only the last of translate,
-            // rotate and scale is played.
-            if (AnimationToPlay.Curves.LocMove.isValid)
-                a = AnimationInstance.Translate(this, rt, AnimationToPlay.From.Position,
-                    AnimationToPlay.To.Position, AnimationToPlay);
-            if (AnimationToPlay.Curves.Rotation.isValid)
-                a = AnimationInstance.Rotate(this, rt, AnimationToPlay.From.Rotation,
-                    AnimationToPlay.To.Rotation, AnimationToPlay);
-            if (AnimationToPlay.Curves.Scale.isValid)
-                a = AnimationInstance.Scale(this, rt, AnimationToPlay.From.Scale, AnimationToPlay.To.Scale,
-                    AnimationToPlay);
+            var curves = AnimationToPlay.Curves;
 
             // Nothing to animate when none of the three curves is valid; the matrix curve alone is
             // not enough.
-            if (a == null)
+            if (!curves.LocMove.isValid && !curves.Rotation.isValid && !curves.Scale.isValid)
                 return;
+
+            // One instance carries the three channels; a channel without a valid curve holds the
+            // element's current pose.
+            if (AnimationToPlay.Curves.LocMove.isValid)
+                a = AnimationInstance.Translate(this, rt, AnimationToPlay.From.Position,
+                    AnimationToPlay.To.Position, AnimationToPlay);
+            else
+                a = AnimationInstance.Translate(this, rt, c, c, AnimationToPlay);
+            if (AnimationToPlay.Curves.Rotation.isValid)
+                a.MultiplyFromMatrix(Matrix4x4.Rotate(AnimationToPlay.From.Rotation))
+                    .MultiplyToMatrix(Matrix4x4.Rotate(AnimationToPlay.To.Rotation));
+            else
+                a.MultiplyFromMatrix(Matrix4x4.Rotate(r)).MultiplyToMatrix(Matrix4x4.Rotate(r));
+            if (AnimationToPlay.Curves.Scale.isValid)
+                a.MultiplyFromMatrix(Matrix4x4.Scale(AnimationToPlay.From.Scale))
+                    .MultiplyToMatrix(Matrix4x4.Scale(AnimationToPlay.To.Scale));
+            else
+                a.MultiplyFromMatrix(Matrix4x4.Scale(s)).MultiplyToMatrix(Matrix4x4.Scale(s));
 
             if (AnimationToPlay.Curves.Matrix.isValid)
                 a.MultiplyFromMatrix(AnimationToPlay.From.Matrix).MultiplyToMatrix(AnimationToPlay.To.Matrix);

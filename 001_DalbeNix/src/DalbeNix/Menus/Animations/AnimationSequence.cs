@@ -1,4 +1,4 @@
-using DalbeNix.MenuManagement;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -8,13 +8,25 @@ namespace DalbeNix.Menus.Animations
     /// <summary>
     /// Class that able to play a sequence of animation
     /// </summary>
-    public class AnimationSequence
+    public class AnimationSequence : MonoBehaviour
     {
         private RectTransform _rt;
 
         private AnimationSettings[] _animationsToPlay;
 
         private int _currentIndex;
+
+        private readonly List<AnimationInstance> _instances = new List<AnimationInstance>();
+
+        public RectTransform Target { get => _rt; set => _rt = value; }
+        public AnimationSettings[] Animations { get => _animationsToPlay; set => _animationsToPlay = value; }
+
+        /// <summary>
+        /// The first step that has not finished yet.
+        /// </summary>
+        public AnimationInstance currentAnimation => _instances.Find(a => a && a.Settings && !a.Finished);
+
+        public void AddInstance(AnimationInstance instance) => _instances.Add(instance);
 
         /// <summary>
         /// Play a queue of animation
@@ -27,7 +39,13 @@ namespace DalbeNix.Menus.Animations
             Vector3 startingPos = Vector3.zero, startingScale = Vector3.zero;
             Quaternion startingRot = Quaternion.identity;
             Matrix4x4 startingMatrix = Matrix4x4.identity;
-            
+            // The current pose is saved so the temporary start pose set for each step below can be
+            // undone once its instance is created.
+            Vector3 c = _rt.localPosition;
+            Quaternion r = _rt.localRotation;
+            Vector3 s = _rt.localScale;
+            Matrix4x4 m = _rt.localToWorldMatrix;
+
             //Time
             for (int i = 0; i < _animationsToPlay.Length; i++)
             {
@@ -60,25 +78,14 @@ namespace DalbeNix.Menus.Animations
                     startingRot = _animationsToPlay[i - 1].To.Rotation;
                     startingMatrix = _animationsToPlay[i - 1].To.Matrix;
                 }
-            }
-            // The current pose is saved so the temporary start poses set below can be undone after
-            // all instances are created.
-            Vector3 c = _rt.localPosition;
-            Quaternion r = _rt.localRotation;
-            Vector3 s = _rt.localScale;
-            Matrix4x4 m = _rt.localToWorldMatrix;
 
-            for (int i = 0; i < _animationsToPlay.Length; i++)
-            {
-                if (_animationsToPlay[i] == null) continue;
-                
                 //Start Position
                 _rt.localPosition = startingPos;
                 _rt.localRotation = startingRot;
                 _rt.localScale = startingScale;
                 _rt.ApplyMatrix(startingMatrix);
 
-                //Create AnimationInstance
+                //Create AnimationInstance, one per step with every channel
                 if (_animationsToPlay[i].Curves.LocMove.isValid)
                     a = AnimationInstance.Translate(null, _rt, _animationsToPlay[i].From.Position,
                         _animationsToPlay[i].To.Position, _animationsToPlay[i]);
@@ -86,16 +93,16 @@ namespace DalbeNix.Menus.Animations
                     a = AnimationInstance.Translate(null, _rt, startingPos, startingPos, _animationsToPlay[i]);
 
                 if (_animationsToPlay[i].Curves.Rotation.isValid)
-                    a = AnimationInstance.Rotate(null, _rt, _animationsToPlay[i].From.Rotation,
-                        _animationsToPlay[i].To.Rotation, _animationsToPlay[i]);
+                    a.MultiplyFromMatrix(Matrix4x4.Rotate(_animationsToPlay[i].From.Rotation))
+                        .MultiplyToMatrix(Matrix4x4.Rotate(_animationsToPlay[i].To.Rotation));
                 else
-                    a = AnimationInstance.Rotate(null, _rt, startingRot, startingRot, _animationsToPlay[i]);
+                    a.MultiplyFromMatrix(Matrix4x4.Rotate(startingRot)).MultiplyToMatrix(Matrix4x4.Rotate(startingRot));
 
                 if (_animationsToPlay[i].Curves.Scale.isValid)
-                    a = AnimationInstance.Scale(null, _rt, _animationsToPlay[i].From.Scale, _animationsToPlay[i].To.Scale,
-                        _animationsToPlay[i]);
+                    a.MultiplyFromMatrix(Matrix4x4.Scale(_animationsToPlay[i].From.Scale))
+                        .MultiplyToMatrix(Matrix4x4.Scale(_animationsToPlay[i].To.Scale));
                 else
-                    a = AnimationInstance.Scale(null, _rt, startingScale, startingScale, _animationsToPlay[i]);
+                    a.MultiplyFromMatrix(Matrix4x4.Scale(startingScale)).MultiplyToMatrix(Matrix4x4.Scale(startingScale));
                 
                 if(_animationsToPlay[i].Curves.Matrix.isValid)
                     a.MultiplyFromMatrix(_animationsToPlay[i].From.Matrix).MultiplyToMatrix(_animationsToPlay[i].To.Matrix);
@@ -105,11 +112,12 @@ namespace DalbeNix.Menus.Animations
                 // All steps are started at once; sequencing comes only from the accumulated
                 // delays.
                 a.Play(_animationsToPlay[i].Delay);
-            }
+                AddInstance(a);
 
-            _rt.localPosition = c;
-            _rt.localRotation = r;
-            _rt.localScale = s;
+                _rt.localPosition = c;
+                _rt.localRotation = r;
+                _rt.localScale = s;
+            }
         }
 
         /// <summary>
@@ -117,10 +125,10 @@ namespace DalbeNix.Menus.Animations
         /// </summary>
         public void Stop()
         {
-            for (int i = 0; i < _animationsToPlay.Length; i++)
+            foreach (var a in _instances)
             {
-                // Looks up an AnimationInstance on the element once per configured step.
-                if(_rt.TryGetComponent(out AnimationInstance a))
+                // Finished steps are already gone.
+                if (a)
                     a.Stop();
             }
         }

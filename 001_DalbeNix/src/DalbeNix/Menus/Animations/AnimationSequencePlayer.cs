@@ -1,5 +1,4 @@
 using System;
-using DalbeNix.MenuManagement;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -19,6 +18,7 @@ namespace DalbeNix.Menus.Animations
         public bool PlayOnEnable { get; set; }
         
         private RectTransform _rt;
+        private AnimationSequence _sequence;
         
         private void OnEnable()
         {
@@ -43,18 +43,17 @@ namespace DalbeNix.Menus.Animations
         [ContextMenu("Play Animations Sequence")]
         public void Play()
         {
-            // A fresh sequence is built on each call; the configured animations and _rt are not
-            // passed to it.
-            AnimationSequence a = new AnimationSequence();
-            a.Play();
+            // A fresh sequence is built on each call.
+            _rt = GetComponent<RectTransform>();
+            _sequence = _rt.PlayAnimationSequence(AnimationsToPlay);
         }
 
         [ContextMenu("Stop Animations Sequence")]
         public void Stop()
         {
-            // _rt is never assigned in this class, so this returns before reaching the sequence.
+            // _rt is set by Play, so this returns before a first Play.
             if (this._rt == null) return;
-            new AnimationSequence().Stop();
+            _sequence.Stop();
         }
     }
 }

@@ -118,14 +118,14 @@ namespace DalbeNix.Menus.Animations
             if (animationToPlay == null) animationToPlay = AnimationSettings.defaultAnimation;
             Instance.StartCoroutine(PlayCoroutine());
 
-            // The returned instance is read before the coroutine has created it, so a first play
-            // on a RectTransform returns null and a replay returns the previous instance (or null
-            // once it finished).
+            // Without a delay the coroutine has created the instance by now; with one, a replay
+            // returns the previous instance (or null once it finished).
             return _animationInstances.TryGetValue(rt, out AnimationInstance current) ? current : null;
 
             IEnumerator PlayCoroutine()
             {
-                yield return new WaitForSeconds(delay);
+                if (delay > 0)
+                    yield return new WaitForSeconds(delay);
                 
                 // The delay may outlast the object; a destroyed RectTransform compares equal to
                 // null here, so nothing is started.
@@ -258,7 +258,7 @@ namespace DalbeNix.Menus.Animations
             List<AnimationInstance> animationInstances = new List<AnimationInstance>();
             foreach (var keyValuePair in _animationInstances)
             {
-                if (keyValuePair.Value != null && keyValuePair.Value.AnimationSettings == setting)
+                if (keyValuePair.Value != null && keyValuePair.Value.Settings == setting)
                 {
                     animationInstances.Add(keyValuePair.Value);
                 }

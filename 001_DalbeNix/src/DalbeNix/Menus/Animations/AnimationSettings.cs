@@ -35,9 +35,38 @@ namespace DalbeNix.Menus.Animations
 		[Tooltip("Value modifier for the Fade : \nIn : Fade From 0 to 1 \nOut : Fade from 1 to 0")]
 		[SerializeField] private AnimationDirection _fadeDirection = AnimationDirection.In;
 		
+		[field: Space, SerializeField, Tooltip("Pose played by AnimationPlayer and AnimationSequence")]
+		public TransformPose From { get; set; } = TransformPose.Rest;
+		[field: SerializeField] public TransformPose To { get; set; } = TransformPose.Rest;
+		[field: SerializeField, Tooltip("Pose channels that animate; the others hold their start")]
+		public PoseChannels Curves { get; set; }
+		[field: SerializeField, Tooltip("In a sequence, start from the element's pose instead of the previous step's end")]
+		public bool SelfUpdating { get; set; }
+
+		/// <summary>
+		/// Shared fallback for AnimationService.Play when it is given no settings.
+		/// </summary>
+		public static AnimationSettings defaultAnimation;
+		public readonly AnimateCallback OnAnimateCallback = new AnimateCallback();
+
 		public AnimationPlayBackType PlayBackType => _playBackType;
 		public float Duration => _duration;
+		public float Delay { get => _delay; set => _delay = value; }
+		public AnimationCurve Curve => _curve;
 		public bool Fade => _fade;
+
+		/// <summary>
+		/// Plays on the caster's own RectTransform with the caster hosting the routine.
+		/// </summary>
+		public AnimationInstance PlayAnimation(MonoBehaviour caster, Action onEnd) =>
+			CreateInstance(caster, (RectTransform)caster.transform).Play(-1, onEnd);
+
+		public AnimationInstance Animate(RectTransform rt) => rt.PlayAnimation(this);
+
+		/// <summary>
+		/// Subscribed by each instance while it plays; a hook for presets.
+		/// </summary>
+		public virtual void OnAnimate() { }
 		
 		/// <summary>
 		/// Input is clamped to 0..1 before evaluation, but the curve output itself is not clamped
@@ -84,7 +113,7 @@ namespace DalbeNix.Menus.Animations
 		}
 
 
-		public abstract void UpdateCallback(AnimationInstance instance, float ratio);
+		public virtual void UpdateCallback(AnimationInstance instance, float ratio) { }
 
 		/// <summary>
 		/// Loops forever unless playback is PlayOnce, so Loop and PingPong never reach the end
@@ -100,6 +129,7 @@ namespace DalbeNix.Menus.Animations
 
 			float animationPourcentage = 0;
 			float time = 0;
+			bool fading = false;
 
 			do
 			{
@@ -115,13 +145,12 @@ namespace DalbeNix.Menus.Animations
 				// InverseLerp yields 0 and one update at ratio 0 runs.
 				while (time <= _duration)
 				{
-					// Checked every frame once fade delay passes, so a new fade routine is started
-					// on each such frame; an Out fade is never started from here.
-					if (_fade)
+					// Started once, on the first frame past the fade delay.
+					if (_fade && !fading)
 					{
-						if (_fadeDirection != AnimationDirection.Out && time >= _fadeDelay)
+						if (time >= _fadeDelay)
 						{
-							caster.StartCoroutineWrapper(FadeAnimation(rt.GetComponent<CanvasGroup>()));
+							fading = caster.StartCoroutineWrapper(FadeAnimation(rt.GetComponent<CanvasGroup>())) != null;
 						}
 					}
 
@@ -155,6 +184,7 @@ namespace DalbeNix.Menus.Animations
 
 			float animationPourcentage = 0;
 			float time = 0;
+			bool fading = false;
 
 			do
 			{
@@ -166,11 +196,11 @@ namespace DalbeNix.Menus.Animations
 				
 				while (time <= _duration)
 				{
-					if (_fade)
+					if (_fade && !fading)
 					{
-						if (_fadeDirection != AnimationDirection.Out && time >= _fadeDelay)
+						if (time >= _fadeDelay)
 						{
-							caster.StartCoroutineWrapper(FadeAnimation(rt.GetComponent<CanvasGroup>()));
+							fading = caster.StartCoroutineWrapper(FadeAnimation(rt.GetComponent<CanvasGroup>())) != null;
 						}
 					}
 
@@ -233,8 +263,39 @@ namespace DalbeNix.Menus.Animations
 		}
 		
 		/// <summary>
-		/// Must return the instance type expected by this subclass's UpdateCallback cast.
+		/// Must return the instance type expected by this subclass's UpdateCallback cast; the base
+		/// one carries only the Data the slide and spin presets fill.
 		/// </summary>
-		public abstract AnimationInstance CreateInstance(MonoBehaviour caster, RectTransform rt);
+		public virtual AnimationInstance CreateInstance(MonoBehaviour caster, RectTransform rt) =>
+			AnimationInstance.Create<AnimationInstance>(caster, this, rt);
+
+		public class AnimateCallback
+		{
+			public Action Action;
+		}
+
+		[Serializable]
+		public struct TransformPose
+		{
+			public Vector3 Position;
+			public Quaternion Rotation;
+			public Vector3 Scale;
+			public Matrix4x4 Matrix;
+
+			public static TransformPose Rest => new TransformPose
+				{ Rotation = Quaternion.identity, Scale = Vector3.one, Matrix = Matrix4x4.identity };
+		}
+
+		[Serializable]
+		public struct PoseChannel
+		{
+			public bool isValid;
+		}
+
+		[Serializable]
+		public struct PoseChannels
+		{
+			public PoseChannel LocMove, Rotation, Scale, Matrix;
+		}
 	}
 }

@@ -42,7 +42,7 @@ namespace DalbeNix.Menus.Animations
 
 		public override AnimationInstance CreateInstance(MonoBehaviour caster, RectTransform rt)
 		{
-			return new TransformAnimation(caster, this, rt);
+			return AnimationInstance.Create<TransformAnimation>(caster, this, rt);
 		}
 
 		private enum Direction

@@ -11,7 +11,7 @@ namespace DalbeNix.Menus.Animations
 	{
 		public override AnimationInstance CreateInstance(MonoBehaviour caster, RectTransform rt)
 		{
-			return new FadeAnimation(caster, this, rt);
+			return AnimationInstance.Create<FadeAnimation>(caster, this, rt);
 		}
 
 		public override void UpdateCallback(AnimationInstance instance, float ratio)

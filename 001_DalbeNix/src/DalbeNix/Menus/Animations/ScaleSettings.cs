@@ -21,7 +21,7 @@ namespace DalbeNix.Menus.Animations
 		/// </summary>
 		public override AnimationInstance CreateInstance(MonoBehaviour caster, RectTransform rt)
 		{
-			return new TransformAnimation(caster, this, rt);
+			return AnimationInstance.Create<TransformAnimation>(caster, this, rt);
 		}
 
 		public override void UpdateCallback(AnimationInstance instance, float ratio)
@@ -34,9 +34,8 @@ namespace DalbeNix.Menus.Animations
 			// The initial-scale option for the end always means scale 1, not the base scale.
 			float to = _useInitialScaleTo ? 1f : _to;
 
-			// Writes localScale directly, not through ScaleModifier as bounce does; z is set to 0
-			// by the Vector2 to Vector3 conversion.
-			transformInstance.RawTransform.localScale = Vector2.Lerp(new Vector2(from, from), new Vector2(to, to), ratio);
+			// Writes localScale directly, not through ScaleModifier as bounce does; z is kept at 1.
+			transformInstance.RawTransform.localScale = (Vector3)Vector2.Lerp(new Vector2(from, from), new Vector2(to, to), ratio) + Vector3.forward;
 		}
 	}
 }

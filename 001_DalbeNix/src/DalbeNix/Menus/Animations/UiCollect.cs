@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Scripting;
 using UnityEngine.UI;
 using DalbeNix;
 using DalbeNix.Menus.Utils;
@@ -141,7 +140,7 @@ namespace DalbeNix.Menus.Animations
 			_movingObjects.Add(o);
 
 			// Start the animation
-			collectObject.Move(at, moveTo, collectData.settings, x =>
+			collectObject.Move(at, moveTo, collectData, x =>
 			{
 				// Remove the reference to the object
 				_movingObjects.Remove(x);

@@ -25,6 +25,11 @@ namespace DalbeNix.Menus.Animations
 		/// </summary>
 		[SerializeField] private Vector2Int _collectObjectsAmount = new Vector2Int(10, 20);
 
+		/// <summary>
+		/// Currency units each flying object stands for.
+		/// </summary>
+		[SerializeField, Min(1)] private int _collectStep = 1;
+
 		[SerializeField, Header("Fly Animation Settings")]
 		private float _duration = 0.75f;
 
@@ -47,6 +52,8 @@ namespace DalbeNix.Menus.Animations
 		public int PrewarmObjectsCount => _prewarmObjectsCount;
 
 		public float SpawnDuration => _spawnDuration;
+
+		public int collectStep => _collectStep;
 
 		/// <summary>
 		/// Returns the number of objects to spawn for a given currency amount.

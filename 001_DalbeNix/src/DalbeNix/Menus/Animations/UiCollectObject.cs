@@ -8,6 +8,25 @@ namespace DalbeNix.Menus.Animations
 	public class UiCollectObject : MonoBehaviour
 	{
 		public Action MoveEnd;
+		public Canvas canvas;
+		public UiCollectData uiCollectData;
+
+		/// <summary>
+		/// Flies from one transform to the other under the canvas; on arrival onEnd gets this object
+		/// back, then onArrive runs.
+		/// </summary>
+		public void Move(Transform from, Transform to, UiCollectData settings, Action<GameObject> onEnd, Action onArrive)
+		{
+			uiCollectData = settings;
+			transform.SetParent(canvas.transform, false);
+			transform.position = from.position;
+			gameObject.SetActive(true);
+			MoveTo(to, settings, x =>
+			{
+				onEnd?.Invoke(gameObject);
+				onArrive?.Invoke();
+			});
+		}
 
 		public void MoveTo(Transform to, UiCollectData uiCollectData, Action<UiCollectObject> onEnd)
 		{
