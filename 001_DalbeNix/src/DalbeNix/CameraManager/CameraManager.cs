@@ -101,7 +101,7 @@ namespace DalbeNix.CameraManager {
         public void Transition(ManagedCamera _managedCamera, Transition _transition, Action _callback = null) {
             currentTransition = _transition;
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void Transition(ManagedCamera _managedCamera, float _duration, Action _callback = null) {
@@ -109,7 +109,7 @@ namespace DalbeNix.CameraManager {
             currentTransition = DalbeNix.CameraManager.Transition.Clone(defaultTransition);
             currentTransition.UpdateDuration(_duration, _duration);
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void Transition(ManagedCamera _managedCamera, float _duration, CinemachineBlendDefinition.Style _style, Action _callback = null) {
@@ -117,7 +117,7 @@ namespace DalbeNix.CameraManager {
             currentTransition.UpdateDuration(_duration, _duration);
             currentTransition.UpdateStyle(_style);
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void Transition(ManagedCamera _managedCamera, float _duration, AnimationCurve _curve, Action _callback = null) {
@@ -125,23 +125,23 @@ namespace DalbeNix.CameraManager {
             currentTransition.UpdateDuration(_duration, _duration);
             currentTransition.UpdateCurve(_curve);
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void TransitionBySpeed(ManagedCamera _managedCamera, float _speed, Action _callback = null) {
             currentTransition = DalbeNix.CameraManager.Transition.Clone(defaultTransition);
-            // Both durations come from the distance over the speed. The Duration values are used
-            // only when the speed is exactly 0.
+            // Both durations come from the distance over the speed, each capped by its Duration
+            // value, which is also used alone when the speed is exactly 0.
             currentTransition.UpdateDuration(DurationFromSpeed(_managedCamera, _speed, defaultTransition.DurationMax), DurationFromSpeed(_managedCamera, _speed, defaultTransition.Duration));
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void TransitionBySpeed(ManagedCamera _managedCamera, float _speed, float _maxDuration, Action _callback = null) {
             currentTransition = DalbeNix.CameraManager.Transition.Clone(defaultTransition);
             currentTransition.UpdateDuration(DurationFromSpeed(_managedCamera, _speed, _maxDuration), DurationFromSpeed(_managedCamera, _speed, defaultTransition.Duration));
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void TransitionBySpeed(ManagedCamera _managedCamera, float _speed, CinemachineBlendDefinition.Style _style, Action _callback = null) {
@@ -149,7 +149,7 @@ namespace DalbeNix.CameraManager {
             currentTransition.UpdateDuration(DurationFromSpeed(_managedCamera, _speed, defaultTransition.DurationMax), DurationFromSpeed(_managedCamera, _speed, defaultTransition.Duration));
             currentTransition.UpdateStyle(_style);
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void TransitionBySpeed(ManagedCamera _managedCamera, float _speed, float _maxDuration, CinemachineBlendDefinition.Style _style, Action _callback = null) {
@@ -157,7 +157,7 @@ namespace DalbeNix.CameraManager {
             currentTransition.UpdateDuration(DurationFromSpeed(_managedCamera, _speed, _maxDuration), DurationFromSpeed(_managedCamera, _speed, defaultTransition.Duration));
             currentTransition.UpdateStyle(_style);
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void TransitionBySpeed(ManagedCamera _managedCamera, float _speed, AnimationCurve _curve, Action _callback = null) {
@@ -165,7 +165,7 @@ namespace DalbeNix.CameraManager {
             currentTransition.UpdateDuration(DurationFromSpeed(_managedCamera, _speed, defaultTransition.DurationMax), DurationFromSpeed(_managedCamera, _speed, defaultTransition.Duration));
             currentTransition.UpdateCurve(_curve);
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         public void TransitionBySpeed(ManagedCamera _managedCamera, float _speed, float _maxDuration, AnimationCurve _curve, Action _callback = null) {
@@ -173,18 +173,26 @@ namespace DalbeNix.CameraManager {
             currentTransition.UpdateDuration(DurationFromSpeed(_managedCamera, _speed, _maxDuration), DurationFromSpeed(_managedCamera, _speed, defaultTransition.Duration));
             currentTransition.UpdateCurve(_curve);
 
-            StartCoroutine(currentTransition.Transition(currentManagedCamera, _managedCamera, _callback));
+            PlayCurrentTransition(_managedCamera, _callback);
         }
 
         /// <summary>
-        /// Example: a distance of 10 at a speed of 4 gives 2.5 seconds. Only a speed of exactly 0
-        /// returns _maxDuration; any other result is not capped by it.
+        /// Example: a distance of 10 at a speed of 4 gives 2.5 seconds, at most _maxDuration. A speed
+        /// of exactly 0 returns _maxDuration.
         /// </summary>
         protected float DurationFromSpeed(ManagedCamera _managedCamera, float _speed, float _maxDuration) {
             if (_speed == 0)
                 return _maxDuration;
 
-            return Vector3.Distance(currentManagedCamera.CinemachineVirtualCameraBase.transform.position, _managedCamera.CinemachineVirtualCameraBase.transform.position) / _speed;
+            return Mathf.Min(Vector3.Distance(currentManagedCamera.CinemachineVirtualCameraBase.transform.position, _managedCamera.CinemachineVirtualCameraBase.transform.position) / _speed, _maxDuration);
+        }
+
+        /// <summary>
+        /// The first transition has no camera to leave, so it leaves the camera it goes to.
+        /// </summary>
+        protected void PlayCurrentTransition(ManagedCamera _managedCamera, Action _callback) {
+            currentTransition.Play(currentManagedCamera != null ? currentManagedCamera : _managedCamera, _managedCamera, _callback);
+            currentManagedCamera = _managedCamera;
         }
         #endregion
 
@@ -195,16 +203,16 @@ namespace DalbeNix.CameraManager {
         /// </summary>
         protected virtual void LateUpdate() {
             for (int i = 0; i < shakes.Count; i++) {
-                if (shakes[i].Completed)
+                if (shakes[i].IsDone())
                     shakes[i].Stop();
 
-                if (shakes[i].IsActive)
+                if (!shakes[i].IsDone())
                     shakes[i].SetPositionNRotation(camera);
             }
 
             // Walks backwards so that RemoveAt does not skip the next element.
             for (int i = shakes.Count - 1; i >= 0; i--) {
-                if (shakes[i].IsCompleted)
+                if (shakes[i].IsDone())
                     shakes.RemoveAt(i);
             }
         }
@@ -215,27 +223,27 @@ namespace DalbeNix.CameraManager {
         public Shake ShakePlay(Shake _shake) {
             shakes.Add(_shake);
 
-            _shake.Play(camera);
+            _shake.Play();
 
             return _shake;
         }
 
         public Shake ShakePlay(Shake.SmoothTypes _smooth, Shake.NoiseTypes _noise, Vector3 _moveExtent, Vector3 _rotateExtent, float _speed) {
-            Shake shake = new Shake(_smooth, _noise, _moveExtent, _rotateExtent, _speed);
+            Shake shake = Shake.Create(_smooth, _noise, _moveExtent, _rotateExtent, _speed);
 
             shakes.Add(shake);
 
-            shake.Play(camera);
+            shake.Play();
 
             return shake;
         }
 
         public Shake ShakePlay(Shake.SmoothTypes _smooth, Shake.NoiseTypes _noise, Vector3 _moveExtent, Vector3 _rotateExtent, float _speed, float _duration) {
-            Shake shake = new Shake(_smooth, _noise, _moveExtent, _rotateExtent, _speed, _duration);
+            Shake shake = Shake.Create(_smooth, _noise, _moveExtent, _rotateExtent, _speed, _duration);
 
             shakes.Add(shake);
 
-            shake.Play(camera);
+            shake.Play();
 
             return shake;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using UnityEngine;
 
@@ -26,11 +27,18 @@ namespace DalbeNix.CameraManager {
         [SerializeField] protected bool setCurrentAtAwake = false;
 
         [SerializeField] protected CinemachineVirtualCameraBase cinemachineVirtualCameraBase;
+
+        protected int defaultPriority;
         #endregion
 
         #region Properties
         public Transition DefaultTransition => defaultTransition;
         public CinemachineVirtualCameraBase CinemachineVirtualCameraBase => cinemachineVirtualCameraBase;
+        public CinemachineVirtualCamera virtualCamera => cinemachineVirtualCameraBase as CinemachineVirtualCamera;
+        /// <summary>
+        /// Transitions leaving this camera, shortest first, until each ends or is killed.
+        /// </summary>
+        public PriorityQueue<Transition, float> ongoingTransitions { get; } = new PriorityQueue<Transition, float>();
         #endregion
 
         #region MonoBehaviour
@@ -39,6 +47,9 @@ namespace DalbeNix.CameraManager {
         /// leave the shared one untouched.
         /// </summary>
         protected virtual void Awake() {
+            defaultPriority = cinemachineVirtualCameraBase.Priority;
+            CameraManager.Instance.AddManagedCamera(this);
+
             if (defaultTransition == null)
                 defaultTransition = DalbeNix.CameraManager.Transition.Clone(CameraManager.Instance.DefaultTransition);
 
@@ -71,6 +82,10 @@ namespace DalbeNix.CameraManager {
                 CameraManager.Instance.Transition(this, defaultTransition);
 
             OnActivate();
+        }
+
+        public void SetDefaultPriority() {
+            cinemachineVirtualCameraBase.Priority = defaultPriority;
         }
 
         public void Deactivate() {

@@ -57,14 +57,14 @@ namespace DalbeNix.CameraManager
         /// </summary>
         public static Shake Create(SmoothTypes _smooth, NoiseTypes _noise, Vector3 _moveExtent, Vector3 _rotateExtent, float _speed)
         {
-            return Create(_smooth, _noise, _moveExtent, _rotateExtent, _speed, false, 0);
+            return Create(_smooth, _noise, _moveExtent, _rotateExtent, _speed, true, 0);
         }
         /// <summary>
         /// Builds a shake that ends on its own after _duration seconds.
         /// </summary>
         public static Shake Create( SmoothTypes _smooth, NoiseTypes _noise, Vector3 _moveExtent, Vector3 _rotateExtent, float _speed, float _duration)
         {
-            return Create(_smooth, _noise, _moveExtent, _rotateExtent, _speed, true, _duration);
+            return Create(_smooth, _noise, _moveExtent, _rotateExtent, _speed, false, _duration);
         }
         static Shake Create(SmoothTypes _smooth, NoiseTypes _noise, Vector3 _moveExtent, Vector3 _rotateExtent, float _speed, bool _loop, float _duration)
         {
@@ -95,10 +95,9 @@ namespace DalbeNix.CameraManager
         /// <param name="_immediate">True : Shake will play it's ending curve after the transition @TRANSITION_DURATION default value = false</param>
         public void Stop(bool _immediate = false)
         {
-            // Progress is a ratio while duration is positive, so this mixes a ratio with seconds;
-            // loop is left unchanged, so a looping shake still never reports done.
-            if (_immediate) duration = Progress() + TRANSITION_DURATION;
-            else loop = false;
+            // Ends TRANSITION_DURATION seconds from now, whatever the shake's own duration was.
+            if (_immediate) duration = Time.time - startTime + TRANSITION_DURATION;
+            loop = false;
         }
         /// <summary>
         /// Launch the shake
@@ -150,6 +149,15 @@ namespace DalbeNix.CameraManager
         {
             // Done once Progress reaches 1, so with duration 2 that is 2 seconds after Play.
             return !loop && (Progress() - 1f) >= 0f;
+        }
+
+        /// <summary>
+        /// Moves and rotates the camera by the shake, from where it was put this frame.
+        /// </summary>
+        public void SetPositionNRotation(Camera _camera)
+        {
+            Matrix4x4 matrix = _camera.transform.localToWorldMatrix * ComputeMatrix();
+            _camera.transform.SetPositionAndRotation(matrix.GetColumn(3), matrix.rotation);
         }
 
         #region PRIVATE FUNCTIONS
@@ -209,9 +217,8 @@ namespace DalbeNix.CameraManager
                     return Vector3.Lerp(Vector3.zero, _extents, Mathf.Clamp01(1f - ApplyEaseOutSin(.0f, duration, Progress())));
 
                 case SmoothTypes.EaseInOut:
-                    // Compares Progress with half of duration in seconds, so the switch from
-                    // rising to falling depends on the value of duration.
-                    return Vector3.Lerp(Vector3.zero, _extents, Mathf.Clamp01(Progress() < duration * 0.5f ? Progress() : 1 - ApplyEaseOutSin(.0f, duration, Progress())));
+                    // Rises over the first half of the shake, then falls.
+                    return Vector3.Lerp(Vector3.zero, _extents, Mathf.Clamp01(Progress() < 0.5f ? Progress() : 1 - ApplyEaseOutSin(.0f, duration, Progress())));
             }
             return Vector3.zero;
         }

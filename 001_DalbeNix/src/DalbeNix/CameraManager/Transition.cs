@@ -17,6 +17,8 @@ namespace DalbeNix.CameraManager
 
         [SerializeField] protected float duration;
 
+        [SerializeField] protected float durationMax;
+
         [SerializeField] protected CinemachineBlendDefinition.Style style;
 
         [SerializeField] protected AnimationCurve curve;
@@ -34,6 +36,8 @@ namespace DalbeNix.CameraManager
         protected bool isKilled;
 
         public float Duration => duration;
+
+        public float DurationMax => durationMax;
 
         public CinemachineBlendDefinition.Style Style => style;
 
@@ -65,6 +69,14 @@ namespace DalbeNix.CameraManager
             _transition.curve = _curve;
             return _transition;
         }
+
+        public static Transition Clone(Transition _transition)
+        {
+            Transition _clone = Create(_transition.duration, _transition.curve);
+            _clone.durationMax = _transition.durationMax;
+            _clone.style = _transition.style;
+            return _clone;
+        }
         #endregion
 
         /// <summary>
@@ -94,7 +106,7 @@ namespace DalbeNix.CameraManager
 
             // Removes the front entry of the queue, which is not always this transition when
             // several are queued.
-            managedCameraOut.ongoingTransitions.TryDequeue(out Transition transition);
+            managedCameraOut.ongoingTransitions.TryDequeue(out Transition transition, out _);
             managedCameraOut = null;
             managedCameraIn = null;
             isKilled = true;
@@ -119,12 +131,31 @@ namespace DalbeNix.CameraManager
                 case UpdateDurationTypes.Shorter:
                     // Shorter and Longer read the out camera, so they only work while the
                     // transition is playing.
-                    duration = Math.Min(managedCameraOut.defaultTransition.Duration, _duration);
+                    duration = Math.Min(managedCameraOut.DefaultTransition.Duration, _duration);
                     break;
                 case UpdateDurationTypes.Longer:
-                    duration = Math.Max(managedCameraOut.defaultTransition.Duration, _duration);
+                    duration = Math.Max(managedCameraOut.DefaultTransition.Duration, _duration);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Sets the longest duration too, then the duration as the overload above does.
+        /// </summary>
+        public void UpdateDuration(float _duration, float _durationMax, UpdateDurationTypes _updateDurationType = UpdateDurationTypes.Both)
+        {
+            durationMax = _durationMax;
+            UpdateDuration(_duration, _updateDurationType);
+        }
+
+        public void UpdateStyle(CinemachineBlendDefinition.Style _style)
+        {
+            style = _style;
+        }
+
+        public void UpdateCurve(AnimationCurve _curve)
+        {
+            curve = _curve;
         }
 
         /// <summary>
@@ -144,7 +175,7 @@ namespace DalbeNix.CameraManager
  
             callback = _callback;
             managedCameraOut.virtualCamera.enabled = false;
-            managedCameraOut.virtualCamera.Priority = 0;
+            if (managedCameraOut != managedCameraIn) managedCameraOut.virtualCamera.Priority = 0;
             managedCameraIn.virtualCamera.enabled = true;
             // Priority rises by one on every play; SetDefaultPriority at the end of the coroutine
             // puts it back.
@@ -176,7 +207,7 @@ namespace DalbeNix.CameraManager
             if (_callback != null && !isKilled) _callback();
             
             managedCameraIn.SetDefaultPriority();
-            managedCameraOut.ongoingTransitions.TryDequeue(out _);
+            managedCameraOut.ongoingTransitions.TryDequeue(out _, out _);
         }
     }
 }

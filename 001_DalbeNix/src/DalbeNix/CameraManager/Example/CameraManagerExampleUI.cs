@@ -18,20 +18,20 @@ namespace DalbeNix.CameraManager.Example
         protected Shake shake;
         #endregion
 
-        public void ButtonTransitionManagerCamera() => managedCamera.TransitionFromManager();
+        public void ButtonTransitionManagerCamera() => managedCamera.Transition();
 
         /// <summary>
         /// Index 2 with a curve built from the override's duration.
         /// </summary>
-        public void ButtonTransitionByIndex() => managedCamera.TransitionTo(2, new CustomTransition(transitionOverride.Duration, AnimationCurve)); 
+        public void ButtonTransitionByIndex() => CameraManager.Instance.GetManagedCamera(2).Transition(Transition.Create(transitionOverride.Duration, AnimationCurve));
 
-        public void ButtonTransitionById() => managedCamera.TransitionTo("Camera 3");
+        public void ButtonTransitionById() => CameraManager.Instance.GetManagedCamera("Camera 3").Transition();
 
         /// <summary>
-        /// Passing false requests the change without its transition, and the callback just logs.
+        /// A zero duration makes the change without a transition, and the callback just logs.
         /// </summary>
-        public void ButtonSkipTransition() => managedCamera.TransitionTo(1, false, _callback: () => Debug.LogError("momo nuk moum"));
+        public void ButtonSkipTransition() => CameraManager.Instance.GetManagedCamera(1).Transition(0, _callback: () => Debug.LogError("momo nuk moum"));
 
-        public void ButtonShake() => managedCamera.Shake(shake);
+        public void ButtonShake() => CameraManager.Instance.ShakePlay(shake);
     }
 }
