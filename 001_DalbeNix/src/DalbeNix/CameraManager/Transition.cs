@@ -175,10 +175,11 @@ namespace DalbeNix.CameraManager
  
             callback = _callback;
             managedCameraOut.virtualCamera.enabled = false;
-            if (managedCameraOut != managedCameraIn) managedCameraOut.virtualCamera.Priority = 0;
+            managedCameraOut.virtualCamera.Priority = 0;
             managedCameraIn.virtualCamera.enabled = true;
-            // Priority rises by one on every play; SetDefaultPriority at the end of the coroutine
-            // puts it back.
+            // Priority rises one above the default on every play, even for a camera left before or
+            // the one being left; SetDefaultPriority at the end of the coroutine puts it back.
+            managedCameraIn.SetDefaultPriority();
             managedCameraIn.virtualCamera.Priority++;
 
             managedCameraOut.ongoingTransitions.Enqueue(this, duration);
