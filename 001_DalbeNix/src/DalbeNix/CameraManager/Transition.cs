@@ -72,10 +72,7 @@ namespace DalbeNix.CameraManager
 
         public static Transition Clone(Transition _transition)
         {
-            Transition _clone = Create(_transition.duration, _transition.curve);
-            _clone.durationMax = _transition.durationMax;
-            _clone.style = _transition.style;
-            return _clone;
+            return Instantiate(_transition);
         }
         #endregion
 
