@@ -1,4 +1,3 @@
-using System.Reflection;
 using Cinemachine;
 using DalbeNix.CameraManager;
 using DalbeNix.CameraManager.Example;
@@ -7,24 +6,15 @@ using Xunit;
 
 public class CameraTests
 {
-    static void Set(object target, string field, object value)
-    {
-        for (System.Type t = target.GetType(); ; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-    }
-
     static CameraManager Manager()
     {
         EngineLoop.Reset();
         CameraManager manager = new GameObject("Main Camera").AddComponent<CameraManager>();
         Transition transition = Transition.Create(1f);
         transition.UpdateDuration(1f, 2f);
-        Set(manager, "camera", manager.GetComponent<Camera>());
-        Set(manager, "cinemachineBrain", manager.GetComponent<CinemachineBrain>());
-        Set(manager, "defaultTransition", transition);
+        TestUtil.Set(manager, "camera", manager.GetComponent<Camera>());
+        TestUtil.Set(manager, "cinemachineBrain", manager.GetComponent<CinemachineBrain>());
+        TestUtil.Set(manager, "defaultTransition", transition);
         return manager;
     }
 
@@ -36,8 +26,8 @@ public class CameraTests
         go.transform.position = position;
         CinemachineVirtualCamera vcam = go.AddComponent<CinemachineVirtualCamera>();
         ManagedCamera managed = go.AddComponent<ManagedVirtualCamera>();
-        Set(managed, "cinemachineVirtualCameraBase", vcam);
-        Set(managed, "setCurrentAtAwake", current);
+        TestUtil.Set(managed, "cinemachineVirtualCameraBase", vcam);
+        TestUtil.Set(managed, "setCurrentAtAwake", current);
         go.SetActive(true);
         return managed;
     }
@@ -136,10 +126,10 @@ public class CameraTests
         ManagedCamera b = Cam("B", Vector3.right);
         Cam("A", Vector3.zero, true);
         CameraManagerExampleUI ui = new GameObject("UI").AddComponent<CameraManagerExampleUI>();
-        Set(ui, "managedCamera", b);
-        Set(ui, "transitionOverride", Transition.Create(0.2f));
-        Set(ui, "AnimationCurve", AnimationCurve.Linear(0, 0, 1, 1));
-        Set(ui, "shake", Shake.Create(Shake.SmoothTypes.Constant, Shake.NoiseTypes.Sin, Vector3.one, Vector3.zero, 10f, 0.3f));
+        TestUtil.Set(ui, "managedCamera", b);
+        TestUtil.Set(ui, "transitionOverride", Transition.Create(0.2f));
+        TestUtil.Set(ui, "AnimationCurve", AnimationCurve.Linear(0, 0, 1, 1));
+        TestUtil.Set(ui, "shake", Shake.Create(Shake.SmoothTypes.Constant, Shake.NoiseTypes.Sin, Vector3.one, Vector3.zero, 10f, 0.3f));
 
         ui.ButtonTransitionById();
         EngineLoop.Step(0.1f);
