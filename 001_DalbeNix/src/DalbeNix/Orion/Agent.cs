@@ -4,7 +4,6 @@ namespace DalbeNix.Orion
 	using System.Reflection;
 	using UnityEngine;
 	using TMPro;
-	using DalbeNix.Core.CSharp;
 
 	/// <summary>
 	/// One inspector row bound to a field on target; shown while the manager's target is set.

@@ -7,7 +7,7 @@ using DG.Tweening;
 using Sirenix.OdinInspector;
 using System.Reflection;
 using System;
-using Ketchapp.Mayo;
+using System.Globalization;
 using Object = UnityEngine.Object;
 using String = System.String;
 
@@ -39,10 +39,13 @@ namespace DalbeNix.Orion
 			// ColorHSV with no arguments can return any hue, saturation and value, so each press
 			// picks an unrelated colour.
 			Color  color = UnityEngine.Random.ColorHSV();
-			// The position in the type's public field array comes from column.editor.index, so
-			// that index must follow the order GetFields returns for the script's runtime type.
-			column.viewer.mono.GetType().GetFields()[column.editor.index].SetValue(column.viewer.mono, color);
+			Field().SetValue(target, color);
 			Gizmos.color = color;
+		}
+
+		public override void Tick()
+		{
+			image.color = (Color)Field().GetValue(target);
 		}
 	}
 	#endregion
@@ -61,6 +64,7 @@ namespace DalbeNix.Orion
 		public TMP_Text   currentText;
 
 		private float step;
+		public Vector2 range;
 
 		public override void Settings(Settings _settings)
 		{
@@ -77,8 +81,27 @@ namespace DalbeNix.Orion
 			step = _step;
 		}
 
+		public override void Load()
+		{
+			base.Load();
+			backwardButton.onClick.AddListener(() => Step(-step));
+			forwardButton.onClick.AddListener(() => Step(step));
+		}
+
+		/// <summary>
+		/// Moves the field by delta, kept inside range when one is given (x below y).
+		/// </summary>
+		private void Step(float delta)
+		{
+			float next = Convert.ToSingle(Field().GetValue(target)) + delta;
+			if (range.x < range.y)
+				next = Mathf.Clamp(next, range.x, range.y);
+			Edit(Convert.ChangeType(next, Field().FieldType));
+		}
+
 		public override void Tick()
 		{
+			currentText.text = Convert.ToString(Field().GetValue(target), CultureInfo.InvariantCulture);
 		}
 	}
 	#endregion
@@ -96,6 +119,15 @@ namespace DalbeNix.Orion
 		public override void Load()
 		{
 			base.Load();
+			// Enums list their members by name; a bool lists False and True.
+			values = type.IsEnum ? Enum.GetValues(type) : new object[] { false, true };
+			List<string> names = new List<string>();
+			foreach (object v in values)
+				names.Add(v.ToString());
+			dropdown.ClearOptions();
+			dropdown.AddOptions(names);
+			dropdown.value = Array.IndexOf(values, Field().GetValue(target));
+			dropdown.onValueChanged.AddListener(i => Edit(values.GetValue(i)));
 		}
 
 		public void DropEdit()
@@ -150,6 +182,8 @@ namespace DalbeNix.Orion
 		public override void Load()
 		{
 			base.Load();
+			input.text = Convert.ToString(Field().GetValue(target), CultureInfo.InvariantCulture);
+			input.onEndEdit.AddListener(_ => InputEdit());
 		}
 
 		public override void Tick()
@@ -170,6 +204,7 @@ namespace DalbeNix.Orion
 
 		public void InputEdit()
 		{
+			Edit(Orion.Parse(input.text, Field().FieldType));
 		}
 		
 		public void Select()
@@ -196,9 +231,36 @@ namespace DalbeNix.Orion
 		private List<object>           parametorObjects;
 
 		private string                 description;
+
+		private List<TMP_InputField>   inputs = new List<TMP_InputField>();
 		
+		/// <summary>
+		/// Asks for each argument in an input field, filled with its default where it has one; the
+		/// button runs the method with the typed values.
+		/// </summary>
 		public void Load(MethodInfo method, MonoBehaviour mono, Orion.Command attribute)
 		{
+			target = mono;
+			description = attribute.description ?? method.Name;
+			if (attribute.category != null)
+				description = attribute.category + "/" + description;
+			noon.text = description;
+
+			ParameterInfo[] parameters = method.GetParameters();
+			foreach (ParameterInfo parameter in parameters)
+			{
+				TMP_InputField input = OrionGUI.InputField(parameter.Name, self);
+				input.text = parameter.HasDefaultValue ? Convert.ToString(parameter.DefaultValue, CultureInfo.InvariantCulture) : "";
+				inputs.Add(input);
+			}
+
+			executeButton.onClick.AddListener(() =>
+			{
+				parametorObjects = new List<object>();
+				for (int i = 0; i < parameters.Length; i++)
+					parametorObjects.Add(Orion.Parse(inputs[i].text, parameters[i].ParameterType));
+				method.Invoke(mono, parametorObjects.ToArray());
+			});
 		}
 
 		public override void Settings(Settings _settings)
@@ -218,6 +280,8 @@ namespace DalbeNix.Orion
 	public class Minion : MonoBehaviour
 	{
 		public OrionGUI                       manager;
+		public MonoBehaviour                  target;
+		public RectTransform                  settings;
 
 		public TMP_Text                       title;
 		public RectTransform                  self;
@@ -232,10 +296,14 @@ namespace DalbeNix.Orion
 		private bool                          folded;
 		public void Fold(bool _value)
 		{
+			folded = _value;
+			fieldHolder.gameObject.SetActive(!folded);
+			foldIconRT.localEulerAngles = new Vector3(0f, 0f, folded ? 90f : 0f);
 		}
 
 		public void ToggleFold()
 		{
+			Fold(!folded);
 		}
 	}
 	#endregion

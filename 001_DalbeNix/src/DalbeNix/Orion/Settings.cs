@@ -31,6 +31,10 @@ namespace DalbeNix.Orion
 
 		public Color dark;
 
+		public Color textColor;
+
+		public Color buttonColor;
+
 		[Header("Size")]
 		public TMP_FontAsset basic;
 
