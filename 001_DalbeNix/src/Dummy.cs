@@ -1,4 +1,6 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using Command = DalbeNix.Orion.Orion.Command;
 
 public class Dummy : global::UnityEngine.MonoBehaviour
 {
@@ -28,6 +30,7 @@ public class Dummy : global::UnityEngine.MonoBehaviour
 	[Command]
 	public void LogTime()
 	{
+		global::UnityEngine.Debug.Log(global::UnityEngine.Time.time);
 	}
 
 	/// <summary>
@@ -36,36 +39,43 @@ public class Dummy : global::UnityEngine.MonoBehaviour
 	[Command]
 	public void LogMessage(string message = "Hey", bool capslock = false)
 	{
+		global::UnityEngine.Debug.Log(capslock ? message.ToUpper() : message);
 	}
 
 	[Command]
 	public void Restart()
 	{
+		SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
 	}
 
 	[Command]
 	public void Log(global::UnityEngine.LogType type)
 	{
+		global::UnityEngine.Debug.LogFormat(type, global::UnityEngine.LogOption.None, this, "{0}", type);
 	}
 
 	[Command]
 	public void GoTo(int index)
 	{
+		SceneManager.LoadScene(index);
 	}
 
 	[Command]
 	public void TeleportCoord(global::UnityEngine.Vector2 coord)
 	{
+		transform.position = new global::UnityEngine.Vector3(coord.x, transform.position.y, coord.y);
 	}
 
 	[Command]
 	public void TeleportPos(global::UnityEngine.Vector3 position)
 	{
+		transform.position = position;
 	}
 
 	[Command]
 	public void LogAnimal(global::Dummy.Animal anim)
 	{
+		global::UnityEngine.Debug.Log(anim);
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Command = DalbeNix.Orion.Orion.Command;
 
 public class Dummy2 : global::UnityEngine.MonoBehaviour
 {

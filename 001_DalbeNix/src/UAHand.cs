@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using Command = DalbeNix.Orion.Orion.Command;
 
 /// <summary>
 /// Tutorial hand driven by an Animator; the flags below are console commands.
@@ -46,32 +47,47 @@ public class UAHand : global::UnityEngine.MonoBehaviour
 
 	public void Awake()
 	{
+		Hand(index);
+		OnActiveChange();
+		OnCircleChange();
 	}
 
 	public void OnActiveChange()
 	{
+		pivot.gameObject.SetActive(active);
 	}
 
 	public void OnCircleChange()
 	{
+		circleRT.gameObject.SetActive(circle);
 	}
 
 	public void Update()
 	{
+		anim.speed = speed;
+		self.localScale = Vector3.one * size;
 	}
 
 	[Command]
 	public void Previous()
 	{
+		Hand(index - 1);
 	}
 
 	[Command]
 	public void Next()
 	{
+		Hand(index + 1);
 	}
 
+	/// <summary>
+	/// Shows the asset at _index, wrapped into the array's bounds.
+	/// </summary>
 	public void Hand(int _index)
 	{
+		index = (_index + assets.Length) % assets.Length;
+		handImage.sprite = assets[index].sprite;
+		handRT.anchoredPosition = assets[index].offset;
 	}
 
 	[Serializable]

@@ -4,7 +4,7 @@ using DG.Tweening;
 using DalbeNix;
 using DalbeNix.Core;
 using DalbeNix.Core.DesignPatterns;
-using DalbeNix.Core.Debugger.Attributes;
+using Command = DalbeNix.Orion.Orion.Command;
 using DalbeNix.Core.Debugger;
 using DalbeNix.Core.Save;
 using DalbeNix.HyperCasualKit;

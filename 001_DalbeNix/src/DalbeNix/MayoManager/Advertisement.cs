@@ -4,6 +4,7 @@ using UnityEngine;
 using DalbeNix.Core;
 using DalbeNix.Core.DesignPatterns;
 using DalbeNix.RemoteConfigs;
+using Command = DalbeNix.Orion.Orion.Command;
 using System.Collections;
 using Sirenix.OdinInspector;
 
