@@ -4,6 +4,7 @@ namespace DalbeNix.Orion
 	using System.Reflection;
 	using UnityEngine;
 	using TMPro;
+	using DalbeNix.Core.CSharp;
 
 	/// <summary>
 	/// One inspector row bound to a field on target; shown while the manager's target is set.
