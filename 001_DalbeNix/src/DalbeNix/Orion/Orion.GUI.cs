@@ -231,8 +231,6 @@ namespace DalbeNix.Orion
 		private List<object>           parametorObjects;
 
 		private string                 description;
-
-		private List<TMP_InputField>   inputs = new List<TMP_InputField>();
 		
 		/// <summary>
 		/// Asks for each argument in an input field, filled with its default where it has one; the
@@ -247,11 +245,11 @@ namespace DalbeNix.Orion
 			noon.text = description;
 
 			ParameterInfo[] parameters = method.GetParameters();
-			foreach (ParameterInfo parameter in parameters)
+			TMP_InputField[] inputs = new TMP_InputField[parameters.Length];
+			for (int i = 0; i < parameters.Length; i++)
 			{
-				TMP_InputField input = OrionGUI.InputField(parameter.Name, self);
-				input.text = parameter.HasDefaultValue ? Convert.ToString(parameter.DefaultValue, CultureInfo.InvariantCulture) : "";
-				inputs.Add(input);
+				inputs[i] = OrionGUI.InputField(parameters[i].Name, self);
+				inputs[i].text = parameters[i].HasDefaultValue ? Convert.ToString(parameters[i].DefaultValue, CultureInfo.InvariantCulture) : "";
 			}
 
 			executeButton.onClick.AddListener(() =>
