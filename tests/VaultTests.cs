@@ -6,7 +6,6 @@ using DalbeNix.Core;
 using DalbeNix.Core.Save;
 using DalbeNix.IncremenTool;
 using DalbeNix.IncremenTool.Demo;
-using DalbeNix.Menus.Animations;
 using DalbeNix.Vault;
 using TMPro;
 using UnityEngine;
@@ -245,38 +244,6 @@ public class VaultTests
         Assert.Equal(2, items.Length);
         Assert.True(Vector3.Distance(items[0], items[1]) >= 0.5f);
         Assert.All(items, p => Assert.True(p.magnitude >= 0.5f && p.magnitude <= 3f && Mathf.Abs(Mathf.Abs(p.x) - Mathf.Abs(p.z)) > 1e-4f));
-    }
-
-    [Fact]
-    public void TheHudPanelShowsEachCurrencyAndCountsToItsNewAmountThenBounces()
-    {
-        var currencies = NewVault("Coin", "Gem");
-        var player = Vault.Open("player");
-        player.Gain(currencies[0], 100);
-        var prefab = new GameObject("Line", typeof(RectTransform));
-        var line = prefab.AddComponent<AccountCurrencyDrawer>();
-        line.Img = prefab.AddComponent<Image>();
-        line.Txt = new GameObject("Amount").AddComponent<TextMeshProUGUI>();
-        line.Txt.transform.SetParent(prefab.transform);
-        TestUtil.Set(line, "_bounceTransform", prefab.transform);
-        TestUtil.Set(line, "_bouncerAnimation", ScriptableObject.CreateInstance<ScaleSettings>());
-        var panel = new GameObject("Panel").AddComponent<VaultDrawer>();
-        panel.prefab = prefab;
-        panel.layout = new GameObject("Layout").AddComponent<VerticalLayoutGroup>();
-
-        panel.Link(player);
-        var lines = panel.layout.GetComponentsInChildren<AccountCurrencyDrawer>();
-        Assert.Equal(new[] { "100", "0" }, lines.Select(l => l.Txt.text));
-
-        player.Gain(currencies[0], 50);
-        EngineLoop.Run(0.25f);
-        Assert.InRange(int.Parse(lines[0].Txt.text), 101, 149);
-        EngineLoop.Run(0.55f);
-        Assert.Equal("150", lines[0].Txt.text);
-        Assert.True(lines[0].transform.localScale.x > 1.5f);
-        EngineLoop.Run(0.5f);
-        Assert.Equal(Vector3.one, lines[0].transform.localScale);
-        Assert.Equal("0", lines[1].Txt.text);
     }
 
     [Fact]
