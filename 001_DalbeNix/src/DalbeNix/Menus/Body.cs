@@ -22,5 +22,17 @@ namespace DalbeNix.Menus
 
         [SerializeField] protected CanvasGroup canvasGroup;
         public CanvasGroup CanvasGroup { get => canvasGroup; }
+
+        /// <summary>
+        /// The body is the menu's own RectTransform, faded through the override CanvasGroup when
+        /// one is given, else through its own.
+        /// </summary>
+        public void Init(CanvasGroup overrideCanvasGroup, bool instantiateContent)
+        {
+            rectTransform = (RectTransform)transform;
+            canvasGroup = overrideCanvasGroup ? overrideCanvasGroup : GetComponent<CanvasGroup>();
+        }
+
+        public T Get<T>() where T : Component => GetComponentInChildren<T>(true);
     }
 }

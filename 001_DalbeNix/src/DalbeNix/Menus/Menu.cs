@@ -5,10 +5,10 @@ using Ketchapp.Utilities;
 using DalbeNix.Menus;
 using DalbeNix.Menus.Animations;
 using DalbeNix.Menus.Transitions;
+using DalbeNix.Menus.Utils;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -39,8 +39,8 @@ namespace DalbeNix.Menus
         public class Basics
         {
             public MenuManager.EMenuInstanceMode InstanceMode;
-            public Transition TransitionIn = new Transition();
-            public Transition TransitionOut = new Transition();
+            public Transition TransitionIn;
+            public Transition TransitionOut;
             public bool ShowAtStart;
             [HideInInspector, SerializeField] public Body Body;
             [HideInInspector, SerializeField] public CanvasGroup OverrideCanvasGroup;
@@ -83,6 +83,19 @@ namespace DalbeNix.Menus
         public bool IsShownOrAlmost => (state == States.Shown || state == States.Show);
 
         public bool IsHiddenOrAlmost => (state == States.Hidden || state == States.Hide);
+
+        public string Name => ID;
+        public MenuManager.EMenuInstanceMode InstanceMode => basics.InstanceMode;
+        public bool UseScreenSpace => RenderMode == RenderMode.ScreenSpaceCamera;
+        public bool IsOpen => state == States.Shown;
+        public bool IsOpening => state == States.Show;
+        public bool IsClosing => state == States.Hide;
+        public bool InInvisibleMode => InvisibleMode;
+
+        /// <summary>
+        /// The names, from the loaded MenuTags, of the bits set in Tags.
+        /// </summary>
+        public List<string> TagsList => MasksUtility.MaskIndexes(Tags).ConvertAll(i => MenuTags.Instance.Tags[i]);
 
         public bool InvisibleMode
         {
@@ -136,6 +149,8 @@ namespace DalbeNix.Menus
 
         public RenderMode RenderMode => canvas.renderMode;
 
+        public Canvas Renderer => canvas;
+
         protected UiCollect uiCollect => basics.Body.Get<UiCollect>();
 
         #endregion
@@ -163,23 +178,23 @@ namespace DalbeNix.Menus
 
         public virtual void Initialize()
         {
-            // The state is reset to NotInit so the Show or Hide below starts from a known state.
-            state = States.NotInit;
+            // Hide is the one state both Show and Hide below accept.
+            state = States.Hide;
 
             // ReferenceEquals skips any overloaded equality, so only a true null reference builds
             // a new Body here with instantiated content.
             if (ReferenceEquals(basics.Body, null))
             {
-                basics.Body = new Body(gameObject, transform, true);
+                basics.Body = gameObject.AddComponent<Body>();
 
                 basics.Body.Init(overrideCanvasGroup:basics.OverrideCanvasGroup, instantiateContent:true);
             }
 
-            if (ReferenceEquals(basics.TransitionIn, null) == false) basics.TransitionIn.Init(basics.Body);
-            if (ReferenceEquals(basics.TransitionOut, null) == false) basics.TransitionOut.Init(basics.Body);
+            // A menu without its own transitions plays the manager's defaults.
+            if (basics.TransitionIn == null) basics.TransitionIn = MenuManager.Instance.DefaultTransitionIn;
+            if (basics.TransitionOut == null) basics.TransitionOut = MenuManager.Instance.DefaultTransitionOut;
 
-            // Initialize always ends with Show or Hide. Show returns early while the state is
-            // NotInit, so only Hide takes effect from here.
+            // Initialize always ends with Show or Hide.
             if (basics.ShowAtStart)
                 Show();
             else
@@ -196,7 +211,7 @@ namespace DalbeNix.Menus
 
             // Menus handled by the UI manager keep their camera setup; others get the main camera
             // when the canvas needs one.
-            if (basics.InstanceMode == MenuManager.EMenuInstanceMode.UIManagerHandled)
+            if (basics.InstanceMode == MenuManager.EMenuInstanceMode.Managed)
             {
                 return;
             }
@@ -209,6 +224,17 @@ namespace DalbeNix.Menus
 
         protected virtual void OnDisable()
         {
+        }
+
+        /// <summary>
+        /// Destroys the menu once its running show or hide has ended.
+        /// </summary>
+        public IEnumerator WaitBeforeDestruction()
+        {
+            while (IsOpening || IsClosing)
+                yield return null;
+
+            Destroy(gameObject);
         }
 
         #endregion
@@ -247,11 +273,12 @@ namespace DalbeNix.Menus
                 // instantiating content.
                 if (basics.Body == null)
                 {
-                    basics.Body = new Body(gameObject, transform, true);
+                    basics.Body = gameObject.AddComponent<Body>();
 
                     basics.Body.Init(overrideCanvasGroup:basics.OverrideCanvasGroup, instantiateContent:false);
                 }
 
+                MenuManager.Instance.BlockInput(false);
                 basics.Body.CanvasGroup.alpha = 1f;
                 basics.Body.CanvasGroup.interactable = true;
                 basics.Body.CanvasGroup.blocksRaycasts = true;
@@ -292,21 +319,21 @@ namespace DalbeNix.Menus
             if (MenuManager.Instance.memory.IsMenuShown(this) == false)
                 MenuManager.Instance.memory.AddTags(Tags);
 
-            MenuManager.Instance.memory.Show(this, OnShown);
-            OnShowStart();
-
             if (basics.Body == null)
             {
-                basics.Body = new Body(gameObject, transform, true);
+                basics.Body = gameObject.AddComponent<Body>();
 
                 basics.Body.Init(overrideCanvasGroup:basics.OverrideCanvasGroup, instantiateContent:false);
             }
+
+            MenuManager.Instance.memory.Show(this, OnShown);
+            OnShowStart();
 
             // With no transition to play, OnShowEnd is never raised on this path, though the
             // manager callback still sets the state to Shown.
             if ((transition != null ? transition : basics.TransitionIn) == null) return;
 
-            (transition != null ? transition : basics.TransitionIn).Play(() => { OnShowEnd(); });
+            (transition != null ? transition : basics.TransitionIn).Play(this, () => { OnShowEnd(); });
 
             // Input blocking is lifted here, and the menu becomes interactive only once the
             // manager reports it shown; alpha and scale are left to the transition.
@@ -341,11 +368,12 @@ namespace DalbeNix.Menus
             {
                 if (basics.Body == null)
                 {
-                    basics.Body = new Body(gameObject, transform, true);
+                    basics.Body = gameObject.AddComponent<Body>();
 
                     basics.Body.Init(overrideCanvasGroup:basics.OverrideCanvasGroup, instantiateContent:false);
                 }
 
+                MenuManager.Instance.BlockInput(false);
                 basics.Body.CanvasGroup.alpha = 0f;
                 basics.Body.CanvasGroup.interactable = false;
                 basics.Body.CanvasGroup.blocksRaycasts = false;
@@ -391,15 +419,15 @@ namespace DalbeNix.Menus
             // Hidden rather than being overwritten back to Hide.
             state = States.Hide;
 
-            MenuManager.Instance.memory.Hide(this, OnHidden);
-            OnHideStart();
-
             if (basics.Body == null)
             {
-                basics.Body = new Body(gameObject, transform, true);
+                basics.Body = gameObject.AddComponent<Body>();
 
                 basics.Body.Init(overrideCanvasGroup:basics.OverrideCanvasGroup, instantiateContent:false);
             }
+
+            MenuManager.Instance.memory.Hide(this, OnHidden);
+            OnHideStart();
 
             // Invisible mode and MenuVisibility are reset when the hide starts, not when it
             // completes, unlike in HideImmediately.
@@ -415,7 +443,7 @@ namespace DalbeNix.Menus
             // OnHideEnd listeners are not raised.
             if ((transition != null ? transition : basics.TransitionOut) == null) return;
 
-            (transition != null ? transition : basics.TransitionOut).Play(() => { OnHideEnd(); });
+            (transition != null ? transition : basics.TransitionOut).Play(this, () => { OnHideEnd(); });
 
             // OnHidden only clears interaction and sets the state to Hidden; deactivating the
             // GameObject is left to OnHideEnd when the transition finishes.

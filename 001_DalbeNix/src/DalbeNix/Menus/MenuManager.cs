@@ -2,11 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DalbeNix.CustomAttributes;
+using DalbeNix.Core.DesignPatterns;
 using DalbeNix.Menus.Animations;
 using DalbeNix.Menus.Transitions;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
+using UnityEngine.UI;
 
 namespace DalbeNix.Menus
 {
@@ -117,6 +118,10 @@ namespace DalbeNix.Menus
 
         protected GameObject blocker;
 
+        private MenuMemory m_memory;
+
+        public MenuMemory memory => m_memory ??= new MenuMemory(this);
+
         protected int block;
 
         #endregion
@@ -204,6 +209,7 @@ namespace DalbeNix.Menus
         protected override void Awake()
         {
             base.Awake();
+            MenuTags.CreateFromLoad(DefaultMenusTags);
             TryPutScreenSpaceCameraInStack();
         }
 
@@ -223,9 +229,8 @@ namespace DalbeNix.Menus
                     UniversalAdditionalCameraData cameraData =
                         _screenSpaceCameraStackedIn.GetUniversalAdditionalCameraData();
 
-                    // This sets the render type of the camera found by Camera.main itself, not of
-                    // the screen-space camera added to its stack.
-                    cameraData.renderType = CameraRenderType.Overlay;
+                    // The screen-space camera becomes an overlay in the main camera's stack.
+                    ScreenSpaceCamera.SetOverlay();
                     cameraData.cameraStack.Add(ScreenSpaceCamera.Camera);
                 }
             }
@@ -301,6 +306,7 @@ namespace DalbeNix.Menus
             // Only the GameObject name changes; the dictionary key stays menu.Name, so lookups are
             // unaffected.
             menu.gameObject.name = "PERSIST_" + menu.name;
+            menu.Initialize();
         }
 
         public void UnloadMenu(Menu menu)
@@ -361,10 +367,10 @@ namespace DalbeNix.Menus
         private List<Menu> InInvisibleModeMenus => menusInList.FindAll(x => x.InInvisibleMode);
 
         public List<Menu> ShownOrAlmostMenus =>
-            menusInList.FindAll(x => x.IsOpen || x.IsClosing || x.IsOpening);
+            menusInList.FindAll(x => x.IsShownOrAlmost);
 
         public List<Menu> HiddenOrAlmostMenus =>
-            menusInList.FindAll(x => !x.IsOpen || x.IsClosing || x.IsOpening);
+            menusInList.FindAll(x => x.IsHiddenOrAlmost);
 
 
         public List<Menu> MenusWithTag(string tag)
@@ -410,6 +416,32 @@ namespace DalbeNix.Menus
                         callback?.Invoke();
                 });
             });
+        }
+
+        /// <summary>
+        /// Shows the menu of that class, loading it first if it isn't loaded.
+        /// </summary>
+        public T Show<T>() where T : Menu
+        {
+            T menu = GetMenu<T>() ?? CreateManagedMenu<T>();
+            menu.Show();
+            return menu;
+        }
+
+        /// <summary>
+        /// Hides the most recently shown menu still shown.
+        /// </summary>
+        public void Back()
+        {
+            Menu menu = memory.LastShown;
+            if (menu != null)
+                menu.Hide();
+        }
+
+        public static IEnumerator WaitASecondFrame(Action action)
+        {
+            yield return null;
+            action?.Invoke();
         }
 
         public void HideThenUnload<T>() where T : Menu
@@ -506,7 +538,7 @@ namespace DalbeNix.Menus
             block++;
 
             if (isBlocked)
-                blocker = null;
+                Blocker.SetActive(true);
         }
 
         public void Unblock(bool force = false)
@@ -518,7 +550,33 @@ namespace DalbeNix.Menus
                 block = 0;
 
             if (!isBlocked)
-                blocker = null;
+                Blocker.SetActive(false);
+        }
+
+        public void BlockInput(bool value)
+        {
+            if (value) Block();
+            else Unblock();
+        }
+
+        /// <summary>
+        /// A clear full-screen image on a canvas above every menu: it takes the touches while
+        /// input is blocked.
+        /// </summary>
+        private GameObject Blocker
+        {
+            get
+            {
+                if (blocker == null)
+                {
+                    blocker = new GameObject("Blocker", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(Image));
+                    blocker.transform.SetParent(transform, false);
+                    blocker.GetComponent<Canvas>().sortingOrder = short.MaxValue;
+                    blocker.GetComponent<Image>().color = Color.clear;
+                }
+
+                return blocker;
+            }
         }
 
         #endregion
@@ -537,6 +595,8 @@ namespace DalbeNix.Menus
             // is disabled or destroyed.
             _transitioners[menu.GetInstanceID()] = menu.StartCoroutine(routine);
         }
+
+        public bool IsInTransition(Menu menu) => _transitioners.ContainsKey(menu.GetInstanceID());
 
         public void StopTransition(Menu menu)
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DalbeNix.Managers;
 using DG.Tweening;
 
 namespace DalbeNix.Menus
@@ -10,9 +9,22 @@ namespace DalbeNix.Menus
         Menu _menu;
         public bool InInvisibleList;
 
-        /// <summary>
-        /// Exposes the Menu component reference; nothing here assigns it.
-        /// </summary>
+        Vector3 _origin;
+
         public Menu Menu => _menu;
+
+        void Awake()
+        {
+            _menu = GetComponent<Menu>();
+            _origin = transform.localPosition;
+        }
+
+        /// <summary>
+        /// Puts the menu back where it stood when it woke.
+        /// </summary>
+        public void BackToOrigin()
+        {
+            transform.localPosition = _origin;
+        }
     }
 }

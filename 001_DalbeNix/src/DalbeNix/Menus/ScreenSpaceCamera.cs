@@ -22,18 +22,21 @@ namespace DalbeNix.Menus
         {
         }
 
-        public Camera GetCamera => m_camera;
-        private UniversalAdditionalCameraData cameraData => m_cameraData;
+        public Camera GetCamera => m_camera ? m_camera : m_camera = GetComponent<Camera>();
+        public Camera Camera => GetCamera;
+        private UniversalAdditionalCameraData cameraData => m_cameraData ? m_cameraData : m_cameraData = GetCamera.GetUniversalAdditionalCameraData();
 
         /// <summary>
-        /// Empty bodies: the camera role never changes and GetCamera stays null.
+        /// Sets the camera's role: an overlay in another camera's stack, or a base camera.
         /// </summary>
         public void SetOverlay()
         {
+            cameraData.renderType = CameraRenderType.Overlay;
         }
 
         public void SetBase()
         {
+            cameraData.renderType = CameraRenderType.Base;
         }
     }
 }

@@ -2,11 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Menus;
 using UI.Texts;
-using DalbeNix.Culling;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -170,8 +167,6 @@ namespace DalbeNix.Menus.Transitions
             // Only the latest callback is kept; calling Close again before the fade ends replaces
             // the earlier onEnd.
             _onClosed = onEnd;
-            // Only ColorFade is handled; in SpriteMask mode Close does nothing and its callbacks
-            // never fire.
             switch (_mode)
             {
                 case EMode.ColorFade:
@@ -184,6 +179,16 @@ namespace DalbeNix.Menus.Transitions
                             // Order matters: the overlay is forced opaque first, then the public
                             // event, then the per-call callback.
                             Closed();
+                            OnClosed?.Invoke();
+                            _onClosed?.Invoke();
+                        });
+                        break;
+                    }
+                case EMode.SpriteMask:
+                    {
+                        SizeAnimator.Setup(_sprite, _color, _closeDuration, _openDuration);
+                        SizeAnimator.Close(_closeCurve, () =>
+                        {
                             OnClosed?.Invoke();
                             _onClosed?.Invoke();
                         });
@@ -214,6 +219,16 @@ namespace DalbeNix.Menus.Transitions
                         });
                         break;
                     }
+                case EMode.SpriteMask:
+                    {
+                        SizeAnimator.Setup(_sprite, _color, _closeDuration, _openDuration);
+                        SizeAnimator.Open(_openCurve, () =>
+                        {
+                            OnOpened?.Invoke();
+                            _onOpened?.Invoke();
+                        });
+                        break;
+                    }
             }
         }
 
@@ -227,6 +242,11 @@ namespace DalbeNix.Menus.Transitions
                 case EMode.ColorFade:
                     {
                         Fader.CloseInstantly();
+                        break;
+                    }
+                case EMode.SpriteMask:
+                    {
+                        SizeAnimator.CloseInstantly();
                         break;
                     }
             }
