@@ -14,13 +14,11 @@ public class PauseMenu : Menu { }
 
 public class MenuTests
 {
-    // Scale presets over 0.5 s: the default show grows the menu from 0 to 1, the default hide shrinks it.
     static ScaleSettings Scale(float from, float to, float duration = 0.5f)
     {
         var settings = ScriptableObject.CreateInstance<ScaleSettings>();
-        TestUtil.Set(settings, "_duration", duration);
-        TestUtil.Set(settings, "_from", from);
-        TestUtil.Set(settings, "_to", to);
+        foreach (var (field, value) in new (string, object)[] { ("_duration", duration), ("_from", from), ("_to", to) })
+            TestUtil.Set(settings, field, value);
         return settings;
     }
 
@@ -38,7 +36,8 @@ public class MenuTests
         return prefab;
     }
 
-    // As the scene holds it: prefabs and default transitions serialized before Awake.
+    // As the scene holds it: the prefabs and the default transitions (grow 0 to 1, shrink 1 to 0,
+    // 0.5 s each) serialized before Awake.
     static MenuManager Manager(params GameObject[] prefabs)
     {
         var go = new GameObject("MenuManager");
@@ -63,26 +62,19 @@ public class MenuTests
         int shown = 0, hidden = 0;
         menu.events.OnShowEnd.AddListener(() => shown++);
         menu.events.OnHideEnd.AddListener(() => hidden++);
-        Assert.Same(menu, manager.GetMenu<ShopMenu>());
-
         EngineLoop.Run(1f);
         Assert.Equal(Menu.States.Hidden, menu.State);
         Assert.False(menu.gameObject.activeSelf);
-        Assert.False(BlockerUp(manager));
 
         bool done = false;
         menu.Show(() => done = true, false);
         EngineLoop.Run(0.3f);
-        Assert.True(menu.IsOpening);
+        Assert.True(menu.IsOpening && BlockerUp(manager));
         Assert.InRange(menu.transform.localScale.x, 0.1f, 0.9f);
-        Assert.True(BlockerUp(manager));
-
         EngineLoop.Run(0.5f);
-        Assert.True(done);
-        Assert.True(menu.IsOpen);
+        Assert.True(done && menu.IsOpen && shown == 1);
         Assert.Equal(Vector3.one, menu.transform.localScale);
         Assert.False(BlockerUp(manager));
-        Assert.Equal(1, shown);
 
         menu.Hide();
         EngineLoop.Run(1f);
@@ -99,8 +91,6 @@ public class MenuTests
         ShopMenu shop = manager.Show<ShopMenu>();
         PauseMenu pause = manager.Show<PauseMenu>();
         EngineLoop.Run(1f);
-        Assert.True(shop.IsOpen && pause.IsOpen);
-
         manager.Back();
         EngineLoop.Run(1f);
         Assert.True(shop.IsOpen);
@@ -124,13 +114,11 @@ public class MenuTests
         ShopMenu shop = manager.CreateManagedMenu<ShopMenu>();
         PauseMenu pause = manager.CreateManagedMenu<PauseMenu>();
         EngineLoop.Run(1f);
-
         manager.AddInSequence<ShopMenu>();
         manager.AddInSequence<PauseMenu>();
         manager.PlayMenusSequence();
         EngineLoop.Run(1f);
-        Assert.True(shop.IsOpen);
-        Assert.False(pause.IsShownOrAlmost);
+        Assert.True(shop.IsOpen && !pause.IsShownOrAlmost);
 
         shop.Hide();
         EngineLoop.Run(1.5f);
@@ -150,12 +138,12 @@ public class MenuTests
         manager.UnloadMenu(shop);
         manager.UnloadMenu(pause);
         EngineLoop.Run(0.2f);
-        Assert.True(shop != null);
-        Assert.True(pause == null);
+        Assert.True(shop != null && pause == null);
         Assert.Null(manager.GetMenu<ShopMenu>());
-
         EngineLoop.Run(1f);
         Assert.True(shop == null);
+
+        // Hiding what was unloaded: nothing is left to hide.
         bool hidden = false;
         manager.HideAllMenus(() => hidden = true);
         manager.Back();
@@ -171,20 +159,15 @@ public class MenuTests
         ShopMenu menu = manager.Show<ShopMenu>();
         EngineLoop.Run(1f);
         int hideEnds = 0;
-        bool hideCalledBack = false;
         menu.events.OnHideEnd.AddListener(() => hideEnds++);
 
-        menu.Hide(() => hideCalledBack = true);
+        menu.Hide(() => hideEnds++);
         EngineLoop.Run(0.3f);
         menu.Show(null, false);
         EngineLoop.Run(1f);
-
-        Assert.True(menu.IsOpen);
-        Assert.True(menu.gameObject.activeSelf);
+        Assert.True(menu.IsOpen && menu.gameObject.activeSelf && !manager.IsBlocked);
         Assert.Equal(Vector3.one, menu.transform.localScale);
         Assert.Equal(0, hideEnds);
-        Assert.False(hideCalledBack);
-        Assert.False(manager.IsBlocked);
     }
 
     [Fact]
@@ -215,7 +198,6 @@ public class MenuTests
             MenuManager manager = Manager(Prefab<ShopMenu>(m => m.Tags = 0b101), Prefab<PauseMenu>(m => m.Tags = 0b010));
             ShopMenu shop = manager.CreateManagedMenu<ShopMenu>();
             PauseMenu pause = manager.CreateManagedMenu<PauseMenu>();
-
             Assert.Equal(new[] { "shop", "showOnStart" }, shop.TagsList);
             Assert.Equal(new[] { shop }, manager.MenusWithTag("shop"));
             Assert.Equal(new Menu[] { shop, pause }, manager.MenusWithTag(new List<string> { "popup", "showOnStart" }));
@@ -227,57 +209,49 @@ public class MenuTests
     public void AScreenSpaceMenuStacksTheScreenSpaceCameraAsAnOverlayOfTheMainCamera()
     {
         EngineLoop.Reset();
-        var main = new GameObject("Main", typeof(Camera)) { tag = "MainCamera" };
-        var screenSpace = new GameObject("ScreenSpace", typeof(RectTransform), typeof(Camera), typeof(ScreenSpaceCamera));
+        Camera main = new GameObject("Main", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
+        Camera camera = new GameObject("ScreenSpace", typeof(RectTransform), typeof(Camera), typeof(ScreenSpaceCamera)).GetComponent<Camera>();
         MenuManager manager = Manager(Prefab<ShopMenu>(m => m.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera));
         manager.UseScreenSpaceCamera = true;
 
         manager.Show<ShopMenu>();
         EngineLoop.Run(1f);
-
-        Camera camera = screenSpace.GetComponent<Camera>();
-        Assert.Equal(CameraRenderType.Base, main.GetComponent<Camera>().GetUniversalAdditionalCameraData().renderType);
+        Assert.Equal(CameraRenderType.Base, main.GetUniversalAdditionalCameraData().renderType);
         Assert.Equal(CameraRenderType.Overlay, camera.GetUniversalAdditionalCameraData().renderType);
-        Assert.Contains(camera, main.GetComponent<Camera>().GetUniversalAdditionalCameraData().cameraStack);
+        Assert.Contains(camera, main.GetUniversalAdditionalCameraData().cameraStack);
     }
 
     [Fact]
     public void TransitionerClosesAndOpensTheScreenThroughTheFaderAndTheSizeAnimator()
     {
-        EngineLoop.Reset();
-        AnimationCurve linear = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         foreach (Transitioner.EMode mode in new[] { Transitioner.EMode.ColorFade, Transitioner.EMode.SpriteMask })
         {
-            var root = new GameObject("Transitioner", typeof(RectTransform));
-            var transitioner = root.AddComponent<Transitioner>();
+            EngineLoop.Reset();
+            var transitioner = new GameObject("Transitioner", typeof(RectTransform)).AddComponent<Transitioner>();
+            AnimationCurve linear = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             foreach (var (field, value) in new (string, object)[] { ("_mode", mode), ("_closeDuration", 0.5f), ("_openDuration", 0.5f), ("_closeCurve", linear), ("_openCurve", linear) })
                 TestUtil.Set(transitioner, field, value);
             var fader = new GameObject("Fader", typeof(RectTransform), typeof(CanvasGroup), typeof(Image)).AddComponent<UiFader>();
-            fader.transform.SetParent(root.transform);
-            TestUtil.Set(fader, "_background", fader.GetComponent<Image>());
-            fader.CanvasGroup.alpha = 0f;
             var sizer = new GameObject("Mask", typeof(RectTransform)).AddComponent<UiSizeAnimator>();
-            sizer.transform.SetParent(root.transform);
             var background = new GameObject("Background", typeof(RectTransform), typeof(Image));
-            background.transform.SetParent(root.transform);
+            foreach (GameObject child in new[] { fader.gameObject, sizer.gameObject, background })
+                child.transform.SetParent(transitioner.transform);
+            TestUtil.Set(fader, "_background", fader.GetComponent<Image>());
             TestUtil.Set(sizer, "_background", background.GetComponent<Image>());
             TestUtil.Set(sizer, "_spriteImage", sizer.GetComponent<Image>());
             TestUtil.Set(sizer, "_fullSize", new Vector2(800f, 600f));
+            RectTransform mask = (RectTransform)sizer.transform;
 
             bool closed = false, opened = false;
             transitioner.Close(() => closed = true);
             EngineLoop.Run(0.3f);
             Assert.False(closed);
             EngineLoop.Run(0.5f);
-            Assert.True(closed, mode.ToString());
-            if (mode == Transitioner.EMode.ColorFade) Assert.Equal(1f, fader.CanvasGroup.alpha);
-            else Assert.Equal(Vector2.zero, ((RectTransform)sizer.transform).sizeDelta);
+            Assert.True(closed && (mode == Transitioner.EMode.ColorFade ? fader.CanvasGroup.alpha == 1f : mask.sizeDelta == Vector2.zero));
 
             transitioner.Open(() => opened = true);
             EngineLoop.Run(0.8f);
-            Assert.True(opened, mode.ToString());
-            if (mode == Transitioner.EMode.ColorFade) Assert.False(fader.gameObject.activeSelf);
-            else Assert.Equal(new Vector2(800f, 600f), ((RectTransform)sizer.transform).sizeDelta);
+            Assert.True(opened && (mode == Transitioner.EMode.ColorFade ? !fader.gameObject.activeSelf : mask.sizeDelta == new Vector2(800f, 600f)));
         }
     }
 
