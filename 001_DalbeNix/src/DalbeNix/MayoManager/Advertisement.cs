@@ -6,6 +6,8 @@ using DalbeNix.Core.DesignPatterns;
 using DalbeNix.RemoteConfigs;
 using System.Collections;
 using Sirenix.OdinInspector;
+using Ketchapp.Ads;
+using static DalbeNix.Orion.Orion;
 
 namespace DalbeNix.MayoManager
 {
@@ -56,10 +58,10 @@ namespace DalbeNix.MayoManager
         private   KetchappCustomConstants m_ketchappCustomConstants;
         private   int          m_ketchappInterstitialDelay                    = -1;
         
-        public bool IsBannerDisplayed { get { return false; } }
-        public bool IsRewardedVideoAvailable { get { return false; } }
-        public bool IsInterstitialAvailable { get { return false; } }
-        public bool DebugNoAds { get { return false; } }
+        public bool IsBannerDisplayed { get { return m_isBannerDisplayed; } }
+        public bool IsRewardedVideoAvailable { get { return m_isRewardedVideoAvailable; } }
+        public bool IsInterstitialAvailable { get { return m_isInterstitialAvailable; } }
+        public bool DebugNoAds { get { return debugNoAds; } }
         
         public   Action OnBannerDisplayed;
         public   Action OnBannerNotDisplayed;
@@ -73,38 +75,78 @@ namespace DalbeNix.MayoManager
         public   Action OnRewardedHide;
 
         protected override void Awake() {
+            base.Awake();
         }
         
         protected void Start() {
+            if (m_autoInitAtStart)
+                Initialize();
         }
         
         protected void Update() {
+            _elapsedTimeSinceLastInter += Time.unscaledDeltaTime;
+            if (Time.unscaledTime - m_lastCheckTime < m_checkAdsAvailablityEvery)
+                return;
+            m_lastCheckTime = Time.unscaledTime;
+            CheckInterstitialAvailablity();
+            CheckRewardVideoAvailablity();
         }
  
         private void OnApplicationFocus(bool focus) {
         }
 
-        public float AdsTime() { return 0.0f; }
+        public float AdsTime() { return Time.unscaledTime - m_lastAdsAt; }
         
         public void Initialize() {
+            m_lastCheckTime = Time.unscaledTime;
+            CheckInterstitialAvailablity();
+            CheckRewardVideoAvailablity();
+            if (m_showBannerAtStart)
+                DelayedCall(m_showBannerAtStartDelay, () => ShowBanner());
         }
         
         public void SetAutoAds(bool _value) {
         }
         
         public void HideBanner() {
+            AdManager.Instance.HideBanner();
+            m_isBannerDisplayed = false;
+            OnBannerNotDisplayed?.Invoke();
         }
         
         public void ShowBanner(bool _force = false) {
+            if (m_isBannerDisplayed && !_force)
+                return;
+            AdManager.Instance.ShowBanner();
+            m_isBannerDisplayed = true;
+            OnBannerDisplayed?.Invoke();
         }
         
         public void ShowInterstitial(string _placement, System.Action<bool> _callback = null) {
+            // None before the first delay of the session, nor sooner than the delay after the last.
+            if (Time.unscaledTime < _firstInterstitialAt || _elapsedTimeSinceLastInter < _interstitialDelay || !AdManager.Instance.IsInterstitialReady(_placement)) {
+                _callback?.Invoke(false);
+                return;
+            }
+            OnInterstitialShow?.Invoke();
+            AdManager.Instance.ShowInterstitial(_placement, _watched => {
+                _elapsedTimeSinceLastInter = 0;
+                m_lastAdsAt = Time.unscaledTime;
+                OnInterstitialHide?.Invoke();
+                _callback?.Invoke(_watched);
+            });
         }
         
         public void ProposeRewardedVideo(string _placement) {
         }
 
         public void ShowRewardedVideo(string _placement, System.Action<bool> _callback = null) {
+            OnRewardedShow?.Invoke();
+            AdManager.Instance.ShowRewarded(_placement, _watched => {
+                m_lastAdsAt = Time.unscaledTime;
+                OnRewardedHide?.Invoke();
+                _callback?.Invoke(_watched);
+            });
         }
         
         [Command("Ads Integration/Show Not Found Ads")]
@@ -115,14 +157,25 @@ namespace DalbeNix.MayoManager
         }
         
         private void CheckInterstitialAvailablity() {
+            m_bIsInterstitialAvailable = m_isInterstitialAvailable;
+            m_isInterstitialAvailable = AdManager.Instance.IsInterstitialReady(null);
+            if (m_isInterstitialAvailable != m_bIsInterstitialAvailable)
+                (m_isInterstitialAvailable ? OnInterstitialAvailable : OnInterstitialNotAvailable)?.Invoke();
         }
         
         private void CheckRewardVideoAvailablity() { 
+            m_bIsRewardedVideoAvailable = m_isRewardedVideoAvailable;
+            m_isRewardedVideoAvailable = AdManager.Instance.IsRewardedReady(null);
+            if (m_isRewardedVideoAvailable != m_bIsRewardedVideoAvailable)
+                (m_isRewardedVideoAvailable ? OnRewardedVideoAvailable : OnRewardedVideoNotAvailable)?.Invoke();
         }
 
-        protected Coroutine DelayedCall(float _delay, System.Action _callback) { return null; }
+        protected Coroutine DelayedCall(float _delay, System.Action _callback) { return StartCoroutine(DelayedCallIEnumerator(_delay, _callback)); }
         
-        protected IEnumerator DelayedCallIEnumerator(float _delay, System.Action _callback) { return null; }
+        protected IEnumerator DelayedCallIEnumerator(float _delay, System.Action _callback) {
+            yield return new WaitForSecondsRealtime(_delay);
+            _callback?.Invoke();
+        }
 
         private void ManageAutoAds() {
         }

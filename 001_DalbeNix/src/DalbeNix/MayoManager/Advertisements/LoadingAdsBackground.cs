@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Plugins.DalbeMex;
 using UnityEngine;
 using UnityEngine.UI;
 

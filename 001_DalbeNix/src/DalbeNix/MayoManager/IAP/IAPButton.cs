@@ -42,7 +42,7 @@ namespace DalbeNix.MayoManager.IAP
 
             button.onClick.AddListener(Clicked);
 
-            SetAvailability(true);
+            Refresh();
         }
 
 
@@ -61,7 +61,11 @@ namespace DalbeNix.MayoManager.IAP
         protected virtual void Clicked()
         {
             Debug.Log("IAP Button Clicked");
-            Ketchapp.MayoSDK.IAP.BuyProductById(purchaseObject.ToString(), (result) => OnPurchaseSuccess());
+            Ketchapp.MayoSDK.IAP.BuyProductById(purchaseObject.ToString(), (result) =>
+            {
+                if (result) OnPurchaseSuccess();
+                else OnPurchaseFailed();
+            });
         }
        
         public void Refresh()

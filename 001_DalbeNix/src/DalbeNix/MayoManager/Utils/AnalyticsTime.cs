@@ -1,8 +1,5 @@
 using System;
-using Core.DesignPatterns;
 using DalbeNix.Core.DesignPatterns;
-using DalbeNix.Core.Utils;
-using DalbeNix.MayoManager.Analytics;
 using UnityEngine;
 
 namespace DalbeNix.MayoManager.Utils
@@ -20,10 +17,14 @@ namespace DalbeNix.MayoManager.Utils
 
         protected void Start()
         {
+            previousDateTimeNow = DateTime.Now;
         }
 
         protected void Update()
         {
+            timeSpan = DateTime.Now - previousDateTimeNow;
+            previousDateTimeNow = DateTime.Now;
+            sessionPlaytime += (float)timeSpan.TotalSeconds;
         }
     }
 }

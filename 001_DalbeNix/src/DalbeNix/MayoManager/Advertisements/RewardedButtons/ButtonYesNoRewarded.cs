@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DalbeNix.MayoManager.UI;
-using DalbeNix.MayoManager.Confetti;
-using Plugins.DalbeMex;
 
 namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
 {

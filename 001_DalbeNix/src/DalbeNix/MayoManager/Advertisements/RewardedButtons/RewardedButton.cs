@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DalbeNix.MayoManager.UI;
-using DalbeNix.MayoManager.Confetti;
 
 namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
 {
@@ -26,7 +25,13 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
 #elif OVERRIDE_MAYO && PROD_MAYO
             OnRewardedVideoAvailable();
 #else
-            if (AdsManager.Instance != null && AdsManager.Instance.IsRewardedVideoAvailable())
+            if (Advertisement.Instance != null)
+            {
+                Advertisement.Instance.OnRewardedVideoAvailable += OnRewardedVideoAvailable;
+                Advertisement.Instance.OnRewardedVideoNotAvailable += OnRewardedVideoNotAvailable;
+            }
+
+            if (Advertisement.Instance != null && Advertisement.Instance.IsRewardedVideoAvailable)
                 OnRewardedVideoAvailable();
             else
                 OnRewardedVideoNotAvailable();
@@ -37,6 +42,12 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
         protected virtual void OnDisable()
         {
             Debug.LogWarning("unassign" + gameObject.name);
+
+            if (Advertisement.Instance != null)
+            {
+                Advertisement.Instance.OnRewardedVideoAvailable -= OnRewardedVideoAvailable;
+                Advertisement.Instance.OnRewardedVideoNotAvailable -= OnRewardedVideoNotAvailable;
+            }
         }
 
         public virtual void OnClick()
@@ -51,13 +62,13 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
             return;
 #endif
 
-            if (AdsManager.Instance == null)
+            if (Advertisement.Instance == null)
             {
                 OnClickRewarded(true);
                 return;
             }
 
-            AdsManager.Instance.ShowRewardedVideoWithCallback(rewardedPlacement, OnClickRewarded);
+            Advertisement.Instance.ShowRewardedVideo(rewardedPlacement, OnClickRewarded);
 
             void OnClickRewarded(bool _value)
             {

@@ -36,6 +36,7 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
         [SerializeField] protected float autoProgressionDuration;
         #endregion
 
+        protected Tween link;
         protected Tweener rotateTweener;
         protected Tween progressionTween;
         protected bool showProgression;
@@ -43,8 +44,8 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
 
         #region Methods
 
-        protected override void OnEnable() { }
-        protected override void OnDisable() { }
+        protected override void OnEnable() { base.OnEnable(); }
+        protected override void OnDisable() { base.OnDisable(); }
         #endregion
 
         #region Main Methods
@@ -73,6 +74,17 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
             progressionTween.SetUpdate(true);
             progressionTween.onComplete = OnProgressionComplete;
         }
+        /// <summary>End of the progression: the button shows the video's availability again</summary>
+        protected void OnProgressionComplete()
+        {
+            showProgression = false;
+            progressionTween = null;
+            imageProgression.gameObject.SetActive(false);
+            if (Advertisement.Instance != null && Advertisement.Instance.IsRewardedVideoAvailable)
+                OnRewardedVideoAvailable();
+            else
+                OnRewardedVideoNotAvailable();
+        }
         /// <summary>Video available</summary>
         protected override void OnRewardedVideoAvailable()
         {
@@ -80,7 +92,7 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
             if (showProgression && progressionTween != null)
                 return;
 
-            link.UnPause();
+            link.Play();
             image.sprite = spriteVideoAvailable;
             button.gameObject.SetActive(true);
             image.rectTransform.localPosition = Vector3.zero;
