@@ -1,0 +1,256 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using DalbeNix.MayoManager;
+using DalbeNix.MayoManager.Advertisements;
+using DalbeNix.MayoManager.Advertisements.RewardedButtons;
+using DalbeNix.MayoManager.IAP;
+using DalbeNix.MayoManager.UI;
+using DalbeNix.MayoManager.Utils;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class AdsTests
+{
+    // What the SDK stand-in writes to the log while the action runs.
+    private static string Log(Action action)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
+    // As the scene holds them: the ads manager, a sprite-switching rewarded button whose result
+    // goes to a yes/no popup.
+    private static RewardedButtonSwitchSprite RewardedButton(out Button button, out Image image, out List<bool> rewards)
+    {
+        new GameObject("Ads").AddComponent<Advertisement>();
+        var go = new GameObject("Rewarded", typeof(RectTransform));
+        go.SetActive(false);
+        button = go.AddComponent<Button>();
+        image = go.AddComponent<Image>();
+        var rewarded = go.AddComponent<RewardedButtonSwitchSprite>();
+        TestUtil.Set(rewarded, "button", button);
+        TestUtil.Set(rewarded, "image", image);
+        TestUtil.Set(rewarded, "spriteVideoAvailable", new Sprite { name = "available" });
+        TestUtil.Set(rewarded, "spriteVideoNotAvailable", new Sprite { name = "notAvailable" });
+        var popup = new GameObject("Popup").AddComponent<ButtonYesNoRewarded>();
+        popup.gameObject.SetActive(false);
+        TestUtil.Set(popup, "noButtonCanvasGroup", popup.gameObject.AddComponent<CanvasGroup>());
+        var afterRewarded = new ClickAfterRewardedEvent();
+        afterRewarded.AddListener(popup.OnClickYesAfterRewarded);
+        TestUtil.Set(rewarded, "OnClickAfterRewarded", afterRewarded);
+        var granted = new List<bool>();
+        var onYes = new ClickAfterRewardedEvent();
+        onYes.AddListener(granted.Add);
+        TestUtil.Set(popup, "OnYesAfterRewarded", onYes);
+        rewards = granted;
+        popup.gameObject.SetActive(true);
+        go.SetActive(true);
+        return rewarded;
+    }
+
+    [Fact]
+    public void RewardedButtonFollowsTheAdsReadinessAndPassesTheWatchedAdOn()
+    {
+        EngineLoop.Reset();
+        var rewarded = RewardedButton(out Button button, out Image image, out List<bool> rewards);
+        Assert.False(button.interactable);
+        Assert.Equal("notAvailable", image.sprite.name);
+
+        EngineLoop.Run(10.1f);
+        Assert.True(button.interactable);
+        Assert.Equal("available", image.sprite.name);
+        rewarded.OnClick();
+        Assert.Equal(new[] {true}, rewards);
+
+        EngineLoop.SetAdsFail(true);
+        EngineLoop.Run(10f);
+        Assert.False(button.interactable);
+        Assert.Equal("notAvailable", image.sprite.name);
+    }
+
+    [Fact]
+    public void AFailedAdGrantsNothing()
+    {
+        EngineLoop.Reset();
+        var rewarded = RewardedButton(out _, out _, out List<bool> rewards);
+        EngineLoop.SetAdsFail(true);
+        rewarded.OnClick();
+        Assert.Equal(new[] {false}, rewards);
+    }
+
+    [Fact]
+    public void YesNoPopupShowsItsNoButtonAfterTheDelay()
+    {
+        EngineLoop.Reset();
+        var popup = new GameObject("Popup").AddComponent<ButtonYesNoRewarded>();
+        popup.gameObject.SetActive(false);
+        var no = popup.gameObject.AddComponent<CanvasGroup>();
+        TestUtil.Set(popup, "noButtonCanvasGroup", no);
+        TestUtil.Set(popup, "noButtonDelay", 1f);
+        popup.gameObject.SetActive(true);
+        EngineLoop.Run(1.2f);
+        Assert.False(no.interactable);
+        EngineLoop.Run(0.2f);
+        Assert.True(no.interactable);
+        Assert.Equal(1f, no.alpha);
+    }
+
+    private class ShopButton : IAPButton
+    {
+        public int applied;
+        protected override void ApplyPurchase() => applied++;
+    }
+
+    private static ShopButton IAPButton(PurchasingObjects product, out TMP_Text price)
+    {
+        var go = new GameObject(product.ToString(), typeof(RectTransform), typeof(Button));
+        go.SetActive(false);
+        var iapButton = go.AddComponent<ShopButton>();
+        TestUtil.Set(iapButton, "purchaseObject", product);
+        price = new GameObject("Price").AddComponent<TextMeshProUGUI>();
+        TestUtil.Set(iapButton, "priceText", price);
+        go.SetActive(true);
+        return iapButton;
+    }
+
+    [Fact]
+    public void IAPButtonShowsItsProductAndPriceOnceTheStoreIsReached()
+    {
+        EngineLoop.Reset();
+        var iapButton = IAPButton(PurchasingObjects.RemoveAds, out TMP_Text price);
+        Button button = iapButton.GetComponent<Button>();
+        Assert.False(button.interactable);
+
+        EngineLoop.SetStoreProducts(("RemoveAds", "$1.99"));
+        Assert.True(button.interactable);
+        Assert.Equal("$1.99", price.text);
+
+        EngineLoop.SetPurchasesPaid(true);
+        button.onClick.Invoke();
+        Assert.Equal(1, iapButton.applied);
+        Assert.False(button.interactable);
+        iapButton.gameObject.SetActive(false);
+        iapButton.gameObject.SetActive(true);
+        Assert.False(button.interactable);
+    }
+
+    [Fact]
+    public void AnUnpaidPurchaseChangesNothingAndAnOwnedNoAdsHidesItsButton()
+    {
+        EngineLoop.Reset();
+        var iapButton = IAPButton(PurchasingObjects.NoAds, out _);
+        Button button = iapButton.GetComponent<Button>();
+        EngineLoop.SetStoreProducts(("NoAds", "$2.99"));
+        int confirmed = 0;
+        iapButton.OnConfirmPurchase += () => confirmed++;
+
+        button.onClick.Invoke();
+        Assert.Equal(0, iapButton.applied);
+        Assert.Equal(1, confirmed);
+        Assert.True(button.interactable && iapButton.gameObject.activeSelf);
+        Assert.False(Ketchapp.MayoSDK.IAP.IsUnlocked("NoAds"));
+
+        EngineLoop.SetPurchasesPaid(true);
+        button.onClick.Invoke();
+        Assert.Equal(1, iapButton.applied);
+        Assert.False(iapButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void IAPStoreLoadsItsItemsAndSavesEachPurchase()
+    {
+        EngineLoop.Reset();
+        var preset = JsonUtility.FromJson<IAPItemSave>("{\"purchasingObj\":1}");
+        var save = ScriptableObject.CreateInstance<IAPSave>();
+        save.DeleteFile();
+        var store = ScriptableObject.CreateInstance<IAPStore>();
+        TestUtil.Set(store, "save", save);
+        TestUtil.Set(store, "savePresets", new[] {preset});
+        var bought = new List<PurchasingObjects>();
+        store.OnPurchaseProduct += bought.Add;
+        int fetched = 0;
+        store.OnProductsFetch += () => fetched++;
+
+        store.Initialise();
+        Assert.False(save.GetItem(PurchasingObjects.NoAds).IsPurchased);
+        EngineLoop.SetStoreProducts(("NoAds", "$2.99"));
+        Assert.Equal(1, fetched);
+        EngineLoop.SetPurchasesPaid(true);
+        Ketchapp.MayoSDK.IAP.BuyProductById("NoAds", null);
+        Assert.Equal(new[] {PurchasingObjects.NoAds}, bought);
+
+        var loaded = ScriptableObject.CreateInstance<IAPSave>();
+        loaded.Load();
+        Assert.True(loaded.GetItem(PurchasingObjects.NoAds).IsUnlocked());
+    }
+
+    [Fact]
+    public void AnalyticsEventsReachTheSdkWithTheirValues()
+    {
+        EngineLoop.Reset();
+        string log = Log(() =>
+        {
+            var level = Analytics.GetLevel(3, "boss").SetWorld(2);
+            level.ProgressionStart();
+            level.GetStep(1);
+            EngineLoop.Step(1.5f);
+            level.ProgressionComplete().ProgressionFailed().CustomEvent("Coins", 12f).Money(5, 100);
+        });
+        Assert.Contains("[Analytics] 2_3_ProgressionStart_boss", log);
+        Assert.Contains("[Analytics] 2_3_ProgressionComplete_boss", log);
+        Assert.Contains("[Analytics] 2_3_Step_1_ProgressionFailed", log);
+        Assert.Contains("[Analytics] 2_3_Time value=1.5", log);
+        Assert.Contains("[Analytics] 2_3_Coins value=12", log);
+        Assert.Contains("[Analytics] Money 5 100", log);
+    }
+
+    [Fact]
+    public void AnalyticsTimeCountsTheSessionTime()
+    {
+        EngineLoop.Reset();
+        AnalyticsTime time = AnalyticsTime.Instance;
+        EngineLoop.Step(0.1f);
+        System.Threading.Thread.Sleep(60);
+        EngineLoop.Step(0.1f);
+        Assert.InRange(time.SessionPlaytime, 0.05f, 5f);
+    }
+
+    [Fact]
+    public void LoadingAdsBackgroundRunsItsFirstCallbackOnce()
+    {
+        EngineLoop.Reset();
+        var background = new GameObject("Loading").AddComponent<LoadingAdsBackground>();
+        var calls = new List<string>();
+        background.Activate(() => calls.Add("first"));
+        background.Activate(() => calls.Add("second"));
+        background.Deactivate();
+        background.Deactivate();
+        background.Activate(() => calls.Add("closed"));
+        background.ButtonClose();
+        background.Deactivate();
+        Assert.Equal(new[] {"first"}, calls);
+    }
+
+    [Fact]
+    public void CrossPromoCallsReachTheSdk()
+    {
+        EngineLoop.Reset();
+        bool closed = false;
+        string log = Log(() =>
+        {
+            CrossPromo.ShowGdpr();
+            CrossPromo.ShowSquare(new GameObject("Square", typeof(RectTransform)).GetComponent<RectTransform>());
+            CrossPromo.ShowInterstitial(() => closed = true);
+        });
+        Assert.Contains("[CrossPromo] ShowGdpr", log);
+        Assert.Contains("[CrossPromo] ShowSquare Square", log);
+        Assert.True(closed);
+    }
+}
