@@ -7,6 +7,10 @@ using DalbeNix.MayoManager.Advertisements.RewardedButtons;
 using DalbeNix.MayoManager.IAP;
 using DalbeNix.MayoManager.UI;
 using DalbeNix.MayoManager.Utils;
+using DalbeNix.Menus;
+using DalbeNix.Menus.Animations;
+using DalbeNix.Menus.Utils;
+using Menus;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -102,6 +106,66 @@ public class AdsTests
         Assert.Equal(1f, no.alpha);
     }
 
+    // As the scene holds it: a menu button with a short click animation, a fetching and a ready icon.
+    private static RewardedVideoButton VideoButton(out GameObject fetching, out GameObject ready)
+    {
+        var go = new GameObject("RV", typeof(RectTransform), typeof(Button));
+        go.SetActive(false);
+        var rv = go.AddComponent<RewardedVideoButton>();
+        var click = ScriptableObject.CreateInstance<ScaleSettings>();
+        TestUtil.Set(click, "_duration", 0.1f);
+        TestUtil.Set(rv, "_clickAnimation", click);
+        TestUtil.Set(rv, "_placementName", "bonus");
+        TestUtil.Set(rv, "_fetchingObject", fetching = new GameObject("Fetching", typeof(RectTransform)));
+        TestUtil.Set(rv, "_readyObject", ready = new GameObject("Ready"));
+        go.SetActive(true);
+        return rv;
+    }
+
+    [Fact]
+    public void RewardedVideoButtonShowsTheAdOnceWhenReadyAndReportsItWatched()
+    {
+        EngineLoop.Reset();
+        var rv = VideoButton(out GameObject fetching, out GameObject ready);
+        Assert.True(fetching.activeSelf);
+        Assert.False(ready.activeSelf);
+        EngineLoop.Run(1.5f);
+        Assert.True(rv.IsReady && ready.activeSelf);
+        Assert.False(fetching.activeSelf);
+
+        int watched = 0;
+        rv.OnRvSuccess += () => watched++;
+        rv.gameObject.SetActive(false);
+        rv.gameObject.SetActive(true);
+        rv.GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Run(0.2f);
+        Assert.Equal(1, watched);
+        Assert.False(rv.IsReady);
+    }
+
+    [Fact]
+    public void AFailedVideoGrantsNoBonusOffer()
+    {
+        EngineLoop.Reset();
+        var rv = VideoButton(out _, out _);
+        var offer = new GameObject("Offer", typeof(RectTransform), typeof(Canvas));
+        offer.SetActive(false);
+        TestUtil.Set(offer.AddComponent<RVMenu>(), "_rewardedVideoButton", rv);
+        offer.SetActive(true);
+        int granted = 0, failed = 0;
+        RVMenu.Instance.RewardedVideoSuccessEvent += _ => granted++;
+        rv.OnRvFail += () => failed++;
+
+        EngineLoop.SetAdsFail(true);
+        rv.GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Run(0.2f);
+        Assert.Equal((0, 1), (granted, failed));
+        EngineLoop.SetAdsFail(false);
+        rv.GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Run(0.2f);
+        Assert.Equal(1, granted);
+    }
+
     private class ShopButton : IAPButton
     {
         public int applied;
@@ -189,6 +253,27 @@ public class AdsTests
         var loaded = ScriptableObject.CreateInstance<IAPSave>();
         loaded.Load();
         Assert.True(loaded.GetItem(PurchasingObjects.NoAds).IsUnlocked());
+    }
+
+    [Fact]
+    public void IAPLoadingMenuShowsWhileTheStoreLoads()
+    {
+        EngineLoop.Reset();
+        var managerObject = new GameObject("MenuManager");
+        managerObject.SetActive(false);
+        var manager = managerObject.AddComponent<MenuManager>();
+        manager.UseScreenSpaceCamera = false;
+        TestUtil.Set(manager, "_menusPrefabs", new List<GameObject> {EngineLoop.CreatePrefab("IAPLoadingMenu", typeof(RectTransform), typeof(IAPLoadingMenu))});
+        managerObject.SetActive(true);
+        var store = ScriptableObject.CreateInstance<IAPStore>();
+        TestUtil.Set(store, "save", ScriptableObject.CreateInstance<IAPSave>());
+
+        store.Initialise();
+        EngineLoop.Run(1f);
+        Assert.True(IAPLoadingMenu.Instance.IsOpen);
+        EngineLoop.SetStoreProducts();
+        EngineLoop.Run(1f);
+        Assert.Equal(Menu.States.Hidden, IAPLoadingMenu.Instance.State);
     }
 
     [Fact]

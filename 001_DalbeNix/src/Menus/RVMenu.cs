@@ -1,6 +1,5 @@
 using System;
 using DalbeNix.Menus.Utils;
-using Mayo.Core.Managers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -30,8 +29,7 @@ namespace Menus
             m_instance = this;
             // The button field must be assigned in the inspector, since Awake subscribes to it
             // straight away.
-            _rewardedVideoButton.SuccessCompleted += OnRvSuccess;
-            _rewardedVideoButton.FailCompleted += OnRvSuccess;
+            _rewardedVideoButton.OnRvSuccess += OnRvSuccess;
         }
 
         private void OnRvSuccess()
@@ -41,7 +39,7 @@ namespace Menus
 
         private void OnDestroy()
         {
-            _rewardedVideoButton.SuccessCompleted -= OnRvSuccess;
+            _rewardedVideoButton.OnRvSuccess -= OnRvSuccess;
         }
 
         protected override void OnShowStart()

@@ -1,4 +1,6 @@
 using DalbeNix.MayoManager.Utils;
+using DalbeNix.Menus;
+using Menus;
 using UnityEngine;
 
 namespace DalbeNix.MayoManager.IAP
@@ -14,8 +16,8 @@ namespace DalbeNix.MayoManager.IAP
         }
 
         /// <summary>
-        /// Products come from the store once it is reached; each purchase it confirms is then
-        /// recorded in the save.
+        /// Products come from the store once it is reached, the loading menu showing until then;
+        /// each purchase it confirms is then recorded in the save.
         /// </summary>
         private void FetchProducts()
         {
@@ -25,11 +27,15 @@ namespace DalbeNix.MayoManager.IAP
             Ketchapp.MayoSDK.IAP.OnInitialized.AddListener(OnProductsFetched);
             if (Ketchapp.MayoSDK.IAP.Initialized)
                 OnProductsFetched();
+            else if (MenuManager.Exists)
+                MenuManager.Instance.Show<IAPLoadingMenu>();
         }
 
         private void OnProductsFetched()
         {
             Ketchapp.MayoSDK.IAP.OnInitialized.RemoveListener(OnProductsFetched);
+            if (IAPLoadingMenu.Instance != null && IAPLoadingMenu.Instance.IsShownOrAlmost)
+                IAPLoadingMenu.Instance.Hide();
             OnProductsFetch?.Invoke();
         }
 

@@ -2,6 +2,7 @@ using System;
 using DalbeNix.Menus.Animations;
 using Lofelt.NiceVibrations;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using static UnityEngine.Object;
 
@@ -11,6 +12,7 @@ namespace DalbeNix.Menus.Utils
     public class MenuButton : MonoBehaviour
     {
         public event Action Clicked;
+        public UnityEvent OnClick = new UnityEvent();
 
         [SerializeField, Header("Animation")] private AnimationSettings _enableAnimation;
         [SerializeField, Header("Active Animation")] private AnimationSettings _activeAnimation;
@@ -51,7 +53,11 @@ namespace DalbeNix.Menus.Utils
         private void OnClicked()
         {
             // send event to observers
-            _clickAnimation?.PlayAnimation(this, () => Clicked?.Invoke());
+            _clickAnimation?.PlayAnimation(this, () =>
+            {
+                Clicked?.Invoke();
+                OnClick.Invoke();
+            });
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using Ketchapp.Ads;
-using DalbeNix.Managers;
 using UnityEngine;
 
 namespace DalbeNix.Menus.Utils
@@ -99,11 +98,14 @@ namespace DalbeNix.Menus.Utils
     {
       IsReady = true;
 
+      if (_readyObject != null)
+        _readyObject.SetActive(true);
       if (_fetchingObject != null)
       {
         var rt = _fetchingObject.GetComponent<RectTransform>();
         var seq = DOTween.Sequence();
         seq.Append(rt.DOScale(0, .45f));
+        seq.AppendCallback(() => _fetchingObject.SetActive(false));
         // Snaps back to full size right after shrinking, so the object is full size when next
         // shown.
         seq.Append(rt.DOScale(1, 0));
@@ -142,8 +144,11 @@ namespace DalbeNix.Menus.Utils
     private void InitializeForCheck()
     {
       if(_fetchingObject!= null)
-        _fetchingObject.SetActive(true);
+        _fetchingObject.SetActive(!IsReady);
+      if(_readyObject != null)
+        _readyObject.SetActive(IsReady);
       
+      OnClick.RemoveListener(WatchRv);
       OnClick.AddListener(WatchRv);
     }
   }
