@@ -8,7 +8,6 @@ using Command = DalbeNix.Orion.Orion.Command;
 using System.Collections;
 using Sirenix.OdinInspector;
 using Ketchapp.Ads;
-using static DalbeNix.Orion.Orion;
 
 namespace DalbeNix.MayoManager
 {
