@@ -1,10 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Command = DalbeNix.Orion.Orion.Command;
 
 namespace DalbeNix.Vault {
     public class VaultDemo : MonoBehaviour {
-        public Account account1;
-        public Account account2;
+        public Vault.Account account1;
+        public Vault.Account account2;
         public VaultCanvas canvas;
         public VaultDrawer drawer1;
         public VaultDrawer drawer2;
