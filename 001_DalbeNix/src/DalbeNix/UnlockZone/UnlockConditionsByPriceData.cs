@@ -73,15 +73,24 @@ namespace DalbeNix.UnlockZone
         {
             var createConditionDebitArgs = (UnlockPriceConditionArgs) unlockCondition;
 
-            var index = createConditionDebitArgs.UnlockZone.State.CurrentCondition;
-            // A condition index past the end of the active list means every level is paid, so it
-            // reports Finished instead of indexing out of range.
-            if (index >= GetConditionsLenght())
+            // Every level is paid once the index passes the end of the list, unless the flow loops on
+            // its last condition.
+            if (IsFinished(createConditionDebitArgs.UnlockZone))
             {
                 return EReturnCondition.Finished;
             }
 
-            return Check(createConditionDebitArgs, index);
+            return Check(createConditionDebitArgs, GetIndex(createConditionDebitArgs.UnlockZone));
+        }
+
+        public override bool IsFinished(UnlockZone unlockZone)
+        {
+            return _conditionsFlow != ConditionsFlowType.ByLevelsWithLoopOnLastCondition && unlockZone.State.CurrentCondition >= GetConditionsLenght();
+        }
+
+        private int GetIndex(UnlockZone unlockZone)
+        {
+            return Mathf.Min(unlockZone.State.CurrentCondition, GetConditionsLenght() - 1);
         }
 
         private int GetConditionsLenght()
@@ -92,7 +101,7 @@ namespace DalbeNix.UnlockZone
         private EReturnCondition Check(UnlockPriceConditionArgs unlockPriceCondition, int index)
         {
             var tmpCollecterBag = unlockPriceCondition.Collecter.Vault;
-            var tmpUnlockLevelBag = unlockPriceCondition.UnlockZone.Vault;
+            var tmpUnlockLevelBag = unlockPriceCondition.UnlockZone.Account;
 
             EReturnCondition result;
             if (_useByFormula)
@@ -110,8 +119,7 @@ namespace DalbeNix.UnlockZone
             }
             else
             {
-                // Prepares each configured price for this attempt before it is withdrawn.
-                var simplePrice = _conditionsBySimplePrices[index].Prices.Select(p => p.Prepare()).ToArray();
+                var simplePrice = _conditionsBySimplePrices[index].Prices;
                 var widthdrawSimplePrice = tmpUnlockLevelBag.Withdraw(simplePrice, tmpCollecterBag);
                 result = widthdrawSimplePrice ?
                     EReturnCondition.Executed : EReturnCondition.Failed;
@@ -120,7 +128,7 @@ namespace DalbeNix.UnlockZone
             return result;
         }
 
-        public Vault.Vault.Price[] GetPrices(UnlockZone unlockZone)
+        public override Vault.Vault.Price[] GetPrices(UnlockZone unlockZone)
         {
             if (_useByFormula)
             {
@@ -133,11 +141,11 @@ namespace DalbeNix.UnlockZone
                             f = p.GetPriceAndUpdate(
                                 new Vault.Vault.FormulaPriceArgs { ProgressInPercentage = 0.5f, Times = 0 })
                         })
-                    .Select(pair => new Vault.Vault.Price(pair.f.Currency, pair.f.Amount)).ToArray();
+                    .Select(pair => new Vault.Vault.SimplePrice(pair.f.Currency, pair.f.Amount)).ToArray();
             }
 
             // In level mode only the prices of the current condition are returned.
-            return _conditionsBySimplePrices[unlockZone.State.CurrentCondition].Prices;
+            return _conditionsBySimplePrices[GetIndex(unlockZone)].Prices;
         }
 
         public float GetAmount(UnlockZone unlockZone, int index)
@@ -147,14 +155,14 @@ namespace DalbeNix.UnlockZone
             return _useByFormula
                 ? _conditionsByFormulaPrices[index].GetPriceAndUpdate(
                         new Vault.Vault.FormulaPriceArgs { ProgressInPercentage = 0.5f, Times = 0 }).Amount
-                : _conditionsBySimplePrices[unlockZone.State.CurrentCondition].Prices[index].Amount;
+                : _conditionsBySimplePrices[GetIndex(unlockZone)].Prices[index].Amount;
         }
 
         public Currency GetCurrency(UnlockZone unlockZone, int index)
         {
             return _useByFormula
                 ? _conditionsByFormulaPrices[index].Currency
-                : _conditionsBySimplePrices[unlockZone.State.CurrentCondition].Prices[index].Currency;
+                : _conditionsBySimplePrices[GetIndex(unlockZone)].Prices[index].Currency;
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using DalbeNix.Vault;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace DalbeNix.UnlockZone
 {
@@ -39,9 +38,46 @@ namespace DalbeNix.UnlockZone
         [SerializeField] private float _enterTimer;
         [SerializeField] private AnimationCurve _paymentCurve;
         [SerializeField] private float _curveTimer;
+        [Header("Display")]
+        [SerializeField] private UnlockZone.LiveDisplayModes _liveDisplayMode;
+        [SerializeField] private bool _unlockOnExit;
+        [SerializeField] private UnlockActivationType _activationType;
+        [SerializeField] private UnlockZone _areaLevel;
+
+        public enum UnlockActivationType
+        {
+            AtAnyTime,
+            AfterEnterTimer
+        }
+
+        public UnlockZone.LiveDisplayModes LiveDisplayMode => _liveDisplayMode;
+        public bool UnlockOnExit => _unlockOnExit;
+        public UnlockActivationType ActivationType => _activationType;
+        public UnlockZone AreaLevel => _areaLevel;
+        public float EnterTimer => _enterTimer;
+        public float NormalizedTime => _enterTimerBuffer / _enterTimer;
+        public bool IsDisplayed => _currentVisualZone != null;
+        public ZoneUtils.ObservableValue<bool> IsPlayerInsideZone { get; } = new ZoneUtils.ObservableValue<bool>();
+
+        /// <summary>
+        /// The share of the prices that the account's balances cover.
+        /// </summary>
+        public float NormalizedHardLockAmount
+        {
+            get
+            {
+                float covered = 0f, total = 0f;
+                for (int i = 0; i < _unlockPrice.Length; i++)
+                {
+                    total += _unlockPrice[i].Price;
+                    covered += Mathf.Min(_unlockPrice[i].CurrentAmount, _unlockPrice[i].Price);
+                }
+                return total > 0f ? covered / total : 1f;
+            }
+        }
 
         private Collider _collider;
-        private VisualZone _currentVisualZone;
+        private VisualZone_OLD _currentVisualZone;
         private VaultCharacter _currentCharacter;
 
         private bool _characterIsInside;
@@ -74,6 +110,7 @@ namespace DalbeNix.UnlockZone
             CheckUnlock();
             
             CheckUnlockable();
+            StartCoroutine(CurveLerp());
         }
         
         private void Update()
@@ -154,6 +191,7 @@ namespace DalbeNix.UnlockZone
             if (other.CompareTag("Character"))
             {
                 _characterIsInside = true;
+                IsPlayerInsideZone.Value = true;
                 _currentCharacter = other.GetComponent<VaultCharacter>();
                 OnCharacterTriggerEnter?.Invoke();
             }
@@ -164,10 +202,9 @@ namespace DalbeNix.UnlockZone
             if (other.CompareTag("Character"))
             {
                 _characterIsInside = false;
+                IsPlayerInsideZone.Value = false;
                 _currentCharacter = null;
-                // StopCoroutine with a fresh CurveLerp() enumerator does not match any running
-                // instance, so exiting does not stop a coroutine started elsewhere.
-                StopCoroutine(CurveLerp());
+                // CurveLerp keeps running from Init, so the enter timer drains while outside.
                 _curveValueBuffer = 0f;
                 _enterTimerBuffer = 0f;
                 _paymentTimerBuffer = 0f;
@@ -206,7 +243,7 @@ namespace DalbeNix.UnlockZone
             Unlock = true;
         }
 
-        public void SetCurrentVisualZone(VisualZone _zone) => _currentVisualZone = _zone;
+        public void SetCurrentVisualZone(VisualZone_OLD _zone) => _currentVisualZone = _zone;
 
         public void SetUnlock(bool _value) => Unlock = _value;
 
@@ -244,6 +281,8 @@ namespace DalbeNix.UnlockZone
                         // Clearing this flag when the timer fills makes Update stop reporting stay
                         // progress even though the character is still in the trigger.
                         _characterIsInside = false;
+                        _characterIsInteracting = true;
+                        OnCharacterInteracted?.Invoke();
                     }
                 }
                 else

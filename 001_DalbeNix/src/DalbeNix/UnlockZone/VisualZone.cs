@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DalbeNix.AudioManager;
+using DalbeNix.Core.Save;
 using DalbeNix.Vault;
 using TMPro;
 using UnityEngine;
@@ -69,17 +70,18 @@ namespace DalbeNix.UnlockZone
 			EventManager.RemoveListener<UnlockZone>(EventID.OnUnlockZoneConditionSuccess, new Action<UnlockZone>(this.OnConditionSuccess));
 		}
 
+		private void OnPlayerInsideZoneChanged(bool _value)
+		{
+			if (_value)
+			{
+				this.PlayerEnter();
+				return;
+			}
+			this.PlayerExit();
+		}
+
 		private void Start()
 		{
-			this._unlockZone.IsPlayerInsideZone.OnValueChanged += delegate(bool _value)
-			{
-				if (_value)
-				{
-					this.PlayerEnter();
-					return;
-				}
-				this.PlayerExit();
-			};
 			this.SetDisplay(this._unlockZone.IsPlayerInsideZone.Value);
 			// This call overrides the one above, so after Start the display follows whether the
 			// zone state is Active.
@@ -88,8 +90,8 @@ namespace DalbeNix.UnlockZone
 			{
 				// This runs after SetDisplay and overrides its toggle: the label shows only when a
 				// level or an area level exists.
-				this._levelDisplay.SetActive(this._unlockZone.Level != null || this._unlockZone.AreaLevel != null);
-				if (this._unlockZone.Level != null)
+				this._levelDisplay.SetActive(this._unlockZone.Level > 0 || this._unlockZone.AreaLevel != null);
+				if (this._unlockZone.Level > 0)
 				{
 					// No separator is added, so a level of 3 gives "LVL3".
 					this._levelText.text = "LVL" + this._unlockZone.Level;
@@ -99,7 +101,7 @@ namespace DalbeNix.UnlockZone
 					this._levelText.text = "LVL" + this._unlockZone.AreaLevel.Level;
 				}
 			}
-			this._enterTimerDisplay.SetActive(this._unlockZone.EnterTimer > 0f);
+			this._enterTimerDisplay.SetActive(this._unlockZone.TriggerDelay > 0f);
 			EventManager.AddListener<float>(EventID.OnUnlockZoneTimerUpdated, new Action<float>(this.UpdateTimer));
 			EventManager.AddListener<Currency, int>(EventID.OnUnlockZonePriceUpdated, new Action<Currency, int>(this.UpdatePrice));
 			EventManager.AddListener<UnlockZone>(EventID.OnUnlockZoneConditionSuccess, new Action<UnlockZone>(this.OnConditionSuccess));
@@ -112,7 +114,7 @@ namespace DalbeNix.UnlockZone
 			// Clones without a PriceRender are skipped, so this list can be shorter than
 			// PriceList.
 			this._priceDisplayList = new List<PriceRender>(this._unlockZone.PriceList.Count);
-			foreach (Price price in this._unlockZone.PriceList)
+			foreach (Vault.Vault.Price price in this._unlockZone.PriceList)
 			{
 				GameObject gameObject = Instantiate<GameObject>(this._priceRenderer);
 				gameObject.name = string.Format("{0}Text", price.Currency.ToString());
@@ -171,6 +173,12 @@ namespace DalbeNix.UnlockZone
 			{
 				this._visualFillAmount.fillAmount = this._unlockZone.NormalizedHardLockAmount;
 			}
+			// Each price shows what the zone still lacks of it.
+			List<Vault.Vault.Price> prices = this._unlockZone.PriceList;
+			for (int i = 0; i < this._priceDisplayList.Count && i < prices.Count; i++)
+			{
+				this._priceDisplayList[i].Render(prices[i].Currency, Mathf.CeilToInt(prices[i].Get() - this._unlockZone.Account.Get(prices[i].Currency)), isCallback);
+			}
 			// The effect and the sound play only for refreshes requested as callbacks.
 			if (isCallback && this._onConditionSuccessFX)
 			{
@@ -212,35 +220,14 @@ namespace DalbeNix.UnlockZone
 		public void OnEnable()
 		{
 			SaveData.RegisterToLoaded(new Action(this.RefreshAfterLoadingSave));
+			this._unlockZone.IsPlayerInsideZone.OnValueChanged += this.OnPlayerInsideZoneChanged;
 		}
 
 		public void OnDisable()
 		{
 			// This pairs with the registration in OnEnable.
 			SaveData.UnregisterToLoaded(new Action(this.RefreshAfterLoadingSave));
-			this._unlockZone.IsPlayerInsideZone.OnValueChanged += delegate(bool _value)
-			{
-				if (_value)
-				{
-					this.PlayerEnter();
-					return;
-				}
-				this.PlayerExit();
-			};
-			this._unlockZone.TimeRemaining.TargetFillAmount += delegate(float _old, float _new, float _oldTarget, float newTarget)
-			{
-				if (this._visualFillAmount)
-				{
-					this._visualFillAmount.fillAmount = this._unlockZone.NormalizedTime;
-				}
-			};
-			this._unlockZone.HardLockAmount.TargetValue += delegate(int _old, int _new, int _oldTarget, int newTarget)
-			{
-				if (this._visualFillAmount)
-				{
-					this._visualFillAmount.fillAmount = this._unlockZone.NormalizedHardLockAmount;
-				}
-			};
+			this._unlockZone.IsPlayerInsideZone.OnValueChanged -= this.OnPlayerInsideZoneChanged;
 		}
 
 		/// <summary>
@@ -292,7 +279,7 @@ namespace DalbeNix.UnlockZone
 		/// </summary>
 		private void PlayerExit()
 		{
-			if (this._unlockZone.Data.State == UnlockZone.States.Active)
+			if (this._unlockZone.State.Value == UnlockZone.States.Active)
 			{
 				if (this._levelDisplay)
 				{
@@ -309,7 +296,7 @@ namespace DalbeNix.UnlockZone
 		private void UpdateTimer(float _value)
 		{
 			// No refresh runs when the player is outside and the zone is not displayed.
-			if (!this._unlockZone.IsPlayerInsideZone.Value && !this._unlockZone.IsDisplayed.Value)
+			if (!this._unlockZone.IsPlayerInsideZone.Value && !this._unlockZone.IsVisible)
 			{
 				return;
 			}
@@ -323,6 +310,15 @@ namespace DalbeNix.UnlockZone
 
 		private void OnConditionSuccess(UnlockZone unlockZone)
 		{
+			if (unlockZone != this._unlockZone)
+			{
+				return;
+			}
+			if (this._levelDisplay)
+			{
+				this._levelText.text = "LVL" + unlockZone.Level;
+			}
+			this.Refresh(true);
 		}
 
 		private void Update()
@@ -331,10 +327,10 @@ namespace DalbeNix.UnlockZone
 			{
 				return;
 			}
-			// A non-null ValidateUnlock(0) keeps the countdown. A null result hides the timer.
-			if (this._unlockZone.Data.State == UnlockZone.States.Active)
+			// The countdown runs while the enter delay does; then the timer hides.
+			if (this._unlockZone.State.Value == UnlockZone.States.Active)
 			{
-				if (this._unlockZone.ValidateUnlock(0) != null)
+				if (this._unlockZone.NormalizedTime < 1f)
 				{
 					if (this._enterTimerDisplay.activeSelf)
 					{

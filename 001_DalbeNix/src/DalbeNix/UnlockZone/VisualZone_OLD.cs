@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using DalbeNix.Vault;
 using TMPro;
@@ -37,31 +38,24 @@ namespace DalbeNix.UnlockZone
 
 		private void Start()
 		{
+			// The display sits under its zone, which removes it once unlocked.
+			this._unlockZoneScript = this.GetComponentInParent<UnlockZone_OLD>();
+			this._unlockZoneScript.SetCurrentVisualZone(this);
 			// Init comes before the subscriptions and SetDisplay, because both need the price
 			// list.
 			this.Init();
-			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged += delegate(bool _value)
-			{
-				if (_value)
-				{
-					this.PlayerEnter();
-					return;
-				}
-				this.PlayerExit();
-			};
-			this._unlockZoneScript.PlayerInteracted += new Action(this.PlayerInteracted);
+			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged += this.OnPlayerInsideZoneChanged;
+			this._unlockZoneScript.OnCharacterInteracted += new Action(this.PlayerInteracted);
+			this._unlockZoneScript.OnCharacterTriggerStay += this.UpdateTimer;
 			this.SetDisplay(this._unlockZoneScript.IsPlayerInsideZone.Value);
 			// This call overrides the one above, so the display stays visible while the zone is
 			// not unlocked.
-			this.SetDisplay(!this._unlockZoneScript.Data.IsUnlocked);
+			this.SetDisplay(!this._unlockZoneScript.Unlock);
 			if (this._levelDisplay)
 			{
-				this._levelDisplay.SetActive(this._unlockZoneScript.Level != null || this._unlockZoneScript.AreaLevel != null);
-				if (this._unlockZoneScript.Level != null)
-				{
-					this._levelText.text = "LVL" + this._unlockZoneScript.Level;
-				}
-				else if (this._unlockZoneScript.AreaLevel != null)
+				// The older zone has no level of its own; it shows its area's.
+				this._levelDisplay.SetActive(this._unlockZoneScript.AreaLevel != null);
+				if (this._unlockZoneScript.AreaLevel != null)
 				{
 					this._levelText.text = "LVL" + this._unlockZoneScript.AreaLevel.Level;
 				}
@@ -71,8 +65,8 @@ namespace DalbeNix.UnlockZone
 
 		public void Init()
 		{
-			this._priceDisplayList = new List<PriceRender>(this._unlockZoneScript.PriceList.Count);
-			foreach (Price price in this._unlockZoneScript.PriceList)
+			this._priceDisplayList = new List<PriceRender>(this._unlockZoneScript.UnlockPrice.Length);
+			foreach (Vault.Vault.Price price in this._unlockZoneScript.UnlockPrice)
 			{
 				GameObject gameObject = MonoBehaviour.Instantiate<GameObject>(this._priceRenderer);
 				gameObject.name = string.Format("{0}Text", price.Currency.ToString());
@@ -91,19 +85,31 @@ namespace DalbeNix.UnlockZone
 			}
 		}
 
+		private void OnPlayerInsideZoneChanged(bool _value)
+		{
+			if (_value)
+			{
+				this.PlayerEnter();
+				return;
+			}
+			this.PlayerExit();
+		}
+
 		public void OnDisable()
 		{
-			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged += delegate(bool _value)
-			{
-				if (_value)
-				{
-					this.PlayerEnter();
-					return;
-				}
-				this.PlayerExit();
-			};
-			// This pairs with the += on PlayerInteracted in Start.
-			this._unlockZoneScript.PlayerInteracted -= new Action(this.PlayerInteracted);
+			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged -= this.OnPlayerInsideZoneChanged;
+			// This pairs with the += on OnCharacterInteracted in Start.
+			this._unlockZoneScript.OnCharacterInteracted -= new Action(this.PlayerInteracted);
+			this._unlockZoneScript.OnCharacterTriggerStay -= this.UpdateTimer;
+		}
+
+		/// <summary>
+		/// Waits a frame, then has the layout under the rect rebuilt with its new size.
+		/// </summary>
+		private IEnumerator DirtyRebuild(RectTransform rectTransform)
+		{
+			yield return null;
+			LayoutRebuilder.ForceRebuildLayoutImmediate(rectTransform);
 		}
 
 		private void SetDisplay(bool _value)
@@ -114,7 +120,7 @@ namespace DalbeNix.UnlockZone
 			}
 			for (int i = 0; i < this._priceDisplayList.Count; i++)
 			{
-				this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.Data.displayMode == UnlockZone.UnlinkZoneDisplayMode.Price && _value);
+				this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.LiveDisplayMode == UnlockZone.LiveDisplayModes.Price && _value);
 			}
 			this._visualFillAmount.transform.parent.gameObject.SetActive(_value);
 			if (_value)
@@ -133,7 +139,7 @@ namespace DalbeNix.UnlockZone
 			{
 				// Prices show on entry only in Price mode. They also need the zone not to unlock
 				// on exit, unless activation is AtAnyTime.
-				this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.Data.displayMode == UnlockZone.UnlinkZoneDisplayMode.Price && (!this._unlockZoneScript.UnlockOnExit || this._unlockZoneScript.ActivationType == UnlockZone.UnlockActivationType.AtAnyTime));
+				this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.LiveDisplayMode == UnlockZone.LiveDisplayModes.Price && (!this._unlockZoneScript.UnlockOnExit || this._unlockZoneScript.ActivationType == UnlockZone_OLD.UnlockActivationType.AtAnyTime));
 			}
 			this._enterTimerDisplay.SetActive(true);
 		}
@@ -144,7 +150,7 @@ namespace DalbeNix.UnlockZone
 		/// </summary>
 		private void PlayerExit()
 		{
-			if (!this._unlockZoneScript.Data.IsUnlocked)
+			if (!this._unlockZoneScript.Unlock)
 			{
 				if (this._levelDisplay)
 				{
@@ -152,7 +158,7 @@ namespace DalbeNix.UnlockZone
 				}
 				for (int i = 0; i < this._priceDisplayList.Count; i++)
 				{
-					this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.Data.displayMode == UnlockZone.UnlinkZoneDisplayMode.Price);
+					this._priceDisplayList[i].gameObject.SetActive(this._unlockZoneScript.LiveDisplayMode == UnlockZone.LiveDisplayModes.Price);
 				}
 			}
 			this._enterTimerDisplay.SetActive(false);
@@ -160,7 +166,7 @@ namespace DalbeNix.UnlockZone
 
 		private void UpdateTimer(float _value)
 		{
-			if (!this._unlockZoneScript.IsPlayerInsideZone.Value && !this._unlockZoneScript.IsDisplayed.Value)
+			if (!this._unlockZoneScript.IsPlayerInsideZone.Value && !this._unlockZoneScript.IsDisplayed)
 			{
 				return;
 			}

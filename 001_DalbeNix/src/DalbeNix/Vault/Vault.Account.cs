@@ -292,6 +292,13 @@ namespace DalbeNix.Vault
             /// level 3.
             /// </summary>
             public override float Get(int level) => amount.RoundedValue((level+1)*(level));
+
+            /// <summary>
+            /// The price the unlock zones charge: the formula at args.Times. It holds no state
+            /// between calls, so there is nothing to restart.
+            /// </summary>
+            public SimplePrice GetPriceAndUpdate(FormulaPriceArgs args) => new SimplePrice(currency, Get(args.Times));
+            public void Restart() { }
         }
 
         [System.Serializable]

@@ -20,6 +20,7 @@ namespace DalbeNix.Core.Save {
             T data = ScriptableObject.CreateInstance<T>();
             string path = Path.Combine(Application.persistentDataPath, name + "." + type.ToString().ToLower());
             SaveManager<T>.LoadTo(data, path);
+            SaveData.InvokeLoaded();
             saves[name] = () => SaveManager<T>.Save(data, path);
             return data;
         }

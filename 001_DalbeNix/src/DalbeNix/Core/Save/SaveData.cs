@@ -6,7 +6,7 @@ namespace DalbeNix.Core.Save {
     /// Data asset saved as a file under Application.persistentDataPath, named after its type.
     /// Load resets the data when no file exists yet.
     /// </summary>
-    public abstract class SaveData<T> : ScriptableObject
+    public abstract class SaveData<T> : SaveData
         where T: SaveData<T> {
         protected virtual string FilePath => Path.Combine(Application.persistentDataPath, typeof(T).Name + ".save");
 
@@ -21,6 +21,7 @@ namespace DalbeNix.Core.Save {
             if (SaveManager<T>.LoadTo(this, FilePath))
                 ResetData();
             OnAfterLoad();
+            InvokeLoaded();
         }
 
         public void DeleteFile() {
