@@ -167,7 +167,7 @@ namespace DalbeNix.UnlockZone
 			yield return null;
 			if (this._enterTimerDisplay)
 			{
-				this._enterTimerDisplay.GetComponentInChildren<ProgressBarRender>().FillAmount = this._unlockZone.NormalizedTime;
+				this._enterTimerDisplay.GetComponentInChildren<ProgressBarRender>(true).FillAmount = this._unlockZone.NormalizedTime;
 			}
 			if (this._visualFillAmount)
 			{
