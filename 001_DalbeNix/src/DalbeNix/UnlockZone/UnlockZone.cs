@@ -191,11 +191,12 @@ namespace DalbeNix.UnlockZone
 			EventCollecterExit += OnCollecterExit;
 			EventCollecterWaitingInteraction += OnWaitingInteraction;
 			_account.Changed += OnAccountChanged;
+			// Loaded here, so every Start already sees the saved level.
+			_save = DataManager.Get<ZoneUtils.ZoneSaveData>(SaveType.Json, SaveName);
+			SetSave(_save);
 		}
 		void Start()
 		{
-			_save = DataManager.Get<ZoneUtils.ZoneSaveData>(SaveType.Json, SaveName);
-			SetSave(_save);
 		}
 		void OnCollecterExit()
 		{
