@@ -16,9 +16,14 @@ namespace CAR
 
         // Events
         public event Action TargetReachedEvent;
+        public event Action OnCarPointReached;
+
+        public bool CarPointReached { get; private set; }
+        public CarSplineController SplineFollower { get; set; }
 
         private Coroutine _currentCoroutine;
         private Vector3 _currentTarget;
+        private Transform _transform => transform;
 
         //--------------------------------------------------------------------------
         // MONO

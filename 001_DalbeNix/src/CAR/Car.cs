@@ -5,7 +5,6 @@ using CAR.Tools;
 using DG.Tweening;
 using FluffyUnderware.Curvy;
 using DalbeNix.AudioManager;
-using Ketchapp.Mayo;
 using PaintIn3D;
 using Sirenix.OdinInspector;
 using Unity.Mathematics;
@@ -177,11 +176,35 @@ namespace CAR
         public Collider Collider => _collider;
         public MeshRenderer BodyMeshRenderer => _bodyMeshRenderer;
         public MeshRenderer[] OtherMeshRenderers => _otherMeshRenderers;
+        public string Id { get; private set; }
+        /// <summary>
+        /// A car is a VIP car when it carries a VIP spec.
+        /// </summary>
+        public bool _isVip => HasVipSpec;
+        public bool HasVipSpec => VIPSpec != null;
+        public VIPCarSpec VIPSpec => TryGetCarSpec<VIPCarSpec>();
+        public bool InStation => CurrentCarZone != null && CurrentCarZone.IsStation;
+        public Transform Transform => transform;
+        public Transform FollowSplineTransform => _playerSpline.transform;
+        public float CurrentSpeed => SplineController.Speed;
+        public bool IsUsingNavMesh => GetComponent<UnityEngine.AI.NavMeshAgent>() != null;
+        public bool Destroyed => this == null;
+        public int CarIndex => (int)ModelType;
+        /// <summary>
+        /// The road ahead of the car and the node marking the car on it.
+        /// </summary>
+        public (Road Road, CurvySplineSegment Node) FrontLane { get; set; }
+        /// <summary>
+        /// The repair zones not yet repaired.
+        /// </summary>
+        public List<SRepairZone> AvailablesParts => new List<SRepairZone>(Array.FindAll(_repairZones, zone => !zone.Repaired));
         #endregion
 
         #region EVENTS
         public event Action<Lane> ParkedEvent;
         public event Action ExitEvent;
+        public event Action<Car, bool> Exiting;
+        public event Action<Car, CarZone> onCarMoveFinished;
         #endregion
 
         #region UNITY CALLBACKS
@@ -216,8 +239,8 @@ namespace CAR
             // by comparing the trigger instance, so triggers should not be shared between zones.
             for (int i = 0; i < _repairZones.Length; i++)
             {
-                _repairZones[i].Trigger.TriggerEnterEvent += OnRepairZoneTriggerEnter;
-                _repairZones[i].Trigger.TriggerExitEvent += OnRepairZoneTriggerExit;
+                _repairZones[i].Trigger.OnTriggerEnterEvent += OnRepairZoneTriggerEnter;
+                _repairZones[i].Trigger.OnTriggerExitEvent += OnRepairZoneTriggerExit;
             }
             
             // Specs are gathered once here. Specs added under the car later are not in this array.
@@ -235,6 +258,70 @@ namespace CAR
         #endregion
 
         #region METHODS
+        /// <summary>
+        /// Gives the car its id and hands it to its specs.
+        /// </summary>
+        public void Init(string id)
+        {
+            Id = id;
+            foreach (CarSpec spec in _specs)
+                spec.Init(this);
+        }
+
+        /// <summary>
+        /// The car gets its own copy of the data asset, so its needs can change without touching
+        /// the asset.
+        /// </summary>
+        public void ApplyCarData(CarData carDataRef)
+        {
+            CarData data = ScriptableObject.CreateInstance<CarData>();
+            data.Init(carDataRef);
+            SetData(data);
+        }
+
+        /// <summary>
+        /// Drives straight from start to end at speed, then reports the zone it was in.
+        /// </summary>
+        public void MoveTo(Vector3 start, Vector3 end, float speed)
+        {
+            transform.position = start;
+            IsMoving = true;
+            transform.DOMove(end, Vector3.Distance(start, end) / speed).SetEase(Ease.Linear).OnComplete(() =>
+            {
+                IsMoving = false;
+                onCarMoveFinished?.Invoke(this, CurrentCarZone);
+            });
+        }
+
+        public void MoveWithSplineOnRoad(Road road, Action<CarSplineController> callback)
+        {
+            SplineController.StartMove(road, callback);
+        }
+
+        public Vector3 GetInitPosition() => transform.position;
+
+        public void SetCurrentLane(Lane lane) => CurrentLane = lane;
+
+        /// <summary>
+        /// Arriving at the stand parks the car on its lane.
+        /// </summary>
+        public void TriggerArrivalTransition() => Parked(CurrentLane);
+
+        public void TriggerDepartureTransition() => ExitEvent?.Invoke();
+
+        public void PlaceObject()
+        {
+        }
+
+        public int GetBrokenPartIndex(CarData.ERepairType repairType)
+        {
+            return Array.FindIndex(_repairZones, zone => zone.RepairType == repairType);
+        }
+
+        public void HaveSpecificPart(Transform partSource, CarData.ERepairType repairType, int carIndex)
+        {
+        }
+
         /// <summary>
         /// CurrentLane is stored before the event is raised, so handlers can already read it.
         /// </summary>

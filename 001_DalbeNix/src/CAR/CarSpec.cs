@@ -19,6 +19,7 @@ namespace CAR
 
         public virtual void Init(Car car)
         {
+            Car = car;
         }
 
         // CarSpec specific logic

@@ -27,6 +27,7 @@ namespace CAR
         public Car Car => _car;
 
         public event System.Action<CarSplineController> EndReachedEvent;
+        public event System.Action<CarSplineController> OnLastPointReached;
 
         public UnityAction<Car> OnExitStation;
 
@@ -68,6 +69,11 @@ namespace CAR
         private CarSplineController GetNearestCar()
         {
             return default;
+        }
+
+        public void SetSpeed(float speed)
+        {
+            Speed = speed;
         }
 
         public void StopMove()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using DalbeNix.UnlockZone;
 using UnityEngine;
 
 namespace CAR
@@ -21,6 +22,15 @@ namespace CAR
         [Space]
         
         [SerializeField] protected Road _insideRoad;
+        [SerializeField] protected SplineMeshInstantiator _splineMeshInstantiator;
+        [SerializeField] protected UnlockZone[] _transitionWith;
+
+        [Space]
+
+        [SerializeField] private bool _useRotationStart;
+        [SerializeField] private Vector3 _endOffset;
+        [SerializeField] private float _speed;
+        [SerializeField] private CarZone _carZoneExitChecker;
         
         /// <summary>
         /// Maps each car in the zone to the callback run when it leaves; a car can be added only
@@ -29,6 +39,9 @@ namespace CAR
         protected Dictionary<Car, Action<Car, CarZone>> _cars;
 
         protected List<CarSplineController> _carsList;
+
+        protected List<Car> _waitingCars = new List<Car>();
+        protected Lane _laneWhereCarCanExit;
         
         public virtual bool IsStation => false;
 
@@ -41,6 +54,17 @@ namespace CAR
         public CarZone NextCarZone => _nextCarZone;
 
         public Road InsideRoad => _insideRoad;
+        public SplineMeshInstantiator SplineMeshInstantiator => _splineMeshInstantiator;
+
+        public bool useRotationStart => _useRotationStart;
+        public float speed => _speed;
+        public bool useCarZoneExitChecker => _carZoneExitChecker != null;
+        public CarZone carZoneExitChecker => _carZoneExitChecker;
+        public CarZone nextCarZone => NextCarZone;
+
+        public Vector3 GetPosition() => transform.position;
+        public Quaternion GetRotation() => transform.rotation;
+        public Vector3 GetEndOffsetPosition() => transform.TransformPoint(_endOffset);
 
         public bool IsLaneAvailable => NbAvailableLanes > 0;
         /// <summary>
@@ -69,6 +93,32 @@ namespace CAR
             
             newCar.MoveWithSplineOnRoad(_insideRoad, OnExitingParking);
         }
+
+        public int GetIndexOf(Lane lane) => Array.IndexOf(GetLanes(false), lane);
+
+        public bool TryToGetLane(Lane lane, out Lane laneFound)
+        {
+            laneFound = Array.Find(GetLanes(false), zoneLane => zoneLane == lane);
+            return laneFound != null;
+        }
+
+        protected IEnumerable<CarSplineController> GetSplineControllers(Lane[] lanes)
+        {
+            foreach (Lane lane in lanes)
+                foreach (Car car in lane.WaitingCars)
+                    yield return car.SplineController;
+        }
+
+        protected void DisplayWaitingCar(Car car)
+        {
+        }
+
+        protected void ClearDisplayWaitingCar(Car car)
+        {
+            _waitingCars.Remove(car);
+        }
+
+        protected void OnExitingParking(CarSplineController carSplineController) => InvokeExitCallback(carSplineController);
 
         protected void MoveWithSpline(Car car, Road road, Action<CarSplineController> callback) =>
             car.MoveWithSplineOnRoad(road, callback);

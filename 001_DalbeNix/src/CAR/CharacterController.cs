@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using CAR.CharacterStates;
-using CarData;
 using DG.Tweening;
 using DalbeNix.CharacterController.Scripts.Runtime;
-using DalbeNix.Timer.Scripts.Runtime;
-using DalbeNix.Upgrades.Scripts.Runtime;
-using DalbeNix.Vault.Vault;
+using static DalbeNix.Vault.Vault;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Events;
 using PaintIn3D;
 using Lofelt.NiceVibrations;
@@ -45,6 +43,24 @@ namespace CAR
         /// The Painter component that is activated when the character holds the paint gun.
         /// </summary>
         [SerializeField] private P3dPaintSphere _painter;
+
+        [Space]
+        [SerializeField] private ECharacterType _characterType;
+        [SerializeField] private float _acceleration = 10f;
+        [SerializeField] protected Animator _mecanimAnimator;
+        [SerializeField] protected GameObject _bonusMagnetVisual;
+        [SerializeField] protected Account _account;
+        [SerializeField] protected bool _isInteractibleWithCharacter = true;
+        [SerializeField] protected bool _roundEventWhenGameIsEnding;
+
+        protected bool _isLocked;
+        protected bool _isSpeedBonusActive;
+        protected bool _isInstanceInstalled;
+        protected float _mecanimSpeed = 1f;
+        protected Collider _exitingCollider;
+        protected readonly int _mecanimForwardSpeedAnimatorID = Animator.StringToHash("ForwardSpeed");
+        protected readonly int _miningMecanimTriggerID = Animator.StringToHash("Mining");
+        protected DalbeNix.AudioManager.AudioManager _audioManager => DalbeNix.AudioManager.AudioManager.I;
 
         #region Unsaved variables
 
@@ -179,6 +195,29 @@ namespace CAR
         /// </summary>
         public P3dPaintSphere Painter => _painter;
 
+        /// <summary>
+        /// The player character of the scene.
+        /// </summary>
+        public static CharacterController I => FindObjectOfType<PlayerController>();
+
+        public ECharacterType CharacterType => _characterType;
+        public CharacterMovementStateIdx CurrentMovementState { get; private set; }
+        public Animator SkinAnimator => _mecanimAnimator;
+        public Transform VisualTransform => _mecanimAnimator != null ? _mecanimAnimator.transform : transform;
+        public NavMeshAgent NavMesh => GetComponent<NavMeshAgent>();
+        public bool IsUsingNavMesh => NavMesh != null;
+        public float Acceleration => _acceleration;
+        public float TargetSpeed => Speed;
+        public bool CanMove => !_isLocked;
+        public bool IsInteracting { get; set; }
+        public bool IsSitting { get; set; }
+        public bool LockAnimationMovement { get; set; }
+        public bool IsControlledByCar { get; private set; }
+        public CarSpec CurrentCar { get; set; }
+        public EToolType ToolType => CurrentToolBench != null ? CurrentToolBench.ToolType : EToolType.NoTool;
+        public bool HasATool => CurrentToolBench != null;
+        public bool IsCarryingGeneric => HasATool && ToolType != EToolType.CarPart;
+
         #endregion Getter
 
         #region Setter
@@ -203,6 +242,60 @@ namespace CAR
         #endregion IEnum
 
         #region Public methods
+
+        public Rigidbody GetRigidbody() => GetComponent<Rigidbody>();
+
+        public bool IsTurning() => Direction != Vector3.zero && Vector3.Angle(transform.forward, Direction) > 1f;
+
+        public void SetVisualRotation(Vector3 forward) => VisualTransform.forward = forward;
+
+        public Car GetCarInRange() => _currentLane != null ? _currentLane.CurrentCar : null;
+
+        public Vector3 GetLastToolPosition() => PreviousToolBench != null ? PreviousToolBench.transform.position : transform.position;
+
+        public void SetCurrentMovementState(CharacterMovementStateIdx movementState, bool stopMovement)
+        {
+            CurrentMovementState = movementState;
+            if (stopMovement)
+                Velocity = Vector3.zero;
+        }
+
+        /// <summary>
+        /// The car drives the character from the given distance along its road.
+        /// </summary>
+        public void SetControlledByCar(float distance) => IsControlledByCar = true;
+
+        public void End(float delay, float distance, ECharacterState state) => IsControlledByCar = false;
+
+        public void OnNewToolInteraction(Tools.ToolBench toolBench) => SwitchTool(toolBench);
+
+        public void OnToolInteractionCanceled(Tools.ToolBench toolBench)
+        {
+            if (CurrentToolBench == toolBench)
+                OnCarFinished();
+        }
+
+        /// <summary>
+        /// Gives back the tool in use.
+        /// </summary>
+        public void OnCarFinished()
+        {
+            CurrentToolBench?.StopUsingTool();
+            NoTool();
+        }
+
+        protected void SetActiveBonusMagnetVisual(bool isAcquired)
+        {
+            if (_bonusMagnetVisual != null)
+                _bonusMagnetVisual.SetActive(isAcquired);
+        }
+
+        protected void SetActiveFillAmount(bool value)
+        {
+            InteractionUI interactionUI = GetComponentInChildren<InteractionUI>(true);
+            if (interactionUI != null)
+                interactionUI.SetActive(value);
+        }
 
         public void AddOnEnterLaneListener(UnityAction<Lane> callback)
         {
@@ -238,7 +331,7 @@ namespace CAR
             }
             else
             {
-                Timer.StartCounter(delay, () =>
+                Tools.Timer.StartTimer(delay, () =>
                 {
                     CurrentState.EnterAutoInteraction(callback);
                 });
@@ -283,7 +376,7 @@ namespace CAR
 
         public void LinkFuelTank(Car car)
         {
-            _fuelState.LinkFuelTank(car);
+            _fuelState.LinkToFuelTank(car);
         }
 
         /// <summary>
@@ -306,7 +399,7 @@ namespace CAR
 
             // The bench starts before the state enters, so Enter sees a bench already in use and
             // its tool data already set.
-            CurrentToolBench.StartUsingTool();
+            CurrentToolBench.StartUsingTool(this);
             CurrentState.Enter();
         }
 
@@ -325,11 +418,11 @@ namespace CAR
             CurrentToolBench = part.ToolBench;
             CurrentState.Tool = CurrentToolBench.ToolData;
 
-            CurrentToolBench.StartUsingTool();
+            CurrentToolBench.StartUsingTool(this);
             CurrentState.Enter();
         }
 
-        public void SetFuelType(EFuelType fuelType)
+        public void SetFuelType(CarData.EFuelType fuelType)
         {
             _fuelState.FuelType = fuelType;
         }
@@ -352,6 +445,15 @@ namespace CAR
             _defaultSpeed = _speed;
             _currentSpeed = _speed;
             _currentSpeedRatio = 1f;
+            _isInstanceInstalled = true;
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
         }
 
         protected virtual void Start()

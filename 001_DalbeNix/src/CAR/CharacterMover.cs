@@ -30,7 +30,7 @@ namespace CAR
             {
                 // Turning velocity scales with the tool's multiplier, TurnSpeed and Speed; for
                 // example, 0.5 × 2 × 4 gives a length-8 move along direction.
-                _currentDirection = (_characterController.CurrentState.ToolState.TurnSpeedMultiplier *
+                _currentDirection = (_characterController.CurrentState.TurnSpeedMultiplier *
                                      _characterController.TurnSpeed *
                                      _characterController.Speed) * direction;
             }

@@ -40,5 +40,9 @@ namespace CAR
         public bool IsPerfectFillingUp { get; private set; }
 
         public FuelCarSpec() { }
+
+        protected override void OnCarParked(Lane lane) { }
+
+        protected override void OnCarExit() { }
     }
 }

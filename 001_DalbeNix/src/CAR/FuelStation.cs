@@ -8,6 +8,8 @@ namespace CAR
         private const string FIRST_TIME = "TutoFirstTime";
         
         [SerializeField] private FuelToolBench _firstTimeFuelToolBench;
+        [SerializeField] private FuelToolBench _toolBench;
+        [SerializeField] private Transform[] _toolSlotHolders;
 
         public bool IsFirstTime
         {
@@ -26,46 +28,42 @@ namespace CAR
                 _toolBench = _firstTimeFuelToolBench;
             }
             
-            return base.CheckCar(car);
+            return car.TryGetCarSpec<FuelCarSpec>() is { IsDone: true };
         }
         
         protected override void DisplayReaction(Car car)
         {
             // Cases are tried in order, so a car matching Win never reaches the weaker outcomes.
+            FuelCarSpec spec = car.TryGetCarSpec<FuelCarSpec>();
             switch (true)
             {
                 case true when
-                    car.Order.Tool0.IsChecked &&
-                    car.Order.Tool1.IsChecked &&
-                    car.Order.Tool2.IsChecked &&
-                    car.Order.Tool3.IsFinished:
+                    !spec.IsWrongFuel &&
+                    spec.IsPerfectFillingUp:
 
-                    _reactionParent.Win();
+                    car.DisplayBubbleReaction(Car.BubbleFeedback.Happy);
 
                     return;
 
                 case true when
-                    (car.Order.Tool0.IsChecked || car.Order.Tool3.IsFinished) &&
-                    car.Order.Tool1.IsChecked &&
-                    car.Order.Tool2.IsChecked:
+                    !spec.IsWrongFuel &&
+                    !spec.IsFuelEmpty:
 
-                    _reactionParent.SemiWin();
+                    car.DisplayBubbleReaction(Car.BubbleFeedback.Ok);
 
                     return;
 
-                // Reached only when Tool1 is checked and Tool2 is not, since the earlier case took
-                // Tool2 checked.
+                // Reached only when the right fuel was put but the tank is not full.
                 case true when
-                    (car.Order.Tool0.IsChecked || car.Order.Tool3.IsFinished) &&
-                    (car.Order.Tool1.IsChecked && car.Order.Tool2.IsNotChecked):
+                    !spec.IsWrongFuel:
 
-                    _reactionParent.SemiLose();
+                    car.DisplayBubbleReaction(Car.BubbleFeedback.Waiting);
 
                     return;
 
                 default:
 
-                    _reactionParent.Lose();
+                    car.DisplayBubbleReaction(Car.BubbleFeedback.Angry);
 
                     return;
             }

@@ -10,11 +10,9 @@ using DalbeNix.Core.Save;
 using DalbeNix.HyperCasualKit;
 using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels.Scenes;
-using DalbeNix.LevelManager.Countdowns;
 using DalbeNix.Sounds;
 using SimpleBackground;
 using UnityEngine;
-using DalbeNix.Vault.Managers;
 using UnityEngine.Events;
 
 namespace CAR

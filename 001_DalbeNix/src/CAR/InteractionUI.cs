@@ -1,7 +1,5 @@
 using DalbeNix;
 using DalbeNix.Core;
-using DalbeNix.Core.Debugger;
-using DalbeNix.Core.Debugger.Attributes;
 using Shapes;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -25,7 +23,7 @@ namespace CAR
             if (!value)
             {
                 // Hiding clears progress, so the next show starts from zero.
-                UpdateValue = 0;
+                UpdateValue(0);
                 ResetRatio();
             }
             else

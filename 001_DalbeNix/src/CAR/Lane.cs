@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CAR.Extensions;
-using CAR.Managers;
 using CAR.Tools;
 using DalbeNix.AudioManager;
 using DalbeNix.IncremenTool;
-using DalbeNix.Mayo.Marketing;
 using DalbeNix.UnlockZone;
 using DalbeNix.Vault;
 using Sirenix.OdinInspector;
@@ -45,6 +42,8 @@ namespace CAR
         [SerializeField] private TextMeshProUGUI _revenueDisplay = default;
         [SerializeField] private Vault.Account _account = default;
         [SerializeField] private float _moneyDropDuration = default;
+        [SerializeField] private SplineMeshInstantiator _precomputedSplineMesh = default;
+        [SerializeField] private Color _color = default;
 
         [SerializeField, Space]
         protected UnlockZone _workerZone = default;
@@ -77,7 +76,8 @@ namespace CAR
             All,
             FrontAndVisualInside,
             OnlyVisualInside,
-            BackAndVisualInside
+            BackAndVisualInside,
+            Exit
         }
 
         private ERoadUsed _roadUsed;
@@ -154,7 +154,27 @@ namespace CAR
 
         public int Id { get; set; }
 
+        public bool IsBusy { get; set; }
+        public CarZone Zone => _station;
+        public SplineMeshInstantiator PrecomputedSplineMesh => _precomputedSplineMesh;
+        /// <summary>
+        /// The colour of the lane's portal.
+        /// </summary>
+        public Color Color => _color;
+        public int LaneIndex => _station.GetIndexOf(this);
+        public bool IsLastLane => LaneIndex == _station.GetLanes(false).Length - 1;
+
+        public event Action<bool> UnlockLaneEvent;
+
         #endregion
+
+        public void SetRoadUsed(ERoadUsed roadUsed) => RoadUsed = roadUsed;
+
+        public Vector3 GetParkingPos() => _pos.position;
+
+        public void InitLockFromSave(Action<bool> unlockCallback) { }
+
+        public void InitLockFromSave(Action unlockCallback) { }
 
         public void AddCarParkedListener(UnityAction<Car> callback) { }
 

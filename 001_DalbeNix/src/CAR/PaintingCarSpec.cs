@@ -62,6 +62,10 @@ namespace CAR
 
         public PaintingCarSpec() { }
 
+        protected override void OnCarParked(Lane lane) { }
+
+        protected override void OnCarExit() { }
+
         /// <summary>
         /// Serializable so the zone array can be edited in the Inspector.
         /// </summary>

@@ -23,17 +23,17 @@ namespace CAR
 
         protected bool FindToolBench(out ToolBench target)
         {
-            if (_workerData.Car.RadarSlotsData.AvailablesParts.Count > 0)
+            if (_workerData.Car.AvailablesParts.Count > 0)
             {
-                int nbPart = _workerData.Car.RadarSlotsData.AvailablesParts.Count;
-                var slot = _workerData.Car.RadarSlotsData.AvailablesParts[Random.Range(0, nbPart)];
+                int nbPart = _workerData.Car.AvailablesParts.Count;
+                var slot = _workerData.Car.AvailablesParts[Random.Range(0, nbPart)];
 
                 _workerData.NoGoalLeft = false;
-                _workerData.Target = slot.WorldCollider.transform;
+                _workerData.Target = slot.Trigger.transform;
 
                 // The bench is searched under the slot collider's parent, so bench and collider
                 // must share that parent. A null result still returns true.
-                target = slot.WorldCollider.transform.parent
+                target = slot.Trigger.transform.parent
                     .GetComponentInChildren<ToolBench>();
 
                 return true;
@@ -45,7 +45,7 @@ namespace CAR
         }
 
         /// <summary>
-        /// Picks the nearest free slot to the current target by its Collider position. Only Target
+        /// Picks the nearest free slot to the current target by its trigger position. Only Target
         /// changes; _mainToolBench stays the bench from FindToolBench. An empty list leaves
         /// everything untouched.
         /// </summary>
@@ -53,14 +53,14 @@ namespace CAR
         {
             // Search in radar list closest
             Vector3 stationPos = _workerData.Target.position;
-            var radarSlots = _workerData.Car.RadarSlotsData.AvailablesParts;
-            var sortedSlots = radarSlots.OrderBy(x => Vector3.Distance(x.Collider.transform.position, stationPos));
+            var radarSlots = _workerData.Car.AvailablesParts;
+            var sortedSlots = radarSlots.OrderBy(x => Vector3.Distance(x.Trigger.transform.position, stationPos));
 
             foreach (var radarSlot in sortedSlots)
             {
                 _workerData.NoGoalLeft = false;
                 _workerData.Target =
-                    radarSlot.Collider.transform;
+                    radarSlot.Trigger.transform;
                 break;
             }
         }

@@ -276,7 +276,7 @@ namespace CAR
 
             SetLock(value: false);
 
-            _joystick.Joystick.enabled = true;
+            _joystick.enabled = true;
         }
 
         private void Update()
@@ -434,7 +434,7 @@ namespace CAR
             {
                 base.OnEnable();
 
-                _joystick.Joystick.enabled = true;
+                _joystick.enabled = true;
             }
         }
 

@@ -2,28 +2,15 @@ using System.Collections;
 using DalbeNix.AudioManager;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Cars.Localization;
-using CAR.Signals;
+using CAR.Entity;
 using CAR.Tools;
 using AudioObjectID = ENUMS.AudioObjectID;
-using ChallengeMode.Hub;
-using NorsaNoSDKHelper.Models;
 using DG.Tweening;
-using GrandSDK.Framework;
-using Swipe_n_Park.Helpers;
-using Swipe_n_Park.Hub;
-using Swipe_n_Park.Signals;
 using Cinemachine;
-using GrandSDK.DTOS;
-using DalbeNix.Mathematics;
 using Random = UnityEngine.Random;
 using System;
-using SwiperPhysics.MathUtils;
-using CarController;
-using Other;
-using GrandSDK.Tools;
+using KetchappLib.SignalsSystem;
 using Sirenix.OdinInspector;
-using DalbeNix.Managers;
 using Lofelt.NiceVibrations;
 
 namespace CAR
@@ -61,10 +48,10 @@ namespace CAR
 
         private void OnEnable()
         {
-            Signal.Get<CarController.CarController.CarStartRepairSignal>().AddListener(OnPartRemovedFromCar);
-            Signal.Get<CarController.CarController.CarFinishRepairSignal>().AddListener(OnPartFixedToCar);
-            Signal.Get<CarController.CarController.PartReturnedSignal>().AddListener(OnSomeoneTookBenchPart);
-            Signal.Get<BinBench.PartThrownSignal>().AddListener(OnPartWasThrown);
+            SignalSystem<CarSignals>.AddListener<CarData.ERepairType>(CarSignals.OnCarPartRemoved, OnPartRemovedFromCar);
+            SignalSystem<CarSignals>.AddListener<CarData.ERepairType>(CarSignals.OnCarPartFixFinished, OnPartFixedToCar);
+            SignalSystem<CarSignals>.AddListener<CarData.ERepairType>(CarSignals.OnCarPartReturned, OnSomeoneTookBenchPart);
+            SignalSystem<CarSignals>.AddListener<CarData.ERepairType>(CarSignals.OnCarPartThrown, OnPartWasThrown);
         }
 
         protected override void UpdateCurrentTarget()
@@ -82,8 +69,8 @@ namespace CAR
                     // above is replaced by BAD.
                     if (LookingForRepairedPart && _carSplineTarget != null)
                     {
-                        CarController.CarController carController = _currentCar.CarController as CarController.CarController;
-                        if (_carSplineTarget == carController.RepairZonesHandler.RepairZones[_defaultPartToRepair])
+                        Car carController = _currentCar;
+                        if (_carSplineTarget == carController.RepairZones[_defaultPartToRepair].TutoTarget)
                             CurrentObjectiveType = CarData.ERepairType.BAD;
                     }
                 }
@@ -97,6 +84,10 @@ namespace CAR
                 _currentTarget = null;
             }
         }
+        private float SegmentStart(int index) => (float)index / (_currentCar.PlayerSpline.ControlPoints.Count - 1);
+
+        private float ZonePercentage(int index) => _currentCar.PlayerSpline.GetNearestPointTF(_currentCar.RepairZones[index].TutoTarget.position);
+
         private IEnumerator GoToBin()
         {
             yield return new WaitForSeconds(Random.Range(0.5f, 1f));
@@ -113,7 +104,7 @@ namespace CAR
             Debug.Log("Car is parked and now repairing the car!");
 
             _currentCar = car;
-            CarController.CarController carController = car.CarController as CarController.CarController;
+            Car carController = car;
 
             // A target kept from before this park is reused, so a new zone is chosen only after
             // OnPartRemovedFromCar has cleared it.
@@ -123,17 +114,17 @@ namespace CAR
                 LookingForRepairedPart = false;
                 if (found == false)
                 {
-                    for (int i = 0; i < _currentCar.SplineComputer.Segments.Count; i++)
+                    for (int i = 0; i < _currentCar.PlayerSpline.ControlPoints.Count - 1; i++)
                     {
                         // Only segments starting at or past the halfway point count, and the
                         // default zone's percentage must fall inside one, bounds included.
-                        if (_currentCar.SplineComputer.Segments[i].startPercent >= 0.5f &&
-                            carController.RepairZonesHandler.RepairZones[_defaultPartToRepair].zonePercentage >=
-                            _currentCar.SplineComputer.Segments[i].startPercent &&
-                            carController.RepairZonesHandler.RepairZones[_defaultPartToRepair].zonePercentage <=
-                            _currentCar.SplineComputer.Segments[i].endPercent)
+                        if (SegmentStart(i) >= 0.5f &&
+                            ZonePercentage(_defaultPartToRepair) >=
+                            SegmentStart(i) &&
+                            ZonePercentage(_defaultPartToRepair) <=
+                            SegmentStart(i + 1))
                         {
-                            _carSplineTarget = carController.RepairZonesHandler.RepairZones[_defaultPartToRepair];
+                            _carSplineTarget = carController.RepairZones[_defaultPartToRepair].TutoTarget;
                             LookingForRepairedPart = true;
                             found = true;
                             break;
@@ -145,7 +136,7 @@ namespace CAR
                 if (found == false)
                 {
                     int r = UnityEngine.Random.Range(0, _carZoneIndexes.Length);
-                    _carSplineTarget = carController.RepairZonesHandler.RepairZones[_carZoneIndexes[r]];
+                    _carSplineTarget = carController.RepairZones[_carZoneIndexes[r]].TutoTarget;
                 }
             }
 
@@ -153,19 +144,12 @@ namespace CAR
             // also run when the car point is reached.
             _aiMover.OnCarPointReached += () =>
             {
-                CarController.CarController currentCarController = _currentCar.CarController as CarController.CarController;
-                currentCarController.StopCar();
-                currentCarController.WaitForRepair(false);
-                currentCarController._disableButtons = true;
+                Car currentCarController = _currentCar;
+                currentCarController.SplineController.StopMove();
 
-                // Delay 1 overrides the random delay, so the buttons view opens one second after
+                // Delay 1 overrides the random delay, so the interaction starts one second after
                 // the car is stopped.
-                StartAutoInteraction(true, () =>
-                {
-                    CarPartButtonsView carPartButtonsView = PoolSystem.GetFromPool<CarPartButtonsView>();
-                    carPartButtonsView.InitController(currentCarController);
-
-                }, 1);
+                StartAutoInteraction(true, null, 1);
             };
         }
 
@@ -203,7 +187,7 @@ namespace CAR
 
             if (_currentCar)
             {
-                CarController.CarController carController = _currentCar.CarController as CarController.CarController;
+                Car carController = _currentCar;
                 if(carController._stopperInstance)
                     carController._stopperInstance.transform.localScale = Vector3.zero;
             }
@@ -226,12 +210,12 @@ namespace CAR
         }
         protected override bool FindToolBench()
         {
-            Debug.Log((_currentCar == null) + "|| (" + (_currentCar != null ? _currentCar.name : "") + "==null)||" + (_currentCar != null && _currentCar.CarController == null) + "|| (" + (_currentCar != null ? _currentCar.CarController : null) + "==null)");
+            Debug.Log((_currentCar == null) + "|| (" + (_currentCar != null ? _currentCar.name : "") + "==null)");
 
-            if (_currentCar == null||_currentCar.CarController==null)
+            if (_currentCar == null)
                 return false;
 
-            CarController.CarController carController = _currentCar.CarController as CarController.CarController;
+            Car carController = _currentCar;
             if (LookingForRepairedPart)
             {
                 // _currentCar can't be null here, since that case already returned above, so only
@@ -261,13 +245,13 @@ namespace CAR
                 {
                     // -1 means the stored target doesn't belong to this car's zones, and the
                     // search stops without changing the target.
-                    int repairedPartIndex = carController.RepairZonesHandler.RepairZones.FindIndex(zone => zone == _carSplineTarget);
+                    int repairedPartIndex = Array.FindIndex(carController.RepairZones, zone => zone.TutoTarget == _carSplineTarget);
                     if (repairedPartIndex == -1)
                         return false;
 
                     if (LookingForRepairedPart && _carSplineTarget != null)
                     {
-                        if (_carSplineTarget == carController.RepairZonesHandler.RepairZones[_defaultPartToRepair])
+                        if (_carSplineTarget == carController.RepairZones[_defaultPartToRepair].TutoTarget)
                             _currentCar.HaveSpecificPart(_availabledBenches[_currentCar.CarIndex].transform,
                                 CarData.ERepairType.BAD, _currentCar.CarIndex);
                     }
@@ -328,13 +312,13 @@ namespace CAR
         {
             // Waits for the car's spline animation to finish before retargeting, checking once per
             // frame.
-            while (_aiMover.CarPointReached && _aiMover.SplineFollower.isActiveAndEnabled && _aiMover.SplineFollower.GetComponent<RSetCartInSpline>().AnimationFinished==false)
+            while (_aiMover.CarPointReached && _aiMover.SplineFollower.isActiveAndEnabled && _aiMover.SplineFollower.Car.IsMoving)
             {
                 yield return new WaitForEndOfFrame();
             }
-            // Then waits for the target bench to be released; a target without a
-            // RepairableController is not waited on.
-            while (_currentTarget != null && _currentTarget.gameObject.GetComponent<RepairableController.RepairableController>() != null && ((RepairableController.RepairableController)_currentTarget.gameObject.GetComponent<RepairableController.RepairableController>()).bIsBeingUsed)
+            // Then waits for the target bench to be released; a target without a ToolBench is not
+            // waited on.
+            while (_currentTarget != null && _currentTarget.gameObject.GetComponent<ToolBench>() != null && _currentTarget.gameObject.GetComponent<ToolBench>().Character != null)
             {
                 yield return new WaitForEndOfFrame();
             }

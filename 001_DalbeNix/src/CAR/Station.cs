@@ -10,7 +10,18 @@ using UnityEngine;
 namespace CAR {
     public abstract class Station : CarZone {
         #region VARIABLES
+        public enum ECarColor {
+            Blue,
+            Red,
+            Green,
+            Yellow,
+            Red_Fuel,
+            Yellow_Fuel,
+            Green_Fuel
+        }
+
         [SerializeField] protected UnlockZone _stationZone;
+        [SerializeField] private ECarColor _color;
 
         [Space]
         [SerializeField] private Lane _topLane;
@@ -45,6 +56,7 @@ namespace CAR {
         public Lane TopLane => _topLane;
         public Lane MainLane => _mainLane;
         public Lane BottomLane => _bottomLane;
+        public ECarColor Color => _color;
         public override int NbAvailableLanes => this.GetLanes(onlyActiveLanes: true).Length;
         #endregion
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using CAR.Tools;
-using CAR.UI;
 using DG.Tweening;
 using Ketchapp.Mayo.Dependencies;
 using Lofelt.NiceVibrations;

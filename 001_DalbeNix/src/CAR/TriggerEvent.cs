@@ -1,5 +1,4 @@
 using System;
-using Ketchapp.Mayo.Dto;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -25,6 +24,13 @@ namespace CAR
 
         public LayerMask  TriggerWithLayers { get => m_triggerWithLayers; set => m_triggerWithLayers = value; }
 
+        public Collider Collider => GetComponent<Collider>();
+
+        /// <summary>
+        /// The last character that entered.
+        /// </summary>
+        public CharacterController CharacterController { get; private set; }
+
         public Action<Collider, TriggerEvent> OnTriggerEnterEvent;
 
         public Action<Collider, TriggerEvent> OnTriggerExitEvent;
@@ -49,6 +55,7 @@ namespace CAR
                 return;
             }
 
+            CharacterController = other.GetComponentInParent<CharacterController>();
             m_onTrigger?.Invoke();
             OnTriggerEnterEvent?.Invoke(other, this);
         }

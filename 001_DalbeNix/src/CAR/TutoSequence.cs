@@ -1,15 +1,12 @@
-using DalbeNix.LevelManager.Countdowns;
 using CAR.Tools;
 using DG.Tweening;
 using DalbeNix;
 using DalbeNix.Core;
 using DalbeNix.Core.Save;
-using DalbeNix.Core.Tracking.InApp;
 using DalbeNix.HyperCasualKit;
 using DalbeNix.LevelManager;
 using UnityEngine;
 using DalbeNix.Vault;
-using DalbeNix.Vault.Managers;
 using Sirenix.OdinInspector;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
@@ -44,7 +41,7 @@ namespace CAR
         public bool IsCarFinished { get; private set; }
         protected bool CanMove
         {
-            get => PlayerMovement.Instance.CanMove;
+            get => _player.CanMove;
         }
 
         protected bool IsFirstTime
@@ -116,7 +113,7 @@ namespace CAR
             // Parking is tracked only during the first-time tutorial.
             if (IsFirstTime)
             {
-                car.OnParked.AddListener(OnCarParked);
+                car.ParkedEvent += lane => OnCarParked(car);
             }
         }
     }

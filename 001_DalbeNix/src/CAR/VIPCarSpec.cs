@@ -50,11 +50,17 @@ namespace CAR
 
         public Action OnLeftLane;
 
+        public event Action<VIPCarSpec, Car> VipCarGoneAway;
+
         /// <summary>
         /// Guards against paying the tip more than once.
         /// </summary>
         private bool _alreadyGaveTip;
 
         public VIPCarSpec() { }
+
+        protected override void OnCarParked(Lane lane) { }
+
+        protected override void OnCarExit() { }
     }
 }

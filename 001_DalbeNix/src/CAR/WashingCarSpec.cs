@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using FluffyUnderware.Curvy;
+using FluffyUnderware.Curvy.Controllers;
 using Lofelt.NiceVibrations;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -32,6 +33,19 @@ namespace CAR
         [SerializeField] private float _foamReduceSpeedDelay;
         [SerializeField] [Space] private ParticleSystem _waterFX;
         [SerializeField] private ParticleSystem _cleanFX;
+
+        /// <summary>
+        /// The car's face (1-based) whose water the station shows.
+        /// </summary>
+        public int faceNumber = 1;
+        public SplineController splineController;
+        public float currentSplineDistance;
+        public bool IsCharacterOnSplinePath;
+
+        private List<CharacterController> Characters { get; } = new List<CharacterController>();
+        private List<CharacterController> SecondaryCars { get; } = new List<CharacterController>();
+        private bool IsGrouped => SecondaryCars.Count > 0;
+        public EDrivingMode DrivingMode { get; private set; }
 
         private int _nbDirt;
         private int _nbSoap;
@@ -93,9 +107,9 @@ namespace CAR
             foreach (var washingPart in _washingZone)
             {
                 washingPart.Trigger.Collider.isTrigger = true;
-                washingPart.Trigger.TriggerEnterEvent += OnWashingTriggerPartEnter;
-                washingPart.Trigger.TriggerExitEvent += OnWashingTriggerPartExit;
-                washingPart.Trigger.TriggerStayEvent += OnWashingTriggerPartStay;
+                washingPart.Trigger.OnTriggerEnterEvent += OnWashingTriggerPartEnter;
+                washingPart.Trigger.OnTriggerExitEvent += OnWashingTriggerPartExit;
+                washingPart.Trigger.OnTriggerStayEvent += OnWashingTriggerPartStay;
             }
 
             // Ids and initial foam scales are written back through the array index. The foreach
@@ -118,28 +132,24 @@ namespace CAR
 
         protected override void OnCarParked(Lane lane)
         {
-            base.OnCarParked(lane);
-
             // START WATER FX
             _waterFX.Play();
         }
 
         protected override void OnCarExit()
         {
-            base.OnCarExit();
-
             _waterFX.Stop();
         }
 
         private void OnWashingTriggerPartEnter(Collider collider, TriggerEvent triggerEvent)
         {
             // CHID IF IS A DIRT
-            if (_washingZone[triggerEvent.Zone.Part.Index].IsDirt)
+            if (_washingZone[FindWashingZoneIndex(triggerEvent)].IsDirt)
             {
                 if (collider.CompareTag(ETag.TagFoam.ToString()))
                 {
                     // START THE SEQUENCE FOAM
-                    SetActiveFoamFX(_washingZone[triggerEvent.Zone.Part.Index], true);
+                    SetActiveFoamFX(_washingZone[FindWashingZoneIndex(triggerEvent)], true);
                 }
             }
             else
@@ -201,7 +211,7 @@ namespace CAR
                 Characters.Add(character);
                 character.transform.parent = null;
                 character.CurrentCar = this;
-                character.Controller.SetControlledByCar(LanePart.PositionOnPart.Percentage());
+                character.SetControlledByCar(Car.SplineController.Distance);
             }
 
             if (IsGrouped)
@@ -232,19 +242,19 @@ namespace CAR
         private void CheckOnWaterJetEnter(Collider collider, TriggerEvent triggerEvent)
         {
             // START WASHING JET
-            _washingZone[triggerEvent.Zone.Part.Index].VisualFoam.localScale =
-                _washingZone[triggerEvent.Zone.Part.Index].VisualFoamInitialScale;
+            _washingZone[FindWashingZoneIndex(triggerEvent)].VisualFoam.localScale =
+                _washingZone[FindWashingZoneIndex(triggerEvent)].VisualFoamInitialScale;
 
-            SetActiveFoamFX(_washingZone[triggerEvent.Zone.Part.Index], true);
+            SetActiveFoamFX(_washingZone[FindWashingZoneIndex(triggerEvent)], true);
         }
 
         private void OnWashingTriggerPartExit(Collider collider, TriggerEvent triggerEvent)
         {
             // Only dirt zones hide their foam on exit.
-            if (!_washingZone[triggerEvent.Zone.Part.Index].IsDirt) return;
+            if (!_washingZone[FindWashingZoneIndex(triggerEvent)].IsDirt) return;
 
             // STOP FOAM
-            SetActiveFoamFX(_washingZone[triggerEvent.Zone.Part.Index], false);
+            SetActiveFoamFX(_washingZone[FindWashingZoneIndex(triggerEvent)], false);
         }
 
         private void OnWashingTriggerPartStay(Collider collider, TriggerEvent triggerEvent)
@@ -289,22 +299,22 @@ namespace CAR
         }
 
         /// <summary>
-        /// Counts the zones before the trigger's zone in Part.Zones. If the zone is absent, this
-        /// returns Zones.Count.
+        /// Counts the zones before the trigger's zone in _washingZone. If the zone is absent, this
+        /// returns the zone count.
         /// </summary>
         private int FindWashingZoneIndex(TriggerEvent triggerEvent)
         {
             var index = 0;
-            for (int i = 0; i < triggerEvent.Zone.Part.Zones.Count; i++)
+            for (int i = 0; i < _washingZone.Length; i++)
             {
-                if (triggerEvent.Zone.Part.Zones[i] != triggerEvent.Zone)
+                if (_washingZone[i].Trigger != triggerEvent)
                 {
                     index++;
                 }
                 else
                 {
                     // Pushing i to Count stops the loop after the match.
-                    i = triggerEvent.Zone.Part.Zones.Count;
+                    i = _washingZone.Length;
                 }
             }
 
@@ -332,8 +342,8 @@ namespace CAR
                 effect.gameObject.SetActive(false);
                 DOTween.Kill(effect);
 
-                // Characters leave with zero delay at the car's current lane-part percentage.
-                character.End(0f, LanePart.PositionOnPart.Percentage(), ECharacterState.Exiting);
+                // Characters leave with zero delay at the car's current distance on its road.
+                character.End(0f, Car.SplineController.Distance, ECharacterState.Exiting);
 
                 // REMOVE THIS CHARACTER
                 Characters.Remove(character);

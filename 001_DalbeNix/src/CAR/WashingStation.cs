@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using CAR.Tools;
-using CAR.UI;
+using DalbeNix.CameraManager;
 using DG.Tweening;
 using Lofelt.NiceVibrations;
 using UnityEngine;
@@ -12,6 +12,9 @@ namespace CAR
     {
         [SerializeField]
         private GameObject[] _waterMesh;
+
+        [SerializeField]
+        private Animator _carAnimator;
 
         private Tween[]   _waterTween;
 
@@ -51,8 +54,8 @@ namespace CAR
                     }
                 });
             }
-            CameraShake.StopShaking();
-            CameraShake.ShakeOnce(0.5f, 1f, 0f, 1f);
+            CameraManager.Instance.ShakeStopAll();
+            CameraManager.Instance.ShakePlay(Shake.SmoothTypes.EaseOut, Shake.NoiseTypes.Perlin, Vector3.one * 0.5f, Vector3.zero, 1f, 1f);
             HapticPatterns.PlayEmphasis(0.085f * 1, 1f * 1);
             if (displayWater == false)
             {
@@ -73,18 +76,18 @@ namespace CAR
 
         public override bool CheckCar(Car car)
         {
-            // Only a car with no washing done and no washing request yet is accepted.
-            return base.CheckCar(car) && !car._hasWashingStation && car._requestedWashingStation == null;
+            // Only a car whose washing is done is accepted.
+            return car.TryGetCarSpec<WashingCarSpec>() is { IsDone: true };
         }
 
         protected override void OnCurrentCarDataUpdated(Car car)
         {
-            car.ApplyText(currentCarData.washingCarSpec.desireText);
+            base.OnCurrentCarDataUpdated(car);
         }
 
         protected override void DisplayReaction(Car car)
         {
-            car.DisplayReaction(currentCarData.washingCarSpec.desireText.ToString(), currentCarData.washingCarSpec.reactions);
+            car.DisplayBubbleReaction(Car.BubbleFeedback.Happy);
         }
 
         protected override void Awake()

@@ -1,42 +1,14 @@
 using System;
-using CarInteraction;
-using CarInteraction.Data;
-using CarPainters;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Cars.Localization;
-using CAR.Signals;
-using Cars.Manager;
 using Cinemachine;
-using GrandSDK.Framework;
-using GrandSDK.Tools;
 using DalbeNix.AudioManager;
-using DalbeNix.Managers;
-using DalbeNix.Signals;
 using Lofelt.NiceVibrations;
-using Localizations;
-using Other;
 using Sirenix.OdinInspector;
-using Swipe_n_Park.Hub;
-using Swipe_n_Park.Signals;
-using VehicleController;
 using Debug = UnityEngine.Debug;
-using AudioObjectID = ENUMS.AudioObjectID;
 using CAR.Tools;
-using ChallengeMode.Hub;
-using GrandSDK.DTOS;
-using ENUMS;
-using GrandSDK.InterstitialAds;
-using DalbeNix.Mathematics;
-using Signals;
-using Swipe_n_Park.Helpers;
 using Random = UnityEngine.Random;
-using CarController;
-using Main.Hub;
-using _Source.Scripts.Controllers.CharacterController;
-using Sellingcars.Managers;
-using ShopModule.Models;
 
 namespace CAR
 {
@@ -55,6 +27,18 @@ namespace CAR
         protected Transform _currentTarget;
         protected Transform _carSplineTarget;
         protected int _currentTargetIndex;
+        protected WorkerData _workerData = new WorkerData();
+
+        /// <summary>
+        /// The car the worker serves and its current goal on it.
+        /// </summary>
+        [Serializable]
+        protected class WorkerData
+        {
+            public Car Car;
+            public Transform Target;
+            public bool NoGoalLeft;
+        }
 
         protected override void NoTool(bool stopMovement = false)
         {

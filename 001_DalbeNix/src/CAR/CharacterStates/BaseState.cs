@@ -1,12 +1,11 @@
+using System;
 using System.Collections;
 using CAR.Tools;
 using Cinemachine;
 using DG.Tweening;
 using DalbeNix.CharacterController.Scripts.Runtime;
-using DalbeNix.Runtime.Extensions;
 using UnityEngine;
 using UnityEngine.AI;
-using CAR.GameplayStates;
 
 namespace CAR.CharacterStates
 {
@@ -29,6 +28,9 @@ namespace CAR.CharacterStates
         /// </summary>
         [SerializeField] protected float _displayToolDelay = 0;
         [SerializeField] protected float _hideToolDelay = 0.4f;
+        [SerializeField] protected float _rotateSpeed;
+        [SerializeField] protected float _turnSpeedMultiplier = 1f;
+        [SerializeField] protected Transform _followTransform;
 
         public float GrabDuration => _grabDuration;
         public float DropDuration => _dropDuration;
@@ -40,6 +42,12 @@ namespace CAR.CharacterStates
         /// Null here; states that hold a tool override it to return the tool's transform.
         /// </summary>
         public virtual Transform ToolTransform => null;
+        public float TurnSpeedMultiplier => _turnSpeedMultiplier;
+
+        /// <summary>
+        /// The tool of the bench the character took.
+        /// </summary>
+        public MonoBehaviour Tool { get; set; }
         
         /// <summary>
         /// Animator parameter hashes are computed once and shared by every state, so names must
@@ -51,6 +59,7 @@ namespace CAR.CharacterStates
         protected static readonly int Grab = Animator.StringToHash("Grab");
         protected static readonly int Drop = Animator.StringToHash("Drop");
         protected static readonly int HoldUp = Animator.StringToHash("HoldUp");
+        protected const string ANIMATOR_IS_SITTING_TO_WORKER_PARAMETER = "IsSitting";
 
         protected Transform _camera;
         protected MoverBase _mover;
@@ -62,6 +71,8 @@ namespace CAR.CharacterStates
         protected float _initialVisualFollowSpeed;
         protected MovementType _movementType;
         protected NavMeshAgent _navMeshAgent;
+        protected Animator _animator;
+        protected float currentRotateSpeed;
         
         /// <summary>
         /// Direction input comes from player sticks, target input from AI; the chosen value decides
@@ -97,6 +108,37 @@ namespace CAR.CharacterStates
       
         
 
+
+        /// <summary>
+        /// Makes this the character's state.
+        /// </summary>
+        public void Enter()
+        {
+            _character.SetState(GetType());
+        }
+
+        public virtual void EnterAutoInteraction(Action callback)
+        {
+            callback?.Invoke();
+        }
+
+        public virtual void EnterPressedInteraction(bool withPerfectZone, Action<bool, bool> callback)
+        {
+            callback?.Invoke(true, false);
+        }
+
+        protected void StartMovement()
+        {
+            _mover.enabled = true;
+        }
+
+        /// <summary>
+        /// Moves along the direction, or towards the target, last given.
+        /// </summary>
+        protected void UpdateMovement(float dt)
+        {
+            _mover.Move(_direction);
+        }
 
         public virtual void OnCarAssigned(Car car)
         {

@@ -1,7 +1,6 @@
 using CAR.Tools;
 using DG.Tweening;
 using DalbeNix.CharacterController.Scripts.Runtime;
-using Runtime.Data;
 using UnityEngine;
 
 namespace CAR.CharacterStates
@@ -19,7 +18,7 @@ namespace CAR.CharacterStates
         [SerializeField] private float _displayWaterJetDelay = 0.1f;
         [SerializeField] private Vector3 _visualGunLocalEulerRotation = new Vector3(-80, 135, 0);
 
-        public CarData.EFuelType FuelType { get; private set; }
+        public CarData.EFuelType FuelType { get; set; }
         public override Transform ToolTransform => _tool.transform;
         private static readonly int FuelGun = Animator.StringToHash("FuelGun");
 
@@ -30,6 +29,7 @@ namespace CAR.CharacterStates
         public bool IsLinkedToACar => _isLinkedToACar;
         
         private bool _isLinkedToACar;
+        private Vector3 _positionInCarForFueling;
 
         protected override void Awake()
         {
@@ -66,25 +66,20 @@ namespace CAR.CharacterStates
         {
             _character.enabled = true;
             _isLinkedToACar = true;
-            FuelType = car.CarData.FuelType;
+            FuelType = car.Data.FuelType;
 
             // Stored in the car's local space, so the fueling spot stays valid when the car moves.
-            _playerData.PositionInCarForFueling = car.transform.InverseTransformPoint(transform.position);
+            _positionInCarForFueling = car.transform.InverseTransformPoint(transform.position);
 
             // Adds a new lambda on every link and never removes it, so repeated links stack
             // handlers that set the pose on each game start.
             GameManager.OnStartAndOngoingStateEnter += () => _animator.SetBool(FuelGun, true);
             // Same 25/75 split of the display delay as the base settings; with a delay of 0 the
             // gun moves instantly.
-            MyTween.DelayedCall(_displayToolDelay * 0.25f, () =>
+            DOVirtual.DelayedCall(_displayToolDelay * 0.25f, () =>
             {
                 _followTransform.DOLocalMove(_tool.LocalPositionWithWaterGun, _displayToolDelay * 0.75f);
             });
-            
-            // Auto-aim stays off while linked so it does not turn the character away from the
-            // tank; unlinking turns it back on.
-            _autoAim.targeting.enabled = false;
-            _autoAim.aiming.enabled = false;
         }
 
         public void UnlinkToFuelTank()
@@ -92,12 +87,10 @@ namespace CAR.CharacterStates
             _isLinkedToACar = false;
 
             _animator.SetBool(FuelGun, false);
-            MyTween.DelayedCall(_displayToolDelay * 0.25f, () =>
+            DOVirtual.DelayedCall(_displayToolDelay * 0.25f, () =>
             {
                 _followTransform.DOLocalMove(Vector3.zero, _displayToolDelay * 0.75f);
             });
-            _autoAim.targeting.enabled = true;
-            _autoAim.aiming.enabled = true;
         }
         
         public void UpdateInput(Vector2 input)

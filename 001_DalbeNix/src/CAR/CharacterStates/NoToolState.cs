@@ -2,12 +2,7 @@ using CAR.Tools;
 using Cinemachine;
 using DG.Tweening;
 using DalbeNix.CharacterController.Scripts.Runtime;
-using DalbeNix.Runtime.Extensions;
-using Runtime.Tools;
 using UnityEngine;
-using CarSkinnableElement = Runtime.Data.CarSkinnableElement;
-using CarSkinnableElementGroup = Runtime.Data.CarSkinnableElementGroup;
-using CarSkinManager = Runtime.Data.CarSkinManager;
 
 namespace CAR.CharacterStates
 {

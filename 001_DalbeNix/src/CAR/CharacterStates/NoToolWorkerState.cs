@@ -14,17 +14,17 @@ namespace CAR.CharacterStates
         {
             base.UpdateState(dt);
 
-            if (Character.IsSitting)
+            if (_character.IsSitting)
             {
                 // sqrMagnitude is compared to _seatDistance directly, so _seatDistance acts as a
                 // squared distance: a value of 4 allows 2 units.
-                if ((Character.transform.position - _seat.position).sqrMagnitude > _seatDistance)
+                if ((_character.transform.position - _seat.position).sqrMagnitude > _seatDistance)
                 {
                     // Beyond the limit the sitting flag is cleared; within it the character is
                     // pinned to the seat.
                     _animator.SetBool(Sitting, false);
                 }
-                else Character.transform.position = _seat.position;
+                else _character.transform.position = _seat.position;
 
                 return;
             }

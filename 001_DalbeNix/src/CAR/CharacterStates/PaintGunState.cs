@@ -1,9 +1,7 @@
 using CAR.Managers;
 using CAR.Tools;
 using DG.Tweening;
-using Framework.Scripts.Data;
 using FluffyUnderware.Curvy.Controllers;
-using Framework.Scripts.Runtime.Managers;
 using DalbeNix.CharacterController.Scripts.Runtime;
 using Lofelt.NiceVibrations;
 using PaintIn3D;
@@ -152,7 +150,7 @@ namespace CAR.CharacterStates
             // while the car is linked.
             DOTween.To(() => _dotInput, x => _dotInput = x, _exitThreshold, GameManager.SpinDuration);
 
-            HapticManager.Rumble();
+            DalbeNix.VibrationManager.VibrationManager.Instance.Vibrate(Lofelt.NiceVibrations.HapticPatterns.PresetType.HeavyImpact);
 
             _splineController.SplineRoot = car.FollowSplineTransform.gameObject;
 

@@ -1,6 +1,5 @@
 using CAR.Managers;
 using CAR.Tools;
-using Framework.Scripts.Data;
 using DalbeNix.CharacterController.Scripts.Runtime;
 using UnityEngine;
 using SharedManager = CAR.Managers.SharedManager;
@@ -48,7 +47,7 @@ namespace CAR.CharacterStates
             if (HeldPart == null) return;
             // Re-pinned every frame so the part stays in the hand with no rotation and unit scale,
             // whatever else moved it.
-            HeldPart.UpdateAnimOrientation(new Vector2(Input.mousePosition.x, Input.mousePosition.y));
+            HeldPart.UpdateAnimOrientation(new Vector2(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y));
             HeldPart.transform.position = _handHoldTransform.position;
             HeldPart.transform.rotation = Quaternion.identity;
             HeldPart.transform.localScale = Vector3.one;

@@ -1,8 +1,5 @@
 using CAR.Managers;
-using Framework.Scripts.Data;
 using FluffyUnderware.Curvy.Controllers;
-using Framework.Scripts.Runtime.Managers;
-using KetchappAdventure.Runtime.Utility;
 using DalbeNix.CharacterController.Scripts.Runtime;
 using JetBrains.Annotations;
 using UnityEngine;
@@ -82,7 +79,7 @@ namespace CAR.CharacterStates
             // linked.
             DOTween.To(() => _dotInput, x => _dotInput = x, _exitThreshold, GameManager.SpinDuration);
 
-            HapticManager.Rumble();
+            DalbeNix.VibrationManager.VibrationManager.Instance.Vibrate(Lofelt.NiceVibrations.HapticPatterns.PresetType.HeavyImpact);
 
             _splineController.SplineRoot = car.FollowSplineTransform.gameObject;
 

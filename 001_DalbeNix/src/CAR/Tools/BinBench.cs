@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace CAR.Tools
@@ -10,6 +11,14 @@ namespace CAR.Tools
 
         public Action<CarData.ERepairType> OnPartThrown;
 
+        private readonly List<CarPart> _parts = new List<CarPart>();
+
+        public bool HasAvailableParts() => _parts.Count > 0;
+
+        public List<CarPart> GetAvailableParts() => _parts;
+
+        public bool HasAvailablePart(CarData.ERepairType repairType) => _parts.Exists(part => part.RepairType == repairType);
+
         protected override void Awake()
         {
             base.Awake();
@@ -18,7 +27,7 @@ namespace CAR.Tools
         public override bool IsUsable()
         {
             // Blocked while the game state has the Pause flag, besides the base checks.
-            return !GameManager.instance.gameState.HasFlag(EGameState.Pause) == true && base.IsUsable();
+            return !GameManager.Instance.gameState.HasFlag(EGameState.Pause) == true && IsUsable(CharacterController.I);
         }
 
         public override bool IsUsable(CharacterController character)
@@ -38,9 +47,8 @@ namespace CAR.Tools
 
         protected override void OnTriggerEnter(Collider other)
         {
-            // Stops the character's current tool before entering, returning to the last bench when
-            // the bag is full and otherwise to the last sell bench.
-            OnCharacterStopTool(currentTriggeredCharacter.bagIsFull ? lastBenchUsed : lastSellBench);
+            // Stops the character's current tool before entering, returning to its previous bench.
+            OnCharacterStopTool(CharacterController.I.PreviousToolBench);
             base.OnTriggerEnter(other);
         }
 

@@ -3,7 +3,8 @@ using CAR.Entity;
 using KetchappLib.SignalsSystem;
 using UnityEngine;
 
-namespace CAR.Tools;
+namespace CAR.Tools
+{
 
 /// <summary>
 /// Spare part shown on a bench; tracks whether it is broken, fixed, carried or binned, and can
@@ -151,4 +152,5 @@ public class CarPart : MonoBehaviour
 			OnReturnToInitialPosition();
 		}
 	}
+}
 }

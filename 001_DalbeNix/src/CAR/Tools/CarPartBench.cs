@@ -6,7 +6,8 @@ using DG.Tweening;
 using KetchappLib.SignalsSystem;
 using UnityEngine;
 
-namespace CAR.Tools;
+namespace CAR.Tools
+{
 
 /// <summary>
 /// Bench holding one spare part per car model; it shows the part matching the assigned car and
@@ -31,6 +32,16 @@ public class CarPartBench : TakableToolBench
 	private ModelPart[] _modelParts;
 
 	private bool _canBeUsed;
+
+	public bool HasParts() => Part != null && !Part.IsTaken;
+
+	public CarData.ERepairType GetRandomRepair() => RepairType;
+
+	public bool HasPart(int partIndex) => HasParts() && Car != null && Car.GetBrokenPartIndex(RepairType) == partIndex;
+
+	public void ApplyAdditionalPart()
+	{
+	}
 
 	public Action<CarData.ERepairType> OnPartTaken;
 
@@ -64,7 +75,7 @@ public class CarPartBench : TakableToolBench
 			// subscriber.
 			Part.OnBrokenReturnToCar -= Part.OnBrokenReturnToCar;
 		}
-		SignalSystem<MapSignals>.AddListener(MapSignals.OnCarUpdated, OnCarUpdate);
+		SignalSystem<MapSignals>.AddListener<Car>(MapSignals.OnCarUpdated, OnCarUpdate);
 		StartCoroutine(CheckIfCarIncoming());
 	}
 
@@ -76,15 +87,15 @@ public class CarPartBench : TakableToolBench
 	public override bool IsUsable()
 	{
 		bool flag = true;
-		if (base.ReservedFor != null)
+		if (base.Lane != null)
 		{
 			flag = RepairType switch
 			{
-				CarData.ERepairType.Front => base.ReservedFor.RightCanAccessFrontCar, 
-				CarData.ERepairType.DeepFront => base.ReservedFor.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideFront => base.ReservedFor.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideBack => base.ReservedFor.RightCanAccessSideBackCar, 
-				CarData.ERepairType.Back => base.ReservedFor.RightCanAccessBackCar, 
+				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => base.Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => base.Lane.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => base.Lane.RightCanAccessBackCar, 
 				_ => true, 
 			};
 		}
@@ -98,11 +109,11 @@ public class CarPartBench : TakableToolBench
 		{
 			flag = RepairType switch
 			{
-				CarData.ERepairType.Front => base.ReservedFor.RightCanAccessFrontCar, 
-				CarData.ERepairType.DeepFront => base.ReservedFor.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideFront => base.ReservedFor.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideBack => base.ReservedFor.RightCanAccessSideBackCar, 
-				CarData.ERepairType.Back => base.ReservedFor.RightCanAccessBackCar, 
+				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => base.Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => base.Lane.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => base.Lane.RightCanAccessBackCar, 
 				_ => true, 
 			};
 		}
@@ -116,7 +127,7 @@ public class CarPartBench : TakableToolBench
 		// stays as before.
 		foreach (ModelPart modelPart in _modelParts)
 		{
-			if (modelPart.ModelType != car.Model)
+			if (modelPart.ModelType != car.ModelType)
 			{
 				continue;
 			}
@@ -130,7 +141,7 @@ public class CarPartBench : TakableToolBench
 			{
 				// Until the tool tutorial is over every broken part is shown; after it, only the
 				// one matching this bench's repair type.
-				if (!LevelManager.I.IsToolTutorialOver || _displayedPart.RepairType == RepairType)
+				if (DalbeNix.Core.Save.LongData.Get("TutoFirstTime", 1) == 1 || _displayedPart.RepairType == RepairType)
 				{
 					_displayedPart.Show();
 				}
@@ -151,7 +162,7 @@ public class CarPartBench : TakableToolBench
 		}
 		// Usable only if the car has a broken part of this bench's type and its model value is
 		// below 5.
-		_canBeUsed = car.GetBrokenPartIndex(RepairType) != -1 && (int)car.Model < 5;
+		_canBeUsed = car.GetBrokenPartIndex(RepairType) != -1 && (int)car.ModelType < 5;
 		if (!_canBeUsed)
 		{
 			// Neighbouring part benches are released too, so an unusable bench does not leave
@@ -185,7 +196,7 @@ public class CarPartBench : TakableToolBench
 	private void OnCarUpdate(Car car)
 	{
 		// Reacts only to the current level car, and only once a part has been displayed.
-		if (!(car != LevelManager.I.Car) && !(_displayedPart == null))
+		if (!(car != Car) && !(_displayedPart == null))
 		{
 			CarData.ERepairType repairType = RepairType;
 			if (repairType != CarData.ERepairType.Side)
@@ -201,7 +212,7 @@ public class CarPartBench : TakableToolBench
 			{
 				// Side resolves by car versus character x position: car to the right gives
 				// SideRight, otherwise SideLeft.
-				CarData.ERepairType repairType3 = ((!(LevelManager.I.Car.transform.position.x > CharacterController.I.transform.position.x)) ? CarData.ERepairType.SideLeft : CarData.ERepairType.SideRight);
+				CarData.ERepairType repairType3 = ((!(Car.transform.position.x > CharacterController.I.transform.position.x)) ? CarData.ERepairType.SideLeft : CarData.ERepairType.SideRight);
 				OnPartTaken?.Invoke(repairType3);
 			}
 		}
@@ -209,7 +220,7 @@ public class CarPartBench : TakableToolBench
 
 	protected override void OnCharacterStartTool()
 	{
-		if (CharacterController.I.IsCarryingTool && base.LeftAssistSlot != null && (CharacterController.I.ToolSlot.LeftAssistSlot == null || CharacterController.I.ToolSlot.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == base.AssistToolBench.RepairType)
+		if (CharacterController.I.HasATool && base.LeftAssistSlot != null && (CharacterController.I.CurrentToolBench.LeftAssistSlot == null || CharacterController.I.CurrentToolBench.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == base.AssistToolBench.RepairType)
 		{
 			base.AssistToolBench = null;
 		}
@@ -218,7 +229,7 @@ public class CarPartBench : TakableToolBench
 
 	protected override void OnCharacterReturnTool(bool withToolBenchTrigger)
 	{
-		if (CharacterController.I.IsCarryingTool && (CharacterController.I.ToolSlot.LeftAssistSlot != this || CharacterController.I.ToolSlot.RightAssistSlot != null) && Part.IsBroken)
+		if (CharacterController.I.HasATool && (CharacterController.I.CurrentToolBench.LeftAssistSlot != this || CharacterController.I.CurrentToolBench.RightAssistSlot != null) && Part.IsBroken)
 		{
 			base.AssistToolBench = this;
 		}
@@ -271,7 +282,8 @@ public class CarPartBench : TakableToolBench
 		// With no previous bench, the character takes this bench's tool type.
 		if (lastToolBench == null)
 		{
-			characterInRange.CarryTool(RepairType);
+			Character.SwitchCarPart(Part);
 		}
 	}
+}
 }

@@ -25,7 +25,15 @@ namespace CAR.Tools
         [SerializeField]
         protected DalbeNix.AudioManager.AudioObject _audioObject;
 
+        [SerializeField] private GameObject _joystick;
+        [SerializeField] private Vector3 _localPositionWithWaterGun;
+
         public Transform VisualTransform => _gunVisual;
+        public Transform FuelTransform => _gunVisual;
+        public GameObject Gun => _gunVisual.gameObject;
+        public GameObject Joystick => _joystick;
+        public Vector3 LocalPositionWithWaterGun => _localPositionWithWaterGun;
+        public Car LinkedCar { get; private set; }
 
         public float FuelDisplayDuration => _waterDisplayDuration;
 
@@ -59,6 +67,16 @@ namespace CAR.Tools
                     DisableTool();
                 }
             }
+        }
+
+        public void SetLinkedCar(Car car)
+        {
+            LinkedCar = car;
+        }
+
+        public void DisableTool()
+        {
+            _gunVisual.gameObject.SetActive(false);
         }
 
         public void Fill(Vector3 localEulerRotation)

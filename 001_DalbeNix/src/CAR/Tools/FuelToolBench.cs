@@ -1,4 +1,3 @@
-using DalbeNix.Utility;
 using Lofelt.NiceVibrations;
 using System.Collections;
 using UnityEngine;
@@ -22,20 +21,20 @@ namespace CAR.Tools
         public CarData.EFuelType FuelType => _fuelType;
 
         /// <summary>
-        /// Null while no car is assigned, so callers can test for a car without touching _car
+        /// Null while no car is assigned, so callers can test for a car without touching Car
         /// themselves.
         /// </summary>
-        public override Transform CarTarget => _car != null ? _car.FuelInlet : null;
+        public override Transform CarTarget => Car != null ? Car.FuelTank : null;
 
         #region Methods
 
         /// <summary>
-        /// Unlike CarTarget, this does not guard against a missing car and throws when _car is
+        /// Unlike CarTarget, this does not guard against a missing car and throws when Car is
         /// null.
         /// </summary>
         public override Vector3 GetCarPosition()
         {
-            return _car.FuelInlet.position;
+            return Car.FuelTank.position;
         }
 
         /// <summary>
@@ -44,26 +43,26 @@ namespace CAR.Tools
         /// </summary>
         public override bool IsUsable()
         {
-            CharacterController character = CarTransportManager.Instance.GetClientCharacterController();
+            CharacterController character = CharacterController.I;
 
             // A fuel tool with a display duration of zero counts as unusable, so the nozzle must
             // have a real scale animation.
             return IsCarMiniGamePlaying &&
-                    character.TakableToolHandler.HandledTool != null &&
-                    character.TakableToolHandler.HandledToolType == ToolType &&
-                    character.ToolHandler.Current != null &&
-                    character.ToolHandler.Current is FuelTool &&
-                    ((FuelTool)character.ToolHandler.Current).FuelDisplayDuration > 0;
+                    character.CurrentToolBench != null &&
+                    character.ToolType == ToolType &&
+                    character.CurrentState.Tool != null &&
+                    character.CurrentState.Tool is FuelTool &&
+                    ((FuelTool)character.CurrentState.Tool).FuelDisplayDuration > 0;
         }
 
         public override bool IsUsable(CharacterController character)
         {
             return IsCarMiniGamePlaying &&
-                    character.TakableToolHandler.HandledTool != null &&
-                    character.TakableToolHandler.HandledToolType == ToolType &&
-                    character.ToolHandler.Current != null &&
-                    character.ToolHandler.Current is FuelTool &&
-                    ((FuelTool)character.ToolHandler.Current).FuelDisplayDuration > 0;
+                    character.CurrentToolBench != null &&
+                    character.ToolType == ToolType &&
+                    character.CurrentState.Tool != null &&
+                    character.CurrentState.Tool is FuelTool &&
+                    ((FuelTool)character.CurrentState.Tool).FuelDisplayDuration > 0;
         }
 
         /// <summary>
@@ -72,9 +71,9 @@ namespace CAR.Tools
         /// </summary>
         protected override bool IsCharacterToolStateDifferent(CharacterController character)
         {
-            return IsCarMiniGamePlaying && !((character.TakableToolHandler.HandledToolType == ToolType &&
-                    character.ToolHandler.Current != null &&
-                    character.ToolHandler.Current is FuelTool) ==
+            return IsCarMiniGamePlaying && !((character.ToolType == ToolType &&
+                    character.CurrentState.Tool != null &&
+                    character.CurrentState.Tool is FuelTool) ==
                 _shouldShowToolOnCharacter);
         }
 

@@ -33,7 +33,7 @@ namespace CAR.Tools
         /// </summary>
         protected override bool CheckIfIsInteractible(CharacterController characterTrigger)
         {
-            return base.CheckIfIsInteractible(characterTrigger) && characterTrigger.TakableToolHandler.HandledTool == null;
+            return base.CheckIfIsInteractible(characterTrigger) && characterTrigger.CurrentToolBench == null;
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace CAR.Tools
         /// </summary>
         protected override bool IsCharacterToolStateDifferent(CharacterController character)
         {
-            return IsCarMiniGamePlaying && !(character.TakableToolHandler.IsHandlingTool == _shouldShowToolOnCharacter);
+            return IsCarMiniGamePlaying && !(character.HasATool == _shouldShowToolOnCharacter);
         }
 
         /// <summary>
@@ -50,19 +50,19 @@ namespace CAR.Tools
         /// </summary>
         public override bool IsUsable()
         {
-            CharacterController character = CarTransportManager.Instance.GetClientCharacterController();
+            CharacterController character = CharacterController.I;
 
             return IsCarMiniGamePlaying &&
-                    character.ToolHandler.Current == null &&
-                    !character.TakableToolHandler.IsHandlingTool &&
+                    character.CurrentState.Tool == null &&
+                    !character.HasATool &&
                     _paintColor != CarData.EPaintType.None;
         }
 
         public override bool IsUsable(CharacterController character)
         {
             return IsCarMiniGamePlaying &&
-                character.ToolHandler.Current == null &&
-                !character.TakableToolHandler.IsHandlingTool &&
+                character.CurrentState.Tool == null &&
+                !character.HasATool &&
                 _paintColor != CarData.EPaintType.None;
         }
 

@@ -1,4 +1,3 @@
-using DalbeNix.Utility;
 using UnityEngine;
 
 #if DEBUG
@@ -24,6 +23,31 @@ namespace CAR.Tools
 
         [SerializeField]
         protected DalbeNix.AudioManager.AudioObject _audioObject;
+
+        [SerializeField]
+        private Transform _followTransform;
+
+        /// <summary>
+        /// The point the gun follows while it paints a car.
+        /// </summary>
+        public Transform FollowTransform => _followTransform;
+
+        public void OnStart()
+        {
+        }
+
+        public void OnClose()
+        {
+        }
+
+        public void SetState(int state)
+        {
+        }
+
+        public void DestroySelf()
+        {
+            Destroy(gameObject);
+        }
 
         public CarData.EPaintType Color { get; private set; }
 

@@ -1,4 +1,3 @@
-using DalbeNix.Utility;
 using Lofelt.NiceVibrations;
 using UnityEngine;
 
@@ -17,22 +16,22 @@ namespace CAR.Tools
         /// </summary>
         public override bool IsUsable()
         {
-            CharacterController character = CarTransportManager.Instance.GetClientCharacterController();
+            CharacterController character = CharacterController.I;
 
             return IsCarMiniGamePlaying &&
-                    character.TakableToolHandler.HandledTool != null &&
-                    character.TakableToolHandler.HandledToolType == ToolType &&
-                    character.ToolHandler.Current != null &&
-                    character.ToolHandler.Current is PaintGunTool;
+                    character.CurrentToolBench != null &&
+                    character.ToolType == ToolType &&
+                    character.CurrentState.Tool != null &&
+                    character.CurrentState.Tool is PaintGunTool;
         }
 
         public override bool IsUsable(CharacterController character)
         {
             return IsCarMiniGamePlaying &&
-                    character.TakableToolHandler.HandledTool != null &&
-                    character.TakableToolHandler.HandledToolType == ToolType &&
-                    character.ToolHandler.Current != null &&
-                    character.ToolHandler.Current is PaintGunTool;
+                    character.CurrentToolBench != null &&
+                    character.ToolType == ToolType &&
+                    character.CurrentState.Tool != null &&
+                    character.CurrentState.Tool is PaintGunTool;
         }
 
         protected override void OnCharacterStartTool()

@@ -17,6 +17,23 @@ namespace CAR.Tools
         [SerializeField]
         protected DalbeNix.AudioManager.AudioObject _audioObject;
 
+        [SerializeField]
+        private Transform _followTransform;
+
+        /// <summary>
+        /// The point the sponge follows while it washes a car.
+        /// </summary>
+        public Transform FollowTransform => _followTransform;
+
+        public void OnClose()
+        {
+        }
+
+        public void DestroySelf()
+        {
+            Destroy(gameObject);
+        }
+
         /// <summary>
         /// Toggles the whole object, so the bubble trail is hidden with it.
         /// </summary>

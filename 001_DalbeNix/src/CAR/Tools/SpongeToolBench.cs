@@ -15,24 +15,24 @@ namespace CAR.Tools
         /// </summary>
         public override bool IsUsable()
         {
-            CharacterController character = CarTransportManager.Instance.GetClientCharacterController();
+            CharacterController character = CharacterController.I;
 
             // Requires both the held takable tool to match this bench's type and the current tool
             // to be a SpongeTool.
             return IsCarMiniGamePlaying &&
-                    character.TakableToolHandler.HandledTool != null &&
-                    character.TakableToolHandler.HandledToolType == ToolType &&
-                    character.ToolHandler.Current != null &&
-                    character.ToolHandler.Current is SpongeTool;
+                    character.CurrentToolBench != null &&
+                    character.ToolType == ToolType &&
+                    character.CurrentState.Tool != null &&
+                    character.CurrentState.Tool is SpongeTool;
         }
 
         public override bool IsUsable(CharacterController character)
         {
             return IsCarMiniGamePlaying &&
-                character.TakableToolHandler.HandledTool != null &&
-                character.TakableToolHandler.HandledToolType == ToolType &&
-                character.ToolHandler.Current != null &&
-                character.ToolHandler.Current is SpongeTool;
+                character.CurrentToolBench != null &&
+                character.ToolType == ToolType &&
+                character.CurrentState.Tool != null &&
+                character.CurrentState.Tool is SpongeTool;
         }
 
         /// <summary>

@@ -1,5 +1,8 @@
-using Lofelt.NiceVibrations.HapticPatterns;
+using static Lofelt.NiceVibrations.HapticPatterns;
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using DalbeNix.CharacterController.Scripts.Runtime;
 using UnityEngine;
 
 namespace CAR.Tools
@@ -15,6 +18,12 @@ namespace CAR.Tools
         [SerializeField] protected PresetType _vibrationType;
 
         [SerializeField] protected Transform _interactionTarget;
+        [SerializeField] private CharacterStateBase _characterState;
+        [SerializeField] private MonoBehaviour _toolData;
+        [SerializeField] protected GameObject[] _highlights;
+        [SerializeField] protected bool _shouldShowToolOnCharacter;
+        [SerializeField] private ToolBench _leftAssistSlot;
+        [SerializeField] private ToolBench _rightAssistSlot;
         [field : SerializeField] public CharacterController.EToolType ToolType { get; protected set; }
         protected Vector3 _visualToolInitialLocalPosition;
         protected Quaternion _visualToolInitialRotation;
@@ -28,6 +37,23 @@ namespace CAR.Tools
         public Transform InteractionTarget => _interactionTarget;
         public string ToolName => this.name;
         public virtual Transform CarTarget => null;
+        /// <summary>
+        /// The character's state while it uses this bench's tool.
+        /// </summary>
+        public CharacterStateBase CharacterState => _characterState;
+        public MonoBehaviour ToolData => _toolData;
+        public Vector3 CharacterTarget => _interactionTarget.position;
+        public bool IsCarMiniGamePlaying => Car != null;
+        public ToolBench LeftAssistSlot => _leftAssistSlot;
+        public ToolBench RightAssistSlot => _rightAssistSlot;
+        public CarPartBench AssistToolBench { get; set; }
+        public CarData.ERepairType LastInteractingTool { get; protected set; }
+        protected Renderer Render => GetComponentInChildren<Renderer>();
+
+        /// <summary>
+        /// Raised with true when a character starts using the bench, false when it stops.
+        /// </summary>
+        public event Action<bool> OnStartUseToolBench;
 
         public event Action<CharacterController> InteractEvent;
         
@@ -39,7 +65,44 @@ namespace CAR.Tools
 
         public virtual void OnCarAssigned(Car car)
         {
+            Car = car;
         }
+
+        public void StartUsingTool(CharacterController character)
+        {
+            _character = character;
+            OnCharacterStartTool();
+            OnStartUseToolBench?.Invoke(true);
+            InteractEvent?.Invoke(character);
+        }
+
+        public void StopUsingTool()
+        {
+            OnCharacterStopTool(null);
+            OnStartUseToolBench?.Invoke(false);
+            _character = null;
+        }
+
+        public void SetHighlights(bool value)
+        {
+            foreach (GameObject highlight in _highlights)
+                highlight.SetActive(value);
+        }
+
+        public void SetTriggerVisibility(bool visible) => _trigger.enabled = visible;
+
+        public void LeaveUsableSlot() => SetTriggerVisibility(false);
+
+        public virtual void ApplyParts(List<CarPart> parts)
+        {
+        }
+
+        protected virtual IEnumerator OnCharacterTakeTool()
+        {
+            yield break;
+        }
+
+        protected virtual void OnCharacterReturnTool(bool withToolBenchTrigger) { }
 
         public virtual Vector3 GetCarPosition() => Vector3.zero;
 
@@ -60,17 +123,17 @@ namespace CAR.Tools
             }
 
             // Offer or withdraw the bench only while interactible and the main character's tool
-            // state matches; range is judged by the character's sight, not by the trigger.
-            if (IsInteractible && !IsCharacterToolStateDifferent(Game.Instance.MainCharacter))
+            // state matches; range is judged by the bench's trigger.
+            if (IsInteractible && !IsCharacterToolStateDifferent(CharacterController.I))
             {
-                if (Game.Instance.MainCharacter.BodyEyes.IsVisibleAndInRange(transform.position))
+                if (IsTriggering)
                 {
-                    Game.Instance.MainCharacter.OnNewToolInteraction(this);
+                    CharacterController.I.OnNewToolInteraction(this);
                     OnCharacterToolAvailable();
                 }
                 else
                 {
-                    Game.Instance.MainCharacter.OnToolInteractionCanceled(this);
+                    CharacterController.I.OnToolInteractionCanceled(this);
                     OnCharacterToolUnavailable();
                 }
             }
@@ -82,7 +145,7 @@ namespace CAR.Tools
         protected virtual void OnCharacterTriggerEnter()
         {
             // A character already holding a tool cannot make the bench interactible by walking in.
-            if (!Game.Instance.MainCharacter.HasTool)
+            if (!CharacterController.I.HasATool)
                 IsInteractible = true;
         }
         protected virtual bool IsCharacterToolStateDifferent(CharacterController character) => false;
@@ -112,7 +175,7 @@ namespace CAR.Tools
             // Parent lookup lets a child collider of the character count; only the main character
             // affects trigger state.
             CharacterController characterController = other.GetComponentInParent<CharacterController>();
-            if (characterController != null && characterController == Game.Instance.MainCharacter)
+            if (characterController != null && characterController == CharacterController.I)
             {
                 IsTriggering = true;
                 // IsTriggering is updated even when not interactible, so it stays accurate for
@@ -126,7 +189,7 @@ namespace CAR.Tools
         protected virtual void OnTriggerExit(Collider other)
         {
             CharacterController characterController = other.GetComponentInParent<CharacterController>();
-            if (characterController != null && characterController == Game.Instance.MainCharacter)
+            if (characterController != null && characterController == CharacterController.I)
             {
                 IsTriggering = false;
                 if (IsInteractible)

@@ -8,6 +8,7 @@ namespace CAR.Tools
     public class WaterJetTool : MonoBehaviour
     {
         [SerializeField] private GameObject _gun;
+        [SerializeField] private GameObject _anchor;
         [SerializeField] private Transform _gunVisual;
         [SerializeField] private Transform _gunFollow;
         [SerializeField] private Collider _collider;
@@ -24,6 +25,8 @@ namespace CAR.Tools
         private bool _isTurningOn;
 
         public Vector3 Target => _endFX.transform.position;
+        public GameObject Gun => _gun;
+        public GameObject Anchor => _anchor;
         public Transform VisualTransform => _gunVisual;
         public float WaterDisplayDuration => _waterDisplayDuration;
 

@@ -1,0 +1,8 @@
+namespace CAR
+{
+    public enum CharacterMovementStateIdx
+    {
+        Idling,
+        Driving
+    }
+}

@@ -1,0 +1,7 @@
+namespace CAR
+{
+    public enum ECharacterState
+    {
+        Exiting
+    }
+}

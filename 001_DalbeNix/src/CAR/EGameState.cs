@@ -1,0 +1,8 @@
+namespace CAR
+{
+    [System.Flags]
+    public enum EGameState
+    {
+        Pause = 1 << 0
+    }
+}

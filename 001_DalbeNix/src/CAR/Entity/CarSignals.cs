@@ -1,0 +1,11 @@
+namespace CAR.Entity
+{
+    public enum CarSignals
+    {
+        OnCarPartRemoved,
+        OnCarPartFixFinished,
+        OnCarPartReturned,
+        OnCarPartThrown,
+        OnCarDepart
+    }
+}

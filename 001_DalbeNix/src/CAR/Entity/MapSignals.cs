@@ -1,0 +1,7 @@
+namespace CAR.Entity
+{
+    public enum MapSignals
+    {
+        OnCarUpdated
+    }
+}

@@ -1,0 +1,7 @@
+namespace CAR
+{
+    public interface ICarSplineControllersInstantiated
+    {
+        void OnCarSplineControllerCreated(CarSplineController carSplineController);
+    }
+}
