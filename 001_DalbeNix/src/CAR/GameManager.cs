@@ -4,14 +4,13 @@ using DG.Tweening;
 using DalbeNix;
 using DalbeNix.Core;
 using DalbeNix.Core.DesignPatterns;
-using DalbeNix.Core.Debugger.Attributes;
+using Command = DalbeNix.Orion.Orion.Command;
 using DalbeNix.Core.Debugger;
 using DalbeNix.Core.Save;
 using DalbeNix.HyperCasualKit;
 using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels.Scenes;
-using DalbeNix.Sounds;
-using SimpleBackground;
+using DalbeNix.AudioManager;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -24,6 +23,19 @@ namespace CAR
         private bool m_levelIsLoading = false;
         private int m_levelIndex = 1;
         private bool m_isFirstLevelSession = true;
+
+        /// <summary>
+        /// Raised when the game starts and when its gameplay goes on again.
+        /// </summary>
+        public static event Action OnStartAndOngoingStateEnter;
+        public static float SpinDuration = 1f;
+
+        public EGameState gameState;
+        public GameState CurrentGameState { get; private set; } = GameState.InGame;
+        public EGameplayState GameplayState { get; private set; } = EGameplayState.Ongoing;
+        public bool GameIsEnded { get; private set; }
+        public DalbeNix.LevelManager.Levels.Level CurrentLevel => LevelManager.Instance.CurrentLevel;
+        public StationsManager CarsManager => FindObjectOfType<StationsManager>();
 
         //----------------------------------------------
         #region In Game
@@ -50,7 +62,8 @@ namespace CAR
             // Read after TryLoadLastLevel so the cached index matches the saved one.
             m_levelIndex = m_saveData.LevelIndex;
 
-            MusicManager.Instance.Play("Ambiance");
+            AudioManager.I.Play("Ambiance");
+            OnStartAndOngoingStateEnter?.Invoke();
         }
 
         private void LoadLevel()

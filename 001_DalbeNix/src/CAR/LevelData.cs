@@ -1,4 +1,4 @@
-using DalbeNix.HyperCasualKit;
+using DalbeNix.Menus;
 using UnityEngine;
 using DalbeNix.LevelManager.Levels;
 using DalbeNix.LevelManager.Levels.Scenes;
@@ -12,9 +12,9 @@ namespace CAR
         protected override void OnLevelCreated(Level level)
         {
             Debug.LogError("Herre");
-            // Level setup is deferred through UIManager.WaitASecondFrame instead of running during
+            // Level setup is deferred through MenuManager.WaitASecondFrame instead of running during
             // the creation call.
-            StartCoroutine(UIManager.WaitASecondFrame(() => OnLevelCreatedDelayed(level))) ;
+            StartCoroutine(MenuManager.WaitASecondFrame(() => OnLevelCreatedDelayed(level))) ;
         }
     }
 }

@@ -75,8 +75,22 @@ namespace CAR
             get => Dependencies.Get<PlayerManager>().GetBool(FIRST_TIME, true);
         }
 
+        /// <summary>
+        /// The car that went last to the front road, whose speed the next ones follow.
+        /// </summary>
+        public Car CurrentFrontCar { get; private set; }
+
         public Station[] GetStations()
             => _stations;
+
+        public void CarGoesToFrontRoad()
+        {
+        }
+
+        public void OnNewCarIsReady(Car car)
+        {
+            CurrentFrontCar = car;
+        }
 
         public void RequestVIPCar()
         {

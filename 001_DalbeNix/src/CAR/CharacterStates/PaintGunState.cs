@@ -141,7 +141,7 @@ namespace CAR.CharacterStates
         /// </summary>
         public void LinkCar(Car car)
         {
-            UIManager.Instance.OnDragPanePainting();
+            DalbeNix.Menus.MenuManager.Instance.OnDragPanePainting();
             TicketManager.GetCarPaint();
 
             HapticPatterns.PlayEmphasis();

@@ -21,14 +21,14 @@ namespace CAR.CharacterStates
         public override void EnterState(float dt, CharacterStateBase fromState)
         {
             base.EnterState(dt, fromState);
-            UIManager.Instance.OnDragDownFixing();
+            DalbeNix.Menus.MenuManager.Instance.OnDragDownFixing();
             SharedManager.Instance.OnPartFixed += FixPartOnCar;
         }
 
         public override void ExitState(float dt, CharacterStateBase toState)
         {
             base.ExitState(dt, toState);
-            UIManager.Instance.OnDragDownFixingEnd();
+            DalbeNix.Menus.MenuManager.Instance.OnDragDownFixingEnd();
             SharedManager.Instance.OnPartFixed -= FixPartOnCar;
             HeldPart?.DoStopFixing();
         }

@@ -71,7 +71,7 @@ namespace CAR.CharacterStates
 
         public void LinkCar(Car car)
         {
-            UIManager.Instance.OnDragPanePainting();
+            DalbeNix.Menus.MenuManager.Instance.OnDragPanePainting();
             TicketManager.GetCarPaint();
             HapticPatterns.PlayEmphasis();
 
