@@ -1,0 +1,10 @@
+// Stand-in for TextMeshPro's TMP_Text: keeps its text and colour; draws nothing.
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public abstract partial class TMP_Text : MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+    }
+}
