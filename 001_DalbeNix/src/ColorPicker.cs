@@ -57,35 +57,73 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 
 	public void Initialize()
 	{
+		paletteButtons = new List<global::PaletteButton>();
+		LoadPaletteButtons();
+		SelectPaletteButon(0);
 	}
 
 	public global::PaletteButton CreatePaletteButton(global::UnityEngine.Sprite _sprite)
 	{
-		return null;
+		global::PaletteButton paletteButton = Instantiate(paletteButtonPrefab, paletteHolder).GetComponent<global::PaletteButton>();
+		paletteButton.Initialize(this, _sprite, paletteButtons.Count);
+		return paletteButton;
 	}
 
 	public void LoadPaletteButtons()
 	{
+		ClearPaletteButtons();
+		foreach (Sprite sprite in textures)
+		{
+			paletteButtons.Add(CreatePaletteButton(sprite));
+		}
 	}
 
 	public void ClearPaletteButtons()
 	{
+		foreach (global::PaletteButton paletteButton in paletteButtons)
+		{
+			Destroy(paletteButton.gameObject);
+		}
+		paletteButtons.Clear();
 	}
 
 	public void SelectPaletteButon(int _index)
 	{
+		SetTexture(textures[_index]);
 	}
 
+	/// <summary>
+	/// A press on the palette puts the aim there; holding then moves it by the pointer's movement.
+	/// </summary>
 	public void Update()
 	{
+		Vector2 pointer = Input.mousePosition;
+		if (Input.GetMouseButtonDown(0) && Inside(ImageCoordinate(pointer)))
+		{
+			position = ImageCoordinate(pointer);
+			Move(Vector2.zero);
+		}
+		else if (Input.GetMouseButton(0))
+		{
+			movement = pointer - pPosition;
+			Move(movement * sensitivity);
+		}
+		pPosition = pointer;
 	}
 
 	public void SetTexture(global::UnityEngine.Sprite _sprite)
 	{
+		textureImage.sprite = _sprite;
+		texture = _sprite.texture;
+		Move(Vector2.zero);
 	}
 
 	private void Move(global::UnityEngine.Vector2 movement)
 	{
+		Rect rect = Rect();
+		position = new Vector2(Mathf.Clamp(position.x + movement.x, rect.xMin, rect.xMax), Mathf.Clamp(position.y + movement.y, rect.yMin, rect.yMax));
+		aimRT.localPosition = position;
+		TrySetColor(TextureCoordinate(position));
 	}
 
 	/// <summary>
@@ -93,6 +131,10 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	public void TrySetColor(global::UnityEngine.Vector2Int _coord)
 	{
+		if (_coord.x >= 0 && _coord.y >= 0 && _coord.x < texture.width && _coord.y < texture.height)
+		{
+			SetColor(texture.GetPixel(_coord.x, _coord.y));
+		}
 	}
 
 	/// <summary>
@@ -100,22 +142,32 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	public void TrySetColor(string _hexa)
 	{
+		if (ColorUtility.TryParseHtmlString("#" + _hexa.TrimStart('#'), out Color parsed))
+		{
+			SetColor(parsed);
+		}
 	}
 
 	public void Cancel()
 	{
+		onCancel?.Invoke();
+		Hide();
 	}
 
 	public void Validate()
 	{
+		onValidate?.Invoke(GetColor());
+		Hide();
 	}
 
 	public void Hide()
 	{
+		gameObject.SetActive(false);
 	}
 
 	public void Show()
 	{
+		gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -124,16 +176,23 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	private float GetColorDarknessRatio()
 	{
-		return default(float);
+		return 1f - (0.299f * color.r + 0.587f * color.g + 0.114f * color.b);
 	}
 
 	public void SetColor(global::UnityEngine.Color _color)
 	{
+		color = _color;
+		foreach (Image preview in previews)
+		{
+			preview.color = color;
+		}
+		text.text = "#" + ColorUtility.ToHtmlStringRGB(color);
+		text.color = GetColorDarknessRatio() > 0.5f ? Color.white : Color.black;
 	}
 
 	private global::UnityEngine.Color GetColor()
 	{
-		return default(global::UnityEngine.Color);
+		return color;
 	}
 
 	/// <summary>
@@ -141,7 +200,7 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	private global::UnityEngine.Vector2 ImageCoordinate(global::UnityEngine.Vector2 pos)
 	{
-		return default(global::UnityEngine.Vector2);
+		return textureRectTransform.InverseTransformPoint(pos);
 	}
 
 	/// <summary>
@@ -149,16 +208,17 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	private global::UnityEngine.Vector2Int TextureCoordinate(global::UnityEngine.Vector2 pos)
 	{
-		return default(global::UnityEngine.Vector2Int);
+		Rect rect = Rect();
+		return new Vector2Int(Mathf.FloorToInt((pos.x - rect.x) / rect.width * texture.width), Mathf.FloorToInt((pos.y - rect.y) / rect.height * texture.height));
 	}
 
 	private bool Inside(global::UnityEngine.Vector2 pos)
 	{
-		return default(bool);
+		return Rect().Contains(pos);
 	}
 
 	public global::UnityEngine.Rect Rect()
 	{
-		return default(global::UnityEngine.Rect);
+		return textureRectTransform.rect;
 	}
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public partial class Elastic : MonoBehaviour
 {
@@ -72,7 +71,7 @@ public partial class Elastic : MonoBehaviour
             // linecast starts just off the surface instead of on it.
             tanglePoints.Add(new TanglePoint(hitInfo.point + hitInfo.normal * surfaceOffset,
                                              hitInfo.normal,
-                                             CurrentLength - LastTanglePointPosition.magnitude,
+                                             Vector3.Distance(LastTanglePointPosition, hitInfo.point),
                                              hitInfo.transform));
             OnAddTangle?.Invoke(tanglePoints[^1]);
         }
@@ -88,11 +87,11 @@ public partial class Elastic : MonoBehaviour
         // visited; index 0 is never removed here.
         for (int i = tanglePoints.Count - 1; i > 0; i--)
         {
-            TanglePoint tanglePoint = tanglePoints[i - 1];
+            TanglePoint tanglePoint = tanglePoints[i];
 
             if (tanglePoint.LengthFromPrevious < 0.001f)
             {
-                OnRemoveLastTangle?.Invoke(tanglePoints[^1]);
+                OnRemoveLastTangle?.Invoke(tanglePoint);
                 tanglePoints.RemoveAt(i);
             }
         }
@@ -102,9 +101,9 @@ public partial class Elastic : MonoBehaviour
         // was at the start of this step.
         bool isOnMaxLength = MaxLenght < CurrentLength;
 
-        // Unwinds from the newest point while that point lies farther from the world origin than
-        // CurrentLength.
-        while (tanglePoints.Count > 0 && LastTanglePointPosition.magnitude > CurrentLength)
+        // Unwinds from the newest point while the end is back on the side the cord came from,
+        // farther than untangleTreshold in front of the wrapped surface.
+        while (tanglePoints.Count > 0 && Vector3.Dot(end.position - LastTanglePointPosition, tanglePoints[^1].Normal) > untangleTreshold)
         {
             OnRemoveLastTangle?.Invoke(tanglePoints[^1]);
             tanglePoints.RemoveAt(tanglePoints.Count - 1);
@@ -112,7 +111,7 @@ public partial class Elastic : MonoBehaviour
 
         if (isOnMaxLength && tanglePoints.Count <= 1)
         {
-            CurrentLength = MaxLenght - LastTanglePointPosition.magnitude;
+            CurrentLength = MaxLenght - TangledLength;
         }
 
         // Reach and exit fire only on a change of state, once per crossing, not every step while
@@ -157,4 +156,25 @@ public partial class Elastic : MonoBehaviour
     /// With no wrap points the cord runs straight from the start transform.
     /// </summary>
     public Vector3 LastTanglePointPosition => tanglePoints.Count > 0 ? tanglePoints[^1].Position : start.position;
+
+    /// <summary>
+    /// Length of the cord from the start to the newest wrap point.
+    /// </summary>
+    float TangledLength => tanglePoints.Sum(p => p.LengthFromPrevious);
+
+    /// <summary>
+    /// Measures the cord from the start over its wraps to the end, and turns the end along it.
+    /// </summary>
+    void RefreshStartEnd()
+    {
+        CurrentLength = TangledLength + Vector3.Distance(LastTanglePointPosition, end.position);
+
+        if (orientEnd && EndDirection != Vector3.zero)
+            end.rotation = Quaternion.LookRotation(EndDirection);
+    }
+
+    Vector3 CalculateDirection(Vector3 to, Vector3 from, float length)
+    {
+        return length > 0f ? (to - from).normalized : Vector3.zero;
+    }
 }

@@ -44,24 +44,47 @@ public class NiceToggle : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	public Action<bool> pressed;
 
+	/// <summary>
+	/// Slides toward the value's side, end to end in a quarter of a second.
+	/// </summary>
 	public void Update()
 	{
+		p = Mathf.MoveTowards(p, value ? 1f : 0f, Time.deltaTime * 4f);
+		Refresh();
 	}
 
 	public void Teleport()
 	{
+		p = value ? 1f : 0f;
+		Refresh();
 	}
 
 	public void Refresh()
 	{
+		position = Mathf.Lerp(-offset, offset, p);
+		backColor = Color.Lerp(falseSet.backColor, trueSet.backColor, p);
+		textColor = Color.Lerp(falseSet.textColor, trueSet.textColor, p);
+		centerRT.anchoredPosition = new Vector2(position, centerRT.anchoredPosition.y);
+		backImage.color = backColor;
+		text.color = textColor;
+		text.text = value ? trueSet.text : falseSet.text;
 	}
 
 	public void Initialize(bool b)
 	{
+		value = b;
+		offset = (backRT.rect.width - centerRT.rect.width) * 0.5f;
+		Teleport();
 	}
 
 	public void Press()
 	{
+		value = !value;
+		if (instant)
+		{
+			Teleport();
+		}
+		pressed?.Invoke(value);
 	}
 
 	/// <summary>

@@ -14,9 +14,17 @@ public class RopeCircleCollider : RopeCollider
 	/// </summary>
 	public override bool IsPointInCollider(Vector3 position, out Vector3 normalizedPosition)
 	{
-		bool result = default(bool);
-		normalizedPosition = default(Vector3);
-		return result;
+		// A vertical cylinder: a point inside is pushed out to the circle at its own height.
+		Vector3 offset = position - transform.position;
+		offset.y = 0f;
+		normalizedPosition = position;
+		if (offset.sqrMagnitude >= _sqrRadius)
+		{
+			return false;
+		}
+
+		normalizedPosition += offset.normalized * _radius - offset;
+		return true;
 	}
 
 	/// <summary>
@@ -25,17 +33,20 @@ public class RopeCircleCollider : RopeCollider
 	/// </summary>
 	protected override void OnEnable()
 	{
+		base.OnEnable();
+		Radius = _radius;
 	}
 
 	public float Radius
 	{
 		get
 		{
-			float result = default(float);
-			return result;
+			return _radius;
 		}
 		set
 		{
+			_radius = Mathf.Max(value, MIN_RADIUS);
+			_sqrRadius = _radius * _radius;
 		}
 	}
 }

@@ -22,15 +22,17 @@ public abstract class RopeCollider : MonoBehaviour
 	{
 		get
 		{
-			return null;
+			return list ??= new List<RopeCollider>();
 		}
 	}
 
 	protected virtual void OnEnable()
 	{
+		List.Add(this);
 	}
 
 	protected virtual void OnDisable()
 	{
+		List.Remove(this);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using FluffyUnderware.Curvy;
 using UnityEngine;
 
@@ -47,6 +48,8 @@ public class RopeShape : MonoBehaviour
 
 	private bool _isMaxLength;
 
+	private Curve.CurvePoint[] _shapePoints;
+
 	/// <summary>
 	/// Subscribers must unsubscribe before being destroyed, since the event keeps a reference to
 	/// each handler.
@@ -58,10 +61,11 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			return null;
+			return _target;
 		}
 		set
 		{
+			_target = value;
 		}
 	}
 
@@ -69,8 +73,7 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			float result = default(float);
-			return result;
+			return _currentLength;
 		}
 	}
 
@@ -78,13 +81,28 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			float result = default(float);
-			return result;
+			return _polylineCurve.Thickness;
 		}
 	}
 
 	private void OnEnable()
 	{
+		_lengthBetweenSegments = _maxLenght / _segmentCount;
+		if (_spline.ControlPoints.Count > _segmentCount)
+		{
+			return;
+		}
+
+		while (_spline.ControlPoints.Count < _segmentCount + 1)
+		{
+			_spline.Add();
+		}
+
+		Rope.Lay(AllPoints, _start.position, _target.position);
+		if (_wrapOnStart)
+		{
+			Wrap();
+		}
 	}
 
 	/// <summary>
@@ -92,29 +110,64 @@ public class RopeShape : MonoBehaviour
 	/// </summary>
 	private void FixedUpdate()
 	{
+		UpdateStartEnd();
+		Rope.Relax(AllPoints, _lengthBetweenSegments, _gravityFactor, _tensionParameter, CheckCollision);
+
+		_currentLength = Vector3.Distance(_start.position, _target.position);
+		bool isMaxLength = _currentLength >= _maxLenght;
+		if (isMaxLength && !_isMaxLength)
+		{
+			OnReachMaxlenght?.Invoke();
+		}
+		if (!isMaxLength && _isMaxLength)
+		{
+			OnExitMaxlenght?.Invoke();
+		}
+		_isMaxLength = isMaxLength;
+
+		UpdateDisplay();
 	}
 
 	private void UpdateStartEnd()
 	{
+		FirstPoint.transform.position = _start.position;
+		LastPoint.transform.position = _target.position;
 	}
 
 	private void CheckCollision(CurvySplineSegment segment)
 	{
+		foreach (RopeCollider ropeCollider in RopeCollider.List)
+		{
+			if (ropeCollider.IsPointInCollider(segment.transform.position, out Vector3 position))
+			{
+				segment.transform.position = position;
+			}
+		}
 	}
 
+	/// <summary>
+	/// The polyline curve draws the rope: one curve point on each control point.
+	/// </summary>
 	private void UpdateDisplay()
 	{
+		CurvySplineSegment[] points = AllPoints;
+		_shapePoints ??= points.Select(point => _polylineCurve.AddPoint()).ToArray();
+		for (int i = 0; i < points.Length; i++)
+		{
+			_shapePoints[i].transform.position = points[i].transform.position;
+		}
 	}
 
 	private void Wrap()
 	{
+		Rope.Coil(AllPoints, _start.position, _maxLenght, wrapTurnCount);
 	}
 
 	private CurvySplineSegment FirstPoint
 	{
 		get
 		{
-			return null;
+			return _spline.ControlPoints[0];
 		}
 	}
 
@@ -122,7 +175,7 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			return null;
+			return _spline.ControlPoints[^2];
 		}
 	}
 
@@ -130,7 +183,7 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			return null;
+			return _spline.ControlPoints[^1];
 		}
 	}
 
@@ -138,7 +191,7 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			return default(Vector3);
+			return BeforeLastPoint.transform.position;
 		}
 	}
 
@@ -146,7 +199,7 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			return null;
+			return _spline.ControlPoints.ToArray();
 		}
 	}
 
@@ -154,11 +207,12 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			float result = default(float);
-			return result;
+			return _maxLenght;
 		}
 		set
 		{
+			_maxLenght = value;
+			_lengthBetweenSegments = _maxLenght / _segmentCount;
 		}
 	}
 
@@ -166,11 +220,12 @@ public class RopeShape : MonoBehaviour
 	{
 		get
 		{
-			int result = default(int);
-			return result;
+			return _segmentCount;
 		}
 		set
 		{
+			_segmentCount = value;
+			_lengthBetweenSegments = _maxLenght / _segmentCount;
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Curve
 	{
 		public CurvePointType Point;
 
-		private HashSet<CurveHandle> _curveHandles = new HashSet<CurveHandle>
+		private List<CurveHandle> _curveHandles = new List<CurveHandle>
 		{
 			null, null
 		};
@@ -20,6 +20,56 @@ namespace Curve
 		public CurveHandle HandleB;
 
 		public bool IsEdge { get; private set; }
+
+		[System.Flags]
+		public enum EType
+		{
+			Static = 1,
+			Right = 2
+		}
+
+		public EType Type;
+
+		[SerializeField, HideInInspector]
+		private PolylineCurve _contour;
+
+		private (Vector3, Vector3, Vector3) _savedPositions;
+
+		// A point joins its curve as its child and becomes the curve's end
+		public PolylineCurve Contour
+		{
+			get => _contour;
+			set
+			{
+				_contour = value;
+				transform.SetParent(value.transform);
+				value.End = this;
+			}
+		}
+
+		// A position in the point's parent space, where the Bezier groups are built
+		private Vector3 Local(CurveHandle handle) => (handle ? handle.transform.position : transform.position) - transform.position + transform.localPosition;
+
+		public Vector3 EndHandlePosition => Local(HandleA);
+
+		public Bezier.Group GetGroup(CurvePoint next) => new Bezier.Group(Local(null), Local(HandleB), next.EndHandlePosition, next.Local(null));
+
+		private (Vector3, Vector3, Vector3) Positions => (transform.position, Local(HandleA), Local(HandleB));
+
+		public bool HasChanged() => _savedPositions != Positions;
+
+		public void SavePosition() => _savedPositions = Positions;
+
+		// Turns the front handle opposite the back one
+		public void UpdateHandleRotationCounterpart()
+		{
+			if (HandleA == null || HandleB == null)
+				return;
+
+			Vector3 back = HandleA.transform.position - transform.position;
+			float length = Point == CurvePointType.Mirrored ? back.magnitude : Vector3.Distance(HandleB.transform.position, transform.position);
+			HandleB.transform.position = transform.position - back.normalized * length;
+		}
 
 		private void OnValidate()
 		{

@@ -33,6 +33,7 @@ namespace Curve
 
 		private void Awake()
 		{
+			_simpleCurves = new List<SimpleCurve> { _rootCurve };
 		}
 
 		/// <summary>

@@ -59,7 +59,14 @@ namespace Curve
 			/// <summary>
 			/// No recomputation will be performed unless the the spline is queried. This is for performance sensitive scenarios.
 			/// </summary>
-		    OnAsk
+		    OnAsk,
+		    // Other names the curves use for the same modes.
+		    ModeFixedUpdate = FixedUpdate,
+		    ModeUpdate = Update,
+		    EveryFrame = Update,
+		    ModeCustom = Delay,
+		    OnFixedCustom = Delay,
+		    Manual = OnAsk
 	    }
 
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Test_race;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif
@@ -99,7 +98,21 @@ namespace Curve
         /// </summary>
         private void Initialize(bool refresh = false)
         {
-      
+            m_polygon = GetComponent<Shapes.Polygon>();
+            if (!refresh) return;
+
+            RebuildAllGroups();
+            SetLinePoints();
+            SavePositions();
+        }
+
+        /// <summary>
+        /// Перестраивает кривую, если точка была удалена или сдвинута.
+        /// </summary>
+        private void UpdateMultiPath()
+        {
+            CheckForDestroyedParts();
+            if (OneTransformHasChanged()) RefreshCurve();
         }
 
         #region Refreshing logic
@@ -156,34 +169,56 @@ namespace Curve
 
         private void SetLinePoints()
         {
-            
+            // Меньше двух точек не дают контура: полигон остаётся прежним.
+            if (_curvePoints.Count < 2) return;
+
+            int pointsCount = GetPointsCount();
+            List<Vector3> points = new List<Vector3>();
+            foreach (Bezier.Points bezierPoints in _bezierPoints)
+                for (int step = 0; step < pointsCount; step++)
+                    points.Add(bezierPoints.GetPoint((float)step / pointsCount));
+
+            Polygon.SetPoints(Curves.GetVector2List(points));
         }
 
+        /// <summary>
+        /// Число точек на сплайн: шаг _smoothness, от 3 до 100.
+        /// </summary>
         private int GetPointsCount()
         {
-            return 0;
+            return Mathf.Clamp(Mathf.RoundToInt(1f / Mathf.Max(_smoothness, 0.001f)), MIN_POINTS_COUNT, MAX_POINTS_COUNT);
         }
 
         #region Handle points moving
 
         private void SetupPoints()
         {
+            if (_curvePoints.Count == 0) return;
 
+            _startPoint = _curvePoints[0];
+            _endPoint = _curvePoints[^1];
         }
 
         private bool OneTransformHasChanged()
         {
-            return default;
+            foreach (CurvePoint point in _curvePoints)
+                if (point != null && point.HasChanged()) return true;
+
+            return false;
         }
 
         private void SavePositions()
         {
+            foreach (CurvePoint point in _curvePoints)
+                point.SavePosition();
         }
 
         #endregion
         
         private void ShowLogPoints(Vector3[] points)
         {
+            for (int index = 0; index < points.Length; index++)
+                Debug.Log($"{index}  -  {points[index]}");
         }
         
 
@@ -193,23 +228,42 @@ namespace Curve
         /// </summary>
         public void AddPoint()
         {
+            CurvePoint point = new GameObject($"P{CurvesUtils.GetSimpleName(_curvePoints.Count + 1, 2)}").AddComponent<CurvePoint>();
+            point.transform.SetParent(transform, false);
+
+            // Новая точка ставится на единицу правее последней.
+            if (_curvePoints.Count > 0) point.transform.localPosition = _curvePoints[^1].transform.localPosition + Vector3.right;
+
+            _curvePoints.Add(point);
+            SetupPoints();
         }
 
         #region Dynamic bezier
 
         private void CheckForDestroyedParts()
         {
-           
+            if (_curvePoints.RemoveAll(point => point == null) == 0) return;
+
+            SetupPoints();
+            RefreshCurve();
         }
         
         private void RebuildAllGroups()
         {
-          
+            _groups = new List<Bezier.Group>();
+            _bezierPoints = new List<Bezier.Points>();
+            foreach (CurvePoint point in _curvePoints) RebuildPoint(point);
         }
 
+        /// <summary>
+        /// Строит сплайн от точки к следующей; последняя замыкается на первую.
+        /// </summary>
         private void RebuildPoint(CurvePoint point)
         {
-           
+            int index = _curvePoints.IndexOf(point);
+            Bezier.Group group = point.GetGroup(_curvePoints[(index + 1) % _curvePoints.Count]);
+            _groups.Add(group);
+            _bezierPoints.Add(group.CreatePoints(GetPointsCount()));
         }
         
         #endregion

@@ -66,6 +66,8 @@ namespace Curve
 
         public CurvePoint End { get => _end; set => _end = value; }
 
+        public Vector3 EndPos { set => _end.transform.position = value; }
+
         private void OnValidate()
         {
             _points.RemoveAll(p => p == null);
@@ -100,6 +102,7 @@ namespace Curve
             // Passing false forces a redraw even when no point or draw value has moved.
             if (check && !OneTransformHasChanged()) return;
 
+            RebuildGroups(false);
             SetLinePoints();
             // Positions and draw values are saved only after drawing, so the next change check
             // compares against what is shown.
@@ -201,13 +204,13 @@ namespace Curve
                     // Points flagged Right use the prebuilt Bezier; others sample a curve that
                     // ignores this point's forward handle.
                     points[indexPoint] = ((_points[i].Type & CurvePoint.EType.Right) != 0) ? 
-                        _bezierPoints[i](1f / (pointsCountPerSegment - 1f) * step) + globalMin : 
+                        _bezierPoints[i].GetPoint(1f / (pointsCountPerSegment - 1f) * step) + globalMin : 
                         Bezier.GetPositionWithoutFrontInfluence(_points[i].transform.position, _points[i+1].transform.position, _points[i+1].EndHandlePosition + globalMin, 1f / (pointsCountPerSegment - 1f) * step);
 
-                    // Curve time is segment index plus local t, so the thickness curve and
-                    // gradient span 0 to segmentsCount, not 0 to 1.
-                    if (thicknessTemp != null) thicknessTemp[indexPoint] = _thicknessCurve.Evaluate(1f / (pointsCountPerSegment - 1f) * step + i);
-                    if (colorsBackup != null) colorsBackup[indexPoint] = _gradient.Evaluate(1f / (pointsCountPerSegment - 1f) * step + i);
+                    // Curve time is segment index plus local t over the segments count, so the
+                    // thickness curve and gradient span 0 to 1 along the whole line.
+                    if (thicknessTemp != null) thicknessTemp[indexPoint] = _thicknessCurve.Evaluate((1f / (pointsCountPerSegment - 1f) * step + i) / segmentsCount);
+                    if (colorsBackup != null) colorsBackup[indexPoint] = _gradient.Evaluate((1f / (pointsCountPerSegment - 1f) * step + i) / segmentsCount);
                 }
 
             if (DrawAmount < 1 || StartDraw > 0)
@@ -313,6 +316,7 @@ namespace Curve
                 point.Type = CurvePoint.EType.Static;
             }
                 
+            _points.Add(point);
             point.Contour = this;
 
             return point;

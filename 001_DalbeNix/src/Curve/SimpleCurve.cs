@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace Curve {
 
@@ -43,6 +43,22 @@ namespace Curve {
 
         public Transform HandleB => _handleB;
 
+        [SerializeField] private List<CurvePoint> _points;
+
+        /// <summary>
+        /// The part is drawn from its first point and front handle to its last point and its HandleA.
+        /// </summary>
+        public List<CurvePoint> Points {
+            get => _points;
+            set {
+                _points = value;
+                _start = value[0].transform;
+                _handleA = (value[0].HandleB ? value[0].HandleB : value[0].HandleA).transform;
+                _end = value[^1].transform;
+                _handleB = value[^1].HandleA.transform;
+            }
+        }
+
         public bool HasChanged { get; private set; }
 
         [SerializeField] private Curves.ERefreshMode _refreshMode = Curves.ERefreshMode.Update;
@@ -62,6 +78,7 @@ namespace Curve {
             // Slider values below 1 floor to 0, which pushes the point count down to
             // MIN_POINTS_COUNT.
             _smoothness = Mathf.Floor(_smoothness);
+            _lineRenderer = GetComponent<LineRenderer>();
             
             RefreshCurve();
         }

@@ -10,5 +10,10 @@ namespace UnityEngine.UI.ProceduralImage
     {
         private string name;
         public string Name => name;
+
+        public ModifierID(string name)
+        {
+            this.name = name;
+        }
     }
 }

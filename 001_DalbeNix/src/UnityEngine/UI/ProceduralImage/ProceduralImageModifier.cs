@@ -10,7 +10,7 @@ namespace UnityEngine.UI.ProceduralImage
     public abstract class ProceduralImageModifier : MonoBehaviour
     {
         protected Graphic graphic;
-        protected Graphic _Graphic => graphic;
+        protected Graphic _Graphic => graphic ? graphic : graphic = GetComponent<Graphic>();
 
         public abstract Vector4 CalculateRadius(Rect imageRect);
     }

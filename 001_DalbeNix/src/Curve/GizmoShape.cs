@@ -1,0 +1,8 @@
+namespace Curve
+{
+	public enum GizmoShape
+	{
+		Sphere,
+		Cube
+	}
+}
