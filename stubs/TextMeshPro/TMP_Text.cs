@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public abstract partial class TMP_Text : MaskableGraphic
+    public partial class TMP_Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
     }
