@@ -1,8 +1,11 @@
 using DalbeNix;
 using DalbeNix.Core;
 using Shapes;
+using System;
+using DG.Tweening;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace CAR
 {
@@ -10,6 +13,33 @@ namespace CAR
     {
         [Space] 
         [SerializeField] private Line[] _cross;
+        [SerializeField] private Disc _outside;
+        [SerializeField] private Disc _inside;
+        [SerializeField] private Disc circle;
+        [SerializeField] private Slider _slider;
+
+        private float _ratio;
+
+        /// <summary>
+        /// Shows the gauge and fills it over duration; the callback gets the ratio at the end.
+        /// </summary>
+        public Tweener StartInteraction(bool isInteractable, Action<float> callback, float duration)
+        {
+            SetActive(true, isInteractable);
+            return DOTween.To(() => _ratio, ratio => UpdateValue(_ratio = ratio), 1f, duration)
+                .OnComplete(() => callback?.Invoke(_ratio));
+        }
+
+        public void CompleteMap()
+        {
+            UpdateValue(1f);
+            SetActive(false);
+        }
+
+        public void ResetRatio()
+        {
+            _ratio = 0f;
+        }
 
         public void SetActive(bool value, bool isInteractable = true)
         {

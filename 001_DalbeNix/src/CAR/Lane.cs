@@ -44,6 +44,13 @@ namespace CAR
         [SerializeField] private float _moneyDropDuration = default;
         [SerializeField] private SplineMeshInstantiator _precomputedSplineMesh = default;
         [SerializeField] private Color _color = default;
+        /// <summary>
+        /// The sides of the parked car that the lane's right-hand benches reach.
+        /// </summary>
+        [SerializeField, Space] private bool _rightCanAccessFrontCar = default;
+        [SerializeField] private bool _rightCanAccessSideFrontCar = default;
+        [SerializeField] private bool _rightCanAccessSideBackCar = default;
+        [SerializeField] private bool _rightCanAccessBackCar = default;
 
         [SerializeField, Space]
         protected UnlockZone _workerZone = default;
@@ -163,6 +170,11 @@ namespace CAR
         public Color Color => _color;
         public int LaneIndex => _station.GetIndexOf(this);
         public bool IsLastLane => LaneIndex == _station.GetLanes(false).Length - 1;
+
+        public bool RightCanAccessFrontCar => _rightCanAccessFrontCar;
+        public bool RightCanAccessSideFrontCar => _rightCanAccessSideFrontCar;
+        public bool RightCanAccessSideBackCar => _rightCanAccessSideBackCar;
+        public bool RightCanAccessBackCar => _rightCanAccessBackCar;
 
         public event Action<bool> UnlockLaneEvent;
 

@@ -352,7 +352,7 @@ namespace CAR
 
             // If the player still stands in the zone's collider, the enter is replayed so the next
             // zone there can be claimed without leaving and re-entering.
-            if (_exitingCollider != null && unlockZone.Contains(_exitingCollider))
+            if (_exitingCollider != null && unlockZone.Contains(this))
             {
                 OnTriggerEnter(_exitingCollider);
             }
@@ -372,7 +372,7 @@ namespace CAR
 
         private void OnCurrentUnlockZoneRestart(CollecterZone collecterZone)
         {
-            SetCurrentUnlockZone(collecterZone);
+            SetCurrentUnlockZone((UnlockZone)collecterZone);
         }
 
         /// <summary>
@@ -469,6 +469,21 @@ namespace CAR
         public Vault.Account Account()
         {
             return _account;
+        }
+
+        public bool IsNull => this == null;
+        public GameObject Components => gameObject;
+        public bool CanInteraction => Active();
+        public bool InteractWithZone => _usingUnlockZone;
+        public int ResourceCount => (int)_account.Get(0);
+        Vault.Account ICollecter.Vault => _account;
+
+        public void PenalizeCollecterPaymant()
+        {
+        }
+
+        public void StopPenalize()
+        {
         }
     }
 }

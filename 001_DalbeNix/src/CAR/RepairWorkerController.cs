@@ -185,13 +185,6 @@ namespace CAR
             // Clearing the target lets the next OnCarParked choose a zone again.
             _carSplineTarget = null;
 
-            if (_currentCar)
-            {
-                Car carController = _currentCar;
-                if(carController._stopperInstance)
-                    carController._stopperInstance.transform.localScale = Vector3.zero;
-            }
-
             StartCoroutine(WaitBeforeUpdating());
         }
 

@@ -367,8 +367,8 @@ namespace CAR {
                 prefab,
                 newCar,
                 this._exitStationEase,
-                exitingCar => handleCarExiting(exitingCar, teleportToFrontRoad: false),
-                exitingCar => handleCarExiting(exitingCar, teleportToFrontRoad: true),
+                exitingCar => handleCarExiting(exitingCar, false),
+                exitingCar => handleCarExiting(exitingCar, true),
                 () => newCar.SplineController.SetSpeed(GameManager.Instance.CarsManager.CurrentFrontCar.CurrentSpeed)
             );
 

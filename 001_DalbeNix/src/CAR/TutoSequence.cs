@@ -9,7 +9,6 @@ using UnityEngine;
 using DalbeNix.Vault;
 using Sirenix.OdinInspector;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 
 namespace CAR
 {

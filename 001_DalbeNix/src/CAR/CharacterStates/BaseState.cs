@@ -4,6 +4,7 @@ using CAR.Tools;
 using Cinemachine;
 using DG.Tweening;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using UnityEngine;
 using UnityEngine.AI;
 

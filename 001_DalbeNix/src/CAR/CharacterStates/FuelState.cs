@@ -1,6 +1,7 @@
 using CAR.Tools;
 using DG.Tweening;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using UnityEngine;
 
 namespace CAR.CharacterStates

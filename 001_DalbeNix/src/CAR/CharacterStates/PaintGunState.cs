@@ -3,6 +3,7 @@ using CAR.Tools;
 using DG.Tweening;
 using FluffyUnderware.Curvy.Controllers;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using Lofelt.NiceVibrations;
 using PaintIn3D;
 using Ticket;

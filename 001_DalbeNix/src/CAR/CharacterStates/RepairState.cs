@@ -1,6 +1,7 @@
 using CAR.Managers;
 using CAR.Tools;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using UnityEngine;
 using SharedManager = CAR.Managers.SharedManager;
 

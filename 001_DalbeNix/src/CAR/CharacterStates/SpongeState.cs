@@ -1,6 +1,7 @@
 using CAR.Managers;
 using FluffyUnderware.Curvy.Controllers;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.AI;

@@ -3,6 +3,7 @@ namespace CAR.CharacterStates
     using DG.Tweening;
     using FluffyUnderware.Curvy.Controllers;
     using DalbeNix.CharacterController.Scripts.Runtime;
+    using DalbeNix.PhysicMovement.SimpleMovement;
     using Lofelt.NiceVibrations;
     using UnityEngine;
 
@@ -97,7 +98,7 @@ namespace CAR.CharacterStates
         public void LinkToFuelTank(Car car)
         {
             _tool.Gun.SetActive(true);
-            _tool.Set_car(car);
+            _tool.SetLinkedCar(car);
             // This speed is read once at link time. A car at 6 gives 8, so the character can keep
             // pace with the nozzle.
             _speed = car.CurrentSpeed + 2;

@@ -3,6 +3,7 @@ namespace CAR.CharacterStates
     using DG.Tweening;
     using FluffyUnderware.Curvy.Controllers;
     using DalbeNix.CharacterController.Scripts.Runtime;
+    using DalbeNix.PhysicMovement.SimpleMovement;
     using Tools;
     using Lofelt.NiceVibrations;
     using UnityEngine;

@@ -56,6 +56,17 @@ public class CarPart : MonoBehaviour
 
 	public Action OnReturnToInitialPosition;
 
+	[SerializeField]
+	private GameObject _brush;
+
+	[SerializeField]
+	private ParticleSystem _feedbackFX;
+
+	/// <summary>
+	/// The bench the part sits on.
+	/// </summary>
+	public ToolBench ToolBench => GetComponentInParent<ToolBench>();
+
 	public Car Car
 	{
 		get;
@@ -125,6 +136,66 @@ public class CarPart : MonoBehaviour
 			}
 		}
 	}
+
+	public void DisplayBroken(float rotation = 0f)
+	{
+		IsBroken = true;
+		base.transform.localEulerAngles = new Vector3(0f, 0f, rotation);
+		Show();
+	}
+
+	public void DisplayBurned()
+	{
+		IsBroken = true;
+		Show();
+	}
+
+	public void DisplayHealthy()
+	{
+		IsBroken = false;
+		Show();
+	}
+
+	public void HideBrush() => _brush.SetActive(value: false);
+
+	public void ShowBrush() => _brush.SetActive(value: true);
+
+	public void StartFeedbackUsage() => _feedbackFX.Play();
+
+	public void FinishFeedbackUsage() => _feedbackFX.Stop();
+
+	public void InteractWithRefuelPart(bool value)
+	{
+		if (value)
+		{
+			StartFeedbackUsage();
+		}
+		else
+		{
+			FinishFeedbackUsage();
+		}
+	}
+
+	public void HideRepairPart() => Hide();
+
+	/// <summary>
+	/// The broken part given back takes this part's place on the car.
+	/// </summary>
+	public void BrokenPartReturn(CarPart part)
+	{
+		part.Hide();
+		Show();
+	}
+
+	public void DoFixPart() => OnPick();
+
+	public void DoStopFixing() => OnPutBackOnBench();
+
+	public void UpdateAnimOrientation(Vector2 pointerPosition)
+	{
+	}
+
+	public void DestroySelf() => Destroy(base.gameObject);
 
 	public void ThrowInBin(Vector3 binPosition, Quaternion rotation)
 	{

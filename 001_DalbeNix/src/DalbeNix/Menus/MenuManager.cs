@@ -444,6 +444,13 @@ namespace DalbeNix.Menus
             action?.Invoke();
         }
 
+        // Drag hints of the painting, washing and repair games: the project has no panel for them.
+        public void OnDragPanePainting() { }
+
+        public void OnDragDownFixing() { }
+
+        public void OnDragDownFixingEnd() { }
+
         public void HideThenUnload<T>() where T : Menu
         {
             Menu menu = GetMenu<T>();
