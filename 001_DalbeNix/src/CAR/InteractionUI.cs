@@ -1,10 +1,11 @@
 using DalbeNix;
 using DalbeNix.Core;
-using DalbeNix.Core.Debugger;
-using DalbeNix.Core.Debugger.Attributes;
 using Shapes;
+using System;
+using DG.Tweening;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace CAR
 {
@@ -12,6 +13,33 @@ namespace CAR
     {
         [Space] 
         [SerializeField] private Line[] _cross;
+        [SerializeField] private Disc _outside;
+        [SerializeField] private Disc _inside;
+        [SerializeField] private Disc circle;
+        [SerializeField] private Slider _slider;
+
+        private float _ratio;
+
+        /// <summary>
+        /// Shows the gauge and fills it over duration; the callback gets the ratio at the end.
+        /// </summary>
+        public Tweener StartInteraction(bool isInteractable, Action<float> callback, float duration)
+        {
+            SetActive(true, isInteractable);
+            return DOTween.To(() => _ratio, ratio => UpdateValue(_ratio = ratio), 1f, duration)
+                .OnComplete(() => callback?.Invoke(_ratio));
+        }
+
+        public void CompleteMap()
+        {
+            UpdateValue(1f);
+            SetActive(false);
+        }
+
+        public void ResetRatio()
+        {
+            _ratio = 0f;
+        }
 
         public void SetActive(bool value, bool isInteractable = true)
         {
@@ -25,7 +53,7 @@ namespace CAR
             if (!value)
             {
                 // Hiding clears progress, so the next show starts from zero.
-                UpdateValue = 0;
+                UpdateValue(0);
                 ResetRatio();
             }
             else
