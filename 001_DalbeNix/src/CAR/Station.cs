@@ -418,7 +418,7 @@ namespace CAR {
             this.OnActiveLane(_mainLane, withAnim);
             // Activating the main lane also unlocks the station zone if it is still locked.
             if(_stationZone.IsLocked) {
-                this._stationZone.UnlockZone(withAnim: true);
+                this._stationZone.Unlock(withAnim: true);
             }
         }
 
