@@ -1,7 +1,7 @@
 using CAR.Managers;
 using CAR.Tools;
-using Framework.Scripts.Data;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using UnityEngine;
 using SharedManager = CAR.Managers.SharedManager;
 
@@ -22,14 +22,14 @@ namespace CAR.CharacterStates
         public override void EnterState(float dt, CharacterStateBase fromState)
         {
             base.EnterState(dt, fromState);
-            UIManager.Instance.OnDragDownFixing();
+            DalbeNix.Menus.MenuManager.Instance.OnDragDownFixing();
             SharedManager.Instance.OnPartFixed += FixPartOnCar;
         }
 
         public override void ExitState(float dt, CharacterStateBase toState)
         {
             base.ExitState(dt, toState);
-            UIManager.Instance.OnDragDownFixingEnd();
+            DalbeNix.Menus.MenuManager.Instance.OnDragDownFixingEnd();
             SharedManager.Instance.OnPartFixed -= FixPartOnCar;
             HeldPart?.DoStopFixing();
         }
@@ -48,7 +48,7 @@ namespace CAR.CharacterStates
             if (HeldPart == null) return;
             // Re-pinned every frame so the part stays in the hand with no rotation and unit scale,
             // whatever else moved it.
-            HeldPart.UpdateAnimOrientation(new Vector2(Input.mousePosition.x, Input.mousePosition.y));
+            HeldPart.UpdateAnimOrientation(new Vector2(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y));
             HeldPart.transform.position = _handHoldTransform.position;
             HeldPart.transform.rotation = Quaternion.identity;
             HeldPart.transform.localScale = Vector3.one;
