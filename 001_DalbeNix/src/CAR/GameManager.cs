@@ -49,7 +49,8 @@ namespace CAR
             GameDataManager.Instance.ResetValues();
             m_saveData.LevelIndex = 1;
             m_saveData.RandomizeLevels = true;
-            LoadLevel();
+            // The loaded level goes first, so level 1 loads afresh.
+            LevelManager.Instance.UnloadAllLevels(LoadLevel);
         }
 
         private void Init()
@@ -63,7 +64,6 @@ namespace CAR
             m_levelIndex = m_saveData.LevelIndex;
 
             AudioManager.I.Play("Ambiance");
-            OnStartAndOngoingStateEnter?.Invoke();
         }
 
         private void LoadLevel()
@@ -92,9 +92,11 @@ namespace CAR
         {
             Logger.LogMessage($"Load level {m_saveData.LevelIndex}");
             LevelManager.Instance.CurrentLevel.LevelLoaded();
+            OnStartAndOngoingStateEnter?.Invoke();
 
-            // Level indices start at 1, so an index equal to the level count is still in range.
-            if (m_levelIndex <= GameDataManager.Instance.Levels.Count)
+            // Level indices start at 1, so an index equal to the level count is still in range:
+            // only an index past the levels loads again.
+            if (m_levelIndex > GameDataManager.Instance.Levels.Count)
             {
                 m_levelIndex = m_saveData.LevelIndex;
                 m_isFirstLevelSession = true;

@@ -13,9 +13,14 @@ namespace DalbeNix.HyperCasualKit
 
         public List<ScriptableObject> Levels => _levels;
 
+        /// <summary>
+        /// Clears the saved values: the prefs and the vault's balances.
+        /// </summary>
         public void ResetValues()
         {
             PlayerPrefs.DeleteAll();
+            Vault.Vault.data.accounts.ForEach(account => account.Empty());
+            Vault.Vault.Save();
         }
     }
 }
