@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using DalbeNix.Core.DesignPatterns;
 using UnityEngine;
 
@@ -14,13 +15,15 @@ namespace DalbeNix.HyperCasualKit
         public List<ScriptableObject> Levels => _levels;
 
         /// <summary>
-        /// Clears the saved values: the prefs and the vault's balances.
+        /// Clears the saved values: the prefs, the data files (zones, vault) and the balances
+        /// already loaded from them.
         /// </summary>
         public void ResetValues()
         {
             PlayerPrefs.DeleteAll();
+            foreach (string file in Directory.GetFiles(Application.persistentDataPath, "*.json"))
+                File.Delete(file);
             Vault.Vault.data.accounts.ForEach(account => account.Empty());
-            Vault.Vault.Save();
         }
     }
 }
