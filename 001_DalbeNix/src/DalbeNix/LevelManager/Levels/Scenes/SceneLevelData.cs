@@ -101,10 +101,11 @@ namespace DalbeNix.LevelManager.Levels.Scenes
         {
             yield return null;
 
+            // Cleared before the callback, which may load this level again.
             if (m_asyncOperation.isDone)
             {
-                _onFinishUnloadCallback?.Invoke(m_id);
                 m_asyncOperation = null;
+                _onFinishUnloadCallback?.Invoke(m_id);
                 yield break;
             }
 
