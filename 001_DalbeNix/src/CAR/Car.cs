@@ -245,6 +245,7 @@ namespace CAR
             
             // Specs are gathered once here. Specs added under the car later are not in this array.
             _specs = GetComponentsInChildren<CarSpec>();
+            _actualDelay = _exitStantDelay;
         }
 
         /// <summary>
@@ -286,15 +287,24 @@ namespace CAR
         {
             transform.position = start;
             IsMoving = true;
+            AudioManager.Play(_audioObjectDriving, gameObject);
             transform.DOMove(end, Vector3.Distance(start, end) / speed).SetEase(Ease.Linear).OnComplete(() =>
             {
                 IsMoving = false;
-                onCarMoveFinished?.Invoke(this, CurrentCarZone);
+                // Listeners are cleared before the call, so each move reports to those added for it.
+                Action<Car, CarZone> moveFinished = onCarMoveFinished;
+                onCarMoveFinished = null;
+                moveFinished?.Invoke(this, CurrentCarZone);
             });
         }
 
+        /// <summary>
+        /// The car gets a node marking it on the road, destroyed when it leaves the zone.
+        /// </summary>
         public void MoveWithSplineOnRoad(Road road, Action<CarSplineController> callback)
         {
+            FrontLane = (road, new GameObject(road.name).AddComponent<CurvySplineSegment>());
+            FrontLane.Node.transform.SetParent(transform, false);
             SplineController.StartMove(road, callback);
         }
 
@@ -309,8 +319,12 @@ namespace CAR
 
         public void TriggerDepartureTransition() => ExitEvent?.Invoke();
 
+        /// <summary>
+        /// Stops the moves under way, so the car stays where it was put.
+        /// </summary>
         public void PlaceObject()
         {
+            transform.DOKill();
         }
 
         public int GetBrokenPartIndex(CarData.ERepairType repairType)
@@ -328,6 +342,7 @@ namespace CAR
         public void Parked(Lane lane)
         {
             CurrentLane = lane;
+            AudioManager.Play(_audioObjectStopping, gameObject);
             ParkedEvent?.Invoke(lane);
         }
 
@@ -342,13 +357,14 @@ namespace CAR
         {
             // The waits are skipped for zero or negative delays. When both are skipped, the events
             // fire synchronously inside the StartCoroutine call, in the same frame.
-            if(ExitStandDelay > 0)
-                yield return new WaitForSeconds(ExitStandDelay);
+            if(_actualDelay > 0)
+                yield return new WaitForSeconds(_actualDelay);
             
             if(additionalDelay > 0)
                 yield return new WaitForSeconds(additionalDelay);
             
             // Subscribers to ExitEvent always run before the caller's own callback.
+            AudioManager.Play(_audioObjectStarting, gameObject);
             ExitEvent?.Invoke();
             callback?.Invoke();
         }
@@ -368,9 +384,9 @@ namespace CAR
 
             for (int i = 0; i < _nbRepairParts; i++)
             {
-                // The start index is offset by 0 or 1 and wrapped by the zone count. For example,
-                // start 4 plus offset 1 with 5 zones gives index 0.
-                int newIndex = (nbActiveLights + actualBeginningLightIndex) % _repairZones.Length;
+                // The start index is offset by 0 or 1, then by the pass, and wrapped by the zone
+                // count. For example, start 4 plus offset 1 with 5 zones gives index 0 first.
+                int newIndex = (nbActiveLights + actualBeginningLightIndex + i) % _repairZones.Length;
                 float rotation = Random.Range(_repairZones[newIndex].MinAndMaxRotations.x,
                     _repairZones[newIndex].MinAndMaxRotations.y);
                 
@@ -381,7 +397,7 @@ namespace CAR
             }
         }
 
-        private void ActivateRepairZone(SRepairZone zone)
+        private void ActivateRepairZone(ref SRepairZone zone)
         {
             zone.IsActive = true;
             

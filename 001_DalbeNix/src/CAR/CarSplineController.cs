@@ -56,19 +56,55 @@ namespace CAR
 
         private void Awake()
         {
+            _car = GetComponent<Car>();
+            _transform = transform;
         }
 
         public void StartMove(Road road, System.Action<CarSplineController> onEndReachedCallback)
         {
+            Road = road;
+            Distance = 0f;
+            Length = road.Spline.Length;
+            _onEndReachedCallback = onEndReachedCallback;
+            IsMoving = true;
         }
 
         private void Update()
         {
+            if (!IsMoving)
+                return;
+
+            // The car advances at its speed unless the car ahead on the same road is too close.
+            _nearestCar = GetNearestCar();
+            if (_nearestCar == null || _nearestCar.Distance - Distance > DistanceBetweenCars)
+                Distance = Mathf.Min(Distance + Speed * Time.deltaTime, Length);
+
+            _positionToFollow = Road.Spline.InterpolateByDistance(Distance);
+            _rotationToFollow = Road.Spline.InterpolateTangentByDistance(Distance);
+            _transform.position = Vector3.SmoothDamp(_transform.position, _positionToFollow, ref _currentPositionVelocity, SmoothDuration);
+            _transform.forward = Vector3.SmoothDamp(_transform.forward, _rotationToFollow, ref _currentRotationVelocity, SmoothDuration);
+
+            if (Distance < Length)
+                return;
+
+            IsMoving = false;
+            _endReachedTime = Time.time;
+            EndReachedEvent?.Invoke(this);
+            OnLastPointReached?.Invoke(this);
+            _onEndReachedCallback?.Invoke(this);
         }
 
         private CarSplineController GetNearestCar()
         {
-            return default;
+            CarSplineController nearestCar = null;
+            foreach (CarSplineController carSplineController in FindObjectsOfType<CarSplineController>())
+            {
+                if (carSplineController.Road == Road && carSplineController.Distance > Distance &&
+                    (nearestCar == null || carSplineController.Distance < nearestCar.Distance))
+                    nearestCar = carSplineController;
+            }
+
+            return nearestCar;
         }
 
         public void SetSpeed(float speed)
@@ -78,6 +114,7 @@ namespace CAR
 
         public void StopMove()
         {
+            IsMoving = false;
         }
     }
 }

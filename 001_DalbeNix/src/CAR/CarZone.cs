@@ -36,7 +36,7 @@ namespace CAR
         /// Maps each car in the zone to the callback run when it leaves; a car can be added only
         /// once, since Add throws on a duplicate key.
         /// </summary>
-        protected Dictionary<Car, Action<Car, CarZone>> _cars;
+        protected Dictionary<Car, Action<Car, CarZone>> _cars = new Dictionary<Car, Action<Car, CarZone>>();
 
         protected List<CarSplineController> _carsList;
 
@@ -81,7 +81,10 @@ namespace CAR
 
         public virtual Lane[] GetLanes(bool onlyActiveLane) => null;
         
-        public virtual void AssignCar(Car newCar, Action<Car, CarZone> exitCallback) { }
+        /// <summary>
+        /// Registers the car with the callback that InvokeExitCallback runs when it leaves.
+        /// </summary>
+        public virtual void AssignCar(Car newCar, Action<Car, CarZone> exitCallback) => _cars.Add(newCar, exitCallback);
 
         protected void AddCar(Car newCar, Action<Car, CarZone> exitCallback)
         {

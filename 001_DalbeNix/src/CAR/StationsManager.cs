@@ -163,6 +163,8 @@ namespace CAR
                 _vipCarIsResquested = false;
             }
 
+            newCar.CurrentCarZone = _startCarZone;
+            newCar.onCarMoveFinished += OnCarExit;
             newCar.transform.position = _startCarZone.GetPosition();
             newCar.transform.rotation = _startCarZone.useRotationStart == true ? _startCarZone.GetRotation() : Quaternion.identity;
             newCar.ApplyCarData(SelectRandomCarData(newCar));
@@ -188,6 +190,14 @@ namespace CAR
             if (carZoneFound == null)
             {
                 DeleteCar(car);
+                return;
+            }
+
+            car.CurrentCarZone = carZoneFound;
+            // A station takes the car to a stand and sends it on through this same callback.
+            if (carZoneFound.IsStation)
+            {
+                carZoneFound.AssignCar(car, OnCarExit);
                 return;
             }
 

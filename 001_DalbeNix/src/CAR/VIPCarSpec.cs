@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using Cinemachine;
+using DG.Tweening;
+using Ketchapp.Mayo.Dependencies;
 using UnityEngine;
 
 namespace CAR
@@ -57,10 +60,66 @@ namespace CAR
         /// </summary>
         private bool _alreadyGaveTip;
 
+        private const float WINDOW_DURATION = 0.5f;
+
         public VIPCarSpec() { }
 
-        protected override void OnCarParked(Lane lane) { }
+        private const string FIRST_TIME = "VIPCarSpecFirstTime";
 
-        protected override void OnCarExit() { }
+        public override void Init(Car car)
+        {
+            base.Init(car);
+            _windowStartPosition = _window.localPosition;
+            _trigger.OnTriggerEnterEvent += OnTriggerEnterEvent;
+        }
+
+        /// <summary>
+        /// The VIP lowers its window, holds out its hand for the player and goes away after its
+        /// delay (the longer first-time delay on a profile's first VIP).
+        /// </summary>
+        protected override void OnCarParked(Lane lane)
+        {
+            _isUsed = true;
+            _handVisual.SetActive(true);
+            _vCamera.gameObject.SetActive(true);
+            _window.DOLocalMoveY(_windowStartPosition.y - _window.localScale.y, WINDOW_DURATION);
+            _windowDown = true;
+            _startTimeDisplay = Time.time;
+
+            bool firstTime = Dependencies.Get<PlayerManager>().GetBool(FIRST_TIME, true);
+            Dependencies.Get<PlayerManager>().SetBool(FIRST_TIME, false);
+            StartCoroutine(GoneAwayRoutine(firstTime ? _exitDelayFirstTime : _exitDelay));
+        }
+
+        private IEnumerator GoneAwayRoutine(float delay)
+        {
+            yield return new WaitForSeconds(delay);
+
+            _isDone = true;
+            VipCarGoneAway?.Invoke(this, Car);
+        }
+
+        /// <summary>
+        /// The player reaching the window while it is down takes the tip, once.
+        /// </summary>
+        private void OnTriggerEnterEvent(Collider other, TriggerEvent trigger)
+        {
+            _player = other.GetComponentInParent<PlayerController>();
+            if (_player == null || !_windowDown || _alreadyGaveTip)
+                return;
+
+            _alreadyGaveTip = true;
+            _handVisual.SetActive(false);
+            _player.Account().Gain(_currencyType, _amount, _window.position);
+        }
+
+        protected override void OnCarExit()
+        {
+            _handVisual.SetActive(false);
+            _vCamera.gameObject.SetActive(false);
+            _window.DOLocalMove(_windowStartPosition, WINDOW_DURATION);
+            _windowDown = false;
+            OnLeftLane?.Invoke();
+        }
     }
 }
