@@ -53,11 +53,13 @@ namespace DalbeNix.Menus.Utils
         private void OnClicked()
         {
             // send event to observers
-            _clickAnimation?.PlayAnimation(this, () =>
+            Action raise = () =>
             {
                 Clicked?.Invoke();
                 OnClick.Invoke();
-            });
+            };
+            if (_clickAnimation != null) _clickAnimation.PlayAnimation(this, raise);
+            else raise();
         }
 
         /// <summary>
