@@ -148,6 +148,8 @@ namespace UnityEngine
                         return;
                     case WaitForFixedUpdate _: m_wait = Wait.Fixed; m_frame = EngineLoop.s_fixedIndex + (EngineLoop.s_inFixed ? 0 : 1); return;
                     case Coroutine c when !c.m_done: m_wait = Wait.Coroutine; c.m_waiters.Add(this); return;
+                    // A custom instruction that is already done still holds the coroutine to the next frame.
+                    case CustomYieldInstruction custom when !custom.keepWaiting: m_wait = Wait.Frame; return;
                     case IEnumerator nested: m_stack.Push(nested); continue;
                     case YieldInstruction y when !(y is Coroutine): m_wait = Wait.Instruction; m_instruction = y; return;
                     default: m_wait = Wait.Frame; return;
