@@ -1,10 +1,9 @@
 using CAR.Managers;
 using CAR.Tools;
 using DG.Tweening;
-using Framework.Scripts.Data;
 using FluffyUnderware.Curvy.Controllers;
-using Framework.Scripts.Runtime.Managers;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using Lofelt.NiceVibrations;
 using PaintIn3D;
 using Ticket;
@@ -143,7 +142,7 @@ namespace CAR.CharacterStates
         /// </summary>
         public void LinkCar(Car car)
         {
-            UIManager.Instance.OnDragPanePainting();
+            DalbeNix.Menus.MenuManager.Instance.OnDragPanePainting();
             TicketManager.GetCarPaint();
 
             HapticPatterns.PlayEmphasis();
@@ -152,7 +151,7 @@ namespace CAR.CharacterStates
             // while the car is linked.
             DOTween.To(() => _dotInput, x => _dotInput = x, _exitThreshold, GameManager.SpinDuration);
 
-            HapticManager.Rumble();
+            DalbeNix.VibrationManager.VibrationManager.Instance.Vibrate(Lofelt.NiceVibrations.HapticPatterns.PresetType.HeavyImpact);
 
             _splineController.SplineRoot = car.FollowSplineTransform.gameObject;
 
