@@ -11,8 +11,6 @@ using Xunit;
 
 public class CurveTests
 {
-    public class Label : TMP_Text { }
-
     public class RoundModifier : ProceduralImageModifier
     {
         public Graphic Image => _Graphic;
@@ -272,6 +270,58 @@ public class CurveTests
         Assert.Equal(new Vector3(3f, 0f, 0f), points[^1].point);
     }
 
+    static Texture2D Texture(params Color[] pixels)
+    {
+        var texture = new Texture2D(2, 2);
+        texture.SetPixels(pixels);
+        return texture;
+    }
+
+    [Fact]
+    public void ColorPickerPicksFromItsPalettesOrAHexCodeAndReturnsItOnValidate()
+    {
+        EngineLoop.Reset();
+        var picker = Inactive<ColorPicker>(out GameObject go);
+        picker.textureRectTransform = (RectTransform) new GameObject("Palette", typeof(RectTransform)).transform;
+        picker.aimRT = (RectTransform) new GameObject("Aim", typeof(RectTransform)).transform;
+        picker.aimRT.SetParent(picker.textureRectTransform);
+        picker.textureImage = new GameObject().AddComponent<Image>();
+        picker.text = new GameObject().AddComponent<TextMeshProUGUI>();
+        picker.previews = new[] { new GameObject().AddComponent<Image>() };
+        picker.paletteHolder = (RectTransform) new GameObject("Holder", typeof(RectTransform)).transform;
+        picker.paletteButtonPrefab = EngineLoop.CreatePrefab("Button", typeof(Image), typeof(PaletteButton));
+        picker.paletteButtonPrefab.GetComponent<PaletteButton>().image = picker.paletteButtonPrefab.GetComponent<Image>();
+        picker.sensitivity = 1f;
+        picker.textures = new[]
+        {
+            Sprite.Create(Texture(Color.red, Color.green, Color.blue, Color.white), new Rect(0f, 0f, 2f, 2f), Vector2.zero),
+            Sprite.Create(Texture(Color.black, Color.black, Color.black, Color.black), new Rect(0f, 0f, 2f, 2f), Vector2.zero),
+        };
+        go.SetActive(true);
+        Color validated = Color.clear;
+        picker.onValidate = color => validated = color;
+        picker.Initialize();
+        Assert.Equal(Color.white, picker.previews[0].color);
+
+        // A press on the palette's lower left, then a drag to the right.
+        EngineLoop.SetMouse(new Vector3(-40f, -40f, 0f), true);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(Color.red, picker.previews[0].color);
+        EngineLoop.SetMouse(new Vector3(10f, -40f, 0f), true);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(Color.green, picker.previews[0].color);
+
+        picker.paletteHolder.GetChild(1).GetComponent<PaletteButton>().Select();
+        Assert.Equal(Color.black, picker.previews[0].color);
+
+        picker.TrySetColor("#0000FF");
+        picker.TrySetColor("nothex");
+        Assert.Equal("#0000FF", picker.text.text);
+        picker.Validate();
+        Assert.Equal(Color.blue, validated);
+        Assert.False(go.activeSelf);
+    }
+
     [Fact]
     public void NiceToggleSlidesToItsNewStateAndReportsIt()
     {
@@ -282,7 +332,7 @@ public class CurveTests
         toggle.centerRT = (RectTransform) new GameObject("Center", typeof(RectTransform)).transform;
         toggle.centerRT.sizeDelta = new Vector2(50f, 50f);
         toggle.backImage = new GameObject().AddComponent<Image>();
-        toggle.text = new GameObject().AddComponent<Label>();
+        toggle.text = new GameObject().AddComponent<TextMeshProUGUI>();
         toggle.trueSet = new NiceToggle.StateSettings { text = "ON", backColor = Color.green };
         toggle.falseSet = new NiceToggle.StateSettings { text = "OFF", backColor = Color.red };
         var reports = new List<bool>();
