@@ -267,10 +267,17 @@ namespace CAR
 
         public void End(float delay, float distance, ECharacterState state) => IsControlledByCar = false;
 
-        public void OnNewToolInteraction(Tools.ToolBench toolBench) => SwitchTool(toolBench);
+        /// <summary>
+        /// A bench offers its tool: the character takes it (the player once its gauge has filled).
+        /// </summary>
+        public virtual void OnNewToolInteraction(Tools.ToolBench toolBench) => SwitchTool(toolBench);
 
+        /// <summary>
+        /// The bench withdraws its offer: the interaction stops and its tool, if held, goes back.
+        /// </summary>
         public void OnToolInteractionCanceled(Tools.ToolBench toolBench)
         {
+            StopAutoInteractionBench();
             if (CurrentToolBench == toolBench)
                 OnCarFinished();
         }
@@ -372,6 +379,7 @@ namespace CAR
             // Holding no tool always turns the painter off, so paint never continues after the
             // paint gun is dropped.
             _painter.enabled = false;
+            CurrentState.Enter();
         }
 
         public void LinkFuelTank(Car car)
@@ -433,12 +441,13 @@ namespace CAR
 
         protected virtual void Awake()
         {
-            _noToolState = new NoToolState();
-            _spongeState = new SpongeState();
-            _waterJetState = new WaterJetState();
-            _fuelState = new FuelState();
-            _paintGunState = new PaintGunState();
-            _repairState = new RepairState();
+            // The states are components of the character, registered by its state manager.
+            _noToolState = GetComponentInChildren<NoToolState>(true);
+            _spongeState = GetComponentInChildren<SpongeState>(true);
+            _waterJetState = GetComponentInChildren<WaterJetState>(true);
+            _fuelState = GetComponentInChildren<FuelState>(true);
+            _paintGunState = GetComponentInChildren<PaintGunState>(true);
+            _repairState = GetComponentInChildren<RepairState>(true);
 
             // The inspector speed is captured once as the reference for DefaultSpeed; later
             // changes to Speed leave it untouched, and the ratio starts at 1 (full speed).

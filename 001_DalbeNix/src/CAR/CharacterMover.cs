@@ -21,10 +21,9 @@ namespace CAR
         public override void Move(Vector3 direction)
         {
             _targetDirection = direction;
-            // A non-zero direction is written as Euler angles, so the vector is read as rotation
-            // in degrees, not as a heading; zero keeps the current rotation.
-            gameObject.transform.eulerAngles =
-                direction != Vector3.zero ? direction : gameObject.transform.eulerAngles;
+            // A non-zero direction turns the character to face it; zero keeps the current rotation.
+            gameObject.transform.forward =
+                direction != Vector3.zero ? direction : gameObject.transform.forward;
             
             if (!_characterController.LockAnimationMovement)
             {

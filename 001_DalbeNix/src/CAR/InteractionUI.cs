@@ -21,13 +21,18 @@ namespace CAR
         private float _ratio;
 
         /// <summary>
-        /// Shows the gauge and fills it over duration; the callback gets the ratio at the end.
+        /// Shows the gauge and fills it from empty over duration; once full it hides and calls back.
         /// </summary>
         public Tweener StartInteraction(bool isInteractable, Action<float> callback, float duration)
         {
+            ResetRatio();
             SetActive(true, isInteractable);
             return DOTween.To(() => _ratio, ratio => UpdateValue(_ratio = ratio), 1f, duration)
-                .OnComplete(() => callback?.Invoke(_ratio));
+                .OnComplete(() =>
+                {
+                    CompleteMap();
+                    callback?.Invoke(1f);
+                });
         }
 
         public void CompleteMap()

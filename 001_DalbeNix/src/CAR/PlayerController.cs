@@ -8,13 +8,16 @@ using System.Collections;
 using UnityDALTERO.PerfectZone;
 using UnityEngine;
 using DalbeNix.AudioManager;
+using DalbeNix.PhysicMovement.SimpleMovement;
 
 namespace CAR
 {
     /// <summary>
     /// Player-side character: joystick movement, timed speed and magnet bonuses, station
     /// interactions and money spending at unlock zones.
+    /// Runs before its state manager, so the state moves with the speed and input set this frame.
     /// </summary>
+    [DefaultExecutionOrder(-1001)]
     public class PlayerController : CharacterController, ICollecter
     {
         [SerializeField] protected StationsManager _stationManager;
@@ -91,6 +94,7 @@ namespace CAR
         private void EndSpeedBonus()
         {
             _isSpeedBonusActive = false;
+            _mecanimSpeed = 1f;
 
             SetActiveSpeedBonusVisual(value: false);
         }
@@ -101,6 +105,14 @@ namespace CAR
             {
                 _speedBonusVisuals[i].SetActive(value);
             }
+        }
+
+        /// <summary>
+        /// The player takes a bench's tool once the interaction gauge has filled.
+        /// </summary>
+        public override void OnNewToolInteraction(Tools.ToolBench toolBench)
+        {
+            StartAutoInteraction(true, () => SwitchTool(toolBench), _interactionDelay);
         }
 
         // interaction autoStop (bench)
@@ -216,9 +228,8 @@ namespace CAR
                         TouchInputManager.UnregisterEvent(OnUp);
                         TouchInputManager.UnregisterEvent(OnDown);
 
-                        // Draining to zero without a perfect zone still reports (true, false), the
-                        // same arguments as a completed fill.
-                        callback(true, false);
+                        // Draining to zero without a perfect zone reports a failure.
+                        callback(false, false);
                         break;
                     }
                 }
@@ -298,12 +309,29 @@ namespace CAR
             {
                 EndMagnetBonus();
             }
+
+            Walk(_joystick.Input);
+        }
+
+        /// <summary>
+        /// The joystick drives the current state; the speed follows the stick's tilt and the speed
+        /// bonus, and the run animation follows the speed.
+        /// </summary>
+        private void Walk(Vector2 input)
+        {
+            Direction = new Vector3(input.x, 0f, input.y);
+            SpeedRatio = input.magnitude;
+            Speed = DefaultSpeed * _mecanimSpeed * SpeedRatio;
+            Velocity = Direction.normalized * Speed;
+            _mecanimAnimator.SetFloat(_mecanimForwardSpeedAnimatorID, _mecanimSpeed * SpeedRatio);
+            (GetCurrentState() as IPlayerMovement)?.UpdateInput(input);
         }
 
         protected override void OnTriggerEnter(Collider other)
         {
             if (other.TryGetComponent(out UnlockZone unlockZone))
             {
+                _exitingCollider = other;
                 StartCoroutine(InteractWithUnlockZone(unlockZone));
             }
             else if (other.TryGetComponent(out Collectible _))
@@ -352,7 +380,7 @@ namespace CAR
 
             // If the player still stands in the zone's collider, the enter is replayed so the next
             // zone there can be claimed without leaving and re-entering.
-            if (_exitingCollider != null && unlockZone.Contains(this))
+            if (_exitingCollider != null && unlockZone.Contains(_exitingCollider))
             {
                 OnTriggerEnter(_exitingCollider);
             }
@@ -406,6 +434,7 @@ namespace CAR
             // released only through UpdateLockStatus or other callers of SetLock.
             if (other.TryGetComponent(out UnlockZone unlockZone))
             {
+                if (other == _exitingCollider) _exitingCollider = null;
                 if (unlockZone == _currentUnlockZone)
                 {
                     unlockZone.ConditionSuccess -= OnCurrentUnlockZoneConditionSuccess;
@@ -453,7 +482,8 @@ namespace CAR
 
         public void OnCollect(Collectible collectible)
         {
-            
+            if (collectible is CurrencyCollectible currencyCollectible)
+                _account.Gain(currencyCollectible.currency, currencyCollectible.amount, transform.position);
         }
 
         public void OnSpend()

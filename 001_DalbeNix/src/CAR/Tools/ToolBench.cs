@@ -178,10 +178,12 @@ namespace CAR.Tools
             if (characterController != null && characterController == CharacterController.I)
             {
                 IsTriggering = true;
+                OnCharacterTriggerEnter();
                 // IsTriggering is updated even when not interactible, so it stays accurate for
                 // later checks.
                 if (IsInteractible)
                 {
+                    characterController.OnNewToolInteraction(this);
                     OnCharacterToolAvailable();
                 }
             }
@@ -194,6 +196,7 @@ namespace CAR.Tools
                 IsTriggering = false;
                 if (IsInteractible)
                 {
+                    characterController.OnToolInteractionCanceled(this);
                     OnCharacterToolUnavailable();
                 }
             }
