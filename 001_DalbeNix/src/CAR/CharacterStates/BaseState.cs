@@ -164,9 +164,12 @@ namespace CAR.CharacterStates
 
         protected virtual void Start()
         {
-            // Every instance adds a handler on the static event and nothing here removes it, so it
-            // keeps a destroyed state alive.
             GameManager.OnStartAndOngoingStateEnter += StartMovement;
+        }
+
+        protected virtual void OnDestroy()
+        {
+            GameManager.OnStartAndOngoingStateEnter -= StartMovement;
         }
 
 

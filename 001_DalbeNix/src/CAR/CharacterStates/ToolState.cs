@@ -124,7 +124,7 @@ namespace CAR.CharacterStates
                 
                 // When the input points almost straight backwards, flip instantly. A Lerp between
                 // opposite vectors passes near zero length.
-                if (Vector3.Dot(input, _character.VisualTransform.forward) < -0.99f )
+                if (Vector3.Dot(new Vector3(input.x, 0, input.y), _character.VisualTransform.forward) < -0.99f )
                 {
                     _character.SetVisualRotation(_character.VisualTransform.forward * -1);
                     return;
@@ -137,7 +137,7 @@ namespace CAR.CharacterStates
 
                 inputNormalized = Mathf.Lerp(inputNormalized, 1, Time.deltaTime * inputNormalized);
 
-                Vector3 visualforward = Vector3.Lerp(_character.VisualTransform.forward, input, _visualFollowSpeedWithWaterGunOn * inputNormalized *Time.deltaTime);
+                Vector3 visualforward = Vector3.Lerp(_character.VisualTransform.forward, new Vector3(input.x, 0, input.y), _visualFollowSpeedWithWaterGunOn * inputNormalized *Time.deltaTime);
 
                 if (Vector3.Dot(visualforward, _character.VisualTransform.forward.normalized) > 0.99f)
                     return;
