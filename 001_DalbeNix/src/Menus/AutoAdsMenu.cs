@@ -1,5 +1,6 @@
 using System.Collections;
 using DG.Tweening;
+using DalbeNix.AudioManager;
 using DalbeNix.Menus;
 using TMPro;
 using UnityEngine;
@@ -51,22 +52,23 @@ namespace Menus
         
         protected override void OnShowStart()
         {
+            base.OnShowStart();
             DOVirtual.DelayedCall(0.35f, () => { SpinCoinController.Instance.Show(); });
         }
 
         protected override void OnShowEnd()
         {
-            
+            base.OnShowEnd();
         }
 
         protected override void OnHideStart()
         {
-            
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
         {
-            
+            base.OnHideEnd();
         }
     }
 }

@@ -21,10 +21,15 @@ namespace Menus
         {
             // Instance stays null until Awake runs, and a later copy replaces it.
             m_instance = this;
+            closeButton.onClick.AddListener(Hide);
         }
 
         protected override void OnShowStart()
         {
+            base.OnShowStart();
+            // Each showing starts loading, the close button hidden until ShowCloseButton.
+            loading.SetActive(true);
+            closeButton.gameObject.SetActive(false);
         }
 
         public void SetMessage(string _message)
@@ -34,20 +39,22 @@ namespace Menus
 
         public void ShowCloseButton()
         {
-            // Nothing in this class hides the button again, so it stays visible on later showings.
             closeButton.gameObject.SetActive(true);
         }
 
         protected override void OnShowEnd()
         {
+            base.OnShowEnd();
         }
 
         protected override void OnHideStart()
         {
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
         {
+            base.OnHideEnd();
         }
     }
 }

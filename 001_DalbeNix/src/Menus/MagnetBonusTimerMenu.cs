@@ -1,11 +1,7 @@
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
-using DalbeNix.Core.Managers;
-using Mayo;
-using Mayo.Core.Managers;
-using Mayo.Gameplay.Gameplay;
-using Mayo.Gameplay.Gameplay.Players;
+using DalbeNix.Menus;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,6 +40,7 @@ namespace Menus
 
         protected override void OnShowStart()
         {
+            base.OnShowStart();
             // Refill first so each showing starts from a full gauge.
             _gauge.fillAmount = 1;
             // Linear easing keeps the drain even: with TimerDuration 5, fill drops by 0.2 each
@@ -53,13 +50,15 @@ namespace Menus
 
         protected override void OnShowEnd()
         {
+            base.OnShowEnd();
             _tween.Play();
-            // When the gauge empties, the menu closes itself through UIManager.Back.
-            _tween.OnComplete(() => UIManager.Instance.Back()); 
+            // When the gauge empties, the menu closes itself through MenuManager.Back.
+            _tween.OnComplete(() => MenuManager.Instance.Back()); 
         }
 
         protected override void OnHideStart()
         {
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
@@ -67,6 +66,7 @@ namespace Menus
             // Killing the tween on hide stops a later completion from calling Back again after the
             // menu is gone.
             _tween.Kill();
+            base.OnHideEnd();
         }
     }
 }

@@ -27,6 +27,7 @@ namespace Menus
 
         protected override void OnShowStart() 
         {
+            base.OnShowStart();
             // Stops a counter left over from an earlier showing so only one loop ever counts
             // frames.
             if (_counter != null) StopCoroutine(_counter);
@@ -46,9 +47,9 @@ namespace Menus
                 float time = Time.realtimeSinceStartup;
                 if (time > lastPeriod + _period)
                 {
-                    Refresh();
                     // For example, 30 frames over 0.5 seconds gives 60.
                     _fps = _frames / (time - lastPeriod);
+                    Refresh();
                     lastPeriod = time;
                     _frames = 0;
                 }
@@ -61,9 +62,13 @@ namespace Menus
         }
         
 
-        protected override void OnShowEnd() { }
-        protected override void OnHideStart() { }
+        protected override void OnShowEnd() => base.OnShowEnd();
+        protected override void OnHideStart()
+        {
+            base.OnHideStart();
+            _isCounting = false;
+        }
 
-        protected override void OnHideEnd() { }
+        protected override void OnHideEnd() => base.OnHideEnd();
     }
 }

@@ -4,9 +4,10 @@ using DG.Tweening;
 using DalbeNix.Menus;
 using DalbeNix.Menus.Animations;
 using DalbeNix.Menus.Utils;
+using DalbeNix.LevelManager;
+using DalbeNix.LevelManager.Levels;
 using TMPro;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using UnityEngine.UI;
 
 namespace Menus
@@ -18,7 +19,7 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    return m_instance;
 		    }
 	    }
 	    
@@ -53,49 +54,82 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    if (m_camera == null)
+				    m_camera = Camera.main;
+			    return m_camera;
 		    }
 	    }
 
 	    private void Awake()
 	    {
+		    m_instance = this;
 	    }
 
 	    public void SetInstantly(float value)
 	    {
+		    if (_refresher != null)
+			    StopCoroutine(_refresher);
+		    _value = value;
+		    _valueText.text = ((int)value).ToString();
 	    }
 
 	    public void Refresh(float value)
 	    {
+		    if (_refresher != null)
+			    StopCoroutine(_refresher);
+		    _refresher = StartCoroutine(Refreshing(value));
 	    }
 	    
+	    /// <summary>
+	    /// The collect icons fly from the world position's place on screen to the counter, which
+	    /// counts once they have all landed.
+	    /// </summary>
 	    public void Refresh(float value, Vector3 fromWorldPosition)
 	    {
+		    _collectStart.position = Camera.WorldToScreenPoint(fromWorldPosition);
+		    uiCollect.Play(_collectData, value - _value, _collectStart, _collectTarget, () => Refresh(value));
 	    }
 
 	    private IEnumerator Refreshing(float value)
 	    {
-		    return null;
+		    float from = _value;
+		    float time = 0;
+		    while (time < REFRESH_TIME)
+		    {
+			    yield return null;
+			    time += Time.deltaTime;
+			    _value = Mathf.Lerp(from, value, time / REFRESH_TIME);
+			    _valueText.text = ((int)_value).ToString();
+		    }
+
+		    _refresher = null;
+		    SetInstantly(value);
+		    Bounce();
 	    }
 
 	    private void Bounce()
 	    {
+		    _bounceTransform.PlayAnimation(_bouncerAnimation);
 	    }
 
 	    protected override void OnShowStart()
 	    {
+		    base.OnShowStart();
 	    }
 
 	    protected override void OnShowEnd()
 	    {
+		    base.OnShowEnd();
 	    }
 
 	    protected override void OnHideStart()
 	    {
+		    base.OnHideStart();
 	    }
 
 	    protected override void OnHideEnd()
 	    {
+		    base.OnHideEnd();
 	    }
     }
 }
@@ -110,7 +144,7 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    return m_instance;
 		    }
 	    }
 	    
@@ -119,26 +153,37 @@ namespace Menus
 
 	    private void Awake()
 	    {
+		    m_instance = this;
 	    }
 
 	    protected override void OnShowStart()
 	    {
+		    base.OnShowStart();
 	    }
 
 	    protected override void OnShowEnd()
 	    {
+		    base.OnShowEnd();
+		    _button.Clicked += End;
 	    }
 
 	    private void End()
 	    {
+		    Hide();
+		    // Retry: the level is unloaded, then loaded again from its start.
+		    LevelData level = LevelManager.Instance.ActiveLevelData;
+		    LevelManager.Instance.Unload(level, _ => LevelManager.Instance.LoadLevel(level.Index));
 	    }
 
 	    protected override void OnHideStart()
 	    {
+		    _button.Clicked -= End;
+		    base.OnHideStart();
 	    }
 
 	    protected override void OnHideEnd()
 	    {
+		    base.OnHideEnd();
 	    }
     }
 }
@@ -152,7 +197,7 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    return m_instance;
 		    }
 	    }
 	    
@@ -175,40 +220,64 @@ namespace Menus
 
 	    private void Awake()
 	    {
+		    m_instance = this;
 	    }
 
 	    public void Setup(int level = 0)
 	    {
+		    _levelInfoText.text = GetLevelString(level);
+		    _currentValue = 0;
+		    _fillMask.fillAmount = 0;
 	    }
 
 	    private string GetLevelString(int level)
 	    {
-		    return null;
+		    return string.Format(_levelStringFormat, level);
 	    }
 
+	    /// <summary>
+	    /// Fills the gauge from the shown progress to value (0 to 1) over REFRESH_TIME.
+	    /// </summary>
 	    public void Refresh(float value)
 	    {
+		    if (_refresher != null)
+			    StopCoroutine(_refresher);
+		    _refresher = StartCoroutine(Refreshing(value));
 	    }
 
 	    private IEnumerator Refreshing(float value)
 	    {
-		    return null;
+		    float from = _currentValue;
+		    float time = 0;
+		    while (time < REFRESH_TIME)
+		    {
+			    yield return null;
+			    time += Time.deltaTime;
+			    _currentValue = Mathf.Lerp(from, value, time / REFRESH_TIME);
+			    _fillMask.fillAmount = _currentValue;
+		    }
+
+		    _refresher = null;
 	    }
 
 	    protected override void OnShowStart()
 	    {
+		    base.OnShowStart();
 	    }
 
 	    protected override void OnShowEnd()
 	    {
+		    base.OnShowEnd();
 	    }
 
 	    protected override void OnHideStart()
 	    {
+		    base.OnHideStart();
 	    }
 
 	    protected override void OnHideEnd()
 	    {
+		    base.OnHideEnd();
 	    }
     }
 }
@@ -233,7 +302,7 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    return m_instance;
 		    }
 	    }
 	    
@@ -250,26 +319,40 @@ namespace Menus
 
 	    private void Awake()
 	    {
+		    m_instance = this;
 	    }
 
 	    protected override void OnShowStart()
 	    {
+		    base.OnShowStart();
 	    }
 
 	    protected override void OnShowEnd()
 	    {
+		    base.OnShowEnd();
+		    if (_inputType == EInputType.Button)
+			    _button.onClick.AddListener(End);
+		    else
+			    _inputDown.Down += End;
 	    }
 
 	    private void End()
 	    {
+		    Hide();
 	    }
 
 	    protected override void OnHideStart()
 	    {
+		    if (_inputType == EInputType.Button)
+			    _button.onClick.RemoveListener(End);
+		    else
+			    _inputDown.Down -= End;
+		    base.OnHideStart();
 	    }
 
 	    protected override void OnHideEnd()
 	    {
+		    base.OnHideEnd();
 	    }
     }
 }
@@ -283,7 +366,7 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    return m_instance;
 		    }
 	    }
 	    
@@ -292,26 +375,35 @@ namespace Menus
 
 	    private void Awake()
 	    {
+		    m_instance = this;
 	    }
 
 	    protected override void OnShowStart()
 	    {
+		    base.OnShowStart();
 	    }
 
 	    protected override void OnShowEnd()
 	    {
+		    base.OnShowEnd();
+		    _button.Clicked += End;
 	    }
 
 	    private void End()
 	    {
+		    Hide();
+		    LevelManager.Instance.LoadLevel(LevelManager.Instance.ActiveLevelData.Index + 1);
 	    }
 
 	    protected override void OnHideStart()
 	    {
+		    _button.Clicked -= End;
+		    base.OnHideStart();
 	    }
 
 	    protected override void OnHideEnd()
 	    {
+		    base.OnHideEnd();
 	    }
     }
 }
@@ -325,7 +417,7 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    return m_instance;
 		    }
 	    }
 
@@ -339,28 +431,33 @@ namespace Menus
 	    {
 		    get
 		    {
-			    return null;
+			    return _vaultDrawer;
 		    }
 	    }
 	    
 	    private void Awake()
 	    {
+		    m_instance = this;
 	    }
 
 	    protected override void OnShowStart()
 	    {
+		    base.OnShowStart();
 	    }
 
 	    protected override void OnShowEnd()
 	    {
+		    base.OnShowEnd();
 	    }
 
 	    protected override void OnHideStart()
 	    {
+		    base.OnHideStart();
 	    }
 
 	    protected override void OnHideEnd()
 	    {
+		    base.OnHideEnd();
 	    }
     }
 }

@@ -1,6 +1,3 @@
-using Mayo;
-using Mayo.Core.Managers;
-using Mayo.Gameplay.Gameplay.Players;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,19 +34,23 @@ namespace Menus
 
         protected override void OnShowStart()
         {
+            base.OnShowStart();
         }
 
 
         protected override void OnShowEnd()
         {
+            base.OnShowEnd();
         }
 
         protected override void OnHideStart()
         {
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
         {
+            base.OnHideEnd();
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using DalbeNix.Menus.Utils;
-using Mayo.Core.Managers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -31,7 +30,6 @@ namespace Menus
             // The button field must be assigned in the inspector, since Awake subscribes to it
             // straight away.
             _rewardedVideoButton.SuccessCompleted += OnRvSuccess;
-            _rewardedVideoButton.FailCompleted += OnRvSuccess;
         }
 
         private void OnRvSuccess()
@@ -46,19 +44,23 @@ namespace Menus
 
         protected override void OnShowStart()
         {
+            base.OnShowStart();
         }
 
 
         protected override void OnShowEnd()
         {
+            base.OnShowEnd();
         }
 
         protected override void OnHideStart()
         {
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
         {
+            base.OnHideEnd();
         }
     }
 }

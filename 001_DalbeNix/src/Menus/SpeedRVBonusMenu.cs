@@ -1,8 +1,6 @@
 using DG.Tweening;
-using DalbeNix.Core.Managers;
-using Mayo;
-using Mayo.Core.Managers;
-using Mayo.Gameplay.Gameplay.Players;
+using DalbeNix.AudioManager;
+using DalbeNix.Menus;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,24 +26,28 @@ namespace Menus
 
         protected override void OnShowStart()
         {
+            base.OnShowStart();
         }
 
 
         protected override void OnShowEnd()
         {
+            base.OnShowEnd();
             // The gauge menu reads its TimerDuration when it starts showing, so that value must be
             // set before this point.
-            UIManager.Instance.Show<SpeedBonusTimerMenu>();
+            MenuManager.Instance.Show<SpeedBonusTimerMenu>();
 
             AudioManager.Instance.Play("speedBonus", SoundCategory.SFX);
         }
 
         protected override void OnHideStart()
         {
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
         {
+            base.OnHideEnd();
         }
     }
 }

@@ -444,6 +444,18 @@ namespace DalbeNix.Menus
             action?.Invoke();
         }
 
+        /// <summary>
+        /// Raised when the player starts painting or washing a car by dragging, and when fitting a
+        /// part by dragging down starts and ends.
+        /// </summary>
+        public Action DragPanePainting, DragDownFixing, DragDownFixingEnd;
+
+        public void OnDragPanePainting() => DragPanePainting?.Invoke();
+
+        public void OnDragDownFixing() => DragDownFixing?.Invoke();
+
+        public void OnDragDownFixingEnd() => DragDownFixingEnd?.Invoke();
+
         public void HideThenUnload<T>() where T : Menu
         {
             Menu menu = GetMenu<T>();
