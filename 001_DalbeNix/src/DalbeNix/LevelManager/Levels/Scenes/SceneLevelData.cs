@@ -103,8 +103,9 @@ namespace DalbeNix.LevelManager.Levels.Scenes
 
             if (m_asyncOperation.isDone)
             {
-                _onFinishUnloadCallback?.Invoke(m_id);
+                // Cleared first: the callback may load the level again.
                 m_asyncOperation = null;
+                _onFinishUnloadCallback?.Invoke(m_id);
                 yield break;
             }
 
