@@ -21,15 +21,11 @@ namespace Menus
         {
             // Instance stays null until Awake runs, and a later copy replaces it.
             m_instance = this;
-            closeButton.onClick.AddListener(Hide);
         }
 
         protected override void OnShowStart()
         {
             base.OnShowStart();
-            // Each showing starts loading, the close button hidden until ShowCloseButton.
-            loading.SetActive(true);
-            closeButton.gameObject.SetActive(false);
         }
 
         public void SetMessage(string _message)
@@ -39,6 +35,7 @@ namespace Menus
 
         public void ShowCloseButton()
         {
+            // Nothing in this class hides the button again, so it stays visible on later showings.
             closeButton.gameObject.SetActive(true);
         }
 
