@@ -1,9 +1,7 @@
 using CAR.Managers;
-using Framework.Scripts.Data;
 using FluffyUnderware.Curvy.Controllers;
-using Framework.Scripts.Runtime.Managers;
-using KetchappAdventure.Runtime.Utility;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.PhysicMovement.SimpleMovement;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.AI;
@@ -74,7 +72,7 @@ namespace CAR.CharacterStates
 
         public void LinkCar(Car car)
         {
-            UIManager.Instance.OnDragPanePainting();
+            DalbeNix.Menus.MenuManager.Instance.OnDragPanePainting();
             TicketManager.GetCarPaint();
             HapticPatterns.PlayEmphasis();
 
@@ -82,7 +80,7 @@ namespace CAR.CharacterStates
             // linked.
             DOTween.To(() => _dotInput, x => _dotInput = x, _exitThreshold, GameManager.SpinDuration);
 
-            HapticManager.Rumble();
+            DalbeNix.VibrationManager.VibrationManager.Instance.Vibrate(Lofelt.NiceVibrations.HapticPatterns.PresetType.HeavyImpact);
 
             _splineController.SplineRoot = car.FollowSplineTransform.gameObject;
 

@@ -444,17 +444,12 @@ namespace DalbeNix.Menus
             action?.Invoke();
         }
 
-        /// <summary>
-        /// Raised when the player starts painting or washing a car by dragging, and when fitting a
-        /// part by dragging down starts and ends.
-        /// </summary>
-        public Action DragPanePainting, DragDownFixing, DragDownFixingEnd;
+        // Drag hints of the painting, washing and repair games: the project has no panel for them.
+        public void OnDragPanePainting() { }
 
-        public void OnDragPanePainting() => DragPanePainting?.Invoke();
+        public void OnDragDownFixing() { }
 
-        public void OnDragDownFixing() => DragDownFixing?.Invoke();
-
-        public void OnDragDownFixingEnd() => DragDownFixingEnd?.Invoke();
+        public void OnDragDownFixingEnd() { }
 
         public void HideThenUnload<T>() where T : Menu
         {
