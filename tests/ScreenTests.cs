@@ -59,13 +59,6 @@ public class ScreenTests
         return part;
     }
 
-    static MenuButton MenuButton(GameObject prefab)
-    {
-        MenuButton button = Part<MenuButton>(prefab, "_button", typeof(Button));
-        TestUtil.Set(button, "_clickAnimation", Still(0.05f));
-        return button;
-    }
-
     static void Click(Menu menu, string field) => TestUtil.Get<Component>(menu, field).GetComponent<Button>().onClick.Invoke();
 
     // Three scene levels in the build, each scene getting its SceneLevel as content; the first is loaded.
@@ -190,8 +183,8 @@ public class ScreenTests
         GameObject test = Prefab<TestMenu>(), defeat = Prefab<MenuDefeat>(), victory = Prefab<MenuVictory>();
         Part<TextMeshProUGUI>(test, "m_currentLevelText");
         Part<Button>(test, "m_nextButton");
-        MenuButton(defeat);
-        MenuButton(victory);
+        Part<MenuButton>(defeat, "_button", typeof(Button));
+        Part<MenuButton>(victory, "_button", typeof(Button));
         MenuManager manager = Manager(test, defeat, victory);
         LevelManager levels = Levels();
 
@@ -259,7 +252,7 @@ public class ScreenTests
         EngineLoop.Reset();
         AudioSource sound = Sound("speedBonus");
         GameObject offer = Prefab<SpeedRVBonusMenu>(), gauge = Prefab<SpeedBonusTimerMenu>();
-        TestUtil.Set(Part<RewardedVideoButton>(offer, "_rewardedVideoButton", typeof(Button)), "_clickAnimation", Still(0.05f));
+        Part<RewardedVideoButton>(offer, "_rewardedVideoButton", typeof(Button));
         Part<Image>(gauge, "_gauge");
         MenuManager manager = Manager(offer, gauge);
         manager.CreateManagedMenu<SpeedBonusTimerMenu>().TimerDuration = 1f;
