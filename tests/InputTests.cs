@@ -23,7 +23,7 @@ public class InputTests
     }
 
     // A joystick of radius 100 resting at (200,200): its skin's knob (Center) sits under Root.
-    static VirtualJoystick Joystick(JT type = JT.Default, DZ deadZone = DZ.None, bool stretchy = false)
+    internal static VirtualJoystick Joystick(JT type = JT.Default, DZ deadZone = DZ.None, bool stretchy = false)
     {
         var joystick = new GameObject("Joystick", typeof(RectTransform)).AddComponent<VirtualJoystick>();
         Set(joystick, "activeAtStart", true);

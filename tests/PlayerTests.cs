@@ -11,8 +11,6 @@ using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels.Scenes;
 using DalbeNix.UnlockZone;
 using DalbeNix.Vault;
-using DalbeNix.VirtualJoysticks;
-using DalbeNix.VirtualJoysticks.Skins;
 using PaintIn3D;
 using Shapes;
 using UnityDALTERO.PerfectZone;
@@ -34,29 +32,6 @@ public class PlayerTests
         go.SetActive(active);
         go.transform.SetParent(parent.transform, false);
         return go;
-    }
-
-    static RectTransform Rect(string name, Transform parent)
-    {
-        var rect = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
-        rect.SetParent(parent, false);
-        return rect;
-    }
-
-    // The on-screen joystick, radius 100, resting at (200, 200).
-    static VirtualJoystick Joystick()
-    {
-        var joystick = new GameObject("Joystick", typeof(RectTransform)).AddComponent<VirtualJoystick>();
-        Set(joystick, "activeAtStart", true);
-        Set(joystick, "movementRadius", 100f);
-        var skin = Rect("Skin", joystick.transform).gameObject.AddComponent<Default>();
-        var root = Rect("Root", skin.transform);
-        root.position = new Vector3(200, 200, 0);
-        Set(skin, "mainCanvasGroup", skin.gameObject.AddComponent<CanvasGroup>());
-        Set(skin, "rootRectTransfrom", root);
-        Set(skin, "centerRectTransfrom", Rect("Center", root));
-        Set(skin, "stickRectTransfrom", Rect("Stick", root));
-        return joystick;
     }
 
     // A fuel nozzle: its gun (hose and tip) shows while it is held.
@@ -119,7 +94,7 @@ public class PlayerTests
         reach.size = new Vector3(8, 2, 8);
         var money = ScriptableObject.CreateInstance<AudioData>();
         money.clip = AudioClip.Create("Money", 4410, 1, 44100, false);
-        foreach (var (field, value) in new (string, object)[] { ("_characterStateManager", states), ("_joystick", Joystick()),
+        foreach (var (field, value) in new (string, object)[] { ("_characterStateManager", states), ("_joystick", InputTests.Joystick()),
             ("_canChangeLane", true), ("_painter", go.AddComponent<P3dPaintSphere>()), ("_mecanimAnimator", go.AddComponent<Animator>()),
             ("_account", new Vault.Account("player")), ("_interactionUI", ui), ("_interactionDelay", 0.5f),
             ("_pressedInteractionUI", bar.GetComponent<PressedInteractionUI>()), ("_useMoneyAudio", money),
