@@ -62,9 +62,9 @@ namespace CAR
 
         private const float WINDOW_DURATION = 0.5f;
 
-        public VIPCarSpec() { }
-
         private const string FIRST_TIME = "VIPCarSpecFirstTime";
+
+        public VIPCarSpec() { }
 
         public override void Init(Car car)
         {
@@ -84,7 +84,6 @@ namespace CAR
             _vCamera.gameObject.SetActive(true);
             _window.DOLocalMoveY(_windowStartPosition.y - _window.localScale.y, WINDOW_DURATION);
             _windowDown = true;
-            _startTimeDisplay = Time.time;
 
             bool firstTime = Dependencies.Get<PlayerManager>().GetBool(FIRST_TIME, true);
             Dependencies.Get<PlayerManager>().SetBool(FIRST_TIME, false);
