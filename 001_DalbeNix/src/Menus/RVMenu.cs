@@ -44,19 +44,23 @@ namespace Menus
 
         protected override void OnShowStart()
         {
+            base.OnShowStart();
         }
 
 
         protected override void OnShowEnd()
         {
+            base.OnShowEnd();
         }
 
         protected override void OnHideStart()
         {
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
         {
+            base.OnHideEnd();
         }
     }
 }

@@ -101,9 +101,9 @@ namespace DalbeNix.LevelManager.Levels.Scenes
         {
             yield return null;
 
-            // Cleared before the callback, which may load this level again.
             if (m_asyncOperation.isDone)
             {
+                // Cleared first: the callback may load the level again.
                 m_asyncOperation = null;
                 _onFinishUnloadCallback?.Invoke(m_id);
                 yield break;
