@@ -41,30 +41,48 @@ namespace CAR
 
         public void Toggle()
         {
+            SetState(!Enabled);
+            onToggle?.Invoke(Enabled);
         }
 
         public void SetState(bool enabled)
         {
+            if (enabled) SetEnabled();
+            else SetDisabled();
+            // The state is kept under the object's name (one toggle per setting).
+            PlayerPrefs.SetInt(name, enabled ? 1 : 0);
         }
 
         public void Setup()
         {
+            _button = GetComponent<Button>();
+            _image = GetComponent<Image>();
+            SetState(PlayerPrefs.GetInt(name, 1) == 1);
         }
 
         private void SetEnabled()
         {
+            Enabled = true;
+            if (_image != null) _image.sprite = enabledSprite;
+            onEnable?.Invoke();
         }
 
         private void SetDisabled()
         {
+            Enabled = false;
+            if (_image != null) _image.sprite = disabledSprite;
+            onDisable?.Invoke();
         }
 
         private void OnEnable()
         {
+            Setup();
+            _button.onClick.AddListener(Toggle);
         }
 
         private void OnDisable()
         {
+            _button.onClick.RemoveListener(Toggle);
         }
     }
 }
