@@ -1,8 +1,20 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using CAR;
+using Cinemachine;
+using DalbeNix.CameraManager;
+using DalbeNix.Core;
+using DalbeNix.Core.Save;
+using DalbeNix.IncremenTool;
+using DalbeNix.UnlockZone;
+using DalbeNix.Vault;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class TutorialTests
 {
@@ -43,5 +55,149 @@ public class TutorialTests
         var again = NewToggle(on, off);
         Assert.False(again.Enabled);
         Assert.Equal(off, again.GetComponent<Image>().sprite);
+    }
+
+    static readonly Vector3 Away = new Vector3(0, 0, 50);
+    Currency coin;
+
+    void NewWorld()
+    {
+        EngineLoop.Reset();
+        EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "tuto-tests-" + Guid.NewGuid()));
+        Vault.data = DataManager.Get<Vault.VaultSaveData>(SaveType.Json, GameInfo.Name + "_Data");
+        var go = new GameObject("Vault");
+        go.SetActive(false);
+        coin = ScriptableObject.CreateInstance<Currency>();
+        go.AddComponent<Vault>().items = new[] { coin };
+        go.SetActive(true);
+    }
+
+    VaultCharacter NewHero()
+    {
+        var go = new GameObject("Hero");
+        go.SetActive(false);
+        go.tag = "Character";
+        go.transform.position = Away;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        var hero = go.AddComponent<VaultCharacter>();
+        TestUtil.Set(hero, "_id", "hero");
+        hero._currency = coin;
+        hero.Factions = new VaultCharacter.FactionList { factions = new List<string> { "hero" } };
+        go.SetActive(true);
+        EngineLoop.Step(0.02f);
+        hero.account.Gain(coin, 100);
+        return hero;
+    }
+
+    UnlockZone NewZone(string name, float x)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = new Vector3(x, 0, 0);
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        var zone = go.AddComponent<UnlockZone>();
+        TestUtil.Set(zone, "_account", new Vault.Account(name) { stats = ScriptableObject.CreateInstance<IncrementalStat>() });
+        var data = ScriptableObject.CreateInstance<UnlockConditionsByPriceData>();
+        data.SetConditions(UnlockConditionsByPriceData.ConditionsFlowType.ByLevels, new[] { new UnlockConditionsByPriceData.LevelPriceConditions { Prices = new[] { new Vault.SimplePrice(coin, 10) } } });
+        TestUtil.Set(zone, "_unlockConditionsData", data);
+        TestUtil.Set(zone, "_events", new UnlockZone.InspectorEvents { EventZoneUnlocked = new UnityEvent<bool>(), EventCurrentConditionSuccess = new UnityEvent<UnlockZone>() });
+        go.SetActive(true);
+        return zone;
+    }
+
+    // Step 0: zone A; step 1: zones B and C (each paid once), step 1 with its own camera.
+    FTUEManager NewTutorial(out UnlockZone[] zones, CinemachineVirtualCamera cam = null)
+    {
+        zones = new[] { NewZone("A", 5), NewZone("B", 10), NewZone("C", 15) };
+        var go = new GameObject("FTUE");
+        go.SetActive(false);
+        var ftue = go.AddComponent<FTUEManager>();
+        FTUEManager.UnlockZoneCondition Cond(UnlockZone z) => new FTUEManager.UnlockZoneCondition { UnlockZone = z, LevelNeeded = 1 };
+        TestUtil.Set(ftue, "_steps", new[] {
+            new FTUEManager.Step { Conditions = new[] { Cond(zones[0]) } },
+            new FTUEManager.Step { Conditions = new[] { Cond(zones[1]), Cond(zones[2]) } } });
+        TestUtil.Set(ftue, "_cams", new[] { null, cam });
+        TestUtil.Set(ftue, "_autoStart", true);
+        TestUtil.Set(ftue, "_delayBeforeCamMvt", 1f);
+        TestUtil.Set(ftue, "_delayAfterDisplayUnlockZone", 1f);
+        go.SetActive(true);
+        EngineLoop.Step(0.02f);
+        return ftue;
+    }
+
+    static void Pay(Component hero, UnlockZone zone)
+    {
+        hero.transform.position = zone.transform.position;
+        EngineLoop.Run(0.5f);
+        hero.transform.position = Away;
+        EngineLoop.Run(0.1f);
+    }
+
+    static ManagedCamera Cam(string name, Vector3 position, bool current = false)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = position;
+        var managed = go.AddComponent<ManagedVirtualCamera>();
+        TestUtil.Set(managed, "cinemachineVirtualCameraBase", go.AddComponent<CinemachineVirtualCamera>());
+        TestUtil.Set(managed, "setCurrentAtAwake", current);
+        go.SetActive(true);
+        return managed;
+    }
+
+    [Fact]
+    public void TutorialShowsEachStepZoneAfterTheLastIsPaidWithTheCameraAndDoesNotStartOnceFinished()
+    {
+        NewWorld();
+        var manager = new GameObject("Main Camera").AddComponent<CameraManager>();
+        TestUtil.Set(manager, "camera", manager.GetComponent<Camera>());
+        TestUtil.Set(manager, "defaultTransition", DalbeNix.CameraManager.Transition.Create(0.2f));
+        ManagedCamera stepCam = Cam("StepCam", new Vector3(10, 5, 0)), playerCam = Cam("PlayerCam", Vector3.zero, true);
+        var ftue = NewTutorial(out UnlockZone[] zones, stepCam.virtualCamera);
+        var hero = NewHero();
+        Assert.Equal(new[] { true, false, false }, zones.Select(z => z.gameObject.activeSelf));
+        Assert.Equal(0, ftue.CurrentStep);
+
+        Pay(hero, zones[0]);
+        Assert.Equal(1, ftue.CurrentStep);
+        Assert.False(zones[1].gameObject.activeSelf);
+        EngineLoop.Run(0.8f);
+        Assert.Equal(stepCam, manager.CurrentManagedCamera);
+        Assert.True(zones[1].gameObject.activeSelf && zones[2].gameObject.activeSelf);
+        EngineLoop.Run(1f);
+        Assert.Equal(playerCam, manager.CurrentManagedCamera);
+
+        Pay(hero, zones[1]);
+        Pay(hero, zones[2]);
+        Assert.Equal(2, ftue.CurrentStep);
+        Object.Destroy(ftue.gameObject);
+        foreach (var z in zones) Object.Destroy(z.gameObject);
+        EngineLoop.Step(0.02f);
+        NewTutorial(out zones);
+        Assert.All(zones, z => Assert.True(z.gameObject.activeSelf));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void RestartResumesAtTheSavedStepAndConditions()
+    {
+        NewWorld();
+        new GameObject("Main Camera").AddComponent<CameraManager>();
+        var ftue = NewTutorial(out UnlockZone[] zones);
+        var hero = NewHero();
+        Pay(hero, zones[0]);
+        EngineLoop.Run(1f);
+        Pay(hero, zones[1]);
+        Object.Destroy(ftue.gameObject);
+        foreach (var z in zones) Object.Destroy(z.gameObject);
+        EngineLoop.Step(0.02f);
+
+        ftue = NewTutorial(out zones);
+        Assert.Equal(1, ftue.CurrentStep);
+        Assert.Equal(new[] { true, false }, ftue.GetResultArray(1));
+        Assert.True(zones[0].gameObject.activeSelf && zones[2].gameObject.activeSelf);
+        Pay(hero, zones[2]);
+        Assert.Equal(2, ftue.CurrentStep);
     }
 }
