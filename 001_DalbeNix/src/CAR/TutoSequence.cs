@@ -55,56 +55,121 @@ namespace CAR
 
         protected virtual void Start()
         {
+            if (!IsFirstTime)
+            {
+                Hide(false);
+                return;
+            }
+            _tutoArrow.gameObject.SetActive(false);
+            // The player waits for the tutorial's car to park.
+            _player.SetLock(true);
+            _lane.CarUpdatedEvent += OnCarUpdated;
+            _lane.AddCarFinishedListener(OnCarFinished);
+            _player.AddOnEnterLaneListener(OnPlayerEnterLane);
+            _player.AddOnExitLaneListener(OnPlayerExitLane);
+            foreach (ToolBench toolBench in _toolBenches) toolBench.InteractEvent += OnToolTaken;
+            if (_startWithCar && _lane.CurrentCar != null) OnCarUpdated(_lane.CurrentCar);
         }
 
         private void OnPlayerEnterLane(Lane lane)
         {
             // Lane events are broadcast for every lane; only this tutorial's own lane is handled.
             if (lane != _lane) return;
+            if (IsTargetCar) _tutoArrow.gameObject.SetActive(false);
         }
 
         private void OnPlayerExitLane(Lane lane)
         {
             if (lane != _lane) return;
+            if (IsTargetCar && !IsCarFinished) _tutoArrow.gameObject.SetActive(true);
         }
 
         protected void Hide(bool withAnim)
         {
+            _hideEvent?.Invoke();
             // Without animation the object is deactivated at once.
             if (!withAnim) gameObject.SetActive(false);
+            else transform.DOScale(0f, 0.3f).OnComplete(() => gameObject.SetActive(false));
         }
 
+        /// <summary>
+        /// Targets the first bench whose tool the player can take now.
+        /// </summary>
         protected virtual bool FindToolBench()
         {
+            for (int i = 0; i < _toolBenches.Length; i++)
+            {
+                if (!_toolBenches[i].IsUsable(_player)) continue;
+                _currentTargetIndex = i;
+                _currentTarget = _toolBenches[i].transform;
+                IsTargetCar = false;
+                return true;
+            }
             return false;
         }
 
+        /// <summary>
+        /// The car once the player holds a tool, else the bench to take one from.
+        /// </summary>
         protected virtual void UpdateCurrentTarget()
         {
+            if (!_player.HasATool && FindToolBench()) return;
+            _currentTarget = _lane.CurrentCar != null ? _lane.CurrentCar.transform : _lane.transform;
+            IsTargetCar = true;
         }
 
         protected void OnPlayerCollectMoney(Currency currency, float value, Vector3 position)
         {
+            if (currency != _currencyRef || value <= 0f) return;
+            _player.Account().Changed -= OnPlayerCollectMoney;
+            _currentTarget = _unlockZone.transform;
+            _unlockZone.Account.Changed += OnUnlockZoneCollectMoney;
+            Move();
         }
 
         protected void OnUnlockZoneCollectMoney(Currency currency, float value, Vector3 position)
         {
+            if (currency != _currencyRef || value <= 0f) return;
+            _unlockZone.Account.Changed -= OnUnlockZoneCollectMoney;
+            IsFirstTime = false;
+            Hide(true);
         }
 
         protected void Move()
         {
+            if (_currentTarget == _lastTarget) return;
+            _lastTarget = _currentTarget;
+            _tutoArrow.Target = _currentTarget;
+            _tutoArrow.gameObject.SetActive(true);
         }
 
         protected void OnToolTaken(CharacterController characterController)
         {
+            if (characterController != _player || IsCarFinished) return;
+            UpdateCurrentTarget();
+            Move();
         }
 
         private void OnCarParked(Car car)
         {
+            _player.SetLock(false);
+            UpdateCurrentTarget();
+            Move();
         }
 
         private void OnCarFinished(Car car)
         {
+            IsCarFinished = true;
+            if (!_checkMoney)
+            {
+                IsFirstTime = false;
+                Hide(true);
+                return;
+            }
+            // The player then picks up the car's money and pays the tutorial's zone with it.
+            _currentTarget = _moneyDropZone;
+            _player.Account().Changed += OnPlayerCollectMoney;
+            Move();
         }
 
         private void OnCarUpdated(Car car)
