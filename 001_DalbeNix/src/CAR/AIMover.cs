@@ -37,6 +37,9 @@ namespace CAR
 
         public override void Move(Vector3 target)
         {
+            // Called every frame with the same target: the walk and its arrival wait go on.
+            if (_navMeshAgent.hasPath && target == _currentTarget)
+                return;
             Disable();
 
             // Only one arrival check runs at a time; a new target replaces the old wait.

@@ -1,5 +1,6 @@
 using System.Linq;
 using CAR;
+using CAR.Tools;
 using UnityEngine;
 
 namespace CAR
@@ -16,6 +17,7 @@ namespace CAR
                 _workerData.NoGoalLeft = false;
                 _workerData.Target =
                     _workerData.Car.AvailablesParts[Random.Range(0, nbPart)].Trigger.transform;
+                _currentTarget = _toolBenches.OfType<FuelToolBench>().OrderBy(x => Vector3.Distance(x.transform.position, _workerData.Target.position)).First().transform;
                 return true;
             }
 

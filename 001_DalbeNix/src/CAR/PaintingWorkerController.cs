@@ -18,7 +18,9 @@ namespace CAR
         {
             // The chosen bench is stored in _mainToolBench, overwriting the inspector value, and
             // becomes default when no slot is free.
-            return FindToolBench(out _mainToolBench);
+            bool found = FindToolBench(out _mainToolBench);
+            _currentTarget = found ? _mainToolBench.transform : null;
+            return found;
         }
 
         protected bool FindToolBench(out ToolBench target)

@@ -8,6 +8,7 @@ using Lofelt.NiceVibrations;
 using Sirenix.OdinInspector;
 using Debug = UnityEngine.Debug;
 using CAR.Tools;
+using DalbeNix.CharacterController.Scripts.Runtime;
 using Random = UnityEngine.Random;
 
 namespace CAR
@@ -54,10 +55,17 @@ namespace CAR
             
             _aiMover = GetComponentInChildren<AIMover>();
             Assert.IsNotNull(_aiMover);
+            _aiMover.TargetReachedEvent += OnTargetReached;
+            _lastTarget = new GameObject(name + " Target").transform;
+            _defaultLane.AddCarParkedListener(OnCarParked);
+            _defaultLane.AddCarFinishedListener(OnCarFinished);
             
-            // Inside Assert, the call is dropped from builds without UNITY_ASSERTIONS, so there
-            // the initial target is never set.
-            Assert.IsTrue(FindToolBench(), "Tool Bench not found");
+            _workerData.Car = _defaultLane.CurrentCar;
+            if (_workerData.Car != null)
+            {
+                bool found = FindToolBench();
+                Assert.IsTrue(found, "Tool Bench not found");
+            }
             
             if (_audioObjectReaction != null)
                 _audioObjectReaction = AudioManager.GetAudioByID(_audioObjectReaction.AudioID);
@@ -97,19 +105,39 @@ namespace CAR
             UpdateCurrentTarget();
         }
         
-        protected virtual void OnCarParked(Car car) {}
+        protected virtual void OnCarParked(Car car)
+        {
+            _workerData.Car = car;
+            FindToolBench();
+        }
         
-        private void OnCarFinished(Car car) {}
+        private void OnCarFinished(Car car)
+        {
+            _workerData.Car = null;
+            _currentTarget = null;
+            OnCarFinished();
+        }
         private void OnCarUpdated(Car car) {}
+
+        /// <summary>
+        /// At the bench the worker takes its tool and heads for the car's goal.
+        /// </summary>
+        private void OnTargetReached()
+        {
+            if (HasATool || _currentTarget == null || !_currentTarget.TryGetComponent(out ToolBench toolBench))
+                return;
+            SwitchTool(toolBench);
+            _currentTarget = _workerData.Target;
+        }
 
         private void Update()
         {
-            // _lastTarget is never assigned here; if it is null, this dereference throws once a
-            // target exists.
-            if (_currentTarget != null && _currentTarget.position == _lastTarget.position)
+            // Without a car to serve the worker waits at its idle target.
+            Transform target = _workerData.Car != null && _currentTarget != null ? _currentTarget : _idleTarget;
+            if (target.position == _lastTarget.position)
                 return;
-            if(_currentTarget != null)
-                _lastTarget.position = _currentTarget.position;
+            _lastTarget.position = target.position;
+            (GetCurrentState() as IAIMovement)?.UpdateTarget(_lastTarget.position);
         }
     }
 }
