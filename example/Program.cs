@@ -1,21 +1,45 @@
-// The start of the game: the host builds the boot scene, runs the player loop for a while and
-// prints what the game logs, with a line on the level each few seconds.
+// The start of the game: the host builds the boot scene, runs the player loop for a minute of game
+// time and prints what the game logs, with what happens to the cars and the money.
+using System.Collections.Generic;
 using System.Linq;
 using CAR;
-using DalbeNix.LevelManager;
 using UnityEngine;
 
 static class Program
 {
     const float Seconds = 60f;
 
+    static readonly Dictionary<Car, (string Id, string Where)> Cars = new Dictionary<Car, (string, string)>();
+    static float Money;
+
     static void Main()
     {
         Scene.BuildBoot();
-        for (float t = 0; t < Seconds; t += 5f)
+        EngineLoop.OnFrame += Watch;
+        EngineLoop.Run(Seconds);
+    }
+
+    static void Print(string line) => Debug.Log($"[{Time.time,5:0.0}s] {line}");
+
+    /// <summary>Each frame: the cars that came, moved on or left, and the player's money.</summary>
+    static void Watch()
+    {
+        foreach (Car car in Object.FindObjectsOfType<Car>())
         {
-            EngineLoop.Run(5f);
-            Debug.Log($"[{Time.time:0}s] {Scene.Status()}");
+            Lane lane = car.CurrentLane;
+            string where = lane != null && lane.CurrentCar == car && lane.CarIsParked ? $"waits at {lane.Station.name}'s {lane.name}"
+                : car.InStation ? $"drives into {car.CurrentCarZone.name}" : "drives on the road";
+            if (!Cars.TryGetValue(car, out var known)) Print($"car {car.Id} spawned");
+            if (known.Where != where) Print($"car {car.Id} {where}");
+            Cars[car] = (car.Id, where);
         }
+        foreach (Car gone in Cars.Keys.Where(car => car == null).ToList())
+        {
+            Print($"car {Cars[gone].Id} left");
+            Cars.Remove(gone);
+        }
+        PlayerController player = Object.FindObjectOfType<PlayerController>();
+        if (player != null && player.Account().Get(Scene.Money) != Money)
+            Print($"money: {Money = player.Account().Get(Scene.Money)}");
     }
 }
