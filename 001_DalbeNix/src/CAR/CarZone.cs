@@ -109,9 +109,10 @@ namespace CAR
                     yield return car.SplineController;
         }
 
-        protected void DisplayWaitingCar(Car car)
-        {
-        }
+        /// <summary>
+        /// A waiting car goes to the nearest free stand, if any.
+        /// </summary>
+        protected void DisplayWaitingCar(Car car) => GetNearestLane(car)?.TryToAddCar(car);
 
         protected void ClearDisplayWaitingCar(Car car)
         {

@@ -62,14 +62,14 @@ namespace CAR
         [SerializeField] protected AudioObject _audioObjectToolFinished = default;
 
         private Car _currentCar;
-        private List<Car> _waitingCars;
+        private List<Car> _waitingCars = new List<Car>();
         private List<CurrencyCollectible> _moneyDropped;
         private Collider _collider;
         private Collider Collider => _collider;
 
-        private UnityEvent<Car> _carAssignedEvent;
-        private UnityEvent<Car> _carIsParkedEvent;
-        private UnityEvent<Car> _carFinishedEvent;
+        private UnityEvent<Car> _carAssignedEvent = new UnityEvent<Car>();
+        private UnityEvent<Car> _carIsParkedEvent = new UnityEvent<Car>();
+        private UnityEvent<Car> _carFinishedEvent = new UnityEvent<Car>();
 
         /// <summary>
         /// Values start at 1, so a default of 0 matches no member; _roadUsed holds 0 until RoadUsed
@@ -180,25 +180,43 @@ namespace CAR
 
         #endregion
 
-        public void SetRoadUsed(ERoadUsed roadUsed) => RoadUsed = roadUsed;
+        /// <summary>
+        /// The front and back roads are shown only in the modes that use them; Exit opens both.
+        /// </summary>
+        public void SetRoadUsed(ERoadUsed roadUsed)
+        {
+            RoadUsed = roadUsed;
+            _frontRoad.gameObject.SetActive(roadUsed == ERoadUsed.FrontAndInside || roadUsed == ERoadUsed.All || roadUsed == ERoadUsed.FrontAndVisualInside || roadUsed == ERoadUsed.Exit);
+            _backRoad.gameObject.SetActive(roadUsed == ERoadUsed.BackAndInside || roadUsed == ERoadUsed.All || roadUsed == ERoadUsed.BackAndVisualInside || roadUsed == ERoadUsed.Exit);
+        }
 
         public Vector3 GetParkingPos() => _pos.position;
 
-        public void InitLockFromSave(Action<bool> unlockCallback) { }
+        /// <summary>
+        /// The revenue zone unlocks the lane: paying it raises UnlockLaneEvent, and a zone paid in an
+        /// earlier session unlocks the lane at once, without animation. The zone must have loaded
+        /// its save (its Awake) before this runs.
+        /// </summary>
+        public void InitLockFromSave(Action<bool> unlockCallback) => InitLockFromSave(() => unlockCallback(false));
 
-        public void InitLockFromSave(Action unlockCallback) { }
+        public void InitLockFromSave(Action unlockCallback)
+        {
+            _revenueZone.UnlockZoneEvent += OnRevenueZoneUnlocked;
+            if (_revenueZone.IsActive)
+                unlockCallback();
+        }
 
-        public void AddCarParkedListener(UnityAction<Car> callback) { }
+        public void AddCarParkedListener(UnityAction<Car> callback) => _carIsParkedEvent.AddListener(callback);
 
-        public void RemoveCarParkedListener(UnityAction<Car> callback) { }
+        public void RemoveCarParkedListener(UnityAction<Car> callback) => _carIsParkedEvent.RemoveListener(callback);
 
-        public void AddCarAssignedListener(UnityAction<Car> callback) { }
+        public void AddCarAssignedListener(UnityAction<Car> callback) => _carAssignedEvent.AddListener(callback);
 
-        public void RemoveCarAssignedListener(UnityAction<Car> callback) { }
+        public void RemoveCarAssignedListener(UnityAction<Car> callback) => _carAssignedEvent.RemoveListener(callback);
 
-        public void AddCarFinishedListener(UnityAction<Car> callback) { }
+        public void AddCarFinishedListener(UnityAction<Car> callback) => _carFinishedEvent.AddListener(callback);
 
-        public void RemoveCarFinishedListener(UnityAction<Car> callback) { }
+        public void RemoveCarFinishedListener(UnityAction<Car> callback) => _carFinishedEvent.RemoveListener(callback);
 
         /// <summary>
         /// Hiding the lane's GameObject also stops its Update and its collider, so IsActive and the
@@ -210,63 +228,178 @@ namespace CAR
             gameObject.SetActive(IsActive);
         }
 
-        public virtual void SetActive(bool value, bool withAnim) { }
+        /// <summary>
+        /// The worker zone can be paid and the hired workers work only while the lane is active.
+        /// </summary>
+        public virtual void SetActive(bool value, bool withAnim)
+        {
+            SetActive(value);
+            if (withAnim)
+                _pufFX.Play();
+            _workerZone.SetLocked(!value, withAnim);
+            TryToUnlockWorker();
+            ActiveLaneEvent?.Invoke(this, value);
+        }
 
         #region Events
 
-        public void OnCarIsParkedEvent() { }
+        public void OnCarIsParkedEvent()
+        {
+            CarIsParked = true;
+            _traficLight.SetLight(false);
+            _carIsParkedEvent.Invoke(_currentCar);
+        }
 
-        public void OnCarFinished() { }
+        /// <summary>
+        /// The served car frees the benches' characters, pays, and leaves its stand after its delay.
+        /// </summary>
+        public void OnCarFinished()
+        {
+            Car car = _currentCar;
+            foreach (ToolBench bench in _characterToolBenches)
+                bench.OnCarUpdated(true);
+            AudioManager.Play(_audioObjectToolFinished, gameObject);
+            OnCarUpdated();
+            DropMoney(car);
+            car.ExitStand(0f, () => _carFinishedEvent.Invoke(car));
+        }
 
-        public void OnCarIsExiting(float exitMoveDuration) { }
+        /// <summary>
+        /// The stand is free again once the car has driven off, after exitMoveDuration.
+        /// </summary>
+        public void OnCarIsExiting(float exitMoveDuration)
+        {
+            CarIsParked = false;
+            _traficLight.SetLight(true);
+            TryToOpenExitDoor();
+            Invoke(nameof(UpdateCurrentCar), exitMoveDuration);
+        }
 
-        private void TryToOpenExitDoor() { }
+        private void TryToOpenExitDoor()
+        {
+            if (_exitWall != null)
+                SetActiveExitWall(false, true, null);
+        }
 
         #endregion
 
-        public void OnCarUpdated() { }
+        public void OnCarUpdated() => CarUpdatedEvent?.Invoke(_currentCar);
 
-        public void UpdateCurrentCar() { }
+        /// <summary>
+        /// Frees the stand, which the first waiting car then takes.
+        /// </summary>
+        public void UpdateCurrentCar()
+        {
+            _currentCar = null;
+            IsBusy = false;
+            if (_exitWall != null)
+                SetActiveExitWall(true, true, null);
+            if (_waitingCars.Count > 0)
+                TryToAddCar(_waitingCars[0]);
+        }
 
+        /// <summary>
+        /// A free stand takes the car (out of the queue it waited in); else the car waits in this
+        /// lane's queue if it has room. Returns null when the lane can't take the car.
+        /// </summary>
         public Lane TryToAddCar(Car car)
         {
-            return null;
+            if (IsThereACar)
+                return TryAddWaitingCar(car);
+
+            car.CurrentLane?._waitingCars.Remove(car);
+            _currentCar = car;
+            car.SetCurrentLane(this);
+            foreach (ToolBench bench in _characterToolBenches)
+                bench.OnCarAssigned(car);
+            _carAssignedEvent.Invoke(car);
+            return this;
         }
 
         private Lane TryAddWaitingCar(Car car)
         {
-            return null;
+            if (NbCarSlotAvailables <= 0)
+                return null;
+
+            car.CurrentLane?._waitingCars.Remove(car);
+            _waitingCars.Add(car);
+            car.SetCurrentLane(this);
+            return this;
         }
 
-        public void SetActiveExitWall(bool value, bool withAnim, Action callback) { }
+        public void SetActiveExitWall(bool value, bool withAnim, Action callback) => _exitWall.SetActive(value, withAnim, callback);
 
         #region Drop Money
 
-        public void DropMoney(Car car, int value = -1) { }
+        /// <summary>
+        /// Drops value (the lane's revenue by default) at the car.
+        /// </summary>
+        public void DropMoney(Car car, int value = -1) => StartCoroutine(DropMoneyRoutine(car, value));
 
+        /// <summary>
+        /// Credits the lane's account one stack item at a time over _moneyDropDuration; the linked
+        /// stack turns each credit into a pickup flying from the car to its slot.
+        /// </summary>
         private IEnumerator DropMoneyRoutine(Car car, int nbMoney = -1)
         {
-            yield break;
+            float amount = nbMoney < 0 ? Revenue : nbMoney;
+            float itemValue = _moneyDroppedStack.ItemValue;
+            int count = Mathf.CeilToInt(amount / itemValue);
+            Vector3 position = car.MoneySpawnTarget.position;
+            for (int i = 0; i < count; i++)
+            {
+                _account.Gain(_currencyType, Mathf.Min(itemValue, amount - i * itemValue), position);
+                AudioManager.Play(_audioObjectDropMoney, gameObject);
+                yield return new WaitForSeconds(_moneyDropDuration / count);
+            }
         }
 
         #endregion
 
         #region Worker
 
-        private void WorkerLevelUp() { }
+        private void WorkerLevelUp() => TryToUnlockWorker();
 
-        private void TryToUnlockWorker() { }
+        /// <summary>
+        /// Each level paid in the worker zone hires the next worker.
+        /// </summary>
+        private void TryToUnlockWorker()
+        {
+            for (int i = 0; i < _workers.Length; i++)
+                _workers[i].gameObject.SetActive(IsActive && i < _workerZone.Level);
+        }
 
         #endregion
 
-        private void UpdateRevenueDisplay() { }
+        private void OnRevenueZoneUnlocked()
+        {
+            if (!IsActive)
+                UnlockLaneEvent?.Invoke(true);
+            UpdateRevenueDisplay();
+        }
 
-        protected virtual void Awake() { }
+        private void UpdateRevenueDisplay() => _revenueDisplay.text = Vault.FormatCurrencyAmount(Revenue);
+
+        protected virtual void Awake()
+        {
+            _account.stats = _revenueStat;
+            foreach (ToolBench bench in _characterToolBenches)
+                bench.Lane = this;
+            _workerZone.UnlockZoneEvent += WorkerLevelUp;
+        }
 
         private void Update() { }
 
-        protected virtual void Start() { }
+        protected virtual void Start()
+        {
+            _moneyDroppedStack.Link(_account);
+            UpdateRevenueDisplay();
+        }
 
-        protected virtual void OnDestroy() { }
+        protected virtual void OnDestroy()
+        {
+            _workerZone.UnlockZoneEvent -= WorkerLevelUp;
+            _revenueZone.UnlockZoneEvent -= OnRevenueZoneUnlocked;
+        }
     }
 }

@@ -14,8 +14,9 @@ namespace CAR
         /// </summary>
         public static float MoveAlongSpline(SplineMeshInstantiator splineMesh, Car car, Ease ease, Action<Car> callback, Action<Car> onTeleport = null, Action onStart = null)
         {
-            float duration = splineMesh.Spline.Length / car.SplineController.Speed;
+            // onStart may set the car's speed, so it runs before the duration is taken.
             onStart?.Invoke();
+            float duration = splineMesh.Spline.Length / car.SplineController.Speed;
             DOTween.To(t => car.transform.position = splineMesh.Spline.Interpolate(t), 0f, 1f, duration)
                 .SetEase(ease)
                 .OnComplete(() => callback?.Invoke(car));

@@ -8,7 +8,7 @@ using DalbeNix.UnlockZone;
 using UnityEngine;
 
 namespace CAR {
-    public abstract class Station : CarZone {
+    public abstract class Station : CarZone, ICarSplineControllersInstantiated {
         #region VARIABLES
         public enum ECarColor {
             Blue,
@@ -91,6 +91,8 @@ namespace CAR {
         protected virtual void OnCurrentCarDataUpdated(Car car) {
             if(this.CheckCar(car)) {
                 DisplayReaction(car);
+                car.RemoveDataUpdatedListener(this.OnCurrentCarDataUpdated);
+                car.CurrentLane.OnCarFinished();
             }
         }
 
@@ -152,26 +154,32 @@ namespace CAR {
                 _bottomLane
             };
 
-            // Top and bottom are always listed, even when inactive; only the main lane is filtered
-            // by activity.
             if(!onlyActiveLanes || this.MainLane.IsActive) {
                 lanes.Add(_mainLane);
             }
 
-            return lanes.ToArray();
+            return lanes.Where(lane => !onlyActiveLanes || lane.IsActive).ToArray();
         }
 
         //ASSIGN CAR TO STAND IF POSSIBLE --> Car - 1
         public override void AssignCar(Car newCar, Action<Car, CarZone> exitCallback) {
             base.AssignCar(newCar, exitCallback);
-            this.AssignToStand(newCar);
+            // The nearest free stand takes the car, else it waits in the first queue with room; a car
+            // that no lane can take drives through the station.
+            Lane lane = this.GetNearestLane(newCar)?.TryToAddCar(newCar)
+                        ?? Array.Find(this.GetLanes(onlyActiveLanes: true), waitingLane => waitingLane.TryToAddCar(newCar) != null);
+            if(lane == null) {
+                this.MoveWithSpline(newCar, _insideRoad, this.OnExitingParking);
+            }
+            else if(lane.CurrentCar != newCar) {
+                _waitingCars.Add(newCar);
+            }
         }
 
-        //ASSIGN CAR TO STAND --> Car - 2
+        //ASSIGN CAR TO STAND --> Car - 2 (the lane that takes the car raises its assigned event)
         private void AssignToStand(Car newCar) {
-            // The lane may be null if all lanes are busy; OnCarStartStand tolerates that, but
-            // SetCurrentLane receives it as is.
-            Lane nextLane = this.GetNearestLane(newCar);
+            this.ClearDisplayWaitingCar(newCar);
+            Lane nextLane = newCar.CurrentLane;
             newCar.SetCurrentLane(nextLane);
             // Marks the lane busy before the move starts, so another arriving car cannot pick the
             // same stand meanwhile.
@@ -210,6 +218,8 @@ namespace CAR {
         }
 
         protected virtual void OnCarParked(Car car) {
+            car.AddDataUpdatedListener(this.OnCurrentCarDataUpdated);
+            car.CurrentLane.OnCarIsParkedEvent();
         }
 
         private float MoveToExit(Car car, [Optional] Action<Car> callback) {
@@ -357,20 +367,29 @@ namespace CAR {
                 }
 
                 GameManager.Instance.CarsManager.CarGoesToFrontRoad();
+                // The car drives the front road and leaves the station at its end.
+                this.MoveWithSpline(exitingCar, newCarLane.FrontRoad, this.OnExitingParking);
                 // Unsubscribing before the direct call and resubscribing after keeps exactly one
                 // handler attached, even if this runs for several cars.
                 this.WaitingCarListUpdatedEvent -= this.OnWaitingCarListUpdated;
                 this.OnWaitingCarListUpdated();
                 this.WaitingCarListUpdatedEvent += this.OnWaitingCarListUpdated;
             };
-            SplineTriggerToCarController.MoveAlongSpline(
+            // The stand's lane is free once the car has driven this path.
+            newCar.CurrentLane.OnCarIsExiting(SplineTriggerToCarController.MoveAlongSpline(
                 prefab,
                 newCar,
                 this._exitStationEase,
                 exitingCar => handleCarExiting(exitingCar, false),
                 exitingCar => handleCarExiting(exitingCar, true),
-                () => newCar.SplineController.SetSpeed(GameManager.Instance.CarsManager.CurrentFrontCar.CurrentSpeed)
-            );
+                () => {
+                    // The first car to the front road has no car ahead to follow and keeps its speed.
+                    Car frontCar = GameManager.Instance.CarsManager.CurrentFrontCar;
+                    if(frontCar != null) {
+                        newCar.SplineController.SetSpeed(frontCar.CurrentSpeed);
+                    }
+                }
+            ));
 
             newCar.SetCurrentLane(lane);
             newCar.transform.SetParent(parent: lane.transform);
@@ -419,6 +438,7 @@ namespace CAR {
             // Activating the main lane also unlocks the station zone if it is still locked.
             if(_stationZone.IsLocked) {
                 this._stationZone.Unlock(withAnim: true);
+                this.UpdateNextStationZoneLocked();
             }
         }
 
@@ -472,10 +492,9 @@ namespace CAR {
             }
 
             foreach(UnlockZone nextZonesLocked in nextStationZonesLocked) {
-                // Stops at the first zone that does not follow this station; later zones in the
-                // list are not processed.
+                // Zones that do not follow this station are skipped.
                 if(!this._stationZone.IsNextZone(nextZonesLocked)) {
-                    return;
+                    continue;
                 }
 
                 if(_stationZone is { IsLocked: false }) {
@@ -485,6 +504,10 @@ namespace CAR {
                     nextZonesLocked.LockByNextZoneLocked();
                 }
             }
+        }
+
+        public void OnCarSplineControllerCreated(CarSplineController carSplineController) {
+            (_carsList ??= new List<CarSplineController>()).Add(carSplineController);
         }
         #endregion
 
@@ -498,6 +521,12 @@ namespace CAR {
             this._stationZone.UnlockZoneEvent += this.OnUnlockMainZone;
             this._bottomLane.UnlockLaneEvent += this.OnUnlockBottomLane;
             this._topLane.UnlockLaneEvent += this.OnUnlockTopLane;
+            foreach(Lane lane in this.GetLanes(onlyActiveLanes: false)) {
+                lane.AddCarAssignedListener(this.AssignToStand);
+                lane.AddCarFinishedListener(this.OnCarFinishedStand);
+                // A lane opened while cars wait takes one of them.
+                lane.ActiveLaneEvent += (activeLane, isActive) => this.OnWaitingCarListUpdated();
+            }
 
             // Save-based unlocks run after the event subscriptions, then the zone lock state is
             // recomputed from the resulting lane states.
