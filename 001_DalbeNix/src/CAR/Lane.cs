@@ -201,7 +201,7 @@ namespace CAR
 
         public void InitLockFromSave(Action unlockCallback)
         {
-            _revenueZone.UnlockZoneEvent += OnRevenueZoneUnlocked;
+            _revenueZone.ConditionSuccess += OnRevenueZoneUnlocked;
             if (_revenueZone.IsActive)
                 unlockCallback();
         }
@@ -371,7 +371,10 @@ namespace CAR
 
         #endregion
 
-        private void OnRevenueZoneUnlocked()
+        /// <summary>
+        /// Each level paid raises the revenue (the zone levels its stat); the first also unlocks the lane.
+        /// </summary>
+        private void OnRevenueZoneUnlocked(UnlockZone revenueZone)
         {
             if (!IsActive)
                 UnlockLaneEvent?.Invoke(true);
@@ -399,7 +402,7 @@ namespace CAR
         protected virtual void OnDestroy()
         {
             _workerZone.UnlockZoneEvent -= WorkerLevelUp;
-            _revenueZone.UnlockZoneEvent -= OnRevenueZoneUnlocked;
+            _revenueZone.ConditionSuccess -= OnRevenueZoneUnlocked;
         }
     }
 }
