@@ -106,7 +106,8 @@ namespace CAR {
             this.BottomLane.SetRoadUsed(Lane.ERoadUsed.Exit);
             this.MainLane.SetRoadUsed(Lane.ERoadUsed.Exit);
             this.TopLane.SetRoadUsed(Lane.ERoadUsed.Exit);
-            this.MoveToExit(car, OnMoveToExitCompleted);
+            // The VIP's stand is free once the car has driven the exit path.
+            car.CurrentLane.OnCarIsExiting(this.MoveToExit(car, OnMoveToExitCompleted));
         }
 
         public void OnNextStandIsReady(Car car) {
@@ -146,6 +147,7 @@ namespace CAR {
 
         private void OnMoveToExitCompleted(Car car) {
             car.TriggerDepartureTransition();
+            this.MoveWithSpline(car, car.CurrentLane.FrontRoad, this.OnExitingParking);
         }
 
         public override Lane[] GetLanes(bool onlyActiveLanes) {
