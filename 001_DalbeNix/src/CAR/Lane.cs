@@ -193,15 +193,23 @@ namespace CAR
         public Vector3 GetParkingPos() => _pos.position;
 
         /// <summary>
-        /// The revenue zone unlocks the lane: paying it raises UnlockLaneEvent, and a zone paid in an
-        /// earlier session unlocks the lane at once, without animation. The zone must have loaded
-        /// its save (its Awake) before this runs.
+        /// Run by the station at its Awake, for locked lanes too (their own Awake waits for their
+        /// activation): the lane's revenue is linked to its account and money stack, its benches get
+        /// the lane, and it follows its worker and revenue zones. The revenue zone unlocks the lane:
+        /// paying it raises UnlockLaneEvent, and a zone paid in an earlier session unlocks the lane
+        /// at once, without animation. The zones must have loaded their save (their Awake) before.
         /// </summary>
         public void InitLockFromSave(Action<bool> unlockCallback) => InitLockFromSave(() => unlockCallback(false));
 
         public void InitLockFromSave(Action unlockCallback)
         {
+            _account.stats = _revenueStat;
+            _moneyDroppedStack.Link(_account);
+            foreach (ToolBench bench in _characterToolBenches)
+                bench.Lane = this;
+            _workerZone.UnlockZoneEvent += WorkerLevelUp;
             _revenueZone.ConditionSuccess += OnRevenueZoneUnlocked;
+            UpdateRevenueDisplay();
             if (_revenueZone.IsActive)
                 unlockCallback();
         }
@@ -259,7 +267,6 @@ namespace CAR
             foreach (ToolBench bench in _characterToolBenches)
                 bench.OnCarUpdated(true);
             AudioManager.Play(_audioObjectToolFinished, gameObject);
-            OnCarUpdated();
             DropMoney(car);
             car.ExitStand(0f, () => _carFinishedEvent.Invoke(car));
         }
@@ -283,6 +290,9 @@ namespace CAR
 
         #endregion
 
+        /// <summary>
+        /// Tells the lane's followers that its stand has a new car.
+        /// </summary>
         public void OnCarUpdated() => CarUpdatedEvent?.Invoke(_currentCar);
 
         /// <summary>
@@ -312,6 +322,7 @@ namespace CAR
             car.SetCurrentLane(this);
             foreach (ToolBench bench in _characterToolBenches)
                 bench.OnCarAssigned(car);
+            OnCarUpdated();
             _carAssignedEvent.Invoke(car);
             return this;
         }
@@ -383,26 +394,12 @@ namespace CAR
 
         private void UpdateRevenueDisplay() => _revenueDisplay.text = Vault.FormatCurrencyAmount(Revenue);
 
-        protected virtual void Awake()
-        {
-            _account.stats = _revenueStat;
-            foreach (ToolBench bench in _characterToolBenches)
-                bench.Lane = this;
-            _workerZone.UnlockZoneEvent += WorkerLevelUp;
-        }
+        protected virtual void Awake() { }
 
         private void Update() { }
 
-        protected virtual void Start()
-        {
-            _moneyDroppedStack.Link(_account);
-            UpdateRevenueDisplay();
-        }
+        protected virtual void Start() { }
 
-        protected virtual void OnDestroy()
-        {
-            _workerZone.UnlockZoneEvent -= WorkerLevelUp;
-            _revenueZone.ConditionSuccess -= OnRevenueZoneUnlocked;
-        }
+        protected virtual void OnDestroy() { }
     }
 }
