@@ -27,8 +27,10 @@ static class Program
         foreach (Car car in Object.FindObjectsOfType<Car>())
         {
             Lane lane = car.CurrentLane;
+            Station station = car.CurrentCarZone as Station;
             string where = lane != null && lane.CurrentCar == car && lane.CarIsParked ? $"waits at {lane.Station.name}'s {lane.name}"
-                : car.InStation ? $"drives into {car.CurrentCarZone.name}" : "drives on the road";
+                : station == null ? "drives on the road"
+                : station.GetLanes(false).Any(l => l.WaitingCars.Contains(car)) ? $"queues at {station.name}" : $"drives into {station.name}";
             if (!Cars.TryGetValue(car, out var known)) Print($"car {car.Id} spawned");
             if (known.Where != where) Print($"car {car.Id} {where}");
             Cars[car] = (car.Id, where);
