@@ -54,7 +54,7 @@ namespace CAR
         public bool ThereIsSoap { get; private set; }
 
         /// <summary>
-        /// True only when RandomDirt rolled zero dirt zones; this does not track washing progress.
+        /// True once no dirt zone is left to foam.
         /// </summary>
         public bool IsFullSoap => _nbDirt < 1;
 
@@ -132,24 +132,35 @@ namespace CAR
 
         protected override void OnCarParked(Lane lane)
         {
+            _isUsed = true;
+
             // START WATER FX
             _waterFX.Play();
         }
 
+        /// <summary>
+        /// Leaving the stand ends the wash where it is: the characters on the car's path are let go.
+        /// </summary>
         protected override void OnCarExit()
         {
+            _isUsed = false;
+            IsCharacterOnSplinePath = false;
             _waterFX.Stop();
         }
 
         private void OnWashingTriggerPartEnter(Collider collider, TriggerEvent triggerEvent)
         {
+            // Washing happens only while the car stands at the station.
+            if (!_isUsed || _isDone) return;
+
             // CHID IF IS A DIRT
             if (_washingZone[FindWashingZoneIndex(triggerEvent)].IsDirt)
             {
                 if (collider.CompareTag(ETag.TagFoam.ToString()))
                 {
                     // START THE SEQUENCE FOAM
-                    SetActiveFoamFX(_washingZone[FindWashingZoneIndex(triggerEvent)], true);
+                    SetActiveFoamFX(ref _washingZone[FindWashingZoneIndex(triggerEvent)], true);
+                    OnZoneFoamed(ref _washingZone[FindWashingZoneIndex(triggerEvent)], triggerEvent.CharacterController);
                 }
             }
             else
@@ -157,7 +168,26 @@ namespace CAR
                 // CHECK IF IS A CHARACTER
                 if (collider.TryGetComponent(out CharacterController character))
                     CheckOnSpongeEnter(character, triggerEvent);
+                else if (collider.GetComponentInParent<Tools.WaterJetTool>() != null)
+                    CheckOnWaterJetEnter(collider, triggerEvent);
             }
+        }
+
+        /// <summary>
+        /// A foamed dirt zone waits for the water jet; the sponge is linked to the car on its first zone.
+        /// </summary>
+        private void OnZoneFoamed(ref SWashingZone washingZone, CharacterController character)
+        {
+            washingZone.IsDirt = false;
+            washingZone.IsWaterJet = true;
+            _nbDirt--;
+            ThereIsDirt = _nbDirt > 0;
+            ThereIsSoap = true;
+
+            if (character != null && character.CurrentState is CharacterStates.SpongeState spongeState && !spongeState.IsLinkedToCar)
+                spongeState.LinkCar(Car);
+
+            Car.DataUpdatedByCarSpec(_isDone);
         }
 
         private void RandomDirt()
@@ -212,6 +242,7 @@ namespace CAR
                 character.transform.parent = null;
                 character.CurrentCar = this;
                 character.SetControlledByCar(Car.SplineController.Distance);
+                IsCharacterOnSplinePath = true;
             }
 
             if (IsGrouped)
@@ -241,11 +272,25 @@ namespace CAR
 
         private void CheckOnWaterJetEnter(Collider collider, TriggerEvent triggerEvent)
         {
+            // A zone with no foam on it has nothing to rinse.
+            if (!_washingZone[FindWashingZoneIndex(triggerEvent)].IsWaterJet) return;
+
             // START WASHING JET
             _washingZone[FindWashingZoneIndex(triggerEvent)].VisualFoam.localScale =
                 _washingZone[FindWashingZoneIndex(triggerEvent)].VisualFoamInitialScale;
 
-            SetActiveFoamFX(_washingZone[FindWashingZoneIndex(triggerEvent)], true);
+            // The foam is rinsed away from its full size.
+            StopSoap(ref _washingZone[FindWashingZoneIndex(triggerEvent)]);
+
+            // CLEAN WHEN NO DIRT AND NO FOAM IS LEFT
+            if (!ThereIsDirt && !IsWaterJetUseful)
+            {
+                _isDone = true;
+                IsCharacterOnSplinePath = false;
+                FinalWashedTexture();
+            }
+
+            Car.DataUpdatedByCarSpec(_isDone);
         }
 
         private void OnWashingTriggerPartExit(Collider collider, TriggerEvent triggerEvent)
@@ -254,7 +299,7 @@ namespace CAR
             if (!_washingZone[FindWashingZoneIndex(triggerEvent)].IsDirt) return;
 
             // STOP FOAM
-            SetActiveFoamFX(_washingZone[FindWashingZoneIndex(triggerEvent)], false);
+            SetActiveFoamFX(ref _washingZone[FindWashingZoneIndex(triggerEvent)], false);
         }
 
         private void OnWashingTriggerPartStay(Collider collider, TriggerEvent triggerEvent)
@@ -272,23 +317,21 @@ namespace CAR
         }
 
         /// <summary>
-        /// The zone arrives by value, so IsFoam and other field writes here never reach
-        /// _washingZone. Only the Unity objects it references change.
+        /// The zone arrives by reference, so IsFoam is written to _washingZone.
         /// </summary>
-        private void SetActiveFoamFX(SWashingZone washingZone, bool value)
+        private void SetActiveFoamFX(ref SWashingZone washingZone, bool value)
         {
-            washingZone.IsFoam = value == true ? FoamPresence.Yes : FoamPresence.No;
-
             // CORRECTION BUG SOAP DIRT
             if (value)
                 washingZone.VisualFoam.DOKill();
 
             foreach (var mr in washingZone.OptionalMeshRenderers)
             {
-                // For dirt zones IsFoam was just set from value, so this evaluates to false for
-                // both values.
+                // A dirt zone shows its foam only when it had none yet.
                 mr.enabled = washingZone.IsDirt == true ? value == true && washingZone.IsFoam == FoamPresence.No : value;
             }
+
+            washingZone.IsFoam = value == true ? FoamPresence.Yes : FoamPresence.No;
 
             // Foam shows or hides by scaling X alone to full or zero over _foamHideDuration.
             washingZone.VisualFoam.DOScaleX(washingZone.VisualFoamInitialScale.x * (value ? 1f : 0f), _foamHideDuration);
@@ -321,13 +364,13 @@ namespace CAR
             return index;
         }
 
-        private void StopSoap(SWashingZone washingZone)
+        private void StopSoap(ref SWashingZone washingZone)
         {
             washingZone.IsWaterJet = false;
             ThereIsSoap = false;
 
             // STOP FOAM
-            SetActiveFoamFX(washingZone, false);
+            SetActiveFoamFX(ref washingZone, false);
 
             // KICK CHARACTERS
             var nbChar = Characters.Count;
@@ -358,8 +401,9 @@ namespace CAR
             yield return new WaitForSeconds(_foamReduceSpeedDelay);
 
             var main = particle.main;
+            // The full speed is twice the reduced one, whatever the speed already is.
             main.startSpeed =
-                reduceSpeed == true ? _foamMinReduceSpeed : main.startSpeed.constant * 2f;
+                reduceSpeed == true ? _foamMinReduceSpeed : _foamMinReduceSpeed * 2f;
         }
 
         private void FoamUpdateSpeed(ParticleSystem particle, bool reduceSpeed)
@@ -392,9 +436,8 @@ namespace CAR
                 mr.material.SetColor("_NormalColor", _cleanColor);
                 mr.material.SetTexture("_NormalTex", _cleanTexture);
                 mr.material.SetTexture(_maskControllerName, controllerTexture);
-                // Property names are built from the _dirtRange numbers turned to strings.
-                mr.material.SetFloat(_dirtRange.x.ToString(), 1f);
-                mr.material.SetFloat(_dirtRange.y.ToString(), 0f);
+                // The dirt mask goes to the clean end of the dirt range.
+                mr.material.SetFloat(_dirtMaskName, _dirtRange.x);
                 mr.material.SetFloat(_dirtOffsetName, 0f);
             }
 

@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.AI;
 using CAR.Tools;
-using Ticket;
 using DG.Tweening;
 using Lofelt.NiceVibrations;
 using PaintIn3D;
@@ -67,13 +66,11 @@ namespace CAR.CharacterStates
 
         public void SetSoapAnimation(bool value)
         {
-            _animator.SetBool(Soap, value);
+            _animator.SetInteger(Soap, value ? 1 : 0);
         }
 
         public void LinkCar(Car car)
         {
-            DalbeNix.Menus.MenuManager.Instance.OnDragPanePainting();
-            TicketManager.GetCarPaint();
             HapticPatterns.PlayEmphasis();
 
             // Drives _dotInput toward _exitThreshold over the spin duration while the car is
@@ -104,7 +101,7 @@ namespace CAR.CharacterStates
         public void UnlinkCar()
         {
             _splineController.SplineRoot = null;
-            _followTransform.position = _sponge.FollowTransform.position;
+            _followTransform.position = _sponge.transform.position;
             _followTransform.localRotation = Quaternion.identity;
             // Re-parented under the sponge, unlike the paint gun which goes under the state.
             _followTransform.SetParent(_sponge.transform);
@@ -182,6 +179,7 @@ namespace CAR.CharacterStates
 
         protected override void Awake()
         {
+            base.Awake();
             _splineController.RelocateTransformOnSplint += FollowSplineCar;
         }
 
@@ -204,8 +202,6 @@ namespace CAR.CharacterStates
             SharedManager.Instance.DragWash -= Wash;
             SharedManager.Instance.DragWash -= FollowSplineCar;
 
-            TicketManager.EndCarPainting();
-
             _splineController.Position = 0;
             // Resets the sponge and its follow point so the next entry starts from the hand pose.
             _sponge.transform.localPosition = Vector3.zero;
@@ -215,11 +211,10 @@ namespace CAR.CharacterStates
 
             _animator.SetInteger(Soap, 0);
 
-            // Reports the job and removes the sponge only when progress reached the threshold.
+            // Removes the sponge only when progress reached the threshold.
             // Otherwise the sponge is kept.
             if (_dotInput >= _exitThreshold)
             {
-                TicketManager.CarPainted();
                 _sponge.DestroySelf();
             }
         }
@@ -257,7 +252,7 @@ namespace CAR.CharacterStates
             }
 
             // Exit needs both progress past the threshold and a drag against the path.
-            if (_dotInput > _exitThreshold && _dotDirection < 0) // exit car
+            if (_dotInput >= _exitThreshold && _dotDirection < 0) // exit car
             {
                 UnlinkCar();
             }

@@ -38,8 +38,7 @@ namespace CAR.CharacterStates
         protected override void Awake()
         {
             base.Awake();
-            // Created once per Awake and destroyed in ExitState. After that, the Unity null check
-            // in FollowSplineCar makes it return early.
+            // Created once per Awake and kept for every later entry.
             _followTransform = new GameObject().transform;
 
             _gun.Gun.SetActive(false);
@@ -50,6 +49,20 @@ namespace CAR.CharacterStates
         {
             if (!_followTransform)
                 return;
+
+            // The state's spline controller runs along the car's water-jet spline and the
+            // character follows it, jet on.
+            if (_splineController.Spline != _washingCarSpec.WaterJetSpline)
+            {
+                _washingCarSpec.splineController = _splineController;
+                _splineController.Spline = _washingCarSpec.WaterJetSpline;
+                _splineController.Speed = _splineFollowSpeed;
+                _splineController.Position = 0;
+                _splineController.Transform.parent = null;
+                _gun.TurnOn(true);
+            }
+
+            _followTransform.position = _splineController.Transform.position;
 
             Vector3 dir = _followTransform.position - _character.GetRigidbody().transform.position;
             dir.y = 0;
@@ -89,8 +102,8 @@ namespace CAR.CharacterStates
 
             // Stop any tweens still running on the character before the spline setup is reset.
             _character.DOKill();
-            ResetSplineController();
-            Destroy(_followTransform.gameObject);
+            if (_splineController.Spline != null)
+                ResetSplineController();
         }
 
         private void ResetSplineController()
@@ -99,13 +112,17 @@ namespace CAR.CharacterStates
             // The distance is parked at the full spline length.
             _washingCarSpec.currentSplineDistance = _washingCarSpec.splineController.CalculateLength;
             _splineController.Transform.position = Vector3.zero;
+            _splineController.Spline = null;
             _washingCarSpec.IsCharacterOnSplinePath = false;
         }
 
         public override void UpdateState(float dt)
         {
+            // The car the character joined hands itself over as its current car.
+            _washingCarSpec = _character.CurrentCar as WashingCarSpec;
+
             // Spline following overrides every other movement mode.
-            if (_washingCarSpec.IsCharacterOnSplinePath)
+            if (_washingCarSpec != null && _washingCarSpec.IsCharacterOnSplinePath)
             {
                 FollowSplineCar(dt);
                 return;

@@ -25,8 +25,12 @@ namespace CAR.Tools
         /// </summary>
         public Transform FollowTransform => _followTransform;
 
+        /// <summary>
+        /// Close to the car: the bubble trail starts.
+        /// </summary>
         public void OnClose()
         {
+            SetBubble(true);
         }
 
         public void DestroySelf()
