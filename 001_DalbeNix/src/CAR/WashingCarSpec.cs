@@ -288,6 +288,10 @@ namespace CAR
                 _isDone = true;
                 IsCharacterOnSplinePath = false;
                 FinalWashedTexture();
+
+                // The station shows its water and feedback.
+                if (Car.CurrentLane.Station is WashingStation station)
+                    station.StartCoroutine(station.StartAnimWaterRoutine(this, true));
             }
 
             Car.DataUpdatedByCarSpec(_isDone);

@@ -83,10 +83,6 @@ namespace CAR
         protected override void OnCurrentCarDataUpdated(Car car)
         {
             base.OnCurrentCarDataUpdated(car);
-
-            // A washed car gets the station's water and feedback.
-            if (CheckCar(car))
-                StartCoroutine(StartAnimWaterRoutine(car.TryGetCarSpec<WashingCarSpec>(), true));
         }
 
         protected override void DisplayReaction(Car car)
