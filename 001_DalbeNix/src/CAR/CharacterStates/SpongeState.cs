@@ -233,6 +233,8 @@ namespace CAR.CharacterStates
         public void UpdateInput(Vector2 input)
         {
             _lastIntput = input;
+            // Only a sponge linked to a car follows its path.
+            if (!_isLinkedToACar) return;
 
             _currentCarTangent = _splineController.GetTangentPositionByDistance(_splineController.AbsolutePosition);
             _currentCarTangent.Normalize();
