@@ -30,14 +30,14 @@ public class LaneTests
     static readonly Vector3 Away = new Vector3(0, 0, 500);
     Currency coin;
     VaultCharacter hero;
-    WashingStation station;
-    UnlockZone stationZone, nextZone, topZone, bottomZone;
+    internal WashingStation station;
+    internal UnlockZone stationZone, nextZone, topZone, bottomZone;
     readonly List<Car> exited = new List<Car>();
     int zones;
 
     // The scene: vault, audio, game and cars managers (not started), a washing station whose three
     // lanes are locked, each side lane bought with its revenue zone, and a next station's zone.
-    void NewWorld(string save = null)
+    internal void NewWorld(string save = null)
     {
         EngineLoop.Reset();
         EngineLoop.SetPersistentDataPath(save ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lane-tests-" + Guid.NewGuid()));
@@ -72,7 +72,7 @@ public class LaneTests
         var stations = new GameObject("Station");
         stations.SetActive(false);
         station = stations.AddComponent<WashingStation>();
-        TestUtil.Set(station, "_waterMesh", new GameObject[0]);
+        TestUtil.Set(station, "_waterMesh", new[] { new GameObject("Water") });
         TestUtil.Set(station, "_stationZone", stationZone);
         TestUtil.Set(station, "_transitionWith", new[] { nextZone });
         TestUtil.Set(station, "_splineMeshInstantiator", Path(new Vector3(-20, 0, 0), Vector3.zero));
@@ -182,7 +182,7 @@ public class LaneTests
         return car;
     }
 
-    void Pay(UnlockZone zone)
+    internal void Pay(UnlockZone zone)
     {
         hero.transform.position = zone.transform.position;
         EngineLoop.Run(1f);

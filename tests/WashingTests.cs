@@ -1,11 +1,27 @@
 using System.Collections.Generic;
 using System.Linq;
 using CAR;
+using CAR.CharacterStates;
+using CAR.Managers;
 using CAR.Tools;
+using Cinemachine;
 using DalbeNix.AudioManager;
+using DalbeNix.CameraManager;
+using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.LevelManager;
+using DalbeNix.LevelManager.Levels.Scenes;
+using DalbeNix.VibrationManager;
+using DalbeNix.Vault;
 using FluffyUnderware.Curvy;
+using FluffyUnderware.Curvy.Controllers;
+using Lofelt.NiceVibrations;
+using PaintIn3D;
+using Shapes;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 using Xunit;
+using static TestUtil;
 
 public class WashingTests
 {
@@ -28,16 +44,18 @@ public class WashingTests
     }
 
     // A car as its prefab holds it, with a washing spec of six zones two apart along +x, each a
-    // trigger with its foam (renderer and particles), and the water-jet spline along them.
+    // trigger from the car's side (z 0) to the path beside it (z -2) with its foam (renderer and
+    // particles), and the water-jet spline along that path.
     static WashingCarSpec DirtyCar(out Car car)
     {
         GameObject go = new GameObject("Car");
         go.SetActive(false);
-        go.AddComponent<CarSplineController>();
+        go.AddComponent<CarSplineController>().Speed = 10f;
         car = go.AddComponent<Car>();
-        TestUtil.Set(car, "_repairZones", new Car.SRepairZone[0]);
-        TestUtil.Set(car, "_playerSpline", Child(go.transform, "PlayerSpline", Vector3.zero, typeof(CurvySpline)).GetComponent<CurvySpline>());
-        TestUtil.Set(car, "_bubble", new Car.SBubble {_mainBubble = Fx(go.transform), _emojiWin = Fx(go.transform)});
+        Set(car, "_repairZones", new Car.SRepairZone[0]);
+        Set(car, "_moneySpawnTarget", go.transform);
+        Set(car, "_playerSpline", Child(go.transform, "PlayerSpline", Vector3.zero, typeof(CurvySpline)).GetComponent<CurvySpline>());
+        Set(car, "_bubble", new Car.SBubble {_mainBubble = Fx(go.transform), _emojiWin = Child(go.transform, "Win", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>()});
         WashingCarSpec spec = Child(go.transform, "Washing", Vector3.zero, typeof(WashingCarSpec)).GetComponent<WashingCarSpec>();
         MeshRenderer body = Child(spec.transform, "Body", Vector3.zero, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
         body.material = new Material(Shader.Find("Standard"));
@@ -47,25 +65,27 @@ public class WashingTests
         {
             GameObject zone = Child(go.transform, "Zone" + i, new Vector3(2f * i, 0f, 0f), typeof(BoxCollider), typeof(TriggerEvent));
             zone.GetComponent<TriggerEvent>().TriggerWithLayers = -1;
+            zone.GetComponent<BoxCollider>().center = new Vector3(0f, 0f, -1f);
+            zone.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 3f);
             Transform foam = Child(zone.transform, "Foam", Vector3.zero, typeof(MeshRenderer)).transform;
             Fx(foam);
             zones[i] = new WashingCarSpec.SWashingZone {Trigger = zone.GetComponent<TriggerEvent>(), VisualFoam = foam, OptionalMeshRenderers = new MeshRenderer[0]};
-            spline.Add().transform.position = new Vector3(2f * i, 0f, 0f);
+            spline.Add().transform.position = new Vector3(2f * i, 0f, -2f);
         }
-        TestUtil.Set(spec, "_washingZone", zones);
-        TestUtil.Set(spec, "_waterJetSpline", spline);
-        TestUtil.Set(spec, "_waterFX", Fx(spec.transform));
-        TestUtil.Set(spec, "_cleanFX", Fx(spec.transform));
-        TestUtil.Set(spec, "_foamMinReduceSpeed", 1f);
-        TestUtil.Set(spec, "_maskControllerName", "_Mask");
-        TestUtil.Set(spec, "_dirtMaskName", "_Dirt");
-        TestUtil.Set(spec, "_dirtRange", new Vector2(0.2f, 0.9f));
+        Set(spec, "_washingZone", zones);
+        Set(spec, "_waterJetSpline", spline);
+        Set(spec, "_waterFX", Fx(spec.transform));
+        Set(spec, "_cleanFX", Fx(spec.transform));
+        Set(spec, "_foamMinReduceSpeed", 1f);
+        Set(spec, "_maskControllerName", "_Mask");
+        Set(spec, "_dirtMaskName", "_Dirt");
+        Set(spec, "_dirtRange", new Vector2(0.2f, 0.9f));
         go.SetActive(true);
         car.Init("1");
         return spec;
     }
 
-    static WashingCarSpec.SWashingZone[] Zones(WashingCarSpec spec) => TestUtil.Get<WashingCarSpec.SWashingZone[]>(spec, "_washingZone");
+    static WashingCarSpec.SWashingZone[] Zones(WashingCarSpec spec) => Get<WashingCarSpec.SWashingZone[]>(spec, "_washingZone");
 
     // A body moved over the zones: a sponge (tagged for foam) or a water jet.
     static GameObject Mover(string name, bool jet)
@@ -80,8 +100,8 @@ public class WashingTests
         }
         go.SetActive(false);
         WaterJetTool tool = go.AddComponent<WaterJetTool>();
-        TestUtil.Set(tool, "_gun", Child(go.transform, "Gun", Vector3.zero));
-        TestUtil.Set(tool, "_gunFollow", Child(go.transform, "Follow", Vector3.zero).transform);
+        Set(tool, "_gun", Child(go.transform, "Gun", Vector3.zero));
+        Set(tool, "_gunFollow", Child(go.transform, "Follow", Vector3.zero).transform);
         go.SetActive(true);
         return go;
     }
@@ -95,6 +115,164 @@ public class WashingTests
         }
         mover.transform.position = Vector3.down * 10f;
         EngineLoop.Run(0.1f);
+    }
+
+    static T Build<T>(string name, Transform parent, System.Action<T> set = null) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.SetParent(parent, false);
+        T component = go.AddComponent<T>();
+        set?.Invoke(component);
+        go.SetActive(true);
+        return component;
+    }
+
+    // The managers the wash calls on beside the lanes' world: camera (shakes), vibrations, drags, level.
+    static CameraManager Managers()
+    {
+        CameraManager camera = Build<CameraManager>("Camera", null, c => Set(c, "camera", c.GetComponent<Camera>()));
+        Build<VibrationManager>("Vibrations", null);
+        Build<SharedManager>("Shared", null);
+        var level = ScriptableObject.CreateInstance<SceneLevelData>();
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
+        return camera;
+    }
+
+    // The player with its gauge, its sponge (tagged for foam) and its water jet, and its states
+    // for each; the last child is the effect the car plays on it.
+    static PlayerController Player()
+    {
+        GameObject go = new GameObject("Player");
+        go.SetActive(false);
+        go.transform.position = Vector3.back * 20f;
+        go.AddComponent<UnityEngine.CharacterController>().radius = 0.1f;
+        go.AddComponent<Rigidbody>();
+        PlayerController player = go.AddComponent<PlayerController>();
+        go.AddComponent<CharacterMover>();
+        go.AddComponent<CharacterAnimator>();
+        var states = go.AddComponent<CharacterStateManager>();
+        Set(states, "currentState", go.AddComponent<NoToolState>());
+        Set(states, "onStateChange", new UnityEvent<CharacterStateBase, CharacterStateBase>());
+        var gauge = Build<InteractionUI>("Gauge", go.transform, ui =>
+        {
+            foreach (string disc in new[] {"_background", "_fillAmount", "_outside", "_inside", "circle"})
+                Set(ui, disc, Child(ui.transform, disc, Vector3.zero, typeof(Disc)).GetComponent<Disc>());
+            Set(ui, "_slider", ui.gameObject.AddComponent<Slider>());
+        });
+        foreach (var (field, value) in new (string, object)[] {("_characterStateManager", states), ("_joystick", InputTests.Joystick()),
+            ("_painter", go.AddComponent<P3dPaintSphere>()), ("_mecanimAnimator", Child(go.transform, "Skin", Vector3.zero, typeof(Animator)).GetComponent<Animator>()),
+            ("_account", new Vault.Account("player")), ("_interactionUI", gauge), ("_interactionDelay", 0.2f), ("_speedBonusVisuals", new GameObject[0])})
+            Set(player, field, value);
+
+        SpongeTool sponge = Build<SpongeTool>("Sponge", go.transform, tool =>
+        {
+            tool.tag = ETag.TagFoam.ToString();
+            tool.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            Set(tool, "_bubbleTrail", Fx(tool.transform));
+            Set(tool, "_followTransform", Child(tool.transform, "Follow", Vector3.zero).transform);
+        });
+        Set(go.AddComponent<SpongeState>(), "_sponge", sponge);
+        Set(go.GetComponent<SpongeState>(), "_splineController", Child(go.transform, "SpongeSpline", Vector3.zero, typeof(SplineController)).GetComponent<SplineController>());
+        Set(go.GetComponent<SpongeState>(), "_exitThreshold", 0.5f);
+
+        WaterJetTool jet = Build<WaterJetTool>("Jet", go.transform, tool =>
+        {
+            GameObject gun = Child(tool.transform, "Gun", Vector3.zero);
+            // The water reaches 2 to the gun's left, the car's side from the path.
+            BoxCollider water = Child(gun.transform, "End", Vector3.left * 2f, typeof(BoxCollider), typeof(ParticleSystem)).GetComponent<BoxCollider>();
+            water.size = Vector3.one * 0.2f;
+            water.enabled = false;
+            var curve = Child(tool.transform, "Water", Vector3.zero, typeof(Curve.PolylineCurve)).GetComponent<Curve.PolylineCurve>();
+            curve.AddPoint();
+            curve.AddPoint();
+            var audio = Child(tool.transform, "Audio", Vector3.zero, typeof(AudioObject)).GetComponent<AudioObject>();
+            audio.audioData = ScriptableObject.CreateInstance<AudioData>();
+            foreach (var (field, value) in new (string, object)[] {("_gun", gun), ("_anchor", Child(tool.transform, "Anchor", Vector3.zero)),
+                ("_gunFollow", Child(tool.transform, "GunFollow", Vector3.zero).transform), ("_collider", water),
+                ("_startFX", Fx(tool.transform)), ("_endFX", water.GetComponent<ParticleSystem>()), ("_curve", curve), ("_waterDisplayDuration", 0.2f), ("_audioObject", audio)})
+                Set(tool, field, value);
+        });
+        Set(go.AddComponent<WaterJetState>(), "_gun", jet);
+        Set(go.GetComponent<WaterJetState>(), "_splineController", Child(go.transform, "JetSpline", Vector3.zero, typeof(SplineController)).GetComponent<SplineController>());
+        Set(go.GetComponent<WaterJetState>(), "_splineFollowSpeed", 4f);
+        Child(go.transform, "Effect", Vector3.zero);
+        go.SetActive(true);
+        return player;
+    }
+
+    // A bench of the player's tool whose trigger spans the car's zones along x and z from z0 to z1.
+    static T Bench<T>(float z0, float z1, BaseState state, MonoBehaviour tool) where T : ToolBench
+        => Build<T>(typeof(T).Name, null, bench =>
+        {
+            bench.transform.position = new Vector3(5f, 0f, (z0 + z1) / 2f);
+            BoxCollider trigger = bench.gameObject.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector3(14f, 2f, z1 - z0);
+            Set(bench, "_trigger", trigger);
+            Set(bench, "_characterState", state);
+            Set(bench, "_toolData", tool);
+            Set(bench, "_highlights", new GameObject[0]);
+        });
+
+    static void Go(PlayerController player, float x, float z, float seconds = 0.3f)
+    {
+        player.transform.position = new Vector3(x, 0f, z);
+        EngineLoop.Run(seconds);
+    }
+
+    [Fact]
+    public void TheSpongeFoamsTheDirtyZonesTheJetRinsesThemAlongTheCarAndTheWashedCarLeaves()
+    {
+        var world = new LaneTests();
+        world.NewWorld();
+        world.Pay(world.bottomZone);
+        CameraManager camera = Managers();
+        Random.InitState(2);
+        WashingCarSpec spec = DirtyCar(out Car car);
+        PlayerController player = Player();
+        SpongeToolBench sponges = Bench<SpongeToolBench>(0.3f, 5f, player.SpongeState, Get<SpongeTool>(player.SpongeState, "_sponge"));
+        WaterJetToolBench jets = Bench<WaterJetToolBench>(-5f, -1f, player.WaterJetState, Get<WaterJetTool>(player.WaterJetState, "_gun"));
+        Set(world.station.MainLane, "_characterToolBenches", new ToolBench[] {sponges, jets});
+        bool left = false;
+        world.station.AssignCar(car, (leaving, zone) => left = true);
+        EngineLoop.Run(2.5f);
+        Assert.Same(car, world.station.MainLane.CurrentCar);
+        Assert.True(Get<ParticleSystem>(spec, "_waterFX").isPlaying);
+        int[] dirt = Enumerable.Range(0, 6).Where(i => Zones(spec)[i].IsDirt).ToArray();
+        Assert.Equal(3, dirt.Length);
+
+        // The sponge taken at its bench foams each dirty zone it is moved over.
+        Go(player, 0f, 3f);
+        Assert.Same(sponges, player.CurrentToolBench);
+        foreach (int zone in dirt) Go(player, 2f * zone, 0.45f);
+        Assert.All(dirt, zone => Assert.Equal(WashingCarSpec.FoamPresence.Yes, Zones(spec)[zone].IsFoam));
+        Assert.All(dirt, zone => Assert.True(Zones(spec)[zone].VisualFoam.GetComponent<MeshRenderer>().enabled));
+        Assert.True(player.SpongeState.IsLinkedToCar);
+        Assert.True(Get<ParticleSystem>(Get<SpongeTool>(player.SpongeState, "_sponge"), "_bubbleTrail").isPlaying);
+        Assert.False(spec.IsDone);
+
+        // The water jet, once in a clean zone, follows the car's spline and rinses every foamed zone.
+        Go(player, 0f, 20f);
+        Go(player, 0f, -3f);
+        Assert.Same(jets, player.CurrentToolBench);
+        Go(player, 0f, -2f, 0f);
+        EngineLoop.Run(6f, 0.1f);
+        Assert.True(spec.IsDone);
+        Assert.All(dirt, zone => Assert.False(Zones(spec)[zone].VisualFoam.GetComponent<MeshRenderer>().enabled));
+        Assert.Equal(0.2f, (float)Get<Dictionary<string, object>>(spec.GetComponentInChildren<MeshRenderer>().material, "m_Properties")["_Dirt"]);
+        Assert.True(Get<ParticleSystem>(spec, "_cleanFX").isPlaying);
+
+        // The station shows its water, shakes the camera, plays the haptic; the car is happy and leaves.
+        Assert.True(Get<GameObject[]>(world.station, "_waterMesh")[0].activeSelf);
+        Assert.NotEqual(Vector3.zero, camera.Camera.transform.position);
+        Assert.Equal("Emphasis 0.085 1", HapticPatterns.LastHaptic);
+        Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), fx => fx.name == "Win(Clone)");
+        EngineLoop.Run(6f);
+        Assert.True(left);
+        Assert.False(Get<ParticleSystem>(spec, "_waterFX").isPlaying);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -127,7 +305,7 @@ public class WashingTests
         Pass(jet, dirt[0]);
         Assert.True(Zones(spec)[dirt[1]].IsDirt);
         Assert.True(Zones(spec)[dirt[0]].IsWaterJet);
-        Assert.False(TestUtil.Get<ParticleSystem>(spec, "_waterFX").isPlaying);
+        Assert.False(Get<ParticleSystem>(spec, "_waterFX").isPlaying);
         Assert.False(spec.IsDone);
         Assert.Empty(EngineLoop.Exceptions);
     }
