@@ -5,6 +5,8 @@ using CAR.Tools;
 using DG.Tweening;
 using FluffyUnderware.Curvy;
 using DalbeNix.AudioManager;
+using CAR.Entity;
+using KetchappLib.SignalsSystem;
 using PaintIn3D;
 using Sirenix.OdinInspector;
 using Unity.Mathematics;
@@ -241,7 +243,13 @@ namespace CAR
             {
                 _repairZones[i].Trigger.OnTriggerEnterEvent += OnRepairZoneTriggerEnter;
                 _repairZones[i].Trigger.OnTriggerExitEvent += OnRepairZoneTriggerExit;
+                // Each zone's part knows its type and zone, and throwing it in the bin repairs the zone.
+                _repairZones[i].Part.SetRepairType(_repairZones[i].RepairType);
+                _repairZones[i].Part.Initialize(false, i, this);
+                _repairZones[i].Part.OnThrownInBin += OnCarPartRepaired;
             }
+            ParkedEvent += DisplayRepairsOnFirstPark;
+            ExitEvent += () => SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarDepart);
             
             // Specs are gathered once here. Specs added under the car later are not in this array.
             _specs = GetComponentsInChildren<CarSpec>();
@@ -381,7 +389,22 @@ namespace CAR
             }
         }
 
-        private void ActivateRepairZone(SRepairZone zone)
+        /// <summary>
+        /// The first park shows the repairs the car's data asks for.
+        /// </summary>
+        private void DisplayRepairsOnFirstPark(Lane lane)
+        {
+            ParkedEvent -= DisplayRepairsOnFirstPark;
+            for (int i = 0; i < _repairZones.Length; i++)
+            {
+                if (_data.ContainsCarPart(_repairZones[i].RepairType))
+                    ActivateRepairZone(ref _repairZones[i]);
+            }
+            DisplayRepairZones();
+            SignalSystem<MapSignals>.InvokeSignal(MapSignals.OnCarUpdated, this);
+        }
+
+        private void ActivateRepairZone(ref SRepairZone zone)
         {
             zone.IsActive = true;
             
@@ -649,6 +672,17 @@ namespace CAR
                                     animator.transform.LookAt(_repairZones[i].Part.transform.position);
                                     animator.SetTrigger(Animator.StringToHash("PartBroken"));
                                     _repairZones[i].Part.HideRepairPart();
+                                    OnPartRemoved?.Invoke(CarData.ERepairType.BrokenPart);
+
+                                    // The matching part in hand takes the broken one's place, then
+                                    // goes to the bin as the old part.
+                                    CarPart part = _currentCharacter.RepairState.HeldPart;
+                                    if (part != null && part.RepairType == _repairZones[i].RepairType)
+                                    {
+                                        part.OnBrokenReturnToCar = OnBrokenPartReturn;
+                                        part.OnThrownInBin = OnCarPartRepaired;
+                                        part.DoStopFixing();
+                                    }
                                 }
 
                                 break;
@@ -660,6 +694,8 @@ namespace CAR
                                     animator.SetTrigger(Animator.StringToHash("IntriguerOut"));
                                     
                                     _repairZones[i].Part.InteractWithRefuelPart(true);
+                                    // The burned part comes off into the hand, for the bin.
+                                    _currentCharacter.RepairState.SetCarPart(_repairZones[i].Part);
                                 }
 
                                 break;
@@ -697,6 +733,7 @@ namespace CAR
                 _data.BurnedPart = false;
             }
             _repairZones[partIndex].Repaired = true;
+            OnPartFixed?.Invoke(_repairZones[partIndex].RepairType);
 
             // The car is assumed repaired, then reset as soon as any zone's type is still broken
             // or burned. The first such zone found also has its interacting flag dropped.
@@ -767,9 +804,7 @@ namespace CAR
                             {
                                 Animator animator = _currentCharacter.SkinAnimator;
                                 animator.SetTrigger(Animator.StringToHash("StopInteraction"));
-                                // The burned-part zone calls the same interaction toggle with the
-                                // same argument on exit as on entry.
-                                _repairZones[i].Part.InteractWithRefuelPart(true);
+                                _repairZones[i].Part.InteractWithRefuelPart(false);
                                 
                                 break;
                             }
@@ -779,10 +814,6 @@ namespace CAR
                         _currentCharacter.IsInteracting = false;
                         _repairZones[i].Character = null;
                         break;
-                    }
-                    else
-                    {
-                        _repairZones[i].Character = null;
                     }
                 }
             }

@@ -12,6 +12,7 @@ namespace CAR.Tools
 /// </summary>
 public class CarPart : MonoBehaviour
 {
+	[field: SerializeField]
 	public CarData.ERepairType RepairType
 	{
 		get;
@@ -130,6 +131,7 @@ public class CarPart : MonoBehaviour
 		if (IsTaken)
 		{
 			IsTaken = false;
+			SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartReturned, RepairType);
 			if (!IsFixed && OnBrokenReturnToCar != null)
 			{
 				OnBrokenReturnToCar(brokenPartIndex, this);
@@ -153,6 +155,7 @@ public class CarPart : MonoBehaviour
 	public void DisplayHealthy()
 	{
 		IsBroken = false;
+		base.transform.rotation = _initialRotation;
 		Show();
 	}
 
@@ -176,15 +179,22 @@ public class CarPart : MonoBehaviour
 		}
 	}
 
-	public void HideRepairPart() => Hide();
+	/// <summary>
+	/// The broken part comes off the car.
+	/// </summary>
+	public void HideRepairPart()
+	{
+		Hide();
+		SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartRemoved, RepairType);
+	}
 
 	/// <summary>
-	/// The broken part given back takes this part's place on the car.
+	/// The part given is fitted: this part, on the car, shows healthy.
 	/// </summary>
 	public void BrokenPartReturn(CarPart part)
 	{
-		part.Hide();
-		Show();
+		part.SetFixed(isFixed: true);
+		DisplayHealthy();
 	}
 
 	public void DoFixPart() => OnPick();
@@ -200,6 +210,10 @@ public class CarPart : MonoBehaviour
 	public void ThrowInBin(Vector3 binPosition, Quaternion rotation)
 	{
 		IsInBin = true;
+		IsTaken = false;
+		base.transform.SetPositionAndRotation(binPosition, rotation);
+		OnThrownInBin?.Invoke(brokenPartIndex);
+		SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartThrown, RepairType);
 	}
 
 	public void SetFixed(bool isFixed)

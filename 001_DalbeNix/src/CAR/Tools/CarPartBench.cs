@@ -39,9 +39,7 @@ public class CarPartBench : TakableToolBench
 
 	public bool HasPart(int partIndex) => HasParts() && Car != null && Car.GetBrokenPartIndex(RepairType) == partIndex;
 
-	public void ApplyAdditionalPart()
-	{
-	}
+	public void ApplyAdditionalPart() => Part.Show();
 
 	public Action<CarData.ERepairType> OnPartTaken;
 
@@ -65,16 +63,12 @@ public class CarPartBench : TakableToolBench
 	protected override void Awake()
 	{
 		base.Awake();
+		// Until a character hands it over, the bench assists itself.
+		base.AssistToolBench = this;
 	}
 
 	private void OnEnable()
 	{
-		if (Part != null)
-		{
-			// Subtracting a delegate from itself leaves the handler empty, dropping every
-			// subscriber.
-			Part.OnBrokenReturnToCar -= Part.OnBrokenReturnToCar;
-		}
 		SignalSystem<MapSignals>.AddListener<Car>(MapSignals.OnCarUpdated, OnCarUpdate);
 		StartCoroutine(CheckIfCarIncoming());
 	}
@@ -105,7 +99,7 @@ public class CarPartBench : TakableToolBench
 	public override bool IsUsable(CharacterController character)
 	{
 		bool flag = true;
-		if (character.GetCarInRange() != null)
+		if (base.Lane != null)
 		{
 			flag = RepairType switch
 			{
@@ -156,7 +150,7 @@ public class CarPartBench : TakableToolBench
 			}
 			// Registered on every assignment that finds a match, so repeated cars add the listener
 			// again.
-			SignalSystem<CarSignals>.AddListener(CarSignals.OnCarDepart, _modelParts[0].Part.Hide);
+			SignalSystem<CarSignals>.AddListener(CarSignals.OnCarDepart, modelPart.Part.Hide);
 			base.AssistToolBench.OnStartUseToolBench += _disk.SetActive;
 			break;
 		}
@@ -225,6 +219,10 @@ public class CarPartBench : TakableToolBench
 			base.AssistToolBench = null;
 		}
 		_displayedPart?.Show();
+		// The character takes a part like the one shown, for this bench's car.
+		CarPart part = Instantiate(_displayedPart);
+		part.Initialize(broken: true, base.Car.GetBrokenPartIndex(part.RepairType), base.Car);
+		base.Character.RepairState.SetCarPart(part);
 	}
 
 	protected override void OnCharacterReturnTool(bool withToolBenchTrigger)
