@@ -751,10 +751,13 @@ namespace CAR
 
             }
 
-            // The manager is looked up on this object or its children on every repair. The ready
-            // effect plays only when that manager reports it is ready for the next car.
+            // The manager is looked up on this object or its children on every repair. Ready for the
+            // next car, the car plays its ready effect and leaves its lane.
             if(transform.GetComponentInChildren<CarManager>().ReadyForNextCar)
+            {
                 _readyFX.Play();
+                CurrentLane.OnCarFinished();
+            }
         }
 
         public void DisableCollider()

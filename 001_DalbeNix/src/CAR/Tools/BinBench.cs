@@ -43,14 +43,14 @@ namespace CAR.Tools
         protected override void OnCharacterStopTool(ToolBench lastToolBench)
         {
             base.OnCharacterStopTool(lastToolBench);
-            // The part in the character's hand goes in the bin, and the hand is free again.
+            // The part in the character's hand goes in the bin, and the character gives its tool back.
             CarPart part = CharacterController.I.RepairState.HeldPart;
             if (part == null || part.IsInBin)
                 return;
             part.ThrowInBin(transform.position, transform.rotation);
             _parts.Add(part);
             OnPartThrown?.Invoke(part.RepairType);
-            Managers.SharedManager.Instance.OnPartFixed?.Invoke();
+            CharacterController.I.OnCarFinished();
         }
 
         protected override void OnTriggerEnter(Collider other)

@@ -276,12 +276,8 @@ public class CarPartBench : TakableToolBench
 
 	protected override void OnCharacterStopTool(ToolBench lastToolBench)
 	{
+		// The part was taken when the tool started; giving the tool back takes nothing again.
 		base.OnCharacterStopTool(lastToolBench);
-		// With no previous bench, the character takes this bench's tool type.
-		if (lastToolBench == null)
-		{
-			Character.SwitchCarPart(Part);
-		}
 	}
 }
 }
