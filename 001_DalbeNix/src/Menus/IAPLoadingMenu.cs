@@ -25,6 +25,7 @@ namespace Menus
 
         protected override void OnShowStart()
         {
+            base.OnShowStart();
         }
 
         public void SetMessage(string _message)
@@ -40,14 +41,17 @@ namespace Menus
 
         protected override void OnShowEnd()
         {
+            base.OnShowEnd();
         }
 
         protected override void OnHideStart()
         {
+            base.OnHideStart();
         }
 
         protected override void OnHideEnd()
         {
+            base.OnHideEnd();
         }
     }
 }
