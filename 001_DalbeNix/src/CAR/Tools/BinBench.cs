@@ -40,6 +40,14 @@ namespace CAR.Tools
             return IsUsable(characterTrigger);
         }
 
+        /// <summary>
+        /// The bin offers no tool to take: it is interactible only when usable.
+        /// </summary>
+        protected override void OnCharacterTriggerEnter()
+        {
+            IsInteractible = CheckIfIsInteractible(CharacterController.I);
+        }
+
         protected override void OnCharacterStopTool(ToolBench lastToolBench)
         {
             base.OnCharacterStopTool(lastToolBench);

@@ -1,0 +1,232 @@
+using System;
+using System.IO;
+using System.Linq;
+using CAR;
+using CAR.CharacterStates;
+using CAR.Managers;
+using CAR.Tools;
+using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.LevelManager;
+using DalbeNix.LevelManager.Levels.Scenes;
+using DalbeNix.Menus;
+using PaintIn3D;
+using Shapes;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+using static TestUtil;
+using Repair = CAR.CarData.ERepairType;
+
+public class RepairTests
+{
+    PlayerController player;
+    Car car;
+    BinBench bin;
+
+    static GameObject Child(GameObject parent, string name, Vector3 position = default)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = position;
+        return go;
+    }
+
+    static T Trigger<T>(GameObject go, Vector3 size) where T : Component
+    {
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = size;
+        return go.AddComponent<T>();
+    }
+
+    static CarPart Part(GameObject parent, Repair type)
+    {
+        var part = Child(parent, type + " part").AddComponent<CarPart>();
+        Set(part, "<RepairType>k__BackingField", type);
+        Set(part, "_feedbackFX", part.gameObject.AddComponent<ParticleSystem>());
+        return part;
+    }
+
+    // The managers the repair state calls, and the player with its gauge and its repair state.
+    void NewWorld()
+    {
+        EngineLoop.Reset();
+        EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "repair-tests-" + Guid.NewGuid()));
+        var level = ScriptableObject.CreateInstance<SceneLevelData>();
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
+        new GameObject("Game").AddComponent<GameManager>().enabled = false;
+        new GameObject("Shared").AddComponent<SharedManager>();
+        new GameObject("Repair").AddComponent<RepairManager>();
+        var menus = new GameObject("Menus");
+        menus.SetActive(false);
+        menus.AddComponent<MenuManager>().UseScreenSpaceCamera = false;
+        menus.SetActive(true);
+
+        var go = new GameObject("Player") { tag = "Character" };
+        go.SetActive(false);
+        go.AddComponent<UnityEngine.CharacterController>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        player = go.AddComponent<PlayerController>();
+        go.AddComponent<CharacterMover>();
+        go.AddComponent<CharacterAnimator>();
+        var noTool = go.AddComponent<NoToolState>();
+        Set(go.AddComponent<RepairState>(), "_handHoldTransform", Child(go, "Hand", Vector3.up).transform);
+        var states = go.AddComponent<CharacterStateManager>();
+        Set(states, "currentState", noTool);
+        Set(states, "onStateChange", new UnityEvent<CharacterStateBase, CharacterStateBase>());
+        var gauge = Child(go, "Gauge");
+        gauge.SetActive(false);
+        var ui = gauge.AddComponent<InteractionUI>();
+        foreach (string disc in new[] { "_background", "_fillAmount", "_outside", "_inside", "circle" })
+            Set(ui, disc, Child(gauge, disc).AddComponent<Disc>());
+        Set(ui, "_slider", gauge.AddComponent<Slider>());
+        foreach (var (field, value) in new (string, object)[] { ("_characterStateManager", states), ("_joystick", InputTests.Joystick()),
+            ("_painter", go.AddComponent<P3dPaintSphere>()), ("_mecanimAnimator", go.AddComponent<Animator>()),
+            ("_interactionUI", ui), ("_interactionDelay", 0.2f), ("_speedBonusVisuals", new GameObject[0]) })
+            Set(player, field, value);
+        go.SetActive(true);
+
+        bin = Trigger<BinBench>(new GameObject("Bin"), Vector3.one * 2);
+        bin.transform.position = new Vector3(-10, 0, 0);
+        Set(bin, "_trigger", bin.GetComponent<BoxCollider>());
+    }
+
+    // A parked car whose zones (x = 2, 4, ...) need the given repairs, on a lane.
+    Lane ParkedCar(params Repair[] repairs)
+    {
+        var go = new GameObject("Car");
+        go.SetActive(false);
+        var car = go.AddComponent<Car>();
+        Set(car, "_collider", go.AddComponent<BoxCollider>());
+        var body = go.AddComponent<MeshRenderer>();
+        body.materials = new[] { new Material(Shader.Find("Standard")) };
+        Set(car, "_bodyMeshRenderer", body);
+        Set(car, "_readyFX", Child(go, "Ready").AddComponent<ParticleSystem>());
+        Child(go, "Manager").AddComponent<CarManager>();
+        Set(car, "_repairZones", repairs.Select((type, i) =>
+        {
+            var zone = Trigger<TriggerEvent>(Child(go, type + " zone", new Vector3(2 + 2 * i, 0, 0)), Vector3.one);
+            zone.TriggerWithLayers = 1;
+            return new Car.SRepairZone { RepairType = type, Trigger = zone, Part = Part(zone.gameObject, type) };
+        }).ToArray());
+        go.SetActive(true);
+        var data = ScriptableObject.CreateInstance<CarData>();
+        Set(data, "_repairRequested", repairs.Aggregate((a, b) => a | b));
+        Set(data, "_brokenPart", repairs.Contains(Repair.BrokenPart));
+        Set(data, "_burnedPart", repairs.Contains(Repair.BurnedPart));
+        car.ApplyCarData(data);
+        this.car = car;
+
+        var lane = new GameObject("Lane").AddComponent<Lane>();
+        car.Parked(lane);
+        return lane;
+    }
+
+    // A bench (at x = 0, its trigger reaching the car) holding a spare part of the given type.
+    CarPartBench Bench(Repair type, float z = 0)
+    {
+        var go = new GameObject(type + " bench");
+        go.SetActive(false);
+        go.transform.position = new Vector3(0, 0, z);
+        var bench = Trigger<CarPartBench>(go, new Vector3(12, 2, 1));
+        var part = Part(go, type);
+        Set(bench, "_trigger", go.GetComponent<BoxCollider>());
+        Set(bench, "<RepairType>k__BackingField", type);
+        Set(bench, "<Part>k__BackingField", part);
+        Set(bench, "_modelParts", new[] { new CarPartBench.ModelPart { ModelType = car.ModelType, Part = part } });
+        Set(bench, "_disk", Child(go, "Disk"));
+        Set(bench, "_characterState", player.RepairState);
+        go.SetActive(true);
+        bench.OnCarAssigned(car);
+        return bench;
+    }
+
+    void WalkTo(float x, float z = 0)
+    {
+        player.transform.position = new Vector3(x, 0, z);
+        EngineLoop.Run(0.3f);
+    }
+
+    [Fact]
+    public void BrokenPartIsReplacedWithTheBenchPartAndTheOldOneBinnedThenTheCarIsReadyAndLeaves()
+    {
+        NewWorld();
+        ParkedCar(Repair.BrokenPart);
+        CarPart broken = car.RepairZones[0].Part;
+        Assert.True(broken.IsBroken && broken.gameObject.activeSelf);
+        var bench = Bench(Repair.BrokenPart);
+
+        WalkTo(0);
+        CarPart spare = player.RepairState.HeldPart;
+        Assert.True(spare.IsTaken);
+        Assert.NotSame(bench.Part, spare);
+        WalkTo(2);
+        Assert.Contains(player.SkinAnimator.parameters, p => p.name == "PartBroken");
+        Assert.False(car.Data.BrokenPart);
+        Assert.True(broken.gameObject.activeSelf && !broken.IsBroken);
+        Assert.True(spare.IsFixed);
+        Assert.False(car.IsRepaired);
+
+        WalkTo(-10);
+        Assert.True(spare.IsInBin);
+        Assert.True(bin.HasAvailablePart(Repair.BrokenPart));
+        Assert.True(car.IsRepaired);
+        Assert.True(Get<ParticleSystem>(car, "_readyFX").isPlaying);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void APartOfAnotherTypeIsNotFittedAndStaysInHand()
+    {
+        NewWorld();
+        ParkedCar(Repair.BrokenPart, Repair.BurnedPart);
+        Bench(Repair.BurnedPart);
+        WalkTo(0);
+        CarPart spare = player.RepairState.HeldPart;
+        WalkTo(2);
+        Assert.True(car.Data.BrokenPart);
+        Assert.True(spare.IsTaken && !spare.IsFixed);
+        Assert.Same(spare, player.RepairState.HeldPart);
+    }
+
+    [Fact]
+    public void APartThrownBeforeFittingRepairsNothing()
+    {
+        NewWorld();
+        ParkedCar(Repair.BrokenPart);
+        Bench(Repair.BrokenPart);
+        WalkTo(0);
+        CarPart spare = player.RepairState.HeldPart;
+        WalkTo(-10);
+        Assert.True(spare.IsInBin);
+        Assert.Null(player.CurrentToolBench);
+        Assert.True(car.Data.BrokenPart);
+        Assert.False(car.IsRepaired);
+        Assert.False(car.RepairZones[0].Repaired);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void BurnedPartIsPutOutTakenOffAndBinnedWithNoBenchPart()
+    {
+        NewWorld();
+        ParkedCar(Repair.BurnedPart);
+        CarPart burned = car.RepairZones[0].Part;
+        var feedback = Get<ParticleSystem>(burned, "_feedbackFX");
+        WalkTo(2);
+        Assert.Contains(player.SkinAnimator.parameters, p => p.name == "IntriguerOut");
+        Assert.True(feedback.isPlaying);
+        Assert.Same(burned, player.RepairState.HeldPart);
+        WalkTo(6);
+        Assert.False(feedback.isPlaying);
+        Assert.False(car.IsRepaired);
+
+        WalkTo(-10);
+        Assert.True(burned.IsInBin);
+        Assert.False(car.Data.BurnedPart);
+        Assert.True(car.IsRepaired);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
