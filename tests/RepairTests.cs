@@ -66,6 +66,7 @@ public class RepairTests
 
         var go = new GameObject("Player") { tag = "Character" };
         go.SetActive(false);
+        go.transform.position = new Vector3(20, 0, 0);
         go.AddComponent<UnityEngine.CharacterController>();
         go.AddComponent<Rigidbody>().isKinematic = true;
         player = go.AddComponent<PlayerController>();
@@ -124,13 +125,13 @@ public class RepairTests
         return lane;
     }
 
-    // A bench (at x = 0, its trigger reaching the car) holding a spare part of the given type.
-    CarPartBench Bench(Repair type, float z = 0)
+    // A bench holding a spare part of the given type; its trigger, the work area, takes in the car.
+    CarPartBench Bench(Repair type)
     {
         var go = new GameObject(type + " bench");
         go.SetActive(false);
-        go.transform.position = new Vector3(0, 0, z);
-        var bench = Trigger<CarPartBench>(go, new Vector3(12, 2, 1));
+        go.transform.position = new Vector3(0, 0, 3);
+        var bench = Trigger<CarPartBench>(go, new Vector3(12, 2, 8));
         var part = Part(go, type);
         Set(bench, "_trigger", go.GetComponent<BoxCollider>());
         Set(bench, "<RepairType>k__BackingField", type);
@@ -150,7 +151,7 @@ public class RepairTests
     }
 
     [Fact]
-    public void BrokenPartIsReplacedWithTheBenchPartAndTheOldOneBinnedThenTheCarIsReadyAndLeaves()
+    public void BenchPartReplacesTheBrokenPartWhichGoesToTheBinAndTheCarIsReadyAndLeaves()
     {
         NewWorld();
         ParkedCar(Repair.BrokenPart);
@@ -158,53 +159,51 @@ public class RepairTests
         Assert.True(broken.IsBroken && broken.gameObject.activeSelf);
         var bench = Bench(Repair.BrokenPart);
 
-        WalkTo(0);
+        WalkTo(0, 3);
         CarPart spare = player.RepairState.HeldPart;
-        Assert.True(spare.IsTaken);
-        Assert.NotSame(bench.Part, spare);
+        Assert.True(spare.IsTaken && spare != bench.Part);
         WalkTo(2);
         Assert.Contains(player.SkinAnimator.parameters, p => p.name == "PartBroken");
+        Assert.False(broken.gameObject.activeSelf);
         Assert.False(car.Data.BrokenPart);
-        Assert.True(broken.gameObject.activeSelf && !broken.IsBroken);
         Assert.True(spare.IsFixed);
-        Assert.False(car.IsRepaired);
-
-        WalkTo(-10);
-        Assert.True(spare.IsInBin);
-        Assert.True(bin.HasAvailablePart(Repair.BrokenPart));
+        Assert.Equal(broken.transform.parent, spare.transform.parent);
         Assert.True(car.IsRepaired);
         Assert.True(Get<ParticleSystem>(car, "_readyFX").isPlaying);
+
+        Assert.Same(broken, player.RepairState.HeldPart);
+        WalkTo(-10);
+        Assert.True(broken.IsInBin && bin.HasAvailablePart(Repair.BrokenPart));
+        Assert.Null(player.CurrentToolBench);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
-    public void APartOfAnotherTypeIsNotFittedAndStaysInHand()
+    public void APartOfAnotherTypeIsNotFitted()
     {
         NewWorld();
         ParkedCar(Repair.BrokenPart, Repair.BurnedPart);
         Bench(Repair.BurnedPart);
-        WalkTo(0);
+        WalkTo(0, 3);
         CarPart spare = player.RepairState.HeldPart;
         WalkTo(2);
         Assert.True(car.Data.BrokenPart);
-        Assert.True(spare.IsTaken && !spare.IsFixed);
-        Assert.Same(spare, player.RepairState.HeldPart);
+        Assert.False(spare.IsFixed || car.IsRepaired);
     }
 
     [Fact]
-    public void APartThrownBeforeFittingRepairsNothing()
+    public void ABenchPartThrownBeforeFittingRepairsNothing()
     {
         NewWorld();
         ParkedCar(Repair.BrokenPart);
         Bench(Repair.BrokenPart);
-        WalkTo(0);
+        WalkTo(0, 3);
         CarPart spare = player.RepairState.HeldPart;
         WalkTo(-10);
         Assert.True(spare.IsInBin);
-        Assert.Null(player.CurrentToolBench);
+        WalkTo(2);
         Assert.True(car.Data.BrokenPart);
-        Assert.False(car.IsRepaired);
-        Assert.False(car.RepairZones[0].Repaired);
+        Assert.False(spare.IsFixed || car.IsRepaired);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -243,16 +243,16 @@ namespace CAR
             {
                 _repairZones[i].Trigger.OnTriggerEnterEvent += OnRepairZoneTriggerEnter;
                 _repairZones[i].Trigger.OnTriggerExitEvent += OnRepairZoneTriggerExit;
-                // Each zone's part knows its type and zone, and throwing it in the bin repairs the zone.
+                // Each zone's part knows its type and its zone.
                 _repairZones[i].Part.SetRepairType(_repairZones[i].RepairType);
                 _repairZones[i].Part.Initialize(false, i, this);
-                _repairZones[i].Part.OnThrownInBin += OnCarPartRepaired;
             }
             ParkedEvent += DisplayRepairsOnFirstPark;
             ExitEvent += () => SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarDepart);
             
             // Specs are gathered once here. Specs added under the car later are not in this array.
             _specs = GetComponentsInChildren<CarSpec>();
+            _actualDelay = _exitStantDelay;
         }
 
         /// <summary>
@@ -294,15 +294,24 @@ namespace CAR
         {
             transform.position = start;
             IsMoving = true;
+            AudioManager.Play(_audioObjectDriving, gameObject);
             transform.DOMove(end, Vector3.Distance(start, end) / speed).SetEase(Ease.Linear).OnComplete(() =>
             {
                 IsMoving = false;
-                onCarMoveFinished?.Invoke(this, CurrentCarZone);
+                // Listeners are cleared before the call, so each move reports to those added for it.
+                Action<Car, CarZone> moveFinished = onCarMoveFinished;
+                onCarMoveFinished = null;
+                moveFinished?.Invoke(this, CurrentCarZone);
             });
         }
 
+        /// <summary>
+        /// The car gets a node marking it on the road, destroyed when it leaves the zone.
+        /// </summary>
         public void MoveWithSplineOnRoad(Road road, Action<CarSplineController> callback)
         {
+            FrontLane = (road, new GameObject(road.name).AddComponent<CurvySplineSegment>());
+            FrontLane.Node.transform.SetParent(transform, false);
             SplineController.StartMove(road, callback);
         }
 
@@ -317,8 +326,12 @@ namespace CAR
 
         public void TriggerDepartureTransition() => ExitEvent?.Invoke();
 
+        /// <summary>
+        /// Stops the moves under way, so the car stays where it was put.
+        /// </summary>
         public void PlaceObject()
         {
+            transform.DOKill();
         }
 
         public int GetBrokenPartIndex(CarData.ERepairType repairType)
@@ -336,6 +349,7 @@ namespace CAR
         public void Parked(Lane lane)
         {
             CurrentLane = lane;
+            AudioManager.Play(_audioObjectStopping, gameObject);
             ParkedEvent?.Invoke(lane);
         }
 
@@ -350,13 +364,14 @@ namespace CAR
         {
             // The waits are skipped for zero or negative delays. When both are skipped, the events
             // fire synchronously inside the StartCoroutine call, in the same frame.
-            if(ExitStandDelay > 0)
-                yield return new WaitForSeconds(ExitStandDelay);
+            if(_actualDelay > 0)
+                yield return new WaitForSeconds(_actualDelay);
             
             if(additionalDelay > 0)
                 yield return new WaitForSeconds(additionalDelay);
             
             // Subscribers to ExitEvent always run before the caller's own callback.
+            AudioManager.Play(_audioObjectStarting, gameObject);
             ExitEvent?.Invoke();
             callback?.Invoke();
         }
@@ -376,9 +391,9 @@ namespace CAR
 
             for (int i = 0; i < _nbRepairParts; i++)
             {
-                // The start index is offset by 0 or 1 and wrapped by the zone count. For example,
-                // start 4 plus offset 1 with 5 zones gives index 0.
-                int newIndex = (nbActiveLights + actualBeginningLightIndex) % _repairZones.Length;
+                // The start index is offset by 0 or 1, then by the pass, and wrapped by the zone
+                // count. For example, start 4 plus offset 1 with 5 zones gives index 0 first.
+                int newIndex = (nbActiveLights + actualBeginningLightIndex + i) % _repairZones.Length;
                 float rotation = Random.Range(_repairZones[newIndex].MinAndMaxRotations.x,
                     _repairZones[newIndex].MinAndMaxRotations.y);
                 
@@ -671,18 +686,24 @@ namespace CAR
                                     Animator animator = _currentCharacter.SkinAnimator;
                                     animator.transform.LookAt(_repairZones[i].Part.transform.position);
                                     animator.SetTrigger(Animator.StringToHash("PartBroken"));
-                                    _repairZones[i].Part.HideRepairPart();
-                                    OnPartRemoved?.Invoke(CarData.ERepairType.BrokenPart);
-
-                                    // The matching part in hand takes the broken one's place, then
-                                    // goes to the bin as the old part.
+                                    // The broken part comes off, then goes into the hand for the
+                                    // bin; a matching part in hand takes its place.
                                     CarPart part = _currentCharacter.RepairState.HeldPart;
-                                    if (part != null && part.RepairType == _repairZones[i].RepairType)
+                                    bool partOnCar = _repairZones[i].Part.gameObject.activeSelf;
+                                    if (partOnCar)
+                                    {
+                                        _repairZones[i].Part.HideRepairPart();
+                                        OnPartRemoved?.Invoke(CarData.ERepairType.BrokenPart);
+                                        AudioManager.Play(_audioObjectDetachPart, gameObject);
+                                    }
+                                    if (part != null && part != _repairZones[i].Part && part.RepairType == _repairZones[i].RepairType)
                                     {
                                         part.OnBrokenReturnToCar = OnBrokenPartReturn;
-                                        part.OnThrownInBin = OnCarPartRepaired;
                                         part.DoStopFixing();
+                                        AudioManager.Play(_audioObjectFixPart, gameObject);
                                     }
+                                    if (partOnCar)
+                                        _currentCharacter.RepairState.SetCarPart(_repairZones[i].Part);
                                 }
 
                                 break;
@@ -694,7 +715,9 @@ namespace CAR
                                     animator.SetTrigger(Animator.StringToHash("IntriguerOut"));
                                     
                                     _repairZones[i].Part.InteractWithRefuelPart(true);
-                                    // The burned part comes off into the hand, for the bin.
+                                    // The burned part comes off into the hand: in the bin, the zone
+                                    // is repaired.
+                                    _repairZones[i].Part.OnThrownInBin = OnCarPartRepaired;
                                     _currentCharacter.RepairState.SetCarPart(_repairZones[i].Part);
                                 }
 
@@ -722,6 +745,7 @@ namespace CAR
                 _data.BrokenPart = false;
             
             _repairZones[partIndex].Part.BrokenPartReturn(part);
+            OnCarPartRepaired(partIndex);
         }
 
         private void OnCarPartRepaired(int partIndex)

@@ -155,7 +155,6 @@ public class CarPart : MonoBehaviour
 	public void DisplayHealthy()
 	{
 		IsBroken = false;
-		base.transform.rotation = _initialRotation;
 		Show();
 	}
 
@@ -189,12 +188,14 @@ public class CarPart : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The part given is fitted: this part, on the car, shows healthy.
+	/// The part given takes the place this part had on the car.
 	/// </summary>
 	public void BrokenPartReturn(CarPart part)
 	{
+		part.transform.SetParent(_initialParent);
+		part.transform.localPosition = _initialLocalPosition;
+		part.transform.rotation = _initialRotation;
 		part.SetFixed(isFixed: true);
-		DisplayHealthy();
 	}
 
 	public void DoFixPart() => OnPick();
@@ -205,7 +206,16 @@ public class CarPart : MonoBehaviour
 	{
 	}
 
-	public void DestroySelf() => Destroy(base.gameObject);
+	/// <summary>
+	/// A part fitted on a car stays on it.
+	/// </summary>
+	public void DestroySelf()
+	{
+		if (!IsFixed)
+		{
+			Destroy(base.gameObject);
+		}
+	}
 
 	public void ThrowInBin(Vector3 binPosition, Quaternion rotation)
 	{
