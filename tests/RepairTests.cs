@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CAR;
@@ -6,9 +7,11 @@ using CAR.CharacterStates;
 using CAR.Managers;
 using CAR.Tools;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.IncremenTool;
 using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels.Scenes;
 using DalbeNix.Menus;
+using DalbeNix.Vault;
 using PaintIn3D;
 using Shapes;
 using UnityEngine;
@@ -94,16 +97,18 @@ public class RepairTests
         Set(bin, "_trigger", bin.GetComponent<BoxCollider>());
     }
 
-    // A parked car whose zones (x = 2, 4, ...) need the given repairs, on a lane.
-    Lane ParkedCar(params Repair[] repairs)
+    // A car whose zones (x = 2, 4, ...) need the given repairs, taken by a lane whose benches the
+    // given ones are, then parked.
+    Lane ParkedCar(Repair[] repairs, params Func<CarPartBench>[] benches)
     {
         var go = new GameObject("Car");
         go.SetActive(false);
         var car = go.AddComponent<Car>();
         Set(car, "_collider", go.AddComponent<BoxCollider>());
         var body = go.AddComponent<MeshRenderer>();
-        body.materials = new[] { new Material(Shader.Find("Standard")) };
+        body.materials = new[] { new Material((Shader)null) };
         Set(car, "_bodyMeshRenderer", body);
+        Set(car, "_moneySpawnTarget", go.transform);
         Set(car, "_readyFX", Child(go, "Ready").AddComponent<ParticleSystem>());
         Child(go, "Manager").AddComponent<CarManager>();
         Set(car, "_repairZones", repairs.Select((type, i) =>
@@ -121,12 +126,22 @@ public class RepairTests
         this.car = car;
 
         var lane = new GameObject("Lane").AddComponent<Lane>();
-        car.Parked(lane);
+        var money = Child(lane.gameObject, "Money");
+        money.AddComponent<PackedStackSettings>();
+        var stack = money.AddComponent<VaultCollectibleStack>();
+        Set(stack, "_baseItemValue", 10);
+        var revenue = ScriptableObject.CreateInstance<IncrementalStat>();
+        revenue.baseValue = 20;
+        foreach (var (field, value) in new (string, object)[] { ("_characterToolBenches", benches.Select(bench => bench()).ToArray()),
+            ("_moneyDroppedStack", stack), ("_account", new Vault.Account("lane") { stats = revenue }), ("_currencyType", ScriptableObject.CreateInstance<Currency>()) })
+            Set(lane, field, value);
+        lane.TryToAddCar(car);
+        car.TriggerArrivalTransition();
         return lane;
     }
 
     // A bench holding a spare part of the given type; its trigger, the work area, takes in the car.
-    CarPartBench Bench(Repair type)
+    CarPartBench Bench(Repair type, Car.CarModel model = Car.CarModel.Model1)
     {
         var go = new GameObject(type + " bench");
         go.SetActive(false);
@@ -136,11 +151,10 @@ public class RepairTests
         Set(bench, "_trigger", go.GetComponent<BoxCollider>());
         Set(bench, "<RepairType>k__BackingField", type);
         Set(bench, "<Part>k__BackingField", part);
-        Set(bench, "_modelParts", new[] { new CarPartBench.ModelPart { ModelType = car.ModelType, Part = part } });
+        Set(bench, "_modelParts", new[] { new CarPartBench.ModelPart { ModelType = model, Part = part } });
         Set(bench, "_disk", Child(go, "Disk"));
         Set(bench, "_characterState", player.RepairState);
         go.SetActive(true);
-        bench.OnCarAssigned(car);
         return bench;
     }
 
@@ -154,10 +168,13 @@ public class RepairTests
     public void BenchPartReplacesTheBrokenPartWhichGoesToTheBinAndTheCarIsReadyAndLeaves()
     {
         NewWorld();
-        ParkedCar(Repair.BrokenPart);
+        CarPartBench bench = null;
+        Lane lane = ParkedCar(new[] { Repair.BrokenPart }, () => bench = Bench(Repair.BrokenPart));
+        var left = new List<Car>();
+        lane.AddCarFinishedListener(left.Add);
         CarPart broken = car.RepairZones[0].Part;
         Assert.True(broken.IsBroken && broken.gameObject.activeSelf);
-        var bench = Bench(Repair.BrokenPart);
+        Assert.True(bench.Part.gameObject.activeSelf);
 
         WalkTo(0, 3);
         CarPart spare = player.RepairState.HeldPart;
@@ -170,6 +187,8 @@ public class RepairTests
         Assert.Equal(broken.transform.parent, spare.transform.parent);
         Assert.True(car.IsRepaired);
         Assert.True(Get<ParticleSystem>(car, "_readyFX").isPlaying);
+        Assert.Equal(new[] { car }, left);
+        Assert.False(bench.Part.gameObject.activeSelf);
 
         Assert.Same(broken, player.RepairState.HeldPart);
         WalkTo(-10);
@@ -182,8 +201,7 @@ public class RepairTests
     public void APartOfAnotherTypeIsNotFitted()
     {
         NewWorld();
-        ParkedCar(Repair.BrokenPart, Repair.BurnedPart);
-        Bench(Repair.BurnedPart);
+        ParkedCar(new[] { Repair.BrokenPart, Repair.BurnedPart }, () => Bench(Repair.BurnedPart));
         WalkTo(0, 3);
         CarPart spare = player.RepairState.HeldPart;
         WalkTo(2);
@@ -195,8 +213,7 @@ public class RepairTests
     public void ABenchPartThrownBeforeFittingRepairsNothing()
     {
         NewWorld();
-        ParkedCar(Repair.BrokenPart);
-        Bench(Repair.BrokenPart);
+        ParkedCar(new[] { Repair.BrokenPart }, () => Bench(Repair.BrokenPart));
         WalkTo(0, 3);
         CarPart spare = player.RepairState.HeldPart;
         WalkTo(-10);
@@ -211,7 +228,7 @@ public class RepairTests
     public void BurnedPartIsPutOutTakenOffAndBinnedWithNoBenchPart()
     {
         NewWorld();
-        ParkedCar(Repair.BurnedPart);
+        ParkedCar(new[] { Repair.BurnedPart });
         CarPart burned = car.RepairZones[0].Part;
         var feedback = Get<ParticleSystem>(burned, "_feedbackFX");
         WalkTo(2);
