@@ -141,7 +141,7 @@ public class RepairTests
     }
 
     // A bench holding a spare part of the given type; its trigger, the work area, takes in the car.
-    CarPartBench Bench(Repair type, Car.CarModel model = Car.CarModel.Model1)
+    CarPartBench Bench(Repair type)
     {
         var go = new GameObject(type + " bench");
         go.SetActive(false);
@@ -151,7 +151,7 @@ public class RepairTests
         Set(bench, "_trigger", go.GetComponent<BoxCollider>());
         Set(bench, "<RepairType>k__BackingField", type);
         Set(bench, "<Part>k__BackingField", part);
-        Set(bench, "_modelParts", new[] { new CarPartBench.ModelPart { ModelType = model, Part = part } });
+        Set(bench, "_modelParts", new[] { new CarPartBench.ModelPart { ModelType = Car.CarModel.Model1, Part = part } });
         Set(bench, "_disk", Child(go, "Disk"));
         Set(bench, "_characterState", player.RepairState);
         go.SetActive(true);
