@@ -5,6 +5,8 @@ using CAR.Tools;
 using DG.Tweening;
 using FluffyUnderware.Curvy;
 using DalbeNix.AudioManager;
+using CAR.Entity;
+using KetchappLib.SignalsSystem;
 using PaintIn3D;
 using Sirenix.OdinInspector;
 using Unity.Mathematics;
@@ -241,7 +243,12 @@ namespace CAR
             {
                 _repairZones[i].Trigger.OnTriggerEnterEvent += OnRepairZoneTriggerEnter;
                 _repairZones[i].Trigger.OnTriggerExitEvent += OnRepairZoneTriggerExit;
+                // Each zone's part knows its type and its zone.
+                _repairZones[i].Part.SetRepairType(_repairZones[i].RepairType);
+                _repairZones[i].Part.Initialize(false, i, this);
             }
+            ParkedEvent += DisplayRepairsOnFirstPark;
+            ExitEvent += () => SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarDepart);
             
             // Specs are gathered once here. Specs added under the car later are not in this array.
             _specs = GetComponentsInChildren<CarSpec>();
@@ -395,6 +402,21 @@ namespace CAR
                 if(_data.ContainsBurnedCarPart(_repairZones[newIndex].RepairType))
                     _repairZones[newIndex].Part.DisplayBurned();
             }
+        }
+
+        /// <summary>
+        /// The first park shows the repairs the car's data asks for.
+        /// </summary>
+        private void DisplayRepairsOnFirstPark(Lane lane)
+        {
+            ParkedEvent -= DisplayRepairsOnFirstPark;
+            for (int i = 0; i < _repairZones.Length; i++)
+            {
+                if (_data.ContainsCarPart(_repairZones[i].RepairType))
+                    ActivateRepairZone(ref _repairZones[i]);
+            }
+            DisplayRepairZones();
+            SignalSystem<MapSignals>.InvokeSignal(MapSignals.OnCarUpdated, this);
         }
 
         private void ActivateRepairZone(ref SRepairZone zone)
@@ -664,7 +686,24 @@ namespace CAR
                                     Animator animator = _currentCharacter.SkinAnimator;
                                     animator.transform.LookAt(_repairZones[i].Part.transform.position);
                                     animator.SetTrigger(Animator.StringToHash("PartBroken"));
-                                    _repairZones[i].Part.HideRepairPart();
+                                    // The broken part comes off, then goes into the hand for the
+                                    // bin; a matching part in hand takes its place.
+                                    CarPart part = _currentCharacter.RepairState.HeldPart;
+                                    bool partOnCar = _repairZones[i].Part.gameObject.activeSelf;
+                                    if (partOnCar)
+                                    {
+                                        _repairZones[i].Part.HideRepairPart();
+                                        OnPartRemoved?.Invoke(CarData.ERepairType.BrokenPart);
+                                        AudioManager.Play(_audioObjectDetachPart, gameObject);
+                                    }
+                                    if (part != null && part != _repairZones[i].Part && part.RepairType == _repairZones[i].RepairType)
+                                    {
+                                        part.OnBrokenReturnToCar = OnBrokenPartReturn;
+                                        part.DoStopFixing();
+                                        AudioManager.Play(_audioObjectFixPart, gameObject);
+                                    }
+                                    if (partOnCar)
+                                        _currentCharacter.RepairState.SetCarPart(_repairZones[i].Part);
                                 }
 
                                 break;
@@ -676,6 +715,10 @@ namespace CAR
                                     animator.SetTrigger(Animator.StringToHash("IntriguerOut"));
                                     
                                     _repairZones[i].Part.InteractWithRefuelPart(true);
+                                    // The burned part comes off into the hand: in the bin, the zone
+                                    // is repaired.
+                                    _repairZones[i].Part.OnThrownInBin = OnCarPartRepaired;
+                                    _currentCharacter.RepairState.SetCarPart(_repairZones[i].Part);
                                 }
 
                                 break;
@@ -702,6 +745,7 @@ namespace CAR
                 _data.BrokenPart = false;
             
             _repairZones[partIndex].Part.BrokenPartReturn(part);
+            OnCarPartRepaired(partIndex);
         }
 
         private void OnCarPartRepaired(int partIndex)
@@ -713,6 +757,7 @@ namespace CAR
                 _data.BurnedPart = false;
             }
             _repairZones[partIndex].Repaired = true;
+            OnPartFixed?.Invoke(_repairZones[partIndex].RepairType);
 
             // The car is assumed repaired, then reset as soon as any zone's type is still broken
             // or burned. The first such zone found also has its interacting flag dropped.
@@ -730,10 +775,13 @@ namespace CAR
 
             }
 
-            // The manager is looked up on this object or its children on every repair. The ready
-            // effect plays only when that manager reports it is ready for the next car.
+            // The manager is looked up on this object or its children on every repair. Ready for the
+            // next car, the car plays its ready effect and leaves its lane.
             if(transform.GetComponentInChildren<CarManager>().ReadyForNextCar)
+            {
                 _readyFX.Play();
+                CurrentLane.OnCarFinished();
+            }
         }
 
         public void DisableCollider()
@@ -783,9 +831,7 @@ namespace CAR
                             {
                                 Animator animator = _currentCharacter.SkinAnimator;
                                 animator.SetTrigger(Animator.StringToHash("StopInteraction"));
-                                // The burned-part zone calls the same interaction toggle with the
-                                // same argument on exit as on entry.
-                                _repairZones[i].Part.InteractWithRefuelPart(true);
+                                _repairZones[i].Part.InteractWithRefuelPart(false);
                                 
                                 break;
                             }
@@ -795,10 +841,6 @@ namespace CAR
                         _currentCharacter.IsInteracting = false;
                         _repairZones[i].Character = null;
                         break;
-                    }
-                    else
-                    {
-                        _repairZones[i].Character = null;
                     }
                 }
             }

@@ -40,9 +40,25 @@ namespace CAR.Tools
             return IsUsable(characterTrigger);
         }
 
+        /// <summary>
+        /// The bin offers no tool to take: it is interactible only when usable.
+        /// </summary>
+        protected override void OnCharacterTriggerEnter()
+        {
+            IsInteractible = CheckIfIsInteractible(CharacterController.I);
+        }
+
         protected override void OnCharacterStopTool(ToolBench lastToolBench)
         {
             base.OnCharacterStopTool(lastToolBench);
+            // The part in the character's hand goes in the bin, and the character gives its tool back.
+            CarPart part = CharacterController.I.RepairState.HeldPart;
+            if (part == null || part.IsInBin)
+                return;
+            part.ThrowInBin(transform.position, transform.rotation);
+            _parts.Add(part);
+            OnPartThrown?.Invoke(part.RepairType);
+            CharacterController.I.OnCarFinished();
         }
 
         protected override void OnTriggerEnter(Collider other)

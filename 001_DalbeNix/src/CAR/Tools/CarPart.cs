@@ -12,6 +12,7 @@ namespace CAR.Tools
 /// </summary>
 public class CarPart : MonoBehaviour
 {
+	[field: SerializeField]
 	public CarData.ERepairType RepairType
 	{
 		get;
@@ -130,6 +131,7 @@ public class CarPart : MonoBehaviour
 		if (IsTaken)
 		{
 			IsTaken = false;
+			SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartReturned, RepairType);
 			if (!IsFixed && OnBrokenReturnToCar != null)
 			{
 				OnBrokenReturnToCar(brokenPartIndex, this);
@@ -176,15 +178,24 @@ public class CarPart : MonoBehaviour
 		}
 	}
 
-	public void HideRepairPart() => Hide();
+	/// <summary>
+	/// The broken part comes off the car.
+	/// </summary>
+	public void HideRepairPart()
+	{
+		Hide();
+		SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartRemoved, RepairType);
+	}
 
 	/// <summary>
-	/// The broken part given back takes this part's place on the car.
+	/// The part given takes the place this part had on the car.
 	/// </summary>
 	public void BrokenPartReturn(CarPart part)
 	{
-		part.Hide();
-		Show();
+		part.transform.SetParent(_initialParent);
+		part.transform.localPosition = _initialLocalPosition;
+		part.transform.rotation = _initialRotation;
+		part.SetFixed(isFixed: true);
 	}
 
 	public void DoFixPart() => OnPick();
@@ -195,11 +206,24 @@ public class CarPart : MonoBehaviour
 	{
 	}
 
-	public void DestroySelf() => Destroy(base.gameObject);
+	/// <summary>
+	/// A part fitted on a car stays on it.
+	/// </summary>
+	public void DestroySelf()
+	{
+		if (!IsFixed)
+		{
+			Destroy(base.gameObject);
+		}
+	}
 
 	public void ThrowInBin(Vector3 binPosition, Quaternion rotation)
 	{
 		IsInBin = true;
+		IsTaken = false;
+		base.transform.SetPositionAndRotation(binPosition, rotation);
+		OnThrownInBin?.Invoke(brokenPartIndex);
+		SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartThrown, RepairType);
 	}
 
 	public void SetFixed(bool isFixed)
