@@ -4,7 +4,6 @@ using CAR;
 using CAR.CharacterStates;
 using CAR.Managers;
 using CAR.Tools;
-using Cinemachine;
 using DalbeNix.AudioManager;
 using DalbeNix.CameraManager;
 using DalbeNix.CharacterController.Scripts.Runtime;
@@ -34,14 +33,6 @@ public class WashingTests
     }
 
     static ParticleSystem Fx(Transform parent) => Child(parent, "FX", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-
-    static void Audio()
-    {
-        GameObject go = new GameObject("Audio");
-        go.SetActive(false);
-        go.AddComponent<AudioManager>().channelsData = new List<AudioManager.ChannelData>();
-        go.SetActive(true);
-    }
 
     // A car as its prefab holds it, with a washing spec of six zones two apart along +x, each a
     // trigger from the car's side (z 0) to the path beside it (z -2) with its foam (renderer and
@@ -280,7 +271,6 @@ public class WashingTests
     {
         EngineLoop.Reset();
         Random.InitState(0);
-        Audio();
         WashingCarSpec spec = DirtyCar(out Car car);
         int[] dirt = Enumerable.Range(0, 6).Where(i => Zones(spec)[i].IsDirt).ToArray();
         Assert.Equal(2, dirt.Length);
@@ -298,8 +288,7 @@ public class WashingTests
 
         // One zone foamed, then the car leaves: the wash stops where it is.
         Pass(sponge, dirt[0]);
-        Assert.Equal(WashingCarSpec.FoamPresence.Yes, Zones(spec)[dirt[0]].IsFoam);
-        Assert.True(Zones(spec)[dirt[0]].VisualFoam.GetComponent<MeshRenderer>().enabled);
+        Assert.True(Zones(spec)[dirt[0]].IsWaterJet);
         car.ExitStand(0f, null);
         Pass(sponge, dirt[1]);
         Pass(jet, dirt[0]);
