@@ -20,6 +20,8 @@ namespace CAR
         public virtual void Init(Car car)
         {
             Car = car;
+            car.ParkedEvent += OnCarParked;
+            car.ExitEvent += OnCarExit;
         }
 
         // CarSpec specific logic

@@ -41,8 +41,62 @@ namespace CAR
 
         public FuelCarSpec() { }
 
-        protected override void OnCarParked(Lane lane) { }
+        public override void Init(Car car)
+        {
+            base.Init(car);
 
-        protected override void OnCarExit() { }
+            IsFuelEmpty = true;
+            _trigger.OnTriggerEnterEvent += OnTankTriggerEnter;
+        }
+
+        protected override void OnCarParked(Lane lane)
+        {
+            _isUsed = true;
+            _visual.SetActive(true);
+            Car.DisplayBubbleRequest(Car.Data.FuelType);
+        }
+
+        protected override void OnCarExit()
+        {
+            _isUsed = false;
+            _visual.SetActive(false);
+            Car.HideBubble();
+        }
+
+        /// <summary>
+        /// A character holding a hose links it to the tank and fills it; the hose's fuel type is
+        /// checked against the car's request.
+        /// </summary>
+        private void OnTankTriggerEnter(Collider collider, TriggerEvent triggerEvent)
+        {
+            CharacterController character = triggerEvent.CharacterController;
+            if (!_isUsed || _isDone || _currentCharacter != null || character == null ||
+                !(character.CurrentToolBench is Tools.FuelToolBench))
+                return;
+
+            _currentCharacter = character;
+            IsWrongFuel = character.FuelState.FuelType != Car.Data.FuelType;
+            character.LinkFuelTank(Car);
+            character.StartPressedInteraction(true, OnFillingUpEnd);
+        }
+
+        private void OnFillingUpEnd(bool isFilled, bool isTooMuch)
+        {
+            IsFuelEmpty = !isFilled;
+            IsPerfectFillingUp = isFilled && !isTooMuch;
+
+            if (isTooMuch)
+                _fillingToMuchFX.Play();
+            if (IsPerfectFillingUp && !IsWrongFuel)
+                _shiningFX.Play();
+            foreach (ParticleSystem smokeFX in IsWrongFuel ? _badSmokeFXs : _goodSmokeFXs)
+                smokeFX.Play();
+
+            _currentCharacter.FuelState.UnlinkToFuelTank();
+            _currentCharacter = null;
+
+            _isDone = true;
+            Car.DataUpdatedByCarSpec(_isDone);
+        }
     }
 }

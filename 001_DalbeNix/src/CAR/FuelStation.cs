@@ -28,13 +28,21 @@ namespace CAR
                 _toolBench = _firstTimeFuelToolBench;
             }
             
-            return car.TryGetCarSpec<FuelCarSpec>() is { IsDone: true };
+            return car.TryGetCarSpec<FuelCarSpec>() is { IsDone: true } ||
+                   car.TryGetCarSpec<PaintingCarSpec>() is { IsDone: true };
         }
         
         protected override void DisplayReaction(Car car)
         {
             // Cases are tried in order, so a car matching Win never reaches the weaker outcomes.
             FuelCarSpec spec = car.TryGetCarSpec<FuelCarSpec>();
+            // A painting car is happy with its colour and angry with any other.
+            if (spec == null)
+            {
+                car.DisplayBubbleReaction(car.TryGetCarSpec<PaintingCarSpec>().IsWrongColor ? Car.BubbleFeedback.Angry : Car.BubbleFeedback.Happy);
+                return;
+            }
+
             switch (true)
             {
                 case true when

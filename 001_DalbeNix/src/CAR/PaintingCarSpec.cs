@@ -1,4 +1,5 @@
 using System;
+using CAR.CharacterStates;
 using UnityEngine;
 
 namespace CAR
@@ -62,9 +63,79 @@ namespace CAR
 
         public PaintingCarSpec() { }
 
-        protected override void OnCarParked(Lane lane) { }
+        public override void Init(Car car)
+        {
+            base.Init(car);
 
-        protected override void OnCarExit() { }
+            for (int i = 0; i < _paintingZone.Length; i++)
+            {
+                _paintingZone[i].Id = i;
+                _paintingZone[i].Trigger.OnTriggerEnterEvent += OnPaintingZoneEnter;
+            }
+
+            Car.ClearMaskController(_defaultMaskController, _cleanColor);
+        }
+
+        protected override void OnCarParked(Lane lane)
+        {
+            _isUsed = true;
+            Car.DisplayBubbleRequest(Car.Data.PaintingRequested);
+        }
+
+        protected override void OnCarExit()
+        {
+            _isUsed = false;
+            Car.HideBubble();
+        }
+
+        /// <summary>
+        /// A character holding the paint gun links to the car and paints each zone it reaches in
+        /// the gun's colour; the car is done once every zone is painted.
+        /// </summary>
+        private void OnPaintingZoneEnter(Collider collider, TriggerEvent triggerEvent)
+        {
+            if (!_isUsed || _isDone || !(triggerEvent.CharacterController?.CurrentState is PaintGunState paintGunState))
+                return;
+
+            int index = Array.FindIndex(_paintingZone, zone => zone.Trigger == triggerEvent);
+            if (_paintingZone[index].IsPainted)
+                return;
+
+            if (!paintGunState.IsLinkedToCar)
+                paintGunState.LinkCar(Car);
+
+            _paintingZone[index].IsPainted = true;
+            _nbPaintedPart++;
+            IsWrongColor |= paintGunState.Color != Car.Data.PaintingRequested;
+
+            MeshRenderer[] meshRenderers = _paintingZone[index].OptionalMeshRenderers.Length > 0
+                ? _paintingZone[index].OptionalMeshRenderers
+                : new[] { Car.BodyMeshRenderer };
+            foreach (MeshRenderer meshRenderer in meshRenderers)
+            {
+                meshRenderer.material.SetTexture(_colorMaskName, _colorMask);
+                meshRenderer.material.SetColor(_colorPainterName, GetColor(paintGunState.Color));
+            }
+
+            if (_nbPaintedPart < _paintingZone.Length)
+                return;
+
+            IsFullPainted = true;
+            _isDone = true;
+            Car.DataUpdatedByCarSpec(_isDone);
+        }
+
+        private Color GetColor(CarData.EPaintType paintType)
+        {
+            switch (paintType)
+            {
+                case CarData.EPaintType.Blue: return _blueColor;
+                case CarData.EPaintType.Red: return _redColor;
+                case CarData.EPaintType.Green: return _greenColor;
+                case CarData.EPaintType.Yellow: return _yellowColor;
+                default: return _cleanColor;
+            }
+        }
 
         /// <summary>
         /// Serializable so the zone array can be edited in the Inspector.

@@ -43,6 +43,7 @@ namespace CAR.CharacterStates
             base.EnterState(dt, fromState);
             // Entering raises the fuel gun pose; exit and unlink both clear it.
             _animator.SetBool(FuelGun, true);
+            _tool.SetActive(true, FuelType);
         }
 
         public override void ExitState(float dt, CharacterStateBase toState)
@@ -54,6 +55,7 @@ namespace CAR.CharacterStates
             _followTransform.DOLocalMove(Vector3.zero, 0);
             _followTransform.DOLocalRotate(Vector3.zero, 0);
             _animator.SetBool(FuelGun, false);
+            _tool.SetActive(false, FuelType);
         }
         
         public override void UpdateState(float dt)
@@ -71,6 +73,7 @@ namespace CAR.CharacterStates
 
             // Stored in the car's local space, so the fueling spot stays valid when the car moves.
             _positionInCarForFueling = car.transform.InverseTransformPoint(transform.position);
+            _tool.Fill(_visualGunLocalEulerRotation);
 
             // Adds a new lambda on every link and never removes it, so repeated links stack
             // handlers that set the pose on each game start.

@@ -175,7 +175,7 @@ namespace CAR.CharacterStates
         public void UnlinkCar(bool updateBool = true)
         {
             _splineController.SplineRoot = null;
-            _followTransform.position = _paintGun.FollowTransform.position;
+            _followTransform.position = transform.position;
             _followTransform.localRotation = Quaternion.identity;
             // Moves the follow point back under this state so it travels with the character again.
             _followTransform.SetParent(transform);
@@ -184,6 +184,7 @@ namespace CAR.CharacterStates
 
         protected override void Awake()
         {
+            base.Awake();
             _splineController.RelocateTransformOnSplint += FollowSplineCar;
         }
 
@@ -203,6 +204,7 @@ namespace CAR.CharacterStates
             _splineController.ManualControl = true;
             
             _paintGun.SetState(1);
+            _character.Painter.enabled = true;
             _animator.SetInteger(GunPainter, 1);
 
             // Both handlers run on each DragPaint in this order. Each rewrites the follow position
@@ -272,7 +274,7 @@ namespace CAR.CharacterStates
             }
 
             // Leaves the car only after enough progress and with a drag against the path.
-            if (_dotInput > _exitThreshold && _dotDirection < 0) // exit car
+            if (_dotInput >= _exitThreshold && _dotDirection < 0) // exit car
             {
                 UnlinkCar();
             }

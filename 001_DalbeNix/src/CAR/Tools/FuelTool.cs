@@ -57,7 +57,7 @@ namespace CAR.Tools
             {
                 if (!_isTurningOn)
                 {
-                    _isTurningOn = false;
+                    RoutineHelper.StartCoroutine(TurnAnimation(false, null));
                 }
                 else
                 {
@@ -91,9 +91,7 @@ namespace CAR.Tools
                 .SetEase(value ? _waterDisplayEaseStart : _waterDisplayEaseEnd)
                 .OnKill(() =>
                 {
-                    if (value)
-                        callback?.Invoke();
-                    else
+                    if (!value)
                         DisableTool();
                 }).WaitForCompletion();
 

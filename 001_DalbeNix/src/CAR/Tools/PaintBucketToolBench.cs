@@ -69,6 +69,8 @@ namespace CAR.Tools
         protected override void OnCharacterStartTool()
         {
             AudioManager.SetSelectedObject(_audioObject, null);
+            _character.PaintGunState.SetColor(_paintColor);
+            _selectedFX.Play();
         }
 
         /// <summary>

@@ -32,16 +32,28 @@ namespace CAR.Tools
         /// </summary>
         public Transform FollowTransform => _followTransform;
 
+        /// <summary>
+        /// Back in hand for another try: the spray stops.
+        /// </summary>
         public void OnStart()
         {
+            SetActivePaintFX(false);
         }
 
+        /// <summary>
+        /// Close to the car: the spray starts.
+        /// </summary>
         public void OnClose()
         {
+            SetActivePaintFX(true);
         }
 
+        /// <summary>
+        /// 0 puts the empty gun back; any other state shows the gun of its colour.
+        /// </summary>
         public void SetState(int state)
         {
+            SetActive(state != 0);
         }
 
         public void DestroySelf()
