@@ -71,11 +71,11 @@ namespace CAR
         {
             CharacterController character = triggerEvent.CharacterController;
             if (!_isUsed || _isDone || _currentCharacter != null || character == null ||
-                !(character.CurrentToolBench is Tools.FuelToolBench))
+                !(character.CurrentToolBench is Tools.FuelToolBench fuelToolBench))
                 return;
 
             _currentCharacter = character;
-            IsWrongFuel = character.FuelState.FuelType != Car.Data.FuelType;
+            IsWrongFuel = fuelToolBench.FuelType != Car.Data.FuelType;
             character.LinkFuelTank(Car);
             character.StartPressedInteraction(true, OnFillingUpEnd);
         }

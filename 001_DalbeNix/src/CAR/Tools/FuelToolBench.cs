@@ -77,11 +77,6 @@ namespace CAR.Tools
                 _shouldShowToolOnCharacter);
         }
 
-        protected override void OnCharacterStartTool()
-        {
-            _character.SetFuelType(_fuelType);
-        }
-
         protected override IEnumerator OnCharacterTakeTool()
         {
             yield return base.OnCharacterTakeTool();

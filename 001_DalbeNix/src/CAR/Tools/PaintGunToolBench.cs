@@ -34,6 +34,14 @@ namespace CAR.Tools
                     character.CurrentState.Tool is PaintGunTool;
         }
 
+        /// <summary>
+        /// The gun is taken with the bucket's paint in hand.
+        /// </summary>
+        protected override void OnCharacterTriggerEnter()
+        {
+            IsInteractible = IsUsable();
+        }
+
         protected override void OnCharacterStartTool()
         {
         }
