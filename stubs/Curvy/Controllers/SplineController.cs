@@ -36,7 +36,7 @@ namespace FluffyUnderware.Curvy.Controllers
 
         public float TFtoDistance(float tf) => Spline.TFToDistance(tf);
         public Vector3 InterpolateTangentByDistance(float distance) => Spline.InterpolateTangentByDistance(distance);
-        public Vector3 GetTangentPositionByDistance(float distance) => Spline.InterpolateTangentByDistance(distance);
+        public Vector3 GetTangentPositionByDistance(float distance) => Spline != null ? Spline.InterpolateTangentByDistance(distance) : Vector3.zero;
 
         void Update()
         {
