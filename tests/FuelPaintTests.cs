@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CAR;
+using CAR.CharacterStates;
+using CAR.Managers;
+using CAR.Tools;
+using DalbeNix.AudioManager;
+using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.IncremenTool;
+using DalbeNix.LevelManager;
+using DalbeNix.LevelManager.Levels.Scenes;
+using DalbeNix.Menus;
+using DalbeNix.UnlockZone;
+using DalbeNix.Vault;
+using DalbeNix.VibrationManager;
+using FluffyUnderware.Curvy;
+using FluffyUnderware.Curvy.Controllers;
+using PaintIn3D;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+using static TestUtil;
+using CharacterController = CAR.CharacterController;
+
+public class FuelPaintTests
+{
+    FuelStation station;
+    CharacterController worker;
+    FuelToolBench redHose, greenHose;
+    PaintBucketToolBench blueBucket, redBucket;
+    PaintGunToolBench gunBench;
+    readonly List<Car> exited = new List<Car>();
+
+    static T Build<T>(string name, Transform parent, Action<T> set = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.SetParent(parent, false);
+        T component = go.AddComponent<T>();
+        set?.Invoke(component);
+        go.SetActive(true);
+        return component;
+    }
+
+    static ParticleSystem Fx(Transform parent, string name = "Fx") => Build<ParticleSystem>(name, parent);
+
+    static TriggerEvent Trigger(Transform parent, Vector3 position) => Build<TriggerEvent>("Trigger", parent, t =>
+    {
+        t.transform.localPosition = position;
+        t.gameObject.AddComponent<BoxCollider>();
+        t.TriggerWithLayers = ~0;
+    });
+
+    static SplineMeshInstantiator Path(Vector3 a, Vector3 b)
+    {
+        var go = new GameObject("Path");
+        var spline = go.AddComponent<CurvySpline>();
+        spline.Add().transform.position = a;
+        spline.Add().transform.position = b;
+        Set(go.AddComponent<Road>(), "_spline", spline);
+        Set(go.AddComponent<SplineMeshInstantiator>(), "_spline", spline);
+        return go.GetComponent<SplineMeshInstantiator>();
+    }
+
+    static UnlockZone Zone() => Build<UnlockZone>("Zone", null, zone =>
+    {
+        zone.gameObject.AddComponent<BoxCollider>();
+        Set(zone, "_account", new Vault.Account("zone") { stats = ScriptableObject.CreateInstance<IncrementalStat>() });
+        Set(zone, "_unlockConditionsData", ScriptableObject.CreateInstance<UnlockConditionsByPriceData>());
+        Set(zone, "_events", new UnlockZone.InspectorEvents { EventZoneUnlocked = new UnityEvent<bool>(), EventCurrentConditionSuccess = new UnityEvent<UnlockZone>() });
+    });
+
+    // The managers, a worker with its no-tool, fuel and paint gun states away from the car, the
+    // benches (red and green hoses, blue and red buckets, a gun) and a fuel station whose main
+    // lane, open, holds them.
+    void NewWorld()
+    {
+        EngineLoop.Reset();
+        EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fuelpaint-tests-" + Guid.NewGuid()));
+        Build<AudioManager>("Audio", null, audio => audio.channelsData = new List<AudioManager.ChannelData>());
+        var level = ScriptableObject.CreateInstance<SceneLevelData>();
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
+        Build<GameManager>("Game", null, game => game.enabled = false);
+        Build<StationsManager>("Cars", null, cars => cars.enabled = false);
+        Build<VibrationManager>("Vibrations", null);
+        Build<SharedManager>("Shared", null);
+        Build<MenuManager>("Menus", null, menus => menus.UseScreenSpaceCamera = false);
+        var misc = ScriptableObject.CreateInstance<MiscData>();
+        Set(misc, "_paintMaterials", Enumerable.Range(0, 5).Select(i => new Material((Shader)null)).ToArray());
+        Build<ResourcesTools>("Resources", null, resources => Set(resources, "_miscData", misc));
+
+        var go = new GameObject("Worker");
+        go.SetActive(false);
+        go.transform.position = new Vector3(0, 0, 50);
+        go.AddComponent<UnityEngine.CharacterController>();
+        worker = go.AddComponent<CharacterMover>().GetComponent<CharacterController>();
+        go.AddComponent<Animator>();
+        go.AddComponent<CharacterAnimator>();
+        var states = go.AddComponent<CharacterStateManager>();
+        Set(states, "currentState", go.AddComponent<NoToolState>());
+        Set(states, "onStateChange", new UnityEvent<CharacterStateBase, CharacterStateBase>());
+        var fuel = go.AddComponent<FuelState>();
+        Set(fuel, "_followTransform", new GameObject("Follow").transform);
+        var nozzle = Build<FuelTool>("Nozzle", go.transform, tool =>
+        {
+            Set(tool, "_gunVisual", new GameObject("Nozzle").transform);
+            Set(tool, "_startFX", Fx(tool.transform));
+            Set(tool, "_waterDisplayDuration", 0.1f);
+        });
+        Set(fuel, "_tool", nozzle);
+        var paint = go.AddComponent<PaintGunState>();
+        Set(paint, "_splineController", Build<SplineController>("Spline", go.transform));
+        Set(paint, "_exitThreshold", 0.5f);
+        var gun = Build<PaintGunTool>("Gun", go.transform, tool =>
+        {
+            foreach (string color in new[] { "_emptyGun", "_blueGun", "_redGun", "_yellowGun", "_greenGun" })
+                Set(tool, color, new PaintGunTool.PaintGunInfo { gameObject = new GameObject(color), fx = Fx(tool.transform) });
+            Set(tool, "_followTransform", new GameObject("Spray").transform);
+        });
+        Set(paint, "_paintGun", gun);
+        Set(worker, "_characterStateManager", states);
+        Set(worker, "_painter", go.AddComponent<P3dPaintSphere>());
+        go.SetActive(true);
+
+        ToolBench[] benches =
+        {
+            redHose = Bench<FuelToolBench>(fuel, nozzle, "_fuelType", CarData.EFuelType.Red),
+            greenHose = Bench<FuelToolBench>(fuel, nozzle, "_fuelType", CarData.EFuelType.Green),
+            blueBucket = Bench<PaintBucketToolBench>(paint, gun, "_paintColor", CarData.EPaintType.Blue),
+            redBucket = Bench<PaintBucketToolBench>(paint, gun, "_paintColor", CarData.EPaintType.Red),
+            gunBench = Bench<PaintGunToolBench>(paint, gun, null, null),
+        };
+
+        UnlockZone zone = Zone();
+        T Lane<T>(string name, bool main) where T : Lane
+        {
+            var lane = new GameObject(name);
+            lane.SetActive(false);
+            Set(lane.AddComponent<T>(), "_revenueZone", zone);
+            if (!main) return lane.GetComponent<T>();
+            var fields = new Dictionary<string, object>
+            {
+                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_workers"] = new WorkerController[0],
+                ["_characterToolBenches"] = benches, ["_frontRoad"] = Path(Vector3.zero, new Vector3(10, 0, 0)).GetComponent<Road>(),
+                ["_traficLight"] = Build<TraficLight>("Light", lane.transform, light => Set(light, "_mesh",
+                    Build<MeshRenderer>("Mesh", light.transform, mesh => mesh.materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) }))),
+                ["_moneyDroppedStack"] = Build<VaultCollectibleStack>("Stack", lane.transform, stack => stack.gameObject.AddComponent<PackedStackSettings>()), ["_account"] = new Vault.Account("lane"),
+                ["_revenueStat"] = ScriptableObject.CreateInstance<IncrementalStat>(), ["_revenueDisplay"] = Build<TextMeshProUGUI>("Revenue", lane.transform),
+                ["_precomputedSplineMesh"] = Path(Vector3.zero, new Vector3(0, 0, 10)),
+            };
+            foreach (var field in fields) Set(lane.GetComponent<T>(), field.Key, field.Value);
+            return lane.GetComponent<T>();
+        }
+        station = Build<FuelStation>("Station", null, s =>
+        {
+            station = s;
+            foreach (var (field, value) in new (string, object)[] { ("_stationZone", zone), ("_transitionWith", new UnlockZone[0]),
+                ("_toolSlotHolders", new Transform[0]), ("_splineMeshInstantiator", Path(new Vector3(-10, 0, 0), Vector3.zero)),
+                ("_mainLane", Lane<MainLane>("Main", true)), ("_topLane", Lane<Lane>("Top", false)), ("_bottomLane", Lane<Lane>("Bottom", false)) })
+                Set(s, field, value);
+        });
+        station.MainLane.SetActive(true, false);
+    }
+
+    T Bench<T>(CharacterStateBase state, MonoBehaviour tool, string colorField, object color) where T : ToolBench
+        => Build<T>(typeof(T).Name, null, bench =>
+        {
+            bench.gameObject.AddComponent<MeshRenderer>();
+            Set(bench, "_trigger", bench.gameObject.AddComponent<BoxCollider>());
+            Set(bench, "_characterState", state);
+            Set(bench, "_toolData", tool);
+            Set(bench, "<ToolType>k__BackingField", CharacterController.EToolType.PaintGunWithColor);
+            if (colorField != null) Set(bench, colorField, color);
+            if (bench is PaintBucketToolBench) Set(bench, "_selectedFX", Fx(bench.transform));
+        });
+
+    // A car whose spec sits beside it, wanting what data asks, handed to the station.
+    Car Arrive<TSpec>(CarData data, Action<TSpec> set) where TSpec : CarSpec
+    {
+        var go = new GameObject("Car");
+        go.SetActive(false);
+        go.transform.position = new Vector3(-10, 0, 0);
+        go.AddComponent<CarSplineController>().Speed = 10;
+        var car = go.AddComponent<Car>();
+        var body = Build<MeshRenderer>("Body", go.transform, mesh => mesh.materials = new[] { new Material((Shader)null) });
+        foreach (var (field, value) in new (string, object)[] { ("_collider", go.AddComponent<BoxCollider>()), ("_repairZones", new Car.SRepairZone[0]),
+            ("_moneySpawnTarget", go.transform), ("_bodyMeshRenderer", body), ("_playerSpline", Build<CurvySpline>("Around", go.transform)),
+            ("_paintableTexture", go.AddComponent<P3dPaintableTexture>()), ("_bubble", new Car.SBubble
+            {
+                _mainBubble = Fx(go.transform, "Bubble"), _emojiWin = Fx(null, "Happy"), _emojiLose = Fx(null, "Angry"),
+                _redFuel = Fx(go.transform, "RedFuel"), _bluePaint = Fx(go.transform, "BluePaint"),
+            }) })
+            Set(car, field, value);
+        Build<TSpec>("Spec", go.transform, set);
+        go.SetActive(true);
+        car.ApplyCarData(data);
+        car.Init("car");
+        station.AssignCar(car, (leaving, zone) => exited.Add(leaving));
+        EngineLoop.Run(1.5f);
+        return car;
+    }
+
+    Car FuelCar() => Arrive<FuelCarSpec>(Data("_fuelType", CarData.EFuelType.Red), spec =>
+    {
+        Set(spec, "_visual", new GameObject("Gauge"));
+        Set(spec, "_trigger", Trigger(spec.transform, new Vector3(0, 0, 3)));
+        foreach (string fx in new[] { "_fillingToMuchFX", "_shiningFX" }) Set(spec, fx, Fx(spec.transform));
+        Set(spec, "_goodSmokeFXs", new[] { Fx(spec.transform, "GoodSmoke") });
+        Set(spec, "_badSmokeFXs", new[] { Fx(spec.transform, "BadSmoke") });
+    });
+
+    Car PaintCar() => Arrive<PaintingCarSpec>(Data("_paintingRequested", CarData.EPaintType.Blue), spec =>
+    {
+        Set(spec, "_paintingZone", new[] { new PaintingCarSpec.SPaintingZone { Trigger = Trigger(spec.transform, new Vector3(0, 0, 3)), OptionalMeshRenderers = new MeshRenderer[0] },
+            new PaintingCarSpec.SPaintingZone { Trigger = Trigger(spec.transform, new Vector3(0, 0, -3)), OptionalMeshRenderers = new MeshRenderer[0] } });
+        Set(spec, "_colorPainterName", "_Color");
+        Set(spec, "_colorMaskName", "_Mask");
+        Set(spec, "_blueColor", Color.blue);
+        Set(spec, "_redColor", Color.red);
+    });
+
+    static CarData Data(string field, object value)
+    {
+        var data = ScriptableObject.CreateInstance<CarData>();
+        Set(data, field, value);
+        return data;
+    }
+
+    static bool Shown(string fx) => UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Any(p => p.name == fx + "(Clone)");
+
+    // The worker takes the bucket of the colour, then the gun, and walks through the car's zones.
+    void Paint(Car car, CarData.EPaintType color)
+    {
+        worker.SwitchTool(color == CarData.EPaintType.Blue ? blueBucket : redBucket);
+        worker.SwitchTool(gunBench);
+        EngineLoop.Run(0.1f);
+        worker.transform.position = new Vector3(0, 0, 3);
+        EngineLoop.Run(0.1f);
+        worker.transform.position = new Vector3(0, 0, -3);
+        EngineLoop.Run(1.5f);
+    }
+
+    [Fact]
+    public void ACarAskingForRedFuelIsFilledWithTheRedHoseReactsHappyAndLeaves()
+    {
+        NewWorld();
+        Car car = FuelCar();
+        Assert.True(Get<Car.SBubble>(car, "_bubble")._redFuel.isPlaying);
+
+        worker.SwitchTool(redHose);
+        EngineLoop.Run(0.2f);
+        Assert.IsType<FuelState>(worker.CharacterStateManager.CurrentState);
+        Assert.True(Get<FuelTool>(worker.FuelState, "_tool").Gun.activeSelf);
+        worker.transform.position = new Vector3(0, 0, 3);
+        EngineLoop.Run(1f);
+
+        var spec = car.GetComponentInChildren<FuelCarSpec>();
+        Assert.True(spec.IsDone && spec.IsPerfectFillingUp && !spec.IsWrongFuel);
+        Assert.True(Shown("Happy"));
+        Assert.True(Get<ParticleSystem[]>(spec, "_goodSmokeFXs")[0].isPlaying);
+        Assert.False(worker.FuelState.IsLinkedToACar);
+        EngineLoop.Run(3f);
+        Assert.Equal(new[] { car }, exited);
+        Assert.Null(worker.CurrentToolBench);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheWrongFuelMakesTheCarAngry()
+    {
+        NewWorld();
+        Car car = FuelCar();
+        worker.SwitchTool(greenHose);
+        EngineLoop.Run(0.2f);
+        worker.transform.position = new Vector3(0, 0, 3);
+        EngineLoop.Run(1f);
+
+        Assert.True(car.GetComponentInChildren<FuelCarSpec>().IsWrongFuel);
+        Assert.True(Shown("Angry") && !Shown("Happy"));
+        Assert.True(Get<ParticleSystem[]>(car.GetComponentInChildren<FuelCarSpec>(), "_badSmokeFXs")[0].isPlaying);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ACarAskingForBluePaintIsPaintedBlueWithTheBucketAndGunReactsHappyAndLeaves()
+    {
+        NewWorld();
+        Car car = PaintCar();
+        Assert.True(Get<Car.SBubble>(car, "_bubble")._bluePaint.isPlaying);
+
+        Paint(car, CarData.EPaintType.Blue);
+        Assert.Equal(Color.blue, car.BodyMeshRenderer.material.color);
+        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsFullPainted);
+        Assert.True(Shown("Happy"));
+        EngineLoop.Run(3f);
+        Assert.Equal(new[] { car }, exited);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheWrongPaintMakesTheCarAngry()
+    {
+        NewWorld();
+        Car car = PaintCar();
+        Paint(car, CarData.EPaintType.Red);
+
+        Assert.Equal(Color.red, car.BodyMeshRenderer.material.color);
+        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsWrongColor);
+        Assert.True(Shown("Angry") && !Shown("Happy"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
