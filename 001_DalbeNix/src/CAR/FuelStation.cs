@@ -39,7 +39,9 @@ namespace CAR
             // A painting car is happy with its colour and angry with any other.
             if (spec == null)
             {
-                car.DisplayBubbleReaction(car.TryGetCarSpec<PaintingCarSpec>().IsWrongColor ? Car.BubbleFeedback.Angry : Car.BubbleFeedback.Happy);
+                car.DisplayBubbleReaction(car.TryGetCarSpec<PaintingCarSpec>().IsWrongColor
+                    ? Car.BubbleFeedback.Angry
+                    : Car.BubbleFeedback.Happy);
                 return;
             }
 
