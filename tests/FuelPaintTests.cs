@@ -135,31 +135,30 @@ public class FuelPaintTests
         };
 
         UnlockZone zone = Zone();
-        T Lane<T>(string name, bool main) where T : Lane
+        T Lane<T>(string name, ToolBench[] laneBenches) where T : Lane
         {
             var lane = new GameObject(name);
             lane.SetActive(false);
-            Set(lane.AddComponent<T>(), "_revenueZone", zone);
-            if (!main) return lane.GetComponent<T>();
             var fields = new Dictionary<string, object>
             {
-                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_workers"] = new WorkerController[0],
-                ["_characterToolBenches"] = benches, ["_frontRoad"] = Path(Vector3.zero, new Vector3(10, 0, 0)).GetComponent<Road>(),
+                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = new WorkerController[0],
+                ["_characterToolBenches"] = laneBenches, ["_frontRoad"] = Path(Vector3.zero, new Vector3(10, 0, 0)).GetComponent<Road>(),
                 ["_traficLight"] = Build<TraficLight>("Light", lane.transform, light => Set(light, "_mesh",
                     Build<MeshRenderer>("Mesh", light.transform, mesh => mesh.materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) }))),
                 ["_moneyDroppedStack"] = Build<VaultCollectibleStack>("Stack", lane.transform, stack => stack.gameObject.AddComponent<PackedStackSettings>()), ["_account"] = new Vault.Account("lane"),
                 ["_revenueStat"] = ScriptableObject.CreateInstance<IncrementalStat>(), ["_revenueDisplay"] = Build<TextMeshProUGUI>("Revenue", lane.transform),
                 ["_precomputedSplineMesh"] = Path(Vector3.zero, new Vector3(0, 0, 10)),
             };
-            foreach (var field in fields) Set(lane.GetComponent<T>(), field.Key, field.Value);
-            return lane.GetComponent<T>();
+            T component = lane.AddComponent<T>();
+            foreach (var field in fields) Set(component, field.Key, field.Value);
+            return component;
         }
         station = Build<FuelStation>("Station", null, s =>
         {
             station = s;
             foreach (var (field, value) in new (string, object)[] { ("_stationZone", zone), ("_transitionWith", new UnlockZone[0]),
                 ("_toolSlotHolders", new Transform[0]), ("_splineMeshInstantiator", Path(new Vector3(-10, 0, 0), Vector3.zero)),
-                ("_mainLane", Lane<MainLane>("Main", true)), ("_topLane", Lane<Lane>("Top", false)), ("_bottomLane", Lane<Lane>("Bottom", false)) })
+                ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
                 Set(s, field, value);
         });
         station.MainLane.SetActive(true, false);
