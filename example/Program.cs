@@ -11,6 +11,7 @@ static class Program
 
     static readonly Dictionary<Car, (string Id, string Where)> Cars = new Dictionary<Car, (string, string)>();
     static float Money;
+    static readonly HashSet<AudioSource> Playing = new HashSet<AudioSource>();
 
     static void Main()
     {
@@ -21,7 +22,8 @@ static class Program
 
     static void Print(string line) => Debug.Log($"[{Time.time,5:0.0}s] {line}");
 
-    /// <summary>Each frame: the cars that came, moved on or left, and the player's money.</summary>
+    /// <summary>Each frame: the cars that came, moved on or left, the sounds started and the
+    /// player's money.</summary>
     static void Watch()
     {
         foreach (Car car in Object.FindObjectsOfType<Car>())
@@ -39,6 +41,11 @@ static class Program
         {
             Print($"car {Cars[gone].Id} left");
             Cars.Remove(gone);
+        }
+        foreach (AudioSource source in Object.FindObjectsOfType<AudioSource>())
+        {
+            if (!source.isPlaying) Playing.Remove(source);
+            else if (Playing.Add(source)) Print($"plays {source.clip.name}");
         }
         PlayerController player = Object.FindObjectOfType<PlayerController>();
         if (player != null && player.Account().Get(Scene.Money) != Money)
