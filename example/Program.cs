@@ -15,7 +15,7 @@ static class Program
 
     static void Main()
     {
-        Scene.BuildBoot();
+        Scenes.BuildBoot();
         EngineLoop.OnFrame += Watch;
         EngineLoop.Run(Seconds);
     }
@@ -48,7 +48,7 @@ static class Program
             else if (Playing.Add(source)) Print($"plays {source.clip.name}");
         }
         PlayerController player = Object.FindObjectOfType<PlayerController>();
-        if (player != null && player.Account().Get(Scene.Money) != Money)
-            Print($"money: {Money = player.Account().Get(Scene.Money)}");
+        if (player != null && player.Account().Get(Scenes.Money) != Money)
+            Print($"money: {Money = player.Account().Get(Scenes.Money)}");
     }
 }

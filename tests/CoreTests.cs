@@ -160,6 +160,8 @@ public class CoreTests
     public void AppVersionTellsOfAnUpdate()
     {
         EngineLoop.Reset();
+        // The check runs once a process; the game's start (StartTests) may have run it already.
+        typeof(AppVersion).GetField("isInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         PlayerPrefs.SetString("AppVersion", "0.9");
         string from = null, to = null;
         AppVersion.Instance.WhenUpdated((previous, current) => { from = previous; to = current; });

@@ -15,7 +15,7 @@ public class StartTests
     static int Start()
     {
         EngineLoop.Reset();
-        Scene.BuildBoot();
+        Scenes.BuildBoot();
         int loads = 0;
         LevelManager.Instance.LevelLoadedEvent.AddListener(() => loads++);
         EngineLoop.Run(1.4f);
@@ -46,7 +46,7 @@ public class StartTests
         Start();
         Level first = LevelManager.Instance.CurrentLevel;
         Vault.Account player = Vault.Open("player");
-        player.Gain(Scene.Money, 50f);
+        player.Gain(Scenes.Money, 50f);
         PlayerPrefs.SetInt("TutoFirstTime", 0);
 
         MethodAgent reset = Object.FindObjectOfType<OrionGUI>().minions.Single(m => m.target is GameManager).agents.OfType<MethodAgent>().Single();
@@ -56,7 +56,7 @@ public class StartTests
         Assert.True(first == null);
         Assert.Equal(0, LevelManager.Instance.ActiveLevelData.Index);
         Assert.True(Object.FindObjectOfType<FuelStation>().IsFirstTime);
-        Assert.Equal(0f, player.Get(Scene.Money));
+        Assert.Equal(0f, player.Get(Scenes.Money));
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
