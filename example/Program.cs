@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using CAR;
+using DalbeNix.HyperCasualKit;
 using UnityEngine;
 
 static class Program
@@ -11,6 +12,7 @@ static class Program
 
     static readonly Dictionary<Car, (string Id, string Where)> Cars = new Dictionary<Car, (string, string)>();
     static float Money;
+    static bool Faded;
     static readonly HashSet<AudioSource> Playing = new HashSet<AudioSource>();
 
     static void Main()
@@ -22,8 +24,8 @@ static class Program
 
     static void Print(string line) => Debug.Log($"[{Time.time,5:0.0}s] {line}");
 
-    /// <summary>Each frame: the cars that came, moved on or left, the sounds started and the
-    /// player's money.</summary>
+    /// <summary>Each frame: the cars that came, moved on or left, the fade, the sounds started and
+    /// the player's money.</summary>
     static void Watch()
     {
         foreach (Car car in Object.FindObjectsOfType<Car>())
@@ -42,6 +44,7 @@ static class Program
             Print($"car {Cars[gone].Id} left");
             Cars.Remove(gone);
         }
+        if (!Faded && (Faded = FadeImage.Instance.GetComponent<CanvasGroup>().alpha == 0f)) Print("the fade is gone");
         foreach (AudioSource source in Object.FindObjectsOfType<AudioSource>())
         {
             if (!source.isPlaying) Playing.Remove(source);
