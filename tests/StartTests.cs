@@ -24,7 +24,7 @@ public class StartTests
         return loads;
     }
 
-    static bool MusicPlays() => Object.FindObjectsOfType<AudioSource>().Any(source => source.isPlaying && source.clip.name == "Ambiance");
+    static int MusicPlaying() => Object.FindObjectsOfType<AudioSource>().Count(source => source.isPlaying && source.clip.name == "Ambiance");
 
     [Fact]
     public void TheLevelLoadsOnceBehindTheFadeWithTheMusicAndACarParksAtAStation()
@@ -32,10 +32,12 @@ public class StartTests
         int loads = Start();
         Assert.NotNull(LevelManager.Instance.CurrentLevel);
         Assert.Equal(0f, Object.FindObjectOfType<FadeImage>().GetComponent<CanvasGroup>().alpha);
-        Assert.True(MusicPlays());
+        Assert.Equal(1, MusicPlaying());
 
+        // Loaded once: the level is not loaded again, nor the music started again.
         EngineLoop.Run(20f);
         Assert.Equal(1, loads);
+        Assert.Equal(1, MusicPlaying());
         Assert.Contains(Object.FindObjectsOfType<Car>(), car => car.InStation && car.CurrentLane.CarIsParked);
         Assert.Empty(EngineLoop.Exceptions);
     }
