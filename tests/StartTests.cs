@@ -1,6 +1,5 @@
 using System.Linq;
 using CAR;
-using DalbeNix.AudioManager;
 using DalbeNix.HyperCasualKit;
 using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels;
