@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CAR;
+using CAR.Tools;
 using Cinemachine;
 using DalbeNix.CameraManager;
 using DalbeNix.Core;
@@ -199,5 +200,63 @@ public class TutorialTests
         Assert.True(zones[0].gameObject.activeSelf && zones[2].gameObject.activeSelf);
         Pay(hero, zones[2]);
         Assert.Equal(2, ftue.CurrentStep);
+    }
+
+    // A tutorial on the lane, its arrow a child of it, started.
+    static T Tuto<T>(PlayerController player, Lane lane, ToolBench[] benches, Action<T> set = null) where T : TutoSequence
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        var tuto = go.AddComponent<T>();
+        var arrow = new GameObject("Arrow").AddComponent<TutoArrow>();
+        arrow.transform.SetParent(go.transform);
+        foreach (var (field, value) in new (string, object)[] { ("_tutoArrow", arrow), ("_player", player), ("_lane", lane), ("_toolBenches", benches) })
+            TestUtil.Set(tuto, field, value);
+        set?.Invoke(tuto);
+        go.SetActive(true);
+        EngineLoop.Step(0.02f);
+        return tuto;
+    }
+
+    static TutoArrow Arrow(TutoSequence tuto) => TestUtil.Get<TutoArrow>(tuto, "_tutoArrow");
+
+    [Fact]
+    public void WashingTutorialWaitsForTheCarPointsAtTheSpongeThenTheCarEndsWhenItIsWashedAndDoesNotStartAgain()
+    {
+        var world = new LaneTests();
+        world.NewWorld();
+        world.Pay(world.bottomZone);
+        WashingTests.Managers();
+        UnityEngine.Random.InitState(2);
+        WashingCarSpec spec = WashingTests.DirtyCar(out Car car);
+        PlayerController player = WashingTests.Player();
+        SpongeToolBench sponges = WashingTests.Bench<SpongeToolBench>(0.3f, 5f, player.SpongeState, TestUtil.Get<SpongeTool>(player.SpongeState, "_sponge"));
+        WaterJetToolBench jets = WashingTests.Bench<WaterJetToolBench>(-5f, -1f, player.WaterJetState, TestUtil.Get<WaterJetTool>(player.WaterJetState, "_gun"));
+        var benches = new ToolBench[] { sponges, jets };
+        TestUtil.Set(world.station.MainLane, "_characterToolBenches", benches);
+        var tuto = Tuto<TutoSequence>(player, world.station.MainLane, benches);
+        Assert.False(player.CanMove || Arrow(tuto).gameObject.activeSelf);
+
+        world.station.AssignCar(car, (leaving, zone) => { });
+        EngineLoop.Run(2.5f);
+        Assert.True(player.CanMove);
+        Assert.True(Arrow(tuto).gameObject.activeSelf);
+        Assert.Same(sponges.transform, Arrow(tuto).Target);
+
+        WashingTests.Go(player, 0f, 3f);
+        Assert.Same(car.transform, Arrow(tuto).Target);
+        foreach (int zone in Enumerable.Range(0, 6).Where(i => WashingTests.Zones(spec)[i].IsDirt)) WashingTests.Go(player, 2f * zone, 0.45f);
+        WashingTests.Go(player, 0f, 20f);
+        WashingTests.Go(player, 0f, -3f);
+        WashingTests.Go(player, 0f, -2f, 0f);
+        Assert.True(tuto.gameObject.activeSelf);
+        EngineLoop.Run(6f, 0.1f);
+        Assert.True(tuto.IsCarFinished);
+        Assert.False(tuto.gameObject.activeSelf);
+
+        tuto = Tuto<TutoSequence>(player, world.station.MainLane, benches);
+        Assert.False(tuto.gameObject.activeSelf);
+        Assert.True(player.CanMove);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -37,7 +37,7 @@ public class WashingTests
     // A car as its prefab holds it, with a washing spec of six zones two apart along +x, each a
     // trigger from the car's side (z 0) to the path beside it (z -2) with its foam (renderer and
     // particles), and the water-jet spline along that path.
-    static WashingCarSpec DirtyCar(out Car car)
+    internal static WashingCarSpec DirtyCar(out Car car)
     {
         GameObject go = new GameObject("Car");
         go.SetActive(false);
@@ -76,7 +76,7 @@ public class WashingTests
         return spec;
     }
 
-    static WashingCarSpec.SWashingZone[] Zones(WashingCarSpec spec) => Get<WashingCarSpec.SWashingZone[]>(spec, "_washingZone");
+    internal static WashingCarSpec.SWashingZone[] Zones(WashingCarSpec spec) => Get<WashingCarSpec.SWashingZone[]>(spec, "_washingZone");
 
     // A body moved over the zones: a sponge (tagged for foam) or a water jet.
     static GameObject Mover(string name, bool jet)
@@ -120,7 +120,7 @@ public class WashingTests
     }
 
     // The managers the wash calls on beside the lanes' world: camera (shakes), vibrations, drags, level.
-    static CameraManager Managers()
+    internal static CameraManager Managers()
     {
         CameraManager camera = Build<CameraManager>("Camera", null, c => Set(c, "camera", c.GetComponent<Camera>()));
         Build<VibrationManager>("Vibrations", null);
@@ -133,7 +133,7 @@ public class WashingTests
 
     // The player with its gauge, its sponge (tagged for foam) and its water jet, and its states
     // for each; the last child is the effect the car plays on it.
-    static PlayerController Player()
+    internal static PlayerController Player()
     {
         GameObject go = new GameObject("Player");
         go.SetActive(false);
@@ -194,7 +194,7 @@ public class WashingTests
     }
 
     // A bench of the player's tool whose trigger spans the car's zones along x and z from z0 to z1.
-    static T Bench<T>(float z0, float z1, BaseState state, MonoBehaviour tool) where T : ToolBench
+    internal static T Bench<T>(float z0, float z1, BaseState state, MonoBehaviour tool) where T : ToolBench
         => Build<T>(typeof(T).Name, null, bench =>
         {
             bench.transform.position = new Vector3(5f, 0f, (z0 + z1) / 2f);
@@ -207,7 +207,7 @@ public class WashingTests
             Set(bench, "_highlights", new GameObject[0]);
         });
 
-    static void Go(PlayerController player, float x, float z, float seconds = 0.3f)
+    internal static void Go(PlayerController player, float x, float z, float seconds = 0.3f)
     {
         player.transform.position = new Vector3(x, 0f, z);
         EngineLoop.Run(seconds);

@@ -93,13 +93,13 @@ namespace CAR
         }
 
         /// <summary>
-        /// Targets the first bench whose tool the player can take now.
+        /// Targets the first bench serving the car, whose tool the player can take with empty hands.
         /// </summary>
         protected virtual bool FindToolBench()
         {
             for (int i = 0; i < _toolBenches.Length; i++)
             {
-                if (!_toolBenches[i].IsUsable(_player)) continue;
+                if (!_toolBenches[i].IsCarMiniGamePlaying) continue;
                 _currentTargetIndex = i;
                 _currentTarget = _toolBenches[i].transform;
                 IsTargetCar = false;
