@@ -26,11 +26,11 @@ using CharacterController = CAR.CharacterController;
 
 public class FuelPaintTests
 {
-    FuelStation station;
-    CharacterController worker;
+    internal FuelStation station;
+    internal CharacterController worker;
     FuelToolBench redHose, greenHose;
-    PaintBucketToolBench blueBucket, redBucket;
-    PaintGunToolBench gunBench;
+    internal PaintBucketToolBench blueBucket, redBucket;
+    internal PaintGunToolBench gunBench;
     readonly List<Car> exited = new List<Car>();
 
     static T Build<T>(string name, Transform parent, Action<T> set = null) where T : Component
@@ -74,8 +74,8 @@ public class FuelPaintTests
 
     // The managers, a worker with its no-tool, fuel and paint gun states away from the car, the
     // benches (red and green hoses, blue and red buckets, a gun) and a fuel station whose main
-    // lane, open, holds them.
-    void NewWorld()
+    // lane, open, holds them. The worker may be the player.
+    internal void NewWorld(bool asPlayer = false)
     {
         EngineLoop.Reset();
         EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fuelpaint-tests-" + Guid.NewGuid()));
@@ -96,8 +96,9 @@ public class FuelPaintTests
         go.SetActive(false);
         go.transform.position = new Vector3(0, 0, 50);
         go.AddComponent<UnityEngine.CharacterController>();
+        if (asPlayer) Set(go.AddComponent<Rigidbody>().gameObject.AddComponent<PlayerController>(), "_joystick", InputTests.Joystick());
         worker = go.AddComponent<CharacterMover>().GetComponent<CharacterController>();
-        go.AddComponent<Animator>();
+        Set(worker, "_mecanimAnimator", go.AddComponent<Animator>());
         go.AddComponent<CharacterAnimator>();
         var states = go.AddComponent<CharacterStateManager>();
         Set(states, "currentState", go.AddComponent<NoToolState>());
@@ -211,7 +212,7 @@ public class FuelPaintTests
         Set(spec, "_badSmokeFXs", new[] { Fx(spec.transform, "BadSmoke") });
     });
 
-    Car PaintCar() => Arrive<PaintingCarSpec>(Data("_paintingRequested", CarData.EPaintType.Blue), spec =>
+    internal Car PaintCar() => Arrive<PaintingCarSpec>(Data("_paintingRequested", CarData.EPaintType.Blue), spec =>
     {
         Set(spec, "_paintingZone", new[] { new PaintingCarSpec.SPaintingZone { Trigger = Trigger(spec.transform, new Vector3(0, 0, 3)), OptionalMeshRenderers = new MeshRenderer[0] },
             new PaintingCarSpec.SPaintingZone { Trigger = Trigger(spec.transform, new Vector3(0, 0, -3)), OptionalMeshRenderers = new MeshRenderer[0] } });
@@ -231,7 +232,7 @@ public class FuelPaintTests
     static bool Shown(string fx) => UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Any(p => p.name == fx + "(Clone)");
 
     // The worker takes the bucket of the colour, then the gun, and walks through the car's zones.
-    void Paint(Car car, CarData.EPaintType color)
+    internal void Paint(Car car, CarData.EPaintType color)
     {
         worker.SwitchTool(color == CarData.EPaintType.Blue ? blueBucket : redBucket);
         worker.SwitchTool(gunBench);

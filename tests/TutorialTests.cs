@@ -259,4 +259,26 @@ public class TutorialTests
         Assert.True(player.CanMove);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void PaintingTutorialPointsAtTheBucketOfTheCarsColourThenTheGunThenTheCarAndEndsWhenItIsPainted()
+    {
+        var world = new FuelPaintTests();
+        world.NewWorld(asPlayer: true);
+        var player = (PlayerController)world.worker;
+        var tuto = Tuto<PaintingTutoSequence>(player, world.station.MainLane, new ToolBench[] { world.redBucket, world.blueBucket, world.gunBench });
+        Assert.False(player.CanMove);
+
+        Car car = world.PaintCar();
+        Assert.True(player.CanMove);
+        Assert.Same(world.blueBucket.transform, Arrow(tuto).Target);
+        player.SwitchTool(world.blueBucket);
+        Assert.Same(world.gunBench.transform, Arrow(tuto).Target);
+        world.Paint(car, CarData.EPaintType.Blue);
+        Assert.Same(car.transform, Arrow(tuto).Target);
+        EngineLoop.Run(3f);
+        Assert.True(tuto.IsCarFinished);
+        Assert.False(tuto.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

@@ -8,12 +8,12 @@ namespace CAR {
     /// </summary>
     public class PaintingTutoSequence : TutoSequence {
         /// <summary>
-        /// A gun without colour is led to a bucket, an empty hand to a gun.
+        /// An empty hand is led to the bucket of the car's colour, a bucket in hand to the gun.
         /// </summary>
         protected override bool FindToolBench() {
-            bool needsColor = _player.ToolType == CharacterController.EToolType.PaintGunWithoutColor;
             for (int i = 0; i < _toolBenches.Length; i++) {
-                if ((_toolBenches[i] is PaintBucketToolBench) != needsColor || !_toolBenches[i].IsUsable(_player)) continue;
+                PaintBucketToolBench bucket = _toolBenches[i] as PaintBucketToolBench;
+                if (!_toolBenches[i].IsUsable(_player) || (bucket != null && bucket.PaintColor != _lane.CurrentCar.Data.PaintingRequested)) continue;
                 _currentTargetIndex = i;
                 _currentTarget = _toolBenches[i].transform;
                 IsTargetCar = false;
@@ -23,7 +23,7 @@ namespace CAR {
         }
 
         protected override void UpdateCurrentTarget() {
-            if (_player.ToolType != CharacterController.EToolType.PaintGunWithColor && FindToolBench()) return;
+            if (!(_player.CurrentToolBench is PaintGunToolBench) && FindToolBench()) return;
             _currentTarget = _lane.CurrentCar.transform;
             IsTargetCar = true;
         }
