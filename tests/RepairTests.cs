@@ -23,9 +23,10 @@ using Repair = CAR.CarData.ERepairType;
 
 public class RepairTests
 {
-    PlayerController player;
-    Car car;
-    BinBench bin;
+    internal PlayerController player;
+    internal Car car;
+    internal BinBench bin;
+    internal Action<Lane> parking;
 
     static GameObject Child(GameObject parent, string name, Vector3 position = default)
     {
@@ -52,7 +53,7 @@ public class RepairTests
     }
 
     // The managers the repair state calls, and the player with its gauge and its repair state.
-    void NewWorld()
+    internal void NewWorld()
     {
         EngineLoop.Reset();
         EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "repair-tests-" + Guid.NewGuid()));
@@ -99,7 +100,7 @@ public class RepairTests
 
     // A car whose zones (x = 2, 4, ...) need the given repairs, taken by a lane whose benches the
     // given ones are, then parked.
-    Lane ParkedCar(Repair[] repairs, params Func<CarPartBench>[] benches)
+    internal Lane ParkedCar(Repair[] repairs, params Func<CarPartBench>[] benches)
     {
         var go = new GameObject("Car");
         go.SetActive(false);
@@ -135,13 +136,14 @@ public class RepairTests
         foreach (var (field, value) in new (string, object)[] { ("_characterToolBenches", benches.Select(bench => bench()).ToArray()),
             ("_moneyDroppedStack", stack), ("_account", new Vault.Account("lane") { stats = revenue }), ("_currencyType", ScriptableObject.CreateInstance<Currency>()) })
             Set(lane, field, value);
+        parking?.Invoke(lane);
         lane.TryToAddCar(car);
         car.TriggerArrivalTransition();
         return lane;
     }
 
     // A bench holding a spare part of the given type; its trigger, the work area, takes in the car.
-    CarPartBench Bench(Repair type)
+    internal CarPartBench Bench(Repair type)
     {
         var go = new GameObject(type + " bench");
         go.SetActive(false);
@@ -158,7 +160,7 @@ public class RepairTests
         return bench;
     }
 
-    void WalkTo(float x, float z = 0)
+    internal void WalkTo(float x, float z = 0)
     {
         player.transform.position = new Vector3(x, 0, z);
         EngineLoop.Run(0.3f);

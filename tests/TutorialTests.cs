@@ -281,4 +281,38 @@ public class TutorialTests
         Assert.False(tuto.gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void RepairTutorialPointsAtTheCarThenTheBinThenTheBenchThenTheCarAndEndsWhenItIsRepaired()
+    {
+        var world = new RepairTests();
+        world.NewWorld();
+        CarPartBench bench = null;
+        RepairTutoSequence tuto = null;
+        world.parking = lane => tuto = Tuto<RepairTutoSequence>(world.player, lane, new ToolBench[] { bench }, t =>
+        {
+            TestUtil.Set(t, "_zoneIndexes", new[] { 0 });
+            TestUtil.Set(t, "_benches", new[] { bench });
+            TestUtil.Set(t, "_binBench", world.bin);
+        });
+        world.ParkedCar(new[] { CarData.ERepairType.BrokenPart }, () =>
+        {
+            bench = world.Bench(CarData.ERepairType.BrokenPart);
+            bench.transform.position = new Vector3(0, 0, 10);
+            return bench;
+        });
+        Assert.True(world.player.CanMove);
+        Assert.Same(world.car.transform, Arrow(tuto).Target);
+        world.WalkTo(2);
+        Assert.Same(world.bin.transform, Arrow(tuto).Target);
+        world.WalkTo(-10);
+        Assert.Same(bench.transform, Arrow(tuto).Target);
+        world.WalkTo(0, 10);
+        Assert.Same(world.car.transform, Arrow(tuto).Target);
+        world.WalkTo(2);
+        EngineLoop.Run(0.5f);
+        Assert.True(world.car.IsRepaired && tuto.IsCarFinished);
+        Assert.False(tuto.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

@@ -19,9 +19,10 @@ namespace CAR {
         private CarData.ERepairType _currentRepairType;
         private bool _partMustBeRemovedFirst;
 
+        // A part taken from a bench goes to the car.
         protected override void UpdateCurrentTarget() {
             GetCarInfo();
-            if (_partMustBeRemovedFirst || !FindToolBench()) SetTarget(_car.transform);
+            if (_partMustBeRemovedFirst || _player.HasATool || !FindToolBench()) SetTarget(_car.transform);
         }
 
         /// <summary>
