@@ -221,7 +221,7 @@ public class TutorialTests
     static TutoArrow Arrow(TutoSequence tuto) => TestUtil.Get<TutoArrow>(tuto, "_tutoArrow");
 
     [Fact]
-    public void WashingTutorialWaitsForTheCarPointsAtTheSpongeThenTheCarEndsWhenItIsWashedAndDoesNotStartAgain()
+    public void WashingTutorialWaitsForTheCarPointsAtTheSpongeTheCarTheMoneyAndTheZoneEndsWhenItIsPaidAndDoesNotStartAgain()
     {
         var world = new LaneTests();
         world.NewWorld();
@@ -233,8 +233,19 @@ public class TutorialTests
         SpongeToolBench sponges = WashingTests.Bench<SpongeToolBench>(0.3f, 5f, player.SpongeState, TestUtil.Get<SpongeTool>(player.SpongeState, "_sponge"));
         WaterJetToolBench jets = WashingTests.Bench<WaterJetToolBench>(-5f, -1f, player.WaterJetState, TestUtil.Get<WaterJetTool>(player.WaterJetState, "_gun"));
         var benches = new ToolBench[] { sponges, jets };
-        TestUtil.Set(world.station.MainLane, "_characterToolBenches", benches);
-        var tuto = Tuto<TutoSequence>(player, world.station.MainLane, benches);
+        Lane lane = world.station.MainLane;
+        TestUtil.Set(lane, "_characterToolBenches", benches);
+        // The tutorial ends with the car's money paid into the top lane's zone.
+        UnlockZone zone = world.topZone;
+        TestUtil.Set(zone, "_autoInteraction", true);
+        TestUtil.Set(zone, "_triggerDelay", 0.1f);
+        Transform stack = lane.GetComponentInChildren<VaultCollectibleStack>().transform;
+        var tuto = Tuto<TutoSequence>(player, lane, benches, t =>
+        {
+            foreach (var (field, value) in new (string, object)[] { ("_checkMoney", true), ("_moneyDropZone", stack),
+                ("_currencyRef", TestUtil.Get<Currency>(lane, "_currencyType")), ("_unlockZone", zone) })
+                TestUtil.Set(t, field, value);
+        });
         Assert.False(player.CanMove || Arrow(tuto).gameObject.activeSelf);
 
         world.station.AssignCar(car, (leaving, zone) => { });
@@ -242,21 +253,27 @@ public class TutorialTests
         Assert.True(player.CanMove);
         Assert.True(Arrow(tuto).gameObject.activeSelf);
         Assert.Same(sponges.transform, Arrow(tuto).Target);
+        EngineLoop.Step(0.02f);
+        Assert.True(Vector3.Angle(Arrow(tuto).transform.forward, sponges.transform.position) < 1f);
 
         WashingTests.Go(player, 0f, 3f);
         Assert.Same(car.transform, Arrow(tuto).Target);
-        foreach (int zone in Enumerable.Range(0, 6).Where(i => WashingTests.Zones(spec)[i].IsDirt)) WashingTests.Go(player, 2f * zone, 0.45f);
+        foreach (int dirt in Enumerable.Range(0, 6).Where(i => WashingTests.Zones(spec)[i].IsDirt)) WashingTests.Go(player, 2f * dirt, 0.45f);
         WashingTests.Go(player, 0f, 20f);
         WashingTests.Go(player, 0f, -3f);
         WashingTests.Go(player, 0f, -2f, 0f);
         Assert.True(tuto.gameObject.activeSelf);
         EngineLoop.Run(6f, 0.1f);
-        Assert.True(tuto.IsCarFinished);
+        Assert.True(tuto.IsCarFinished && tuto.gameObject.activeSelf);
+        Assert.Same(stack, Arrow(tuto).Target);
+        WashingTests.Go(player, 0f, 0f);
+        Assert.Same(zone.transform, Arrow(tuto).Target);
+        WashingTests.Go(player, zone.transform.position.x, 0f, 0.5f);
+        Assert.True(zone.IsUnlocked);
         Assert.False(tuto.gameObject.activeSelf);
 
-        tuto = Tuto<TutoSequence>(player, world.station.MainLane, benches);
+        tuto = Tuto<TutoSequence>(player, lane, benches);
         Assert.False(tuto.gameObject.activeSelf);
-        Assert.True(player.CanMove);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

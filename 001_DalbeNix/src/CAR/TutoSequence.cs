@@ -48,9 +48,7 @@ namespace CAR
             // The stored value defaults to 1, so a player with no saved entry counts as
             // first-time.
             get => LongData.Get(FIRST_TIME, 1) == 1;
-            // Any assignment stores 0, whatever value is assigned; this property can only end the
-            // first-time state, never restore it.
-            set => LongData.Set(FIRST_TIME, 0);
+            set => LongData.Set(FIRST_TIME, value ? 1 : 0);
         }
 
         protected virtual void Start()
