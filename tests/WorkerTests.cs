@@ -1,90 +1,289 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CAR;
 using CAR.CharacterStates;
+using CAR.Managers;
 using CAR.Tools;
 using DalbeNix.AudioManager;
 using DalbeNix.CharacterController.Scripts.Runtime;
+using DalbeNix.IncremenTool;
 using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels.Scenes;
+using DalbeNix.Menus;
+using DalbeNix.UnlockZone;
+using DalbeNix.Vault;
+using DalbeNix.VibrationManager;
+using FluffyUnderware.Curvy;
+using FluffyUnderware.Curvy.Controllers;
 using PaintIn3D;
+using TMPro;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.Events;
 using Xunit;
 using static TestUtil;
+using Repair = CAR.CarData.ERepairType;
+using CharacterController = CAR.CharacterController;
 
+// A worker on the open main lane of a fuel station (as FuelPaintTests builds it), idling at
+// (10,0,10); the car parks at the origin, its zones at z = 3 and -3.
 public class WorkerTests
 {
-    FuelWorkerController worker;
-    Transform idle;
-    Lane lane;
+    FuelStation station;
+    WorkerController worker;
+    FuelToolBench redHose;
+    readonly List<Car> exited = new List<Car>();
+    static readonly Vector3 Idle = new Vector3(10, 0, 10);
 
-    // A level being played and a fuel worker of a lane, idling at (0,0,-5).
-    void NewGame()
+    static T Build<T>(string name, Transform parent, Action<T> set = null, Vector3 position = default) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.SetParent(parent, false);
+        go.transform.localPosition = position;
+        T component = go.AddComponent<T>();
+        set?.Invoke(component);
+        go.SetActive(true);
+        return component;
+    }
+
+    static ParticleSystem Fx(Transform parent, string name = "Fx") => Build<ParticleSystem>(name, parent);
+
+    static SplineMeshInstantiator Path(Vector3 a, Vector3 b)
+    {
+        var go = new GameObject("Path");
+        var spline = go.AddComponent<CurvySpline>();
+        spline.Add().transform.position = a;
+        spline.Add().transform.position = b;
+        Set(go.AddComponent<Road>(), "_spline", spline);
+        Set(go.AddComponent<SplineMeshInstantiator>(), "_spline", spline);
+        return go.GetComponent<SplineMeshInstantiator>();
+    }
+
+    void NewWorld<TWorker>() where TWorker : WorkerController
     {
         EngineLoop.Reset();
+        EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "worker-tests-" + Guid.NewGuid()));
+        Build<AudioManager>("Audio", null, audio => audio.channelsData = new List<AudioManager.ChannelData>());
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
         Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
-        new GameObject("Game").AddComponent<GameManager>().enabled = false;
-        var audio = new GameObject("Audio");
-        audio.SetActive(false);
-        audio.AddComponent<AudioManager>().channelsData = new List<AudioManager.ChannelData>();
-        audio.SetActive(true);
-        lane = new GameObject("Lane").AddComponent<Lane>();
-        idle = new GameObject("Idle").transform;
-        idle.position = new Vector3(0, 0, -5);
+        Build<GameManager>("Game", null, game => game.enabled = false);
+        Build<StationsManager>("Cars", null, cars => cars.enabled = false);
+        Build<VibrationManager>("Vibrations", null);
+        Build<SharedManager>("Shared", null);
+        Build<RepairManager>("Repair", null);
+        Build<MenuManager>("Menus", null, menus => menus.UseScreenSpaceCamera = false);
+        var misc = ScriptableObject.CreateInstance<MiscData>();
+        Set(misc, "_paintMaterials", Enumerable.Range(0, 5).Select(i => new Material((Shader)null)).ToArray());
+        Build<ResourcesTools>("Resources", null, resources => Set(resources, "_miscData", misc));
 
-        var go = new GameObject("Worker");
+        // The worker with its states, tagged as a character, moved by its nav-mesh agent.
+        var go = new GameObject("Worker") { tag = "Character" };
         go.SetActive(false);
-        worker = go.AddComponent<FuelWorkerController>();
-        go.AddComponent<AIMover>();
-        go.GetComponent<NavMeshAgent>().stoppingDistance = 0.5f;
+        go.transform.position = Idle;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        worker = go.AddComponent<TWorker>();
+        go.AddComponent<AIMover>().GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 0.3f;
         go.AddComponent<CharacterAnimator>();
-        var noTool = go.AddComponent<NoToolState>();
         var states = go.AddComponent<CharacterStateManager>();
-        Set(states, "currentState", noTool);
+        Set(states, "currentState", go.AddComponent<NoToolState>());
         Set(states, "onStateChange", new UnityEvent<CharacterStateBase, CharacterStateBase>());
-        foreach (var (field, value) in new (string, object)[] { ("_characterStateManager", states), ("_defaultLane", lane),
-            ("_idleTarget", idle), ("_painter", go.AddComponent<P3dPaintSphere>()) })
+        var fuel = go.AddComponent<FuelState>();
+        Set(fuel, "_followTransform", new GameObject("Follow").transform);
+        var nozzle = Build<FuelTool>("Nozzle", go.transform, tool =>
+        {
+            Set(tool, "_gunVisual", new GameObject("Nozzle").transform);
+            Set(tool, "_startFX", Fx(tool.transform));
+        });
+        Set(fuel, "_tool", nozzle);
+        var paint = go.AddComponent<PaintGunState>();
+        Set(paint, "_splineController", Build<SplineController>("Spline", go.transform));
+        var gun = Build<PaintGunTool>("Gun", go.transform, tool =>
+        {
+            foreach (string color in new[] { "_emptyGun", "_blueGun", "_redGun", "_yellowGun", "_greenGun" })
+                Set(tool, color, new PaintGunTool.PaintGunInfo { gameObject = new GameObject(color), fx = Fx(tool.transform) });
+            Set(tool, "_followTransform", new GameObject("Spray").transform);
+        });
+        Set(paint, "_paintGun", gun);
+        Set(go.AddComponent<RepairState>(), "_handHoldTransform", go.transform);
+        foreach (var (field, value) in new (string, object)[] { ("_characterStateManager", states), ("_painter", go.AddComponent<P3dPaintSphere>()),
+            ("_mecanimAnimator", go.AddComponent<Animator>()), ("_idleTarget", new GameObject("Idle").transform) })
             Set(worker, field, value);
+        Get<Transform>(worker, "_idleTarget").position = Idle;
+
+        ToolBench[] benches =
+        {
+            redHose = Bench<FuelToolBench>(fuel, nozzle, new Vector3(6, 0, -3), "_fuelType", CarData.EFuelType.Red),
+            Bench<FuelToolBench>(fuel, nozzle, new Vector3(6, 0, 3), "_fuelType", CarData.EFuelType.Green),
+            Bench<PaintBucketToolBench>(paint, gun, new Vector3(8, 0, 6), "_paintColor", CarData.EPaintType.Blue),
+            Bench<PaintBucketToolBench>(paint, gun, new Vector3(4, 0, 8), "_paintColor", CarData.EPaintType.Red),
+            Bench<PaintGunToolBench>(paint, gun, new Vector3(6, 0, 0), null, null),
+        };
+
+        var zone = Build<UnlockZone>("Zone", null, z =>
+        {
+            z.gameObject.AddComponent<BoxCollider>();
+            Set(z, "_account", new Vault.Account("zone") { stats = ScriptableObject.CreateInstance<IncrementalStat>() });
+            Set(z, "_unlockConditionsData", ScriptableObject.CreateInstance<UnlockConditionsByPriceData>());
+            Set(z, "_events", new UnlockZone.InspectorEvents { EventZoneUnlocked = new UnityEvent<bool>(), EventCurrentConditionSuccess = new UnityEvent<UnlockZone>() });
+        }, new Vector3(0, 0, -30));
+        T Lane<T>(string name, ToolBench[] laneBenches) where T : Lane
+        {
+            var lane = new GameObject(name);
+            lane.SetActive(false);
+            lane.transform.position = new Vector3(0, 0, -20);
+            var fields = new Dictionary<string, object>
+            {
+                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = new WorkerController[0],
+                ["_characterToolBenches"] = laneBenches, ["_frontRoad"] = Path(Vector3.zero, new Vector3(10, 0, -20)).GetComponent<Road>(),
+                ["_traficLight"] = Build<TraficLight>("Light", lane.transform, light => Set(light, "_mesh",
+                    Build<MeshRenderer>("Mesh", light.transform, mesh => mesh.materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) }))),
+                ["_moneyDroppedStack"] = Build<VaultCollectibleStack>("Stack", lane.transform, stack => stack.gameObject.AddComponent<PackedStackSettings>()), ["_account"] = new Vault.Account("lane"),
+                ["_revenueStat"] = ScriptableObject.CreateInstance<IncrementalStat>(), ["_revenueDisplay"] = Build<TextMeshProUGUI>("Revenue", lane.transform),
+                ["_precomputedSplineMesh"] = Path(Vector3.zero, new Vector3(0, 0, -20)),
+            };
+            T component = lane.AddComponent<T>();
+            foreach (var field in fields) Set(component, field.Key, field.Value);
+            return component;
+        }
+        station = Build<FuelStation>("Station", null, s =>
+        {
+            station = s;
+            foreach (var (field, value) in new (string, object)[] { ("_stationZone", zone), ("_transitionWith", new UnlockZone[0]),
+                ("_toolSlotHolders", new Transform[0]), ("_splineMeshInstantiator", Path(new Vector3(-10, 0, 0), Vector3.zero)),
+                ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
+                Set(s, field, value);
+        });
+        station.MainLane.SetActive(true, false);
+        Set(worker, "_defaultLane", station.MainLane);
         go.SetActive(true);
+        EngineLoop.Run(0.5f);
+    }
+
+    static T Bench<T>(CharacterStateBase state, MonoBehaviour tool, Vector3 position, string colorField, object color) where T : ToolBench
+        => Build<T>(typeof(T).Name, null, bench =>
+        {
+            bench.gameObject.AddComponent<MeshRenderer>();
+            Set(bench, "_trigger", bench.gameObject.AddComponent<BoxCollider>());
+            Set(bench, "_characterState", state);
+            Set(bench, "_toolData", tool);
+            Set(bench, "<ToolType>k__BackingField", CharacterController.EToolType.PaintGunWithColor);
+            if (colorField != null) Set(bench, colorField, color);
+            if (bench is PaintBucketToolBench) Set(bench, "_selectedFX", Fx(bench.transform));
+        }, position);
+
+    // A car whose spec sits beside it, wanting what data asks, its zones of the given service on
+    // the spec's triggers, handed to the station, then parked.
+    Car Arrive<TSpec>(CarData data, Repair service, Action<TSpec, Func<Vector3, TriggerEvent>> set) where TSpec : CarSpec
+    {
+        var go = new GameObject("Car");
+        go.SetActive(false);
+        go.transform.position = new Vector3(-10, 0, 0);
+        go.AddComponent<CarSplineController>().Speed = 10;
+        var car = go.AddComponent<Car>();
+        var body = Build<MeshRenderer>("Body", go.transform, mesh => mesh.materials = new[] { new Material((Shader)null) });
+        var zones = new List<Car.SRepairZone>();
+        TriggerEvent Zone(Vector3 position)
+        {
+            var trigger = Build<TriggerEvent>("Zone", go.transform, t => { t.gameObject.AddComponent<BoxCollider>(); t.TriggerWithLayers = ~0; }, position);
+            var part = Build<CarPart>("Part", trigger.transform, p => { Set(p, "_brush", new GameObject("Brush")); Set(p, "_feedbackFX", Fx(p.transform)); });
+            zones.Add(new Car.SRepairZone { RepairType = service, Trigger = trigger, Part = part });
+            return trigger;
+        }
+        Build<TSpec>("Spec", go.transform, spec => set(spec, Zone));
+        foreach (var (field, value) in new (string, object)[] { ("_collider", go.AddComponent<BoxCollider>()), ("_repairZones", zones.ToArray()),
+            ("_moneySpawnTarget", go.transform), ("_bodyMeshRenderer", body), ("_playerSpline", Build<CurvySpline>("Around", go.transform)),
+            ("_paintableTexture", go.AddComponent<P3dPaintableTexture>()), ("_bubble", new Car.SBubble
+            {
+                _mainBubble = Fx(go.transform, "Bubble"), _emojiWin = Fx(null, "Happy"), _emojiLose = Fx(null, "Angry"),
+                _redFuel = Fx(go.transform, "RedFuel"), _bluePaint = Fx(go.transform, "BluePaint"),
+            }) })
+            Set(car, field, value);
+        go.SetActive(true);
+        car.ApplyCarData(data);
+        car.Init("car");
+        station.AssignCar(car, (leaving, zone) => exited.Add(leaving));
+        EngineLoop.Run(1.5f);
+        return car;
+    }
+
+    Car FuelCar() => Arrive<FuelCarSpec>(Data("_fuelType", CarData.EFuelType.Red), Repair.EmptyTank, (spec, zone) =>
+    {
+        Set(spec, "_visual", new GameObject("Gauge"));
+        Set(spec, "_trigger", zone(new Vector3(0, 0, 3)));
+        foreach (string fx in new[] { "_fillingToMuchFX", "_shiningFX" }) Set(spec, fx, Fx(spec.transform));
+        Set(spec, "_goodSmokeFXs", new[] { Fx(spec.transform, "GoodSmoke") });
+        Set(spec, "_badSmokeFXs", new[] { Fx(spec.transform, "BadSmoke") });
+    });
+
+    Car PaintCar() => Arrive<PaintingCarSpec>(Data("_paintingRequested", CarData.EPaintType.Blue), Repair.BrokenPaint, (spec, zone) =>
+    {
+        Set(spec, "_paintingZone", new[] { new PaintingCarSpec.SPaintingZone { Trigger = zone(new Vector3(0, 0, 3)), OptionalMeshRenderers = new MeshRenderer[0] },
+            new PaintingCarSpec.SPaintingZone { Trigger = zone(new Vector3(0, 0, -3)), OptionalMeshRenderers = new MeshRenderer[0] } });
+        Set(spec, "_colorPainterName", "_Color");
+        Set(spec, "_colorMaskName", "_Mask");
+        Set(spec, "_blueColor", Color.blue);
+        Set(spec, "_redColor", Color.red);
+    });
+
+    static CarData Data(string field, object value)
+    {
+        var data = ScriptableObject.CreateInstance<CarData>();
+        Set(data, field, value);
+        return data;
+    }
+
+    static bool Shown(string fx) => UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Any(p => p.name == fx + "(Clone)");
+
+    bool AtIdle => Vector3.Distance(worker.transform.position, Idle) <= 0.5f && !worker.HasATool;
+
+    [Fact]
+    public void FuelWorkerFillsACarWithTheHoseOfItsFuelThenIdles()
+    {
+        NewWorld<FuelWorkerController>();
+        Car car = FuelCar();
+        var taken = new List<ToolBench>();
+        foreach (var bench in UnityEngine.Object.FindObjectsOfType<ToolBench>())
+            bench.InteractEvent += character => taken.Add(bench);
+        EngineLoop.Run(10f);
+
+        Assert.Equal(new ToolBench[] { redHose }, taken);
+        var spec = car.GetComponentInChildren<FuelCarSpec>();
+        Assert.True(spec.IsDone && !spec.IsWrongFuel);
+        Assert.True(Shown("Happy"));
+        Assert.Equal(new[] { car }, exited);
+        Assert.True(AtIdle);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
-    public void WorkerWaitsAtItsIdleTargetWithoutACar()
+    public void AWorkerWaitsAtItsIdleTargetWithoutACarOfItsService()
     {
-        NewGame();
-        EngineLoop.Run(3f);
-        Assert.True(Vector3.Distance(worker.transform.position, idle.position) <= 0.5f);
-        EngineLoop.Run(1f);
-        Assert.True(Vector3.Distance(worker.transform.position, idle.position) <= 0.5f);
-        Assert.False(worker.HasATool);
+        NewWorld<FuelWorkerController>();
+        EngineLoop.Run(2f);
+        Assert.True(AtIdle);
+
+        PaintCar();
+        EngineLoop.Run(5f);
+        Assert.True(AtIdle);
+        Assert.Empty(exited);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
-    public void FuelWorkerWalksToThePumpForAParkedCar()
+    public void PaintingWorkerPaintsACarWithTheBucketOfItsColourAndTheGunThenIdles()
     {
-        NewGame();
-        var pumpGo = new GameObject("Pump");
-        pumpGo.SetActive(false);
-        pumpGo.transform.position = new Vector3(6, 0, 0);
-        var pump = pumpGo.AddComponent<FuelToolBench>();
-        Set(pump, "_characterState", worker.GetComponent<NoToolState>());
-        pumpGo.SetActive(true);
-        var carGo = new GameObject("Car");
-        carGo.SetActive(false);
-        carGo.transform.position = new Vector3(0, 0, 6);
-        var car = carGo.AddComponent<Car>();
-        Set(car, "_repairZones", new[] { new Car.SRepairZone { Trigger = carGo.AddComponent<TriggerEvent>() } });
-        carGo.SetActive(true);
-        EngineLoop.Step(0.02f);
+        NewWorld<PaintingWorkerController>();
+        Car car = PaintCar();
+        EngineLoop.Run(15f);
 
-        // The lane tells its worker a car has parked (the lane's own listeners land with #17).
-        typeof(WorkerController).GetMethod("OnCarParked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(worker, new object[] { car });
-        EngineLoop.Run(3f);
-
-        Assert.Same(pump, worker.CurrentToolBench);
+        Assert.Equal(Color.blue, car.BodyMeshRenderer.material.color);
+        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsFullPainted);
+        Assert.True(Shown("Happy"));
+        Assert.Equal(new[] { car }, exited);
+        Assert.True(AtIdle);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 }

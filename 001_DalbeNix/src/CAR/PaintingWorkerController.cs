@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using CAR.Tools;
 using UnityEngine;
@@ -25,18 +26,19 @@ namespace CAR
 
         protected bool FindToolBench(out ToolBench target)
         {
-            if (_workerData.Car.AvailablesParts.Count > 0)
+            // Only a car still wanting paint is served, at its paint zones.
+            var slots = _workerData.Car.TryGetCarSpec<PaintingCarSpec>() is { IsUsed: true, IsDone: false } ? GetFreeSlots(CarData.ERepairType.BrokenPaint) : new List<Car.SRepairZone>();
+            if (slots.Count > 0)
             {
-                int nbPart = _workerData.Car.AvailablesParts.Count;
-                var slot = _workerData.Car.AvailablesParts[Random.Range(0, nbPart)];
+                int nbPart = slots.Count;
+                var slot = slots[Random.Range(0, nbPart)];
 
                 _workerData.NoGoalLeft = false;
                 _workerData.Target = slot.Trigger.transform;
 
-                // The bench is searched under the slot collider's parent, so bench and collider
-                // must share that parent. A null result still returns true.
-                target = slot.Trigger.transform.parent
-                    .GetComponentInChildren<ToolBench>();
+                // The bucket of the car's colour nearest the slot.
+                target = _toolBenches.OfType<PaintBucketToolBench>().Where(x => x.PaintColor == _workerData.Car.Data.PaintingRequested)
+                    .OrderBy(x => Vector3.Distance(x.transform.position, slot.Trigger.transform.position)).First();
 
                 return true;
             }
@@ -47,17 +49,18 @@ namespace CAR
         }
 
         /// <summary>
-        /// Picks the nearest free slot to the current target by its trigger position. Only Target
-        /// changes; _mainToolBench stays the bench from FindToolBench. An empty list leaves
-        /// everything untouched.
+        /// Picks the nearest free slot to the current target by its trigger position, after the gun
+        /// once the bucket is taken. Only Target changes; _mainToolBench stays the bench from
+        /// FindToolBench. An empty list leaves no goal.
         /// </summary>
         protected override void UpdateCurrentTarget()
         {
             // Search in radar list closest
             Vector3 stationPos = _workerData.Target.position;
-            var radarSlots = _workerData.Car.AvailablesParts;
+            var radarSlots = GetFreeSlots(CarData.ERepairType.BrokenPaint);
             var sortedSlots = radarSlots.OrderBy(x => Vector3.Distance(x.Trigger.transform.position, stationPos));
 
+            _workerData.NoGoalLeft = true;
             foreach (var radarSlot in sortedSlots)
             {
                 _workerData.NoGoalLeft = false;
@@ -65,6 +68,9 @@ namespace CAR
                     radarSlot.Trigger.transform;
                 break;
             }
+
+            if (CurrentToolBench is PaintBucketToolBench)
+                _workerData.Target = _toolBenches.OfType<PaintGunToolBench>().OrderBy(x => Vector3.Distance(x.transform.position, stationPos)).First().transform;
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -41,11 +42,6 @@ namespace CAR
             public bool NoGoalLeft;
         }
 
-        protected override void NoTool(bool stopMovement = false)
-        {
-            
-        }
-        
         protected override void Start()
         {
             base.Start();
@@ -95,6 +91,12 @@ namespace CAR
         }
 
         protected virtual void UpdateCurrentTarget() { }
+
+        /// <summary>
+        /// The car's zones needing the given service that the worker has not reached yet.
+        /// </summary>
+        protected List<Car.SRepairZone> GetFreeSlots(CarData.ERepairType repairType) =>
+            _workerData.Car.AvailablesParts.FindAll(x => x.RepairType == repairType && x.Trigger.CharacterController != this);
         
         protected void OnToolTaken(CharacterController characterController)
         {
@@ -120,22 +122,24 @@ namespace CAR
         private void OnCarUpdated(Car car) {}
 
         /// <summary>
-        /// At the bench the worker takes its tool and heads for the car's goal.
+        /// At a bench the worker takes its tool, at a goal it looks for the next one; it heads for
+        /// the car's goal, or idles when none is left.
         /// </summary>
         private void OnTargetReached()
         {
-            if (HasATool || _currentTarget == null || !_currentTarget.TryGetComponent(out ToolBench toolBench))
+            if (_currentTarget == null)
                 return;
-            SwitchTool(toolBench);
-            _currentTarget = _workerData.Target;
+            if (_currentTarget.TryGetComponent(out ToolBench toolBench))
+                SwitchTool(toolBench);
+            UpdateCurrentTarget();
+            _currentTarget = _workerData.NoGoalLeft ? null : _workerData.Target;
         }
 
         private void Update()
         {
             // Without a car to serve the worker waits at its idle target.
+            // The target goes to the current state each frame, as a new tool changes the state.
             Transform target = _workerData.Car != null && _currentTarget != null ? _currentTarget : _idleTarget;
-            if (target.position == _lastTarget.position)
-                return;
             _lastTarget.position = target.position;
             (GetCurrentState() as IAIMovement)?.UpdateTarget(_lastTarget.position);
         }

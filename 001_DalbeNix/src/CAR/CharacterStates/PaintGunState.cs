@@ -246,6 +246,8 @@ namespace CAR.CharacterStates
             // Reaching the spline's end counts as full progress, at or above any threshold in
             // 0..1.
             if (_splineController.Position == 1) _dotInput = 1;
+            if (GameManager.Instance.GameplayState == EGameplayState.Ongoing)
+                UpdateMovement(dt);
 
             // Recomputed every frame so an unlink from UpdateInput or elsewhere shows up here.
             _isLinkedToACar = _splineController != null && _splineController.SplineRoot != null;
@@ -282,6 +284,7 @@ namespace CAR.CharacterStates
 
         public void UpdateTarget(Vector3 target)
         {
+            _direction = target;
         }
     }
 }

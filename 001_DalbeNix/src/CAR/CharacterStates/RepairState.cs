@@ -36,6 +36,7 @@ namespace CAR.CharacterStates
 
         public void UpdateTarget(Vector3 target)
         {
+            _direction = target;
         }
 
         public void UpdateInput(Vector2 input)
@@ -45,6 +46,8 @@ namespace CAR.CharacterStates
         public override void UpdateState(float dt)
         {
             base.UpdateState(dt);
+            if (GameManager.Instance.GameplayState == EGameplayState.Ongoing)
+                UpdateMovement(dt);
             if (HeldPart == null) return;
             // Re-pinned every frame so the part stays in the hand with no rotation and unit scale,
             // whatever else moved it.
