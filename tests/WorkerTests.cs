@@ -32,6 +32,8 @@ public class WorkerTests
     FuelStation station;
     WorkerController worker;
     FuelToolBench redHose;
+    CarPartBench partBench;
+    BinBench bin;
     readonly List<Car> exited = new List<Car>();
     static readonly Vector3 Idle = new Vector3(10, 0, 10);
 
@@ -120,7 +122,16 @@ public class WorkerTests
             Bench<PaintBucketToolBench>(paint, gun, new Vector3(8, 0, 6), "_paintColor", CarData.EPaintType.Blue),
             Bench<PaintBucketToolBench>(paint, gun, new Vector3(4, 0, 8), "_paintColor", CarData.EPaintType.Red),
             Bench<PaintGunToolBench>(paint, gun, new Vector3(6, 0, 0), null, null),
+            partBench = Bench<CarPartBench>(go.GetComponent<RepairState>(), null, new Vector3(6, 0, -6), null, null),
         };
+        bin = Build<BinBench>("Bin", null, b =>
+        {
+            var box = b.gameObject.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            Set(b, "_trigger", box);
+            new GameObject("Lid").transform.SetParent(b.transform);
+            new GameObject("Open").transform.SetParent(b.transform);
+        }, new Vector3(-6, 0, 8));
 
         var zone = Build<UnlockZone>("Zone", null, z =>
         {
@@ -172,11 +183,18 @@ public class WorkerTests
             Set(bench, "<ToolType>k__BackingField", CharacterController.EToolType.PaintGunWithColor);
             if (colorField != null) Set(bench, colorField, color);
             if (bench is PaintBucketToolBench) Set(bench, "_selectedFX", Fx(bench.transform));
+            if (!(bench is CarPartBench)) return;
+            var part = Build<CarPart>("Spare", bench.transform, p => Set(p, "_feedbackFX", Fx(p.transform)));
+            part.SetRepairType(Repair.BrokenPart);
+            Set(bench, "<RepairType>k__BackingField", Repair.BrokenPart);
+            Set(bench, "<Part>k__BackingField", part);
+            Set(bench, "_modelParts", new[] { new CarPartBench.ModelPart { ModelType = Car.CarModel.Model1, Part = part } });
+            Set(bench, "_disk", new GameObject("Disk"));
         }, position);
 
-    // A car whose spec sits beside it, wanting what data asks, its zones of the given service on
-    // the spec's triggers, handed to the station, then parked.
-    Car Arrive<TSpec>(CarData data, Repair service, Action<TSpec, Func<Vector3, TriggerEvent>> set) where TSpec : CarSpec
+    // A car wanting what data asks, its zones of the given service (the spec's triggers, if built),
+    // handed to the station, then parked.
+    Car Arrive(CarData data, Repair service, Action<GameObject, Func<Vector3, TriggerEvent>> build)
     {
         var go = new GameObject("Car");
         go.SetActive(false);
@@ -189,12 +207,18 @@ public class WorkerTests
         {
             var trigger = Build<TriggerEvent>("Zone", go.transform, t => { t.gameObject.AddComponent<BoxCollider>(); t.TriggerWithLayers = ~0; }, position);
             var part = Build<CarPart>("Part", trigger.transform, p => { Set(p, "_brush", new GameObject("Brush")); Set(p, "_feedbackFX", Fx(p.transform)); });
-            zones.Add(new Car.SRepairZone { RepairType = service, Trigger = trigger, Part = part });
+            zones.Add(new Car.SRepairZone { RepairType = service, Trigger = trigger, Part = part, TutoTarget = trigger.transform });
             return trigger;
         }
-        Build<TSpec>("Spec", go.transform, spec => set(spec, Zone));
+        build(go, Zone);
+        new GameObject("Manager").AddComponent<CarManager>().transform.SetParent(go.transform);
+        var around = Build<CurvySpline>("Around", go.transform, spline =>
+        {
+            foreach (int z in new[] { -3, 0, 3 })
+                spline.Add().transform.localPosition = new Vector3(0, 0, z);
+        });
         foreach (var (field, value) in new (string, object)[] { ("_collider", go.AddComponent<BoxCollider>()), ("_repairZones", zones.ToArray()),
-            ("_moneySpawnTarget", go.transform), ("_bodyMeshRenderer", body), ("_playerSpline", Build<CurvySpline>("Around", go.transform)),
+            ("_moneySpawnTarget", go.transform), ("_bodyMeshRenderer", body), ("_playerSpline", around), ("_readyFX", Fx(go.transform, "Ready")),
             ("_paintableTexture", go.AddComponent<P3dPaintableTexture>()), ("_bubble", new Car.SBubble
             {
                 _mainBubble = Fx(go.transform, "Bubble"), _emojiWin = Fx(null, "Happy"), _emojiLose = Fx(null, "Angry"),
@@ -209,16 +233,16 @@ public class WorkerTests
         return car;
     }
 
-    Car FuelCar() => Arrive<FuelCarSpec>(Data("_fuelType", CarData.EFuelType.Red), Repair.EmptyTank, (spec, zone) =>
+    Car FuelCar() => Arrive(Data(("_fuelType", CarData.EFuelType.Red)), Repair.EmptyTank, (car, zone) => Build<FuelCarSpec>("Spec", car.transform, spec =>
     {
         Set(spec, "_visual", new GameObject("Gauge"));
         Set(spec, "_trigger", zone(new Vector3(0, 0, 3)));
         foreach (string fx in new[] { "_fillingToMuchFX", "_shiningFX" }) Set(spec, fx, Fx(spec.transform));
         Set(spec, "_goodSmokeFXs", new[] { Fx(spec.transform, "GoodSmoke") });
         Set(spec, "_badSmokeFXs", new[] { Fx(spec.transform, "BadSmoke") });
-    });
+    }));
 
-    Car PaintCar() => Arrive<PaintingCarSpec>(Data("_paintingRequested", CarData.EPaintType.Blue), Repair.BrokenPaint, (spec, zone) =>
+    Car PaintCar() => Arrive(Data(("_paintingRequested", CarData.EPaintType.Blue)), Repair.BrokenPaint, (car, zone) => Build<PaintingCarSpec>("Spec", car.transform, spec =>
     {
         Set(spec, "_paintingZone", new[] { new PaintingCarSpec.SPaintingZone { Trigger = zone(new Vector3(0, 0, 3)), OptionalMeshRenderers = new MeshRenderer[0] },
             new PaintingCarSpec.SPaintingZone { Trigger = zone(new Vector3(0, 0, -3)), OptionalMeshRenderers = new MeshRenderer[0] } });
@@ -226,12 +250,12 @@ public class WorkerTests
         Set(spec, "_colorMaskName", "_Mask");
         Set(spec, "_blueColor", Color.blue);
         Set(spec, "_redColor", Color.red);
-    });
+    }));
 
-    static CarData Data(string field, object value)
+    static CarData Data(params (string, object)[] fields)
     {
         var data = ScriptableObject.CreateInstance<CarData>();
-        Set(data, field, value);
+        foreach (var (field, value) in fields) Set(data, field, value);
         return data;
     }
 
@@ -282,6 +306,24 @@ public class WorkerTests
         Assert.Equal(Color.blue, car.BodyMeshRenderer.material.color);
         Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsFullPainted);
         Assert.True(Shown("Happy"));
+        Assert.Equal(new[] { car }, exited);
+        Assert.True(AtIdle);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void RepairWorkerFitsABenchPartForTheBrokenOneWhichItBinsThenIdles()
+    {
+        NewWorld<RepairWorkerController>();
+        foreach (var (field, value) in new (string, object)[] { ("_availabledBenches", new[] { partBench }), ("_binBench", bin), ("_defaultPartToRepair", 0), ("_carZoneIndexes", new[] { 0 }) })
+            Set(worker, field, value);
+        Car car = Arrive(Data(("_repairRequested", Repair.BrokenPart), ("_brokenPart", true)), Repair.BrokenPart, (go, zone) => zone(new Vector3(0, 0, 3)));
+        CarPart broken = car.RepairZones[0].Part;
+        EngineLoop.Run(15f);
+
+        Assert.True(car.IsRepaired && !car.Data.BrokenPart);
+        Assert.True(car.GetComponentsInChildren<CarPart>().Single().IsFixed);
+        Assert.True(broken.IsInBin && bin.HasAvailablePart(Repair.BrokenPart));
         Assert.Equal(new[] { car }, exited);
         Assert.True(AtIdle);
         Assert.Empty(EngineLoop.Exceptions);

@@ -34,7 +34,7 @@ namespace CAR
         /// array makes Random.Range return 0 and the lookup then throws.
         /// </summary>
         [SerializeField] private int[] _carZoneIndexes;
-        private Car _currentCar = null;
+        private Car _currentCar => _workerData.Car;
         public CarData.ERepairType CurrentObjectiveType { get; set; }
         public bool LookingForRepairedPart { get; private set; }
 
@@ -103,7 +103,7 @@ namespace CAR
 
             Debug.Log("Car is parked and now repairing the car!");
 
-            _currentCar = car;
+            _workerData.Car = car;
             Car carController = car;
 
             // A target kept from before this park is reused, so a new zone is chosen only after
@@ -151,6 +151,10 @@ namespace CAR
                 // the car is stopped.
                 StartAutoInteraction(true, null, 1);
             };
+
+            // The worker heads for the bench, then the zone.
+            _workerData.Target = _carSplineTarget;
+            FindToolBench();
         }
 
         public override void StartAutoInteraction(bool isInteractible, Action callback = null, float delay = -1)
@@ -184,6 +188,9 @@ namespace CAR
             LookingForRepairedPart = false;
             // Clearing the target lets the next OnCarParked choose a zone again.
             _carSplineTarget = null;
+            // The part taken off goes in the bin.
+            if (_currentCar)
+                _toBinRoutine = StartCoroutine(GoToBin());
 
             StartCoroutine(WaitBeforeUpdating());
         }

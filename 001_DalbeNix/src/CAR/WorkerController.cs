@@ -138,8 +138,9 @@ namespace CAR
         private void Update()
         {
             // Without a car to serve the worker waits at its idle target.
-            // The target goes to the current state each frame, as a new tool changes the state.
-            Transform target = _workerData.Car != null && _currentTarget != null ? _currentTarget : _idleTarget;
+            // Without a target (the car's or the bin's) the worker waits at its idle target; the
+            // target goes to the current state each frame, as a new tool changes the state.
+            Transform target = _currentTarget != null ? _currentTarget : _idleTarget;
             _lastTarget.position = target.position;
             (GetCurrentState() as IAIMovement)?.UpdateTarget(_lastTarget.position);
         }

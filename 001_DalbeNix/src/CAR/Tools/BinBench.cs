@@ -52,19 +52,22 @@ namespace CAR.Tools
         {
             base.OnCharacterStopTool(lastToolBench);
             // The part in the character's hand goes in the bin, and the character gives its tool back.
-            CarPart part = CharacterController.I.RepairState.HeldPart;
+            CarPart part = _character.RepairState.HeldPart;
             if (part == null || part.IsInBin)
                 return;
             part.ThrowInBin(transform.position, transform.rotation);
             _parts.Add(part);
             OnPartThrown?.Invoke(part.RepairType);
-            CharacterController.I.OnCarFinished();
+            _character.OnCarFinished();
         }
 
         protected override void OnTriggerEnter(Collider other)
         {
-            // Stops the character's current tool before entering, returning to its previous bench.
-            OnCharacterStopTool(CharacterController.I.PreviousToolBench);
+            // Stops the tool of the character entering (else the player's), returning to its
+            // previous bench.
+            _character = other.GetComponentInParent<CharacterController>() ?? CharacterController.I;
+            OnCharacterStopTool(_character.PreviousToolBench);
+            _character = null;
             base.OnTriggerEnter(other);
         }
 

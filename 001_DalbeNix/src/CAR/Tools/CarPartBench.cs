@@ -214,7 +214,7 @@ public class CarPartBench : TakableToolBench
 
 	protected override void OnCharacterStartTool()
 	{
-		if (CharacterController.I.HasATool && base.LeftAssistSlot != null && (CharacterController.I.CurrentToolBench.LeftAssistSlot == null || CharacterController.I.CurrentToolBench.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == base.AssistToolBench.RepairType)
+		if (base.Character.HasATool && base.LeftAssistSlot != null && (base.Character.CurrentToolBench.LeftAssistSlot == null || base.Character.CurrentToolBench.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == base.AssistToolBench.RepairType)
 		{
 			base.AssistToolBench = null;
 		}
