@@ -80,14 +80,9 @@ public class WorkerTests
         Set(misc, "_paintMaterials", Enumerable.Range(0, 5).Select(i => new Material((Shader)null)).ToArray());
         Build<ResourcesTools>("Resources", null, resources => Set(resources, "_miscData", misc));
 
-        // The worker with its states, tagged as a character, moved by its nav-mesh agent.
-        var go = new GameObject("Worker") { tag = "Character" };
+        // The states the benches name (the player's, left inactive); the worker gets copies.
+        var go = new GameObject("Player");
         go.SetActive(false);
-        go.transform.position = Idle;
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<Rigidbody>().isKinematic = true;
-        worker = go.AddComponent<TWorker>();
-        go.AddComponent<AIMover>().GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 0.3f;
         go.AddComponent<CharacterAnimator>();
         var states = go.AddComponent<CharacterStateManager>();
         Set(states, "currentState", go.AddComponent<NoToolState>());
@@ -110,11 +105,6 @@ public class WorkerTests
         });
         Set(paint, "_paintGun", gun);
         Set(go.AddComponent<RepairState>(), "_handHoldTransform", go.transform);
-        foreach (var (field, value) in new (string, object)[] { ("_characterStateManager", states), ("_painter", go.AddComponent<P3dPaintSphere>()),
-            ("_mecanimAnimator", go.AddComponent<Animator>()), ("_idleTarget", new GameObject("Idle").transform) })
-            Set(worker, field, value);
-        Get<Transform>(worker, "_idleTarget").position = Idle;
-
         ToolBench[] benches =
         {
             redHose = Bench<FuelToolBench>(fuel, nozzle, new Vector3(6, 0, -3), "_fuelType", CarData.EFuelType.Red),
@@ -124,6 +114,21 @@ public class WorkerTests
             Bench<PaintGunToolBench>(paint, gun, new Vector3(6, 0, 0), null, null),
             partBench = Bench<CarPartBench>(go.GetComponent<RepairState>(), null, new Vector3(6, 0, -6), null, null),
         };
+
+        // The worker, tagged as a character, moved by its nav-mesh agent.
+        go = UnityEngine.Object.Instantiate(go);
+        go.name = "Worker";
+        go.tag = "Character";
+        go.transform.position = Idle;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        worker = go.AddComponent<TWorker>();
+        go.AddComponent<AIMover>().GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 0.3f;
+        foreach (var (field, value) in new (string, object)[] { ("_characterStateManager", go.GetComponent<CharacterStateManager>()), ("_painter", go.AddComponent<P3dPaintSphere>()),
+            ("_mecanimAnimator", go.AddComponent<Animator>()), ("_idleTarget", new GameObject("Idle").transform) })
+            Set(worker, field, value);
+        Get<Transform>(worker, "_idleTarget").position = Idle;
+
         bin = Build<BinBench>("Bin", null, b =>
         {
             var box = b.gameObject.AddComponent<BoxCollider>();

@@ -120,9 +120,9 @@ namespace CAR
         public Account CurrentAccount { get; set; }
 
         /// <summary>
-        /// The active State.
+        /// The active State: the character's own state of the kind its bench names.
         /// </summary>
-        public BaseState CurrentState => CurrentToolBench != null ? CurrentToolBench.CharacterState as BaseState : _noToolState;
+        public BaseState CurrentState => CurrentToolBench != null ? System.Array.Find(GetComponentsInChildren<BaseState>(true), state => state.GetType() == CurrentToolBench.CharacterState.GetType()) : _noToolState;
 
         /// <summary>
         /// Mirrors CurrentState: without a previous bench this falls back to the no-tool state, and
