@@ -316,19 +316,38 @@ public class WorkerTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact]
-    public void RepairWorkerFitsABenchPartForTheBrokenOneWhichItBinsThenIdles()
+    // A repair worker, its bench and bin set, and a car wanting the repair, parked.
+    Car RepairCar(Repair repair)
     {
         NewWorld<RepairWorkerController>();
         foreach (var (field, value) in new (string, object)[] { ("_availabledBenches", new[] { partBench }), ("_binBench", bin), ("_defaultPartToRepair", 0), ("_carZoneIndexes", new[] { 0 }) })
             Set(worker, field, value);
-        Car car = Arrive(Data(("_repairRequested", Repair.BrokenPart), ("_brokenPart", true)), Repair.BrokenPart, (go, zone) => zone(new Vector3(0, 0, 3)));
+        return Arrive(Data(("_repairRequested", repair), ("_brokenPart", repair == Repair.BrokenPart), ("_burnedPart", repair == Repair.BurnedPart)), repair, (go, zone) => zone(new Vector3(0, 0, 3)));
+    }
+
+    [Fact]
+    public void RepairWorkerFitsABenchPartForTheBrokenOneWhichItBinsThenIdles()
+    {
+        Car car = RepairCar(Repair.BrokenPart);
         CarPart broken = car.RepairZones[0].Part;
         EngineLoop.Run(15f);
 
         Assert.True(car.IsRepaired && !car.Data.BrokenPart);
         Assert.True(car.GetComponentsInChildren<CarPart>().Single().IsFixed);
         Assert.True(broken.IsInBin && bin.HasAvailablePart(Repair.BrokenPart));
+        Assert.Equal(new[] { car }, exited);
+        Assert.True(AtIdle);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void RepairWorkerBinsABurnedPartWithNoBenchPart()
+    {
+        Car car = RepairCar(Repair.BurnedPart);
+        CarPart burned = car.RepairZones[0].Part;
+        EngineLoop.Run(15f);
+
+        Assert.True(burned.IsInBin && car.IsRepaired && !car.Data.BurnedPart);
         Assert.Equal(new[] { car }, exited);
         Assert.True(AtIdle);
         Assert.Empty(EngineLoop.Exceptions);

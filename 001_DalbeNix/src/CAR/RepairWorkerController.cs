@@ -152,9 +152,14 @@ namespace CAR
                 StartAutoInteraction(true, null, 1);
             };
 
-            // The worker heads for the bench, then the zone.
+            // The worker heads for the bench, then the zone; a burned part needs no bench part: the
+            // worker takes it off, then heads for the bin.
             _workerData.Target = _carSplineTarget;
-            FindToolBench();
+            if (!FindToolBench() && car.Data.BurnedPart)
+            {
+                _currentTarget = _carSplineTarget;
+                _workerData.Target = _binBench.transform;
+            }
         }
 
         public override void StartAutoInteraction(bool isInteractible, Action callback = null, float delay = -1)
