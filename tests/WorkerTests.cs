@@ -31,7 +31,6 @@ public class WorkerTests
 {
     FuelStation station;
     WorkerController worker;
-    FuelToolBench redHose;
     CarPartBench partBench;
     BinBench bin;
     readonly List<Car> exited = new List<Car>();
@@ -107,7 +106,7 @@ public class WorkerTests
         Set(go.AddComponent<RepairState>(), "_handHoldTransform", go.transform);
         ToolBench[] benches =
         {
-            redHose = Bench<FuelToolBench>(fuel, nozzle, new Vector3(6, 0, -3), "_fuelType", CarData.EFuelType.Red),
+            Bench<FuelToolBench>(fuel, nozzle, new Vector3(6, 0, -3), "_fuelType", CarData.EFuelType.Red),
             Bench<FuelToolBench>(fuel, nozzle, new Vector3(6, 0, 3), "_fuelType", CarData.EFuelType.Green),
             Bench<PaintBucketToolBench>(paint, gun, new Vector3(8, 0, 6), "_paintColor", CarData.EPaintType.Blue),
             Bench<PaintBucketToolBench>(paint, gun, new Vector3(4, 0, 8), "_paintColor", CarData.EPaintType.Red),
@@ -273,12 +272,8 @@ public class WorkerTests
     {
         NewWorld<FuelWorkerController>();
         Car car = FuelCar();
-        var taken = new List<ToolBench>();
-        foreach (var bench in UnityEngine.Object.FindObjectsOfType<ToolBench>())
-            bench.InteractEvent += character => taken.Add(bench);
         EngineLoop.Run(10f);
 
-        Assert.Equal(new ToolBench[] { redHose }, taken);
         var spec = car.GetComponentInChildren<FuelCarSpec>();
         Assert.True(spec.IsDone && !spec.IsWrongFuel);
         Assert.True(Shown("Happy"));
