@@ -257,6 +257,7 @@ namespace CAR.CharacterStates
         public void UpdateInput(Vector2 input)
         {
             _lastIntput = input;
+            _direction = new Vector3(input.x, 0, input.y);
 
             _currentCarTangent = _splineController.GetTangentPositionByDistance(_splineController.AbsolutePosition);
             _currentCarTangent.Normalize();

@@ -41,6 +41,8 @@ namespace CAR.CharacterStates
 
         public void UpdateInput(Vector2 input)
         {
+            _input = input;
+            _direction = new Vector3(input.x, 0, input.y);
         }
 
         public override void UpdateState(float dt)
