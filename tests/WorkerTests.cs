@@ -25,7 +25,7 @@ using static TestUtil;
 using Repair = CAR.CarData.ERepairType;
 using CharacterController = CAR.CharacterController;
 
-// A worker on the open main lane of a fuel station (as FuelPaintTests builds it), idling at
+// A worker hired on the open main lane of a fuel station (as FuelPaintTests builds it), idling at
 // (10,0,10); the car parks at the origin, its zones at z = 3 and -3.
 public class WorkerTests
 {
@@ -151,7 +151,7 @@ public class WorkerTests
             lane.transform.position = new Vector3(0, 0, -20);
             var fields = new Dictionary<string, object>
             {
-                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = new WorkerController[0],
+                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = name == "Main" ? new[] { worker } : new WorkerController[0],
                 ["_characterToolBenches"] = laneBenches, ["_frontRoad"] = Path(Vector3.zero, new Vector3(10, 0, -20)).GetComponent<Road>(),
                 ["_traficLight"] = Build<TraficLight>("Light", lane.transform, light => Set(light, "_mesh",
                     Build<MeshRenderer>("Mesh", light.transform, mesh => mesh.materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) }))),
@@ -173,7 +173,11 @@ public class WorkerTests
         });
         station.MainLane.SetActive(true, false);
         Set(worker, "_defaultLane", station.MainLane);
-        go.SetActive(true);
+        Assert.False(go.activeSelf);
+        // The lane's worker zone paid: the lane hires its worker.
+        typeof(UnlockZone).GetProperty("Level").SetValue(zone, 1);
+        zone.SetActive(true, false);
+        Assert.True(go.activeSelf);
         EngineLoop.Run(0.5f);
     }
 
