@@ -33,18 +33,19 @@ public class FuelPaintTests
     internal PaintGunToolBench gunBench;
     readonly List<Car> exited = new List<Car>();
 
-    static T Build<T>(string name, Transform parent, Action<T> set = null) where T : Component
+    internal static T Build<T>(string name, Transform parent, Action<T> set = null, Vector3 position = default) where T : Component
     {
         var go = new GameObject(name);
         go.SetActive(false);
         go.transform.SetParent(parent, false);
+        go.transform.localPosition = position;
         T component = go.AddComponent<T>();
         set?.Invoke(component);
         go.SetActive(true);
         return component;
     }
 
-    static ParticleSystem Fx(Transform parent, string name = "Fx") => Build<ParticleSystem>(name, parent);
+    internal static ParticleSystem Fx(Transform parent, string name = "Fx") => Build<ParticleSystem>(name, parent);
 
     static TriggerEvent Trigger(Transform parent, Vector3 position) => Build<TriggerEvent>("Trigger", parent, t =>
     {
@@ -53,7 +54,7 @@ public class FuelPaintTests
         t.TriggerWithLayers = ~0;
     });
 
-    static SplineMeshInstantiator Path(Vector3 a, Vector3 b)
+    internal static SplineMeshInstantiator Path(Vector3 a, Vector3 b)
     {
         var go = new GameObject("Path");
         var spline = go.AddComponent<CurvySpline>();

@@ -22,6 +22,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 using static TestUtil;
+using static FuelPaintTests;
 using Repair = CAR.CarData.ERepairType;
 using CharacterController = CAR.CharacterController;
 
@@ -35,31 +36,6 @@ public class WorkerTests
     BinBench bin;
     readonly List<Car> exited = new List<Car>();
     static readonly Vector3 Idle = new Vector3(10, 0, 10);
-
-    static T Build<T>(string name, Transform parent, Action<T> set = null, Vector3 position = default) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = position;
-        T component = go.AddComponent<T>();
-        set?.Invoke(component);
-        go.SetActive(true);
-        return component;
-    }
-
-    static ParticleSystem Fx(Transform parent, string name = "Fx") => Build<ParticleSystem>(name, parent);
-
-    static SplineMeshInstantiator Path(Vector3 a, Vector3 b)
-    {
-        var go = new GameObject("Path");
-        var spline = go.AddComponent<CurvySpline>();
-        spline.Add().transform.position = a;
-        spline.Add().transform.position = b;
-        Set(go.AddComponent<Road>(), "_spline", spline);
-        Set(go.AddComponent<SplineMeshInstantiator>(), "_spline", spline);
-        return go.GetComponent<SplineMeshInstantiator>();
-    }
 
     void NewWorld<TWorker>() where TWorker : WorkerController
     {
