@@ -163,6 +163,7 @@ public class FuelPaintTests
                 ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
                 Set(s, field, value);
         });
+        EngineLoop.Step(0.02f);
         station.MainLane.SetActive(true, false);
     }
 

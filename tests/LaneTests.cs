@@ -64,14 +64,14 @@ public class LaneTests
         EngineLoop.Step(0.02f);
         hero.account.Gain(coin, 100);
 
+        var stations = new GameObject("Station");
+        stations.SetActive(false);
+        station = stations.AddComponent<WashingStation>();
         var mainStat = ScriptableObject.CreateInstance<IncrementalStat>();
         stationZone = Zone(mainStat);
         nextZone = Zone(ScriptableObject.CreateInstance<IncrementalStat>());
         nextZone.SetLocked(true, false);
         TestUtil.Set(stationZone, "_nextZones", new[] { nextZone });
-        var stations = new GameObject("Station");
-        stations.SetActive(false);
-        station = stations.AddComponent<WashingStation>();
         TestUtil.Set(station, "_waterMesh", new[] { new GameObject("Water") });
         TestUtil.Set(station, "_stationZone", stationZone);
         TestUtil.Set(station, "_transitionWith", new[] { nextZone });
@@ -81,6 +81,7 @@ public class LaneTests
         TestUtil.Set(station, "_topLane", NewLane<Lane>(5, topZone = Zone(null), null));
         TestUtil.Set(station, "_bottomLane", NewLane<Lane>(-5, bottomZone = Zone(null), null));
         stations.SetActive(true);
+        EngineLoop.Step(0.02f);
     }
 
     static T Build<T>(string name, Transform parent, Action<T> set) where T : Component
@@ -94,11 +95,13 @@ public class LaneTests
         return component;
     }
 
-    // A zone of one 10-coin level, levelling the stat given (the lane's revenue), away from the rest.
+    // A zone of one 10-coin level, levelling the stat given (the lane's revenue), away from the rest,
+    // in the station (it loads its save once the station is on).
     UnlockZone Zone(IncrementalStat stat)
     {
         var go = new GameObject("Zone");
         go.SetActive(false);
+        go.transform.SetParent(station.transform);
         go.transform.position = new Vector3(100 * ++zones, 0, 0);
         go.AddComponent<BoxCollider>().isTrigger = true;
         var zone = go.AddComponent<UnlockZone>();

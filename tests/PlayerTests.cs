@@ -215,17 +215,18 @@ public class PlayerTests
         Assert.False(Get<InteractionUI>(player, "_interactionUI").gameObject.activeSelf);
     }
 
+    // The finger is down before the interaction starts, as when the player walks in on the stick.
     [Fact]
     public void PressedInteractionFillsWhileTheFingerIsHeldAndReportsSuccess()
     {
         NewGame();
         var results = new List<(bool, bool)>();
         var bar = Get<PressedInteractionUI>(player, "_pressedInteractionUI");
+        Mouse(200, 200, true);
         player.StartPressedInteraction(true, (success, perfect) => results.Add((success, perfect)));
         Assert.True(bar.gameObject.activeSelf);
         Assert.True(Get<GameObject>(bar, "_perfectZone").activeSelf);
 
-        Mouse(200, 200, true);
         EngineLoop.Run(0.5f);
         Assert.Empty(results);
         Assert.False(player.CanMove);
@@ -283,6 +284,7 @@ public class PlayerTests
         player.transform.position = go.transform.position;
         EngineLoop.Run(0.5f);
         Assert.True(zone.IsUnlocked);
+        Assert.True(player.CanMove);
         Assert.Equal(0, Money);
         Assert.Empty(EngineLoop.Exceptions);
     }

@@ -127,7 +127,7 @@ public class WorkerTests
             lane.transform.position = new Vector3(0, 0, -20);
             var fields = new Dictionary<string, object>
             {
-                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = name == "Main" ? new[] { worker } : new WorkerController[0],
+                ["_station"] = station, ["_pos"] = new GameObject("Stand").transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = name == "Main" ? new[] { worker } : new WorkerController[0],
                 ["_characterToolBenches"] = laneBenches, ["_frontRoad"] = Path(Vector3.zero, new Vector3(10, 0, -20)).GetComponent<Road>(),
                 ["_traficLight"] = Build<TraficLight>("Light", lane.transform, light => Set(light, "_mesh",
                     Build<MeshRenderer>("Mesh", light.transform, mesh => mesh.materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) }))),
@@ -147,6 +147,7 @@ public class WorkerTests
                 ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
                 Set(s, field, value);
         });
+        EngineLoop.Step(0.02f);
         station.MainLane.SetActive(true, false);
         Set(worker, "_defaultLane", station.MainLane);
         Assert.False(go.activeSelf);

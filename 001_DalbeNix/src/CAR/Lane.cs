@@ -193,11 +193,12 @@ namespace CAR
         public Vector3 GetParkingPos() => _pos.position;
 
         /// <summary>
-        /// Run by the station at its Awake, for locked lanes too (their own Awake waits for their
-        /// activation): the lane's revenue is linked to its account and money stack, its benches get
-        /// the lane, and it follows its worker and revenue zones. The revenue zone unlocks the lane:
-        /// paying it raises UnlockLaneEvent, and a zone paid in an earlier session unlocks the lane
-        /// at once, without animation. The zones must have loaded their save (their Awake) before.
+        /// Run by the station at its Start, for locked lanes too: the lane's revenue is linked to its
+        /// account and money stack, its benches get the lane, and it follows its worker and revenue
+        /// zones. The revenue zone unlocks the lane: paying it raises UnlockLaneEvent, and a zone paid
+        /// in an earlier session unlocks the lane at once, without animation. A lane left locked (not
+        /// opened by another) is closed: hidden with its benches, its worker zone locked. The zones
+        /// must have loaded their save (their Awake) before.
         /// </summary>
         public void InitLockFromSave(Action<bool> unlockCallback) => InitLockFromSave(() => unlockCallback(false));
 
@@ -212,6 +213,8 @@ namespace CAR
             UpdateRevenueDisplay();
             if (_revenueZone.IsActive)
                 unlockCallback();
+            else if (!IsActive)
+                SetActive(false, false);
         }
 
         public void AddCarParkedListener(UnityAction<Car> callback) => _carIsParkedEvent.AddListener(callback);

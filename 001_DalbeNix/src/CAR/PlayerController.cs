@@ -137,14 +137,12 @@ namespace CAR
         {
             if (_isInteractibleWithCharacter == false) return;
 
-            // The routine starts only if a finger is already down when the UI signals ready.
-            // Otherwise nothing fills until the next StartPressedInteraction.
+            // The routine starts when the UI signals ready, which it does once a finger is down
+            // (possibly since before this call, as when the player walks in holding the stick).
             _pressedInteractionUI.StartInteraction(withPerfectZone, () =>
             {
-                if (_isPressed == true)
-                {
-                    StartCoroutine(PressingInputRoutine(withPerfectZone, callback));
-                }
+                _isPressed = true;
+                StartCoroutine(PressingInputRoutine(withPerfectZone, callback));
             });
 
             // Handlers are registered on every call, and removed by the routine or
@@ -359,7 +357,7 @@ namespace CAR
                     yield return new WaitForEndOfFrame();
                 }
 
-                if (_usingUnlockZone == false)
+                if (_usingUnlockZone == false && unlockZone.IsUnlocked == false)
                 {
                     _usingUnlockZone = true;
                     SetCurrentUnlockZone(unlockZone);
@@ -377,6 +375,7 @@ namespace CAR
 
             _currentUnlockZone = null;
             _usingUnlockZone = false;
+            SetLock(value: false);
 
             // If the player still stands in the zone's collider, the enter is replayed so the next
             // zone there can be claimed without leaving and re-entering.

@@ -215,7 +215,8 @@ namespace CAR {
                 callback: c => {
                     this.OnMoveToStandCompleted(c);
                     callback?.Invoke(c);
-                }
+                },
+                end: car.CurrentLane.GetParkingPos()
             );
         }
 
@@ -529,18 +530,17 @@ namespace CAR {
                 // A lane opened while cars wait takes one of them.
                 lane.ActiveLaneEvent += (activeLane, isActive) => this.OnWaitingCarListUpdated();
             }
+        }
 
-            // Save-based unlocks run after the event subscriptions, then the zone lock state is
-            // recomputed from the resulting lane states.
+        protected virtual void Start() {
+            // Save-based unlocks run once the zones (children of the station) have loaded their save
+            // in their Awake, then the zone lock state is recomputed from the resulting lane states.
             this._topLane.InitLockFromSave(OnUnlockTopLane);
             this._bottomLane.InitLockFromSave(OnUnlockBottomLane);
             this._mainLane.InitLockFromSave(OnUnlockMainLaneBySave);
 
             this.UpdateStationZoneLocked();
             this.UpdateNextStationZoneLocked();
-        }
-
-        protected virtual void Start() {
         }
         #endregion
     }
