@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CAR;
+using CAR.Tools;
 using DalbeNix.AudioManager;
 using DalbeNix.Core;
 using DalbeNix.Core.Save;
@@ -81,7 +82,6 @@ public class LaneTests
         TestUtil.Set(station, "_topLane", NewLane<Lane>(5, topZone = Zone(null), null));
         TestUtil.Set(station, "_bottomLane", NewLane<Lane>(-5, bottomZone = Zone(null), null));
         stations.SetActive(true);
-        EngineLoop.Step(0.02f);
     }
 
     static T Build<T>(string name, Transform parent, Action<T> set) where T : Component
@@ -203,6 +203,7 @@ public class LaneTests
         EngineLoop.Run(2.5f);
         Assert.True(bottom.CurrentCar == first && bottom.CarIsParked);
         Assert.True(main.CurrentCar == second && main.CarIsParked);
+        Assert.Equal((-5f, 0f), (first.transform.position.z, second.transform.position.z));
         Assert.Equal(new[] { third }, bottom.WaitingCars);
 
         first.GetComponent<Washed>().Finish();
@@ -251,6 +252,25 @@ public class LaneTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The locked station's main lane, on as the game's scene has it, holds a bench.
+    [Fact]
+    public void AClosedLanesWorkerZoneTakesNoMoneyAndItsBenchGivesNoTool()
+    {
+        NewWorld();
+        WashingTests.Managers();
+        PlayerController player = WashingTests.Player();
+        var bench = WashingTests.Bench<SpongeToolBench>(-1f, 1f, player.SpongeState, TestUtil.Get<SpongeTool>(player.SpongeState, "_sponge"));
+        bench.transform.SetParent(station.MainLane.transform);
+        TestUtil.Set(station.MainLane, "_characterToolBenches", new ToolBench[] { bench });
+        station.MainLane.gameObject.SetActive(true);
+        UnlockZone workerZone = TestUtil.Get<UnlockZone>(station.MainLane, "_workerZone");
+        Pay(workerZone);
+        WashingTests.Go(player, 5f, 0f);
+        Assert.Equal(0, workerZone.Level);
+        Assert.Null(player.CurrentToolBench);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Fact]
     public void PayingALaneZoneOpensTheLaneAndTheNextStationZoneAndComesBackAfterAReload()
     {
@@ -265,6 +285,7 @@ public class LaneTests
         Assert.False(stationZone.IsLocked || nextZone.IsLocked);
 
         NewWorld(save);
+        EngineLoop.Step(0.02f);
         Assert.True(station.MainLane.IsActive && station.BottomLane.IsActive);
         Assert.False(station.TopLane.IsActive);
         Assert.False(nextZone.IsLocked);
