@@ -9,6 +9,7 @@ using DalbeNix.CameraManager;
 using DalbeNix.CharacterController.Scripts.Runtime;
 using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels.Scenes;
+using DalbeNix.Menus;
 using DalbeNix.VibrationManager;
 using DalbeNix.Vault;
 using FluffyUnderware.Curvy;
@@ -119,12 +120,13 @@ public class WashingTests
         return component;
     }
 
-    // The managers the wash calls on beside the lanes' world: camera (shakes), vibrations, drags, level.
+    // The managers the wash calls on beside the lanes' world: camera (shakes), vibrations, drags, menus, level.
     internal static CameraManager Managers()
     {
         CameraManager camera = Build<CameraManager>("Camera", null, c => Set(c, "camera", c.GetComponent<Camera>()));
         Build<VibrationManager>("Vibrations", null);
         Build<SharedManager>("Shared", null);
+        Build<MenuManager>("Menus", null, menus => menus.UseScreenSpaceCamera = false);
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
         Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);

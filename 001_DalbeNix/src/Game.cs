@@ -7,4 +7,9 @@ using UnityEngine;
 public class Game : SingletonAutoInitialize<Game>
 {
     public float Money => PlayerPrefs.GetInt(nameof(Money));
+
+    /// <summary>
+    /// The player's character.
+    /// </summary>
+    public CAR.CharacterController MainCharacter => CAR.CharacterController.I;
 }

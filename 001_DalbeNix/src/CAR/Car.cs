@@ -187,6 +187,11 @@ namespace CAR
         public VIPCarSpec VIPSpec => TryGetCarSpec<VIPCarSpec>();
         public bool InStation => CurrentCarZone != null && CurrentCarZone.IsStation;
         public Transform Transform => transform;
+        public Transform CachedTransform => transform;
+        /// <summary>
+        /// The car drives itself.
+        /// </summary>
+        public Car CarController => this;
         public Transform FollowSplineTransform => _playerSpline.transform;
         public float CurrentSpeed => SplineController.Speed;
         public bool IsUsingNavMesh => GetComponent<UnityEngine.AI.NavMeshAgent>() != null;

@@ -217,6 +217,17 @@ namespace CAR
         public EToolType ToolType => CurrentToolBench != null ? CurrentToolBench.ToolType : EToolType.NoTool;
         public bool HasATool => CurrentToolBench != null;
         public bool IsCarryingGeneric => HasATool && ToolType != EToolType.CarPart;
+        public CharacterAnimator CharacterAnimator => GetComponentInChildren<CharacterAnimator>();
+        public Rigidbody Rigidbody => GetRigidbody();
+        public Transform CachedTransform => transform;
+        /// <summary>
+        /// The character holds its movement settings (Acceleration, TargetSpeed) itself.
+        /// </summary>
+        public CharacterController PlayerController => this;
+        /// <summary>
+        /// The character hands itself its tools.
+        /// </summary>
+        public CharacterController ToolGiver => this;
 
         #endregion Getter
 
@@ -248,6 +259,12 @@ namespace CAR
         public bool IsTurning() => Direction != Vector3.zero && Vector3.Angle(transform.forward, Direction) > 1f;
 
         public void SetVisualRotation(Vector3 forward) => VisualTransform.forward = forward;
+
+        public bool SetDestination(Vector3 target) => NavMesh.SetDestination(target);
+
+        public void TakeWaterGun() => GetComponentInChildren<Tools.WaterJetTool>(true).SetActive(true);
+
+        public void ReleaseWaterGun() => GetComponentInChildren<Tools.WaterJetTool>(true).SetActive(false);
 
         public Car GetCarInRange() => _currentLane != null ? _currentLane.CurrentCar : null;
 

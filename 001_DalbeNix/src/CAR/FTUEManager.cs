@@ -54,7 +54,6 @@ namespace CAR {
         }
 
         public void DrawDebugInfos() {
-            Debug.Log($"{_name} step {CurrentStep}/{_steps.Length} conditions {PlayerPrefs.GetString(CURRENT_CONDITIONS_NAME, "")}");
         }
 
         // Start is called before the first frame update

@@ -137,7 +137,6 @@ namespace CAR
 
         private void Update()
         {
-            // Without a car to serve the worker waits at its idle target.
             // Without a target (the car's or the bin's) the worker waits at its idle target; the
             // target goes to the current state each frame, as a new tool changes the state.
             Transform target = _currentTarget != null ? _currentTarget : _idleTarget;

@@ -49,6 +49,12 @@ namespace CAR.CharacterStates
         /// The tool of the bench the character took.
         /// </summary>
         public MonoBehaviour Tool { get; set; }
+
+        /// <summary>
+        /// The character this state moves, and the car it works on.
+        /// </summary>
+        protected CharacterController MyCharacter => _character;
+        protected Car LinkedCar => _car;
         
         /// <summary>
         /// Animator parameter hashes are computed once and shared by every state, so names must

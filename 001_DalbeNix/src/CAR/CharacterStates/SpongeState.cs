@@ -6,6 +6,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.AI;
 using CAR.Tools;
+using Ticket;
 using DG.Tweening;
 using Lofelt.NiceVibrations;
 using PaintIn3D;
@@ -71,6 +72,8 @@ namespace CAR.CharacterStates
 
         public void LinkCar(Car car)
         {
+            DalbeNix.Menus.MenuManager.Instance.OnDragPanePainting();
+            TicketManager.GetCarPaint();
             HapticPatterns.PlayEmphasis();
 
             // Drives _dotInput toward _exitThreshold over the spin duration while the car is
@@ -202,6 +205,8 @@ namespace CAR.CharacterStates
             SharedManager.Instance.DragWash -= Wash;
             SharedManager.Instance.DragWash -= FollowSplineCar;
 
+            TicketManager.EndCarPainting();
+
             _splineController.Position = 0;
             // Resets the sponge and its follow point so the next entry starts from the hand pose.
             _sponge.transform.localPosition = Vector3.zero;
@@ -211,10 +216,11 @@ namespace CAR.CharacterStates
 
             _animator.SetInteger(Soap, 0);
 
-            // Removes the sponge only when progress reached the threshold.
+            // Reports the job and removes the sponge only when progress reached the threshold.
             // Otherwise the sponge is kept.
             if (_dotInput >= _exitThreshold)
             {
+                TicketManager.CarPainted();
                 _sponge.DestroySelf();
             }
         }

@@ -42,10 +42,10 @@ namespace CAR.CharacterStates
 
         public override void EnterState(float dt, CharacterStateBase fromState)
         {
-            CharacterAnimator.SetTrigger(FuelGun);
+            MyCharacter.CharacterAnimator.SetTrigger(FuelGun);
             _tool.Gun.SetActive(true);
             
-            _character.GetRigidbody().velocity = Vector3.zero;
+            MyCharacter.Rigidbody.velocity = Vector3.zero;
         }
 
         public override void ExitState(float dt, CharacterStateBase toState)
@@ -53,15 +53,15 @@ namespace CAR.CharacterStates
             _tool.Joystick.SetActive(false);
             _tool.Gun.SetActive(false);
 
-            _character.GetRigidbody().velocity = Vector3.zero;
+            MyCharacter.Rigidbody.velocity = Vector3.zero;
         }
 
         public override void UpdateState(float dt)
         {
-            if (_character.IsUsingNavMesh)
+            if (MyCharacter.IsUsingNavMesh)
             {
-                _character.NavMesh.SetDestination(_car.transform.position);
-                float currentVelocity = _character.NavMesh.velocity.magnitude;
+                MyCharacter.SetDestination(LinkedCar.transform.position);
+                float currentVelocity = MyCharacter.NavMesh.velocity.magnitude;
                 float targetVelocity = _isLinkedToACar ? _speed : 0;
                 // When the NavMesh speed already matches the target, skip rewriting it so the
                 // agent's own steering is left alone.
@@ -70,28 +70,28 @@ namespace CAR.CharacterStates
 
                 // The speed changes by at most Acceleration * dt per frame. For example,
                 // Acceleration 10 and dt 0.02 allow 0.2 per frame.
-                currentVelocity = Mathf.MoveTowards(currentVelocity, targetVelocity, _character.Acceleration * dt);
+                currentVelocity = Mathf.MoveTowards(currentVelocity, targetVelocity, MyCharacter.PlayerController.Acceleration * dt);
 
-                _character.NavMesh.velocity = _character.NavMesh.transform.forward * currentVelocity;
+                MyCharacter.NavMesh.velocity = MyCharacter.NavMesh.transform.forward * currentVelocity;
             }
             else
             {
-                float currentVelocity = _character.GetRigidbody().velocity.magnitude;
+                float currentVelocity = MyCharacter.Rigidbody.velocity.magnitude;
 
-                DalbeNix.Scripts.Runtime.AnimateUtility.AnimateValue(dt, ref currentVelocity, _isLinkedToACar ? _speed : 0, _character.Acceleration);
+                DalbeNix.Scripts.Runtime.AnimateUtility.AnimateValue(dt, ref currentVelocity, _isLinkedToACar ? _speed : 0, MyCharacter.PlayerController.Acceleration);
 
-                _character.GetRigidbody().velocity = _character.VisualTransform.forward * currentVelocity;
+                MyCharacter.Rigidbody.velocity = MyCharacter.VisualTransform.forward * currentVelocity;
 
                 Vector3 visualforward =
-                    Vector3.Lerp(_character.VisualTransform.forward, _character.GetRigidbody().velocity.normalized,
+                    Vector3.Lerp(MyCharacter.VisualTransform.forward, MyCharacter.Rigidbody.velocity.normalized,
                                  _visualFollowSpeedWithWaterGunOn * dt);
 
                 // Ignore turns that would barely change the heading, so the visual does not jitter
                 // around its current facing.
-                if (Vector3.Dot(visualforward, _character.VisualTransform.forward.normalized) > 0.99f)
+                if (Vector3.Dot(visualforward, MyCharacter.VisualTransform.forward.normalized) > 0.99f)
                     return;
 
-                _character.VisualTransform.forward = visualforward;
+                MyCharacter.VisualTransform.forward = visualforward;
             }
         }
 
@@ -101,7 +101,7 @@ namespace CAR.CharacterStates
             _tool.SetLinkedCar(car);
             // This speed is read once at link time. A car at 6 gives 8, so the character can keep
             // pace with the nozzle.
-            _speed = car.CurrentSpeed + 2;
+            _speed = car.CarController.CurrentSpeed + 2;
 
             _isLinkedToACar = true;
         }
@@ -115,18 +115,18 @@ namespace CAR.CharacterStates
 
         public void UpdateInput(Vector2 input)
         {
-            if (!_character.IsUsingNavMesh && !_isLinkedToACar)
+            if (!MyCharacter.IsUsingNavMesh && !_isLinkedToACar)
             {
                 // The product of the two child z scales is used as a constant speed along the
                 // facing direction.
                 float miniDistance = _tool.Gun.transform.GetChild(0).localScale.z * _tool.Gun.transform.GetChild(0).GetChild(0).localScale.z;
-                _character.GetRigidbody().velocity = _character.VisualTransform.forward * miniDistance;
+                MyCharacter.Rigidbody.velocity = MyCharacter.VisualTransform.forward * miniDistance;
                 
                 // When the input points almost straight backwards, flip instantly. A Lerp between
                 // opposite vectors passes near zero length.
-                if (Vector3.Dot(new Vector3(input.x, 0, input.y), _character.VisualTransform.forward) < -0.99f )
+                if (Vector3.Dot(new Vector3(input.x, 0, input.y), MyCharacter.VisualTransform.forward) < -0.99f )
                 {
-                    _character.SetVisualRotation(_character.VisualTransform.forward * -1);
+                    MyCharacter.SetVisualRotation(MyCharacter.VisualTransform.forward * -1);
                     return;
                 }
                 
@@ -137,12 +137,12 @@ namespace CAR.CharacterStates
 
                 inputNormalized = Mathf.Lerp(inputNormalized, 1, Time.deltaTime * inputNormalized);
 
-                Vector3 visualforward = Vector3.Lerp(_character.VisualTransform.forward, new Vector3(input.x, 0, input.y), _visualFollowSpeedWithWaterGunOn * inputNormalized *Time.deltaTime);
+                Vector3 visualforward = Vector3.Lerp(MyCharacter.VisualTransform.forward, new Vector3(input.x, 0, input.y), _visualFollowSpeedWithWaterGunOn * inputNormalized *Time.deltaTime);
 
-                if (Vector3.Dot(visualforward, _character.VisualTransform.forward.normalized) > 0.99f)
+                if (Vector3.Dot(visualforward, MyCharacter.VisualTransform.forward.normalized) > 0.99f)
                     return;
                 
-                _character.SetVisualRotation(visualforward);
+                MyCharacter.SetVisualRotation(visualforward);
             }
         }
 
@@ -151,7 +151,7 @@ namespace CAR.CharacterStates
             // The target argument is ignored. The agent always heads for the fuel point at a fixed
             // speed of 15.
             _speed = 15;
-            _character.NavMesh.SetDestination(_tool.FuelTransform.position);
+            MyCharacter.SetDestination(_tool.FuelTransform.position);
         }
         
 

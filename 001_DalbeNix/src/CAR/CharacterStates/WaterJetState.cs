@@ -64,51 +64,51 @@ namespace CAR.CharacterStates
 
             _followTransform.position = _splineController.Transform.position;
 
-            Vector3 dir = _followTransform.position - _character.GetRigidbody().transform.position;
+            Vector3 dir = _followTransform.position - MyCharacter.Rigidbody.transform.position;
             dir.y = 0;
 
             float dist = dir.magnitude;
 
             // This is dir * dt * 5, so speed scales with distance. At 2 m away and dt 0.02, the
             // speed is 0.2.
-            _character.GetRigidbody().velocity = dir.normalized * dist * dt * 5;
+            MyCharacter.Rigidbody.velocity = dir.normalized * dist * dt * 5;
 
-            _gun.Gun.transform.position = _character.GetRigidbody().transform.position;
+            _gun.Gun.transform.position = MyCharacter.Rigidbody.transform.position;
 
             // Take the spline point nearest the character, not a point advanced over time. Its
             // tangent then orients both the gun and the body.
             _washingCarSpec.currentSplineDistance = _washingCarSpec.splineController.TFtoDistance(
-                _washingCarSpec.splineController.Spline.GetNearestPointTF(_character.GetRigidbody().transform.position));
+                _washingCarSpec.splineController.Spline.GetNearestPointTF(MyCharacter.Rigidbody.transform.position));
             Vector3 currentTangent =
                 _washingCarSpec.splineController.InterpolateTangentByDistance(_washingCarSpec.currentSplineDistance);
             // Flatten the tangent so the gun and the body stay upright on slopes.
             currentTangent.y = 0;
             _gun.Gun.transform.forward = currentTangent;
-            _character.VisualTransform.forward = currentTangent;
+            MyCharacter.VisualTransform.forward = currentTangent;
         }
 
         public override void EnterState(float dt, CharacterStateBase fromState)
         {
             currentRotateSpeed = _rotateSpeed;
-            _gun.SetActive(true);
+            MyCharacter.ToolGiver.TakeWaterGun();
         }
 
         public override void ExitState(float dt, CharacterStateBase toState)
         {
             currentRotateSpeed = _rotateSpeed;
-            _gun.SetActive(false);
+            MyCharacter.ToolGiver.ReleaseWaterGun();
 
             _gun.Gun.SetActive(false);
 
             // Stop any tweens still running on the character before the spline setup is reset.
-            _character.DOKill();
+            MyCharacter.DOKill();
             if (_splineController.Spline != null)
                 ResetSplineController();
         }
 
         private void ResetSplineController()
         {
-            _splineController.Transform.parent = _character.GetRigidbody().transform;
+            _splineController.Transform.parent = MyCharacter.Rigidbody.transform;
             // The distance is parked at the full spline length.
             _washingCarSpec.currentSplineDistance = _washingCarSpec.splineController.CalculateLength;
             _splineController.Transform.position = Vector3.zero;
@@ -128,30 +128,30 @@ namespace CAR.CharacterStates
                 return;
             }
 
-            if (_character.IsUsingNavMesh)
+            if (MyCharacter.IsUsingNavMesh)
             {
-                _character.NavMesh.SetDestination(_car.transform.position);
+                MyCharacter.SetDestination(LinkedCar.transform.position);
 
                 // Keep driving toward the car while there is no path or it is out of jet range.
                 // Otherwise stop and aim at it.
-                if (!_character.NavMesh.hasPath || _character.NavMesh.remainingDistance > _waterJetDistanceMax)
+                if (!MyCharacter.NavMesh.hasPath || MyCharacter.NavMesh.remainingDistance > _waterJetDistanceMax)
                 {
-                    float currentVelocity = _character.NavMesh.velocity.magnitude;
-                    float finalVelocity = _character.TargetSpeed;
+                    float currentVelocity = MyCharacter.NavMesh.velocity.magnitude;
+                    float finalVelocity = MyCharacter.PlayerController.TargetSpeed;
 
-                    currentVelocity = Mathf.MoveTowards(currentVelocity, finalVelocity, _character.Acceleration * dt);
+                    currentVelocity = Mathf.MoveTowards(currentVelocity, finalVelocity, MyCharacter.PlayerController.Acceleration * dt);
 
-                    _character.NavMesh.velocity = _character.NavMesh.transform.forward * currentVelocity;
+                    MyCharacter.NavMesh.velocity = MyCharacter.NavMesh.transform.forward * currentVelocity;
                     return;
                 }
             
-                _gun.Anchor.transform.LookAt(_car.transform);
+                _gun.Anchor.transform.LookAt(LinkedCar.transform);
 
-                _character.NavMesh.velocity = Vector3.zero;
+                MyCharacter.NavMesh.velocity = Vector3.zero;
 
 
-                _character.VisualTransform.forward =
-                Vector3.Slerp(_character.VisualTransform.forward, (_car.transform.position - _character.VisualTransform.position).normalized, _visualFollowSpeedWithWaterGunOn * dt);
+                MyCharacter.VisualTransform.forward =
+                Vector3.Slerp(MyCharacter.VisualTransform.forward, (LinkedCar.transform.position - MyCharacter.VisualTransform.position).normalized, _visualFollowSpeedWithWaterGunOn * dt);
 
                 return;
             }
@@ -161,27 +161,27 @@ namespace CAR.CharacterStates
                 _gun.Anchor.SetActive(true);
             }
 
-            if (_car != null && _car.IsUsingNavMesh && _car.IsMoving)
+            if (LinkedCar != null && LinkedCar.IsUsingNavMesh && LinkedCar.CarController.IsMoving)
             {
                 DalbeNix.Scripts.Runtime.AnimateUtility.AnimateValue(dt, ref _speed, _waterJetTargetSpeed);
 
-                _character.GetRigidbody().velocity = _character.VisualTransform.forward * _speed;
+                MyCharacter.Rigidbody.velocity = MyCharacter.VisualTransform.forward * _speed;
 
                 Vector3 visualforward =
-                    Vector3.Slerp(_character.VisualTransform.forward, _character.GetRigidbody().velocity.normalized,
+                    Vector3.Slerp(MyCharacter.VisualTransform.forward, MyCharacter.Rigidbody.velocity.normalized,
                                   _visualFollowSpeedWithWaterGunOn * dt);
 
                 // This early return also skips the gun and anchor updates below while the heading
                 // is nearly unchanged.
-                if (Vector3.Dot(visualforward, _character.VisualTransform.forward.normalized) > 0.99f)
+                if (Vector3.Dot(visualforward, MyCharacter.VisualTransform.forward.normalized) > 0.99f)
                     return;
 
-                _character.VisualTransform.forward = visualforward;
+                MyCharacter.VisualTransform.forward = visualforward;
                 
-                _gun.Gun.transform.forward = _character.VisualTransform.forward;
+                _gun.Gun.transform.forward = MyCharacter.VisualTransform.forward;
                 
                 _gun.Anchor.transform.position =
-                    Vector3.Lerp(_gun.Anchor.transform.position, _car.Transform.position, _visualFollowSpeedWithWaterGunOn * dt);
+                    Vector3.Lerp(_gun.Anchor.transform.position, LinkedCar.CarController.CachedTransform.position, _visualFollowSpeedWithWaterGunOn * dt);
                 
                 _gun.Anchor.transform.forward = _gun.Gun.transform.forward;
                 
@@ -191,29 +191,29 @@ namespace CAR.CharacterStates
             
 
             // Flattened offset to the anchor, so the push and the facing stay horizontal.
-            Vector3 offset = _gun.Anchor.transform.position - _character.transform.position;
+            Vector3 offset = _gun.Anchor.transform.position - MyCharacter.CachedTransform.position;
             offset.y = 0;
 
             Vector3 visualTargetDir = offset;
             visualTargetDir.y = 0;
 
-            _character.VisualTransform.forward =
-                Vector3.Slerp(_character.VisualTransform.forward, visualTargetDir.normalized, _visualFollowSpeedWithWaterGunOn * dt);
+            MyCharacter.VisualTransform.forward =
+                Vector3.Slerp(MyCharacter.VisualTransform.forward, visualTargetDir.normalized, _visualFollowSpeedWithWaterGunOn * dt);
             
 
-            float distance = Mathf.Abs(Vector3.Distance(_character.VisualTransform.position, _gun.Anchor.transform.position));
+            float distance = Mathf.Abs(Vector3.Distance(MyCharacter.VisualTransform.position, _gun.Anchor.transform.position));
             // Within 5 cm, snap the facing and stop instead of applying more force, so the
             // character does not oscillate around the anchor.
             if (distance < 0.05f)
             {
-                _character.VisualTransform.forward = visualTargetDir.normalized;
-                _character.GetRigidbody().velocity = Vector3.zero;
+                MyCharacter.VisualTransform.forward = visualTargetDir.normalized;
+                MyCharacter.Rigidbody.velocity = Vector3.zero;
                 return;
             }
 
-            Vector3 force = offset.normalized * _character.Acceleration;
+            Vector3 force = offset.normalized * MyCharacter.PlayerController.Acceleration;
 
-            _character.GetRigidbody().AddForce(force);
+            MyCharacter.Rigidbody.AddForce(force);
         }
 
         public void UpdateInput(Vector2 input)

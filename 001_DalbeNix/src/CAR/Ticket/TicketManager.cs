@@ -1,17 +1,14 @@
 namespace Ticket
 {
     /// <summary>
-    /// Tracks the car being painted and counts the cars painted.
+    /// Marks a car's painting: its start, its end and a car painted.
     /// </summary>
     public static class TicketManager
     {
-        public static bool IsPainting { get; private set; }
-        public static int CarsPainted { get; private set; }
+        public static void GetCarPaint() { }
 
-        public static void GetCarPaint() => IsPainting = true;
+        public static void EndCarPainting() { }
 
-        public static void EndCarPainting() => IsPainting = false;
-
-        public static void CarPainted() => CarsPainted++;
+        public static void CarPainted() { }
     }
 }

@@ -69,6 +69,12 @@ public class CarPartBench : TakableToolBench
 
 	private void OnEnable()
 	{
+		if (Part != null)
+		{
+			// Subtracting a delegate from itself leaves the handler empty, dropping every
+			// subscriber.
+			Part.OnBrokenReturnToCar -= Part.OnBrokenReturnToCar;
+		}
 		SignalSystem<MapSignals>.AddListener<Car>(MapSignals.OnCarUpdated, OnCarUpdate);
 		StartCoroutine(CheckIfCarIncoming());
 	}

@@ -124,16 +124,16 @@ namespace CAR.Tools
 
             // Offer or withdraw the bench only while interactible and the main character's tool
             // state matches; range is judged by the bench's trigger.
-            if (IsInteractible && !IsCharacterToolStateDifferent(CharacterController.I))
+            if (IsInteractible && !IsCharacterToolStateDifferent(Game.Instance.MainCharacter))
             {
                 if (IsTriggering)
                 {
-                    CharacterController.I.OnNewToolInteraction(this);
+                    Game.Instance.MainCharacter.OnNewToolInteraction(this);
                     OnCharacterToolAvailable();
                 }
                 else
                 {
-                    CharacterController.I.OnToolInteractionCanceled(this);
+                    Game.Instance.MainCharacter.OnToolInteractionCanceled(this);
                     OnCharacterToolUnavailable();
                 }
             }
@@ -145,7 +145,7 @@ namespace CAR.Tools
         protected virtual void OnCharacterTriggerEnter()
         {
             // A character already holding a tool cannot make the bench interactible by walking in.
-            if (!CharacterController.I.HasATool)
+            if (!Game.Instance.MainCharacter.HasATool)
                 IsInteractible = true;
         }
         protected virtual bool IsCharacterToolStateDifferent(CharacterController character) => false;
@@ -175,7 +175,7 @@ namespace CAR.Tools
             // Parent lookup lets a child collider of the character count; only the main character
             // affects trigger state.
             CharacterController characterController = other.GetComponentInParent<CharacterController>();
-            if (characterController != null && characterController == CharacterController.I)
+            if (characterController != null && characterController == Game.Instance.MainCharacter)
             {
                 IsTriggering = true;
                 OnCharacterTriggerEnter();
@@ -191,7 +191,7 @@ namespace CAR.Tools
         protected virtual void OnTriggerExit(Collider other)
         {
             CharacterController characterController = other.GetComponentInParent<CharacterController>();
-            if (characterController != null && characterController == CharacterController.I)
+            if (characterController != null && characterController == Game.Instance.MainCharacter)
             {
                 IsTriggering = false;
                 if (IsInteractible)

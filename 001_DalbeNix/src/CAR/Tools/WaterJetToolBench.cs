@@ -5,7 +5,7 @@ namespace CAR.Tools
         /// <summary>
         /// Without an argument, usability is judged for the main character.
         /// </summary>
-        public override bool IsUsable() => IsUsable(CharacterController.I);
+        public override bool IsUsable() => IsUsable(Game.Instance.MainCharacter);
 
         public override bool IsUsable(CharacterController character)
         {
