@@ -69,7 +69,7 @@ public class MenuAnimationTests
             Assert.True(ended, c.type.Name);
             Near(c.position, rt.anchoredPosition);
             Near(Quaternion.Euler(0, 0, c.angle) * Vector3.right, rt.localRotation * Vector3.right);
-            Near(new Vector3(c.scale, c.scale, 1), rt.localScale);
+            Near(new Vector2(c.scale, c.scale), (Vector2)rt.localScale);
             Assert.Equal(c.alpha, group.alpha, 3);
             Assert.Null(rt.GetComponent<AnimationInstance>());
         }

@@ -65,6 +65,7 @@ namespace DalbeNix.Menus.Animations
 
         public AnimationSettings Settings => _settings;
         public RectTransform Rt => _rt;
+        public RectTransform RectTransform => _rt;
 
         public Vector3 FromPos
         {

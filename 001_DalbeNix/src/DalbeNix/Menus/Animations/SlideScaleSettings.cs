@@ -37,7 +37,7 @@ namespace DalbeNix.Menus.Animations
 
             // Vector2.Lerp clamps ratio to 0..1 while the slide beneath uses LerpUnclamped, so an
             // overshooting ease moves the element past its target but holds the scale.
-            data.Rt.localScale = (Vector3)Vector2.Lerp(dat.Scale, new Vector2(_useInitialScaleTo ? dat.InitialScale.x : _to, _useInitialScaleTo ? dat.InitialScale.y : _to), ratio) + Vector3.forward;
+            data.RectTransform.localScale = Vector2.Lerp(dat.Scale, new Vector2(_useInitialScaleTo ? dat.InitialScale.x : _to, _useInitialScaleTo ? dat.InitialScale.y : _to), ratio);
         }
     }
 }

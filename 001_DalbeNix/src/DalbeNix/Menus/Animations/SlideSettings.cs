@@ -70,7 +70,7 @@ namespace DalbeNix.Menus.Animations
 
             // Unclamped, so ease curves that go past 0..1 overshoot the position instead of
             // stopping at the ends.
-            instance.Rt.anchoredPosition = Vector3.LerpUnclamped(dat.From, dat.To, ratio);
+            instance.RectTransform.anchoredPosition = Vector3.LerpUnclamped(dat.From, dat.To, ratio);
         }
     }
 }

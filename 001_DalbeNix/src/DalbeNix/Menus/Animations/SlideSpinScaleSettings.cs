@@ -43,9 +43,9 @@ namespace DalbeNix.Menus.Animations
 
             // Clamped Lerp: a ratio past 1 keeps the end scale while the slide beneath overshoots,
             // and the rotation from the spin layer is still applied.
-            instance.Rt.localScale = (Vector3)Vector2.Lerp(dat.Scale,
+            instance.RectTransform.localScale = Vector2.Lerp(dat.Scale,
                 new Vector2(_useInitialScaleTo ? dat.InitialScale.x : _toScale,
-                    _useInitialScaleTo ? dat.InitialScale.y : _toScale), ratio) + Vector3.forward;
+                    _useInitialScaleTo ? dat.InitialScale.y : _toScale), ratio);
         }
     }
 }

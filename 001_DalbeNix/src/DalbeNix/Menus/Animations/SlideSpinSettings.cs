@@ -35,7 +35,7 @@ namespace DalbeNix.Menus.Animations
             
             // This overwrites the whole local rotation, so any rotation set elsewhere on the
             // element is replaced while the preset runs.
-            instance.Rt.localRotation = Quaternion.Euler(0, 0, Mathf.Lerp(dat.SpinFrom, dat.SpinTo, ratio));
+            instance.RectTransform.localRotation = Quaternion.Euler(0, 0, Mathf.Lerp(dat.SpinFrom, dat.SpinTo, ratio));
         }
     }
 }

@@ -38,7 +38,7 @@ namespace DalbeNix.Menus.Animations
             var dat = (UpdateInstanceData) instance.Data;
             
             // Clamped Lerp, so scale stays within the from/to range even if ratio leaves 0..1.
-            instance.Rt.localScale = (Vector3)Vector2.Lerp(dat.Scale, new Vector2 (_useInitialScaleTo ? dat.InitialScale.x : _toScale, _useInitialScaleTo ? dat.InitialScale.y : _toScale), ratio) + Vector3.forward;
+            instance.RectTransform.localScale = Vector2.Lerp(dat.Scale, new Vector2 (_useInitialScaleTo ? dat.InitialScale.x : _toScale, _useInitialScaleTo ? dat.InitialScale.y : _toScale), ratio);
         }
     }
 }

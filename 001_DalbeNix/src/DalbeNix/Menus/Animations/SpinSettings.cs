@@ -30,7 +30,7 @@ namespace DalbeNix.Menus.Animations
             
             // Mathf.Lerp is clamped and works in degrees, so 0 to 720 gives two full turns and a
             // ratio over 1 stops at 720.
-            instance.Rt.localRotation = Quaternion.Euler(0, 0, Mathf.Lerp(dat.SpinFrom, dat.SpinTo, ratio));
+            instance.RectTransform.localRotation = Quaternion.Euler(0, 0, Mathf.Lerp(dat.SpinFrom, dat.SpinTo, ratio));
         }
     }
 }
