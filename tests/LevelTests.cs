@@ -15,7 +15,7 @@ public class LevelTests
     {
         EngineLoop.Reset();
         EngineLoop.SetBuildScenes("Assets/Scenes/Main.unity", "Assets/Scenes/Level1.unity", "Assets/Scenes/Level2.unity");
-        SceneManager.sceneLoaded += (scene, mode) => new GameObject("Level").AddComponent<SceneLevel>();
+        SceneManager.sceneLoaded += (scene, mode) => new GameObject("Level").AddComponent<TestLevel>();
     }
 
     static SceneReference Reference(string name, int index)

@@ -59,7 +59,7 @@ public class PlayerTests
         vault.AddComponent<Vault>().items = new[] { coin };
         vault.SetActive(true);
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         new GameObject("Game").AddComponent<GameManager>().enabled = false;
         var audio = new GameObject("Audio");

@@ -58,7 +58,7 @@ public class RepairTests
         EngineLoop.Reset();
         EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "repair-tests-" + Guid.NewGuid()));
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         new GameObject("Game").AddComponent<GameManager>().enabled = false;
         new GameObject("Shared").AddComponent<SharedManager>();

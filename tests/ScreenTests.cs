@@ -65,7 +65,7 @@ public class ScreenTests
     static LevelManager Levels()
     {
         EngineLoop.SetBuildScenes("Assets/Scenes/Level1.unity", "Assets/Scenes/Level2.unity", "Assets/Scenes/Level3.unity");
-        SceneManager.sceneLoaded += (scene, mode) => new GameObject("Level").AddComponent<SceneLevel>();
+        SceneManager.sceneLoaded += (scene, mode) => new GameObject("Level").AddComponent<TestLevel>();
         var levels = new List<SceneLevelData>();
         for (int i = 0; i < 3; i++)
         {

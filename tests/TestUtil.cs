@@ -21,3 +21,5 @@ public static class TestUtil
     public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
     public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
 }
+
+public class TestLevel : DalbeNix.LevelManager.Levels.Scenes.SceneLevel { }

@@ -126,7 +126,7 @@ public class WashingTests
         Build<VibrationManager>("Vibrations", null);
         Build<SharedManager>("Shared", null);
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         return camera;
     }

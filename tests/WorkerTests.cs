@@ -43,7 +43,7 @@ public class WorkerTests
         EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "worker-tests-" + Guid.NewGuid()));
         Build<AudioManager>("Audio", null, audio => audio.channelsData = new List<AudioManager.ChannelData>());
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         Build<GameManager>("Game", null, game => game.enabled = false);
         Build<StationsManager>("Cars", null, cars => cars.enabled = false);

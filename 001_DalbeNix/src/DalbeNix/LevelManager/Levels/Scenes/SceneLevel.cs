@@ -4,7 +4,7 @@ namespace DalbeNix.LevelManager.Levels.Scenes
     /// Marker base for the component that must sit on a scene root so SceneLevelData can find the
     /// level.
     /// </summary>
-    public class SceneLevel : Level, IOnCreateComponent, IOnDestroyComponent
+    public abstract class SceneLevel : Level, IOnCreateComponent, IOnDestroyComponent
     {
         public virtual void TryCreate() { }
         public virtual void TryDeserialize() { }
