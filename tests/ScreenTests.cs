@@ -177,26 +177,14 @@ public class ScreenTests
     }
 
     [Fact]
-    public void TestMenuNextLoadsTheNextLevelDefeatRetriesItVictoryLoadsTheNextOne()
+    public void DefeatRetriesTheLevelVictoryLoadsTheNextOne()
     {
         EngineLoop.Reset();
-        GameObject test = Prefab<TestMenu>(), defeat = Prefab<MenuDefeat>(), victory = Prefab<MenuVictory>();
-        Part<TextMeshProUGUI>(test, "m_currentLevelText");
-        Part<Button>(test, "m_nextButton");
+        GameObject defeat = Prefab<MenuDefeat>(), victory = Prefab<MenuVictory>();
         Part<MenuButton>(defeat, "_button", typeof(Button));
         Part<MenuButton>(victory, "_button", typeof(Button));
-        MenuManager manager = Manager(test, defeat, victory);
+        MenuManager manager = Manager(defeat, victory);
         LevelManager levels = Levels();
-
-        TestMenu menu = manager.Show<TestMenu>();
-        TMP_Text label = TestUtil.Get<TMP_Text>(menu, "m_currentLevelText");
-        Assert.Equal("1", label.text);
-        EngineLoop.Run(0.2f);
-        Click(menu, "m_nextButton");
-        EngineLoop.Run(0.2f);
-        Assert.Equal(1, levels.ActiveLevelData.Index);
-        Assert.Equal("2", label.text);
-        manager.Back();
 
         var played = levels.CurrentLevel;
         MenuDefeat lost = manager.Show<MenuDefeat>();
@@ -205,7 +193,7 @@ public class ScreenTests
         EngineLoop.Run(0.3f);
         Assert.Equal(Menu.States.Hidden, lost.State);
         Assert.True(played == null);
-        Assert.Equal(1, levels.ActiveLevelData.Index);
+        Assert.Equal(0, levels.ActiveLevelData.Index);
         Assert.True(levels.CurrentLevel.IsActivated);
 
         MenuVictory won = manager.Show<MenuVictory>();
@@ -213,7 +201,7 @@ public class ScreenTests
         Click(won, "_button");
         EngineLoop.Run(0.3f);
         Assert.Equal(Menu.States.Hidden, won.State);
-        Assert.Equal(2, levels.ActiveLevelData.Index);
+        Assert.Equal(1, levels.ActiveLevelData.Index);
     }
 
     [Fact]

@@ -217,8 +217,6 @@ namespace Curve
         
         private void ShowLogPoints(Vector3[] points)
         {
-            for (int index = 0; index < points.Length; index++)
-                Debug.Log($"{index}  -  {points[index]}");
         }
         
 

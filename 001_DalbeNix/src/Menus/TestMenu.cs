@@ -2,13 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Events;
-using DalbeNix.LevelManager;
 
 namespace Menus
 {
     /// <summary>
-    /// Test screen showing the current level; its next button loads the next level, and callers
-    /// may add their own listeners.
+    /// Test screen showing the current level with a next button that callers control.
     /// </summary>
     public class TestMenu : DalbeNix.Menus.Menu
     {
@@ -49,25 +47,10 @@ namespace Menus
         public void LockNextButton() => m_nextButton.gameObject.SetActive(false);
         public void UnlockNextButton() => m_nextButton.gameObject.SetActive(true);
 
-        private void ShowLevel() => CurrentLevelText = (LevelManager.Instance.ActiveLevelData.Index + 1).ToString();
+        protected override void OnShowStart() { }
+        protected override void OnShowEnd() { }
+        protected override void OnHideStart() { }
 
-        private void NextLevel() => LevelManager.Instance.LoadLevel(LevelManager.Instance.ActiveLevelData.Index + 1, _onFinishLoad: ShowLevel);
-
-        protected override void OnShowStart()
-        {
-            base.OnShowStart();
-            ShowLevel();
-            AddNextButtonListener(NextLevel);
-        }
-
-        protected override void OnShowEnd() => base.OnShowEnd();
-
-        protected override void OnHideStart()
-        {
-            RemoveNextButtonListener(NextLevel);
-            base.OnHideStart();
-        }
-
-        protected override void OnHideEnd() => base.OnHideEnd();
+        protected override void OnHideEnd() { }
     }
 }

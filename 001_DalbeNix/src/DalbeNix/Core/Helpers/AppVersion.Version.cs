@@ -18,10 +18,6 @@ namespace DalbeNix.Core.Helpers
             PlayerPrefs.Save();
         }
 
-        private void PatchNotes()
-        {
-            if (hasBeenUpdated)
-                Debug.Log($"App updated from {previousVersion} to {currentVersion}");
-        }
+        private void PatchNotes() { }
     }
 }
