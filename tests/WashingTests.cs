@@ -128,7 +128,7 @@ public class WashingTests
         Build<SharedManager>("Shared", null);
         Build<MenuManager>("Menus", null, menus => menus.UseScreenSpaceCamera = false);
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         return camera;
     }
