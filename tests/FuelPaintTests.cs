@@ -320,6 +320,24 @@ public class FuelPaintTests
     }
 
     [Fact]
+    public void TheGunPutAwayIsTakenAgain()
+    {
+        NewWorld();
+        // As the example's scene leaves it, each gun put away counts as a car painted.
+        Set(worker.PaintGunState, "_exitThreshold", 0f);
+        for (int i = 0; i < 2; i++)
+        {
+            worker.SwitchTool(blueBucket);
+            worker.SwitchTool(gunBench);
+            EngineLoop.Run(0.1f);
+            Assert.True(Get<PaintGunTool>(worker.PaintGunState, "_paintGun") != null);
+            worker.OnCarFinished();
+            EngineLoop.Run(0.1f);
+        }
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void TheWrongPaintMakesTheCarAngry()
     {
         NewWorld();

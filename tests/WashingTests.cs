@@ -265,6 +265,75 @@ public class WashingTests
         EngineLoop.Run(6f);
         Assert.True(left);
         Assert.False(Get<ParticleSystem>(spec, "_waterFX").isPlaying);
+
+        // The jet put away no longer runs.
+        Assert.False(Get<Collider>(Get<WaterJetTool>(player.WaterJetState, "_gun"), "_collider").enabled);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The player, away from any car, holding the sponge or the jet of its bench.
+    static PlayerController Holding(bool jet)
+    {
+        EngineLoop.Reset();
+        Build<GameManager>("Game", null, game => game.enabled = false);
+        Managers();
+        PlayerController player = Player();
+        player.SwitchTool(jet ? Bench<WaterJetToolBench>(-5f, -1f, player.WaterJetState, Get<WaterJetTool>(player.WaterJetState, "_gun"))
+            : Bench<SpongeToolBench>(0.3f, 5f, player.SpongeState, Get<SpongeTool>(player.SpongeState, "_sponge")));
+        return player;
+    }
+
+    [Fact]
+    public void TheSpongePutAwayIsTakenAgain()
+    {
+        PlayerController player = Holding(false);
+        ToolBench sponges = player.CurrentToolBench;
+        // As the example's scene leaves it, each sponge put away counts as a car washed.
+        Set(player.SpongeState, "_exitThreshold", 0f);
+        for (int i = 0; i < 2; i++)
+        {
+            EngineLoop.Run(0.1f);
+            Assert.True(Get<SpongeTool>(player.SpongeState, "_sponge") != null);
+            player.OnCarFinished();
+            EngineLoop.Run(0.1f);
+            player.SwitchTool(sponges);
+        }
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void PlayerHoldingTheSpongeOrTheJetWalksWhereTheStickPoints()
+    {
+        foreach (bool jet in new[] {false, true})
+        {
+            PlayerController player = Holding(jet);
+            Set(player, "_defaultSpeed", 5f);
+            for (int i = 0; i < 27; i++)
+            {
+                EngineLoop.SetMouse(new Vector3(i < 2 ? 200 : 300, 200, 0), i > 0);
+                EngineLoop.Step(0.02f);
+            }
+            Assert.Equal(jet ? typeof(WaterJetState) : typeof(SpongeState), player.CurrentState.GetType());
+            Assert.True(player.transform.position.x > 1f);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void AnEmptyHandedPlayerWalkingAlongAParkedCarWashesNothing()
+    {
+        EngineLoop.Reset();
+        Random.InitState(0);
+        Scenes.BuildBoot();
+        EngineLoop.Run(4.5f);
+        WashingCarSpec spec = Object.FindObjectsOfType<Car>().Single(car => car.CurrentLane != null && car.CurrentLane.CarIsParked).GetComponentInChildren<WashingCarSpec>();
+        var zones = Zones(spec).Select(zone => (zone.IsDirt, zone.IsWaterJet)).ToArray();
+        Assert.Contains((true, false), zones);
+        Assert.Contains((false, true), zones);
+        PlayerController player = Object.FindObjectOfType<PlayerController>();
+        foreach (WashingCarSpec.SWashingZone zone in Zones(spec))
+            Go(player, zone.Trigger.transform.position.x, zone.Trigger.transform.position.z, 0.1f);
+        Assert.Equal(zones, Zones(spec).Select(zone => (zone.IsDirt, zone.IsWaterJet)));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -226,12 +226,12 @@ namespace CAR.CharacterStates
 
             _splineController.Position = 0;
 
-            // Finished jobs are reported and the gun removed. Otherwise the gun is reopened for
+            // Finished jobs are reported and the gun put away. Otherwise the gun is reopened for
             // another try.
             if (_dotInput >= _exitThreshold)
             {
                 TicketManager.CarPainted();
-                _paintGun.DestroySelf();
+                _paintGun.SetState(0);
             }
             else
             {

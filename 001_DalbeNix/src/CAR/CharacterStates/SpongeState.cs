@@ -184,12 +184,15 @@ namespace CAR.CharacterStates
         {
             base.Awake();
             _splineController.RelocateTransformOnSplint += FollowSplineCar;
+            // The sponge, and its collider, are out only while held.
+            _sponge.SetActive(false);
         }
 
         public override void EnterState(float dt, CharacterStateBase fromState)
         {
             base.EnterState(dt, fromState);
             _animator.SetInteger(Soap, 1);
+            _sponge.SetActive(true);
             _sponge.transform.localPosition = Vector3.zero;
             _splineController.ManualControl = true;
 
@@ -215,13 +218,12 @@ namespace CAR.CharacterStates
             _sponge.FollowTransform.localRotation = Quaternion.identity;
 
             _animator.SetInteger(Soap, 0);
+            _sponge.SetActive(false);
 
-            // Reports the job and removes the sponge only when progress reached the threshold.
-            // Otherwise the sponge is kept.
+            // Reports the job only when progress reached the threshold.
             if (_dotInput >= _exitThreshold)
             {
                 TicketManager.CarPainted();
-                _sponge.DestroySelf();
             }
         }
 
@@ -231,6 +233,8 @@ namespace CAR.CharacterStates
             base.UpdateState(dt);
             // The end of the spline forces full progress.
             if (_splineController.Position == 1) _dotInput = 1;
+            if (GameManager.Instance.GameplayState == EGameplayState.Ongoing)
+                UpdateMovement(dt);
 
             // Linked exactly while the spline controller has a root.
             _isLinkedToACar = _splineController != null && _splineController.SplineRoot != null;
@@ -239,6 +243,7 @@ namespace CAR.CharacterStates
         public void UpdateInput(Vector2 input)
         {
             _lastIntput = input;
+            _direction = new Vector3(input.x, 0, input.y);
             // Only a sponge linked to a car follows its path.
             if (!_isLinkedToACar) return;
 

@@ -113,6 +113,7 @@ namespace CAR.CharacterStates
             _washingCarSpec.currentSplineDistance = _washingCarSpec.splineController.CalculateLength;
             _splineController.Transform.position = Vector3.zero;
             _splineController.Spline = null;
+            _gun.TurnOn(false);
             _washingCarSpec.IsCharacterOnSplinePath = false;
         }
 
@@ -160,6 +161,9 @@ namespace CAR.CharacterStates
             {
                 _gun.Anchor.SetActive(true);
             }
+
+            if (GameManager.Instance.GameplayState == EGameplayState.Ongoing)
+                UpdateMovement(dt);
 
             if (LinkedCar != null && LinkedCar.IsUsingNavMesh && LinkedCar.CarController.IsMoving)
             {
@@ -218,6 +222,8 @@ namespace CAR.CharacterStates
 
         public void UpdateInput(Vector2 input)
         {
+            _input = input;
+            _direction = new Vector3(input.x, 0, input.y);
         }
 
         public void UpdateTarget(Vector3 target)

@@ -56,11 +56,6 @@ namespace CAR.Tools
             SetActive(state != 0);
         }
 
-        public void DestroySelf()
-        {
-            Destroy(gameObject);
-        }
-
         public CarData.EPaintType Color { get; private set; }
 
         private bool _isActive = false;

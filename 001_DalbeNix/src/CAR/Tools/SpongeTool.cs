@@ -33,11 +33,6 @@ namespace CAR.Tools
             SetBubble(true);
         }
 
-        public void DestroySelf()
-        {
-            Destroy(gameObject);
-        }
-
         /// <summary>
         /// Toggles the whole object, so the bubble trail is hidden with it.
         /// </summary>
