@@ -153,7 +153,9 @@ public class CoreTests
         EngineLoop.Step(0.02f);
         EngineLoop.Step(0.02f);
         Assert.True(Device.IsPhone);
-        Assert.Equal(new[] { 0.155f, 0f }, told.ConvertAll(r => (float) System.Math.Round(r, 3)));
+        EngineLoop.SetScreen(1080, 1920, 0f);
+        EngineLoop.Run(0.1f);
+        Assert.Equal(new[] { 0.155f, 0f, 0f }, told.ConvertAll(r => (float) System.Math.Round(r, 3)));
     }
 
     [Fact]

@@ -180,6 +180,15 @@ public class CurveTests
         Assert.Equal(4.9f, elastic.TanglePoints[0].LengthFromPrevious, 2);
         Assert.Equal(end.position, spline.ControlPoints[1].transform.position);
 
+        int reached = 0;
+        elastic.OnReachMaxlenght += () => reached++;
+        elastic.MaxLenght = 10.2f;
+        end.position = new Vector3(5f, 0f, 2f);
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(10.36f, elastic.GetCurrentLenght(), 2);
+        Assert.Equal(1, reached);
+
         end.position = new Vector3(-5f, 0f, 3f);
         EngineLoop.Step(0.02f);
         Assert.Same(added[0], Assert.Single(removed));

@@ -252,4 +252,37 @@ public class InputTests
         MobileInputs.onSwipe = null;
         MobileInputs.onTap = MobileInputs.onUp = null;
     }
+
+    static void Finger(float x, float y, TouchPhase phase)
+    {
+        EngineLoop.SetTouches(new Touch { position = new Vector2(x, y), phase = phase });
+        EngineLoop.Step(0.02f);
+    }
+
+    [Fact]
+    public void MobileInputsReadAFingerSwipeTapAndUpWhereTheFingerIs()
+    {
+        EngineLoop.Reset();
+        new GameObject("Touch").AddComponent<TouchInputManager>();
+        MobileInputs.down = false;
+        MobileInputs.SwipeInfo swipe = null;
+        var taps = new List<Vector2>();
+        var ups = new List<Vector2>();
+        MobileInputs.onSwipe = s => swipe = s;
+        MobileInputs.onTap = taps.Add;
+        MobileInputs.onUp = ups.Add;
+        EngineLoop.Step(0.02f);
+
+        Finger(100, 100, TouchPhase.Began);
+        Finger(100, 300, TouchPhase.Moved);
+        Finger(100, 300, TouchPhase.Ended);
+        Finger(50, 60, TouchPhase.Began);
+        Finger(50, 60, TouchPhase.Ended);
+        EngineLoop.Step(0.02f);
+        Assert.Equal((MobileInputs.SwipeInfo.Direction.UP, 200f), (swipe.direction, swipe.Length()));
+        Assert.Equal(new[] { new Vector2(50, 60) }, taps);
+        Assert.Equal(new[] { new Vector2(100, 300), new Vector2(50, 60) }, ups);
+        MobileInputs.onSwipe = null;
+        MobileInputs.onTap = MobileInputs.onUp = null;
+    }
 }

@@ -49,7 +49,7 @@ public class MenuAnimationTests
             (typeof(SlideSpinSettings), new List<object>(slideOut) { "_to", 90f }.ToArray(), new Vector2(0, 100), 90, 1, 0.5f),
             (typeof(SlideSpinScaleSettings), new List<object>(slideOut) { "_to", 90f, "_toScale", 2f }.ToArray(), new Vector2(0, 100), 90, 2, 0.5f),
             (typeof(SpinSettings), new object[] { "_to", 90f, "_fade", true, "_fadeDuration", 0.2f, "_fadeDirection", AnimationSettings.AnimationDirection.Out }, Vector2.zero, 90, 1, 0),
-            (typeof(SpinScaleSettings), new object[] { "_to", 90f, "_toScale", 2f }, Vector2.zero, 90, 2, 0.5f),
+            (typeof(SpinScaleSettings), new object[] { "_to", 90f, "_toScale", 2f, "_fade", true }, Vector2.zero, 90, 2, 1),
         };
         foreach (var c in cases)
         {
@@ -127,6 +127,24 @@ public class MenuAnimationTests
         var stoppedAt = rt.localPosition;
         EngineLoop.Run(1f);
         Assert.Equal(stoppedAt, rt.localPosition);
+    }
+
+    [Fact]
+    public void SequenceSelfUpdatingStepKeepsTheElementsPlace()
+    {
+        EngineLoop.Reset();
+        var rt = Element();
+        rt.localPosition = new Vector3(50, 20, 0);
+        var grow = Settings<ScaleSettings>(0.2f);
+        grow.From = AnimationSettings.TransformPose.Rest;
+        grow.To = new AnimationSettings.TransformPose { Rotation = Quaternion.identity, Scale = new Vector3(2, 2, 2), Matrix = Matrix4x4.identity };
+        grow.Curves = new AnimationSettings.PoseChannels { Scale = new AnimationSettings.PoseChannel { isValid = true } };
+        grow.SelfUpdating = true;
+        rt.gameObject.AddComponent<AnimationSequencePlayer>().Play(new[] { Move(new Vector3(50, 20, 0), new Vector3(50, 20, 0), 0.2f), grow });
+
+        EngineLoop.Run(1f);
+        Near(new Vector3(50, 20, 0), rt.localPosition);
+        Near(new Vector3(2, 2, 2), rt.localScale);
     }
 
     [Fact]

@@ -56,17 +56,12 @@ public partial class Elastic : MonoBehaviour
     {
         // Casts from the newest wrap point, or the start when none exist, to the end point, so
         // only the free last stretch of cord can gain a new wrap.
+        // Each transform can hold at most one wrap point; a second hit on an already wrapped
+        // object adds nothing.
         if (Physics.Linecast(LastTanglePointPosition, end.position, out RaycastHit hitInfo, affectedLayers,
-                QueryTriggerInteraction.Ignore))
+                QueryTriggerInteraction.Ignore)
+            && !tanglePoints.Any(p => ReferenceEquals(p.ObjectTangled, hitInfo.transform)))
         {
-            // Each transform can hold at most one wrap point; a second hit on an already wrapped
-            // object adds nothing and skips the rest of this step, including refresh and
-            // max-length checks.
-            if (tanglePoints.Any(p => ReferenceEquals(p.ObjectTangled, hitInfo.transform)))
-            {
-                return;
-            }
-
             // The point is pushed out along the surface normal by surfaceOffset so the next
             // linecast starts just off the surface instead of on it.
             tanglePoints.Add(new TanglePoint(hitInfo.point + hitInfo.normal * surfaceOffset,

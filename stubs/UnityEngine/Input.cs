@@ -1,6 +1,7 @@
 // Stand-in for Unity's Input: the mouse, touches and keys the host sets through EngineLoop
 // (SetMouse, SetTouches, PressKey). A change is seen from the next frame: presses and releases
-// (and a touch's Began/Moved/Ended phase) for that frame only, then the state rests.
+// (and a touch's Began/Moved/Ended phase) for that frame only, then the state rests. As in Unity,
+// the first finger moves the mouse position.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -58,6 +59,7 @@ namespace UnityEngine
         internal static void SetTouches(Touch[] touches)
         {
             setTouches = touches;
+            if (touches.Length > 0) mouse = touches[0].position;
             touchFrame = Time.frameCount + 1;
         }
 

@@ -132,11 +132,11 @@ namespace DalbeNix.MobileInputs
                     position = Input.mousePosition;
                 }
                 // hold is recomputed from scratch each frame, so it is true only on frames where
-                // contact still exists.
+                // contact still exists; a finger's contact ends on the frame it ends.
                 hold = false;
                 if(Input.touchCount > 0)
                 {
-                    hold = true;
+                    hold = Input.GetTouch(0).phase < TouchPhase.Ended;
                 }
                 else
                 {

@@ -128,7 +128,7 @@ namespace DalbeNix.Core.Helpers
         private void Update()
         {
             float r_ratio = (700 * ResolutionDownScale) / (Screen.dpi * 1000f);
-            if (b_ratio != r_ratio)
+            if (!b_ratio.Equals(r_ratio))
             {
                 b_ratio = r_ratio;
                 ratio = (FixedTargetDpi - Screen.dpi) / 1000;

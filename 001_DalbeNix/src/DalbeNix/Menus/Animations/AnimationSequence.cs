@@ -69,7 +69,7 @@ namespace DalbeNix.Menus.Animations
                     startingPos = _rt.localPosition;
                     startingScale = _rt.localScale;
                     startingRot = _rt.localRotation;
-                    startingMatrix = _rt.localToWorldMatrix;
+                    startingMatrix = Matrix4x4.identity;
                 }
                 else
                 {

@@ -244,6 +244,7 @@ namespace DalbeNix.Menus.Animations
 					// alpha.
 					time += Time.deltaTime;
 				}
+				canvasGroup.alpha = reversed ? 1 - targetAlpha : targetAlpha;
 				
 				// Mirrors the main loop: repeats with no end unless playback is PlayOnce.
 				yield return new WaitForSeconds(_delay);
