@@ -218,41 +218,6 @@ public class InputTests
         EngineLoop.Step(0.02f);
     }
 
-    [Fact]
-    public void MobileInputsRaiseSwipeThenTapForSwipeShorterThanMinAndPinchReportsPinchAndTurn()
-    {
-        EngineLoop.Reset();
-        new GameObject("Touch").AddComponent<TouchInputManager>();
-        MobileInputs.down = false;
-        MobileInputs.SwipeInfo swipe = null;
-        var taps = new List<Vector2>();
-        int ups = 0;
-        MobileInputs.onSwipe = s => swipe = s;
-        MobileInputs.onTap = taps.Add;
-        MobileInputs.onUp = _ => ups++;
-        EngineLoop.Step(0.02f);
-
-        Mouse(100, 100, true);
-        Mouse(100, 300, true);
-        Mouse(110, 300, false);
-        Assert.Equal(MobileInputs.SwipeInfo.Direction.UP, swipe.direction);
-        Assert.Empty(taps);
-        swipe = null;
-        Mouse(100, 100, true);
-        Mouse(100, 130, false);
-        Assert.Null(swipe);
-        Assert.Equal(new[] { new Vector2(100, 130) }, taps);
-        Assert.Equal(2, ups);
-
-        Fingers(new Vector2(200, 100), new Vector2(20, 0));
-        Assert.Equal(100f, PinchDetector.pinchDistance, 3);
-        Assert.Equal(20f, PinchDetector.pinchDistanceDelta, 3);
-        Fingers(new Vector2(100, 200), new Vector2(-100, 100));
-        Assert.Equal(90f * 1.5707964f, PinchDetector.turnAngleDelta, 2);
-        MobileInputs.onSwipe = null;
-        MobileInputs.onTap = MobileInputs.onUp = null;
-    }
-
     static void Finger(float x, float y, TouchPhase phase)
     {
         EngineLoop.SetTouches(new Touch { position = new Vector2(x, y), phase = phase });
@@ -260,7 +225,7 @@ public class InputTests
     }
 
     [Fact]
-    public void MobileInputsReadAFingerSwipeTapAndUpWhereTheFingerIs()
+    public void MobileInputsRaiseSwipeTapAndUpByMouseAndFingerAndPinchReportsPinchAndTurn()
     {
         EngineLoop.Reset();
         new GameObject("Touch").AddComponent<TouchInputManager>();
@@ -273,6 +238,18 @@ public class InputTests
         MobileInputs.onUp = ups.Add;
         EngineLoop.Step(0.02f);
 
+        Mouse(100, 100, true);
+        Mouse(100, 300, true);
+        Mouse(110, 300, false);
+        Assert.Equal(MobileInputs.SwipeInfo.Direction.UP, swipe.direction);
+        Assert.Empty(taps);
+        swipe = null;
+        Mouse(100, 100, true);
+        Mouse(100, 130, false);
+        Assert.Null(swipe);
+        Assert.Equal(new[] { new Vector2(100, 130) }, taps);
+        Assert.Equal(2, ups.Count);
+
         Finger(100, 100, TouchPhase.Began);
         Finger(100, 300, TouchPhase.Moved);
         Finger(100, 300, TouchPhase.Ended);
@@ -280,8 +257,14 @@ public class InputTests
         Finger(50, 60, TouchPhase.Ended);
         EngineLoop.Step(0.02f);
         Assert.Equal((MobileInputs.SwipeInfo.Direction.UP, 200f), (swipe.direction, swipe.Length()));
-        Assert.Equal(new[] { new Vector2(50, 60) }, taps);
-        Assert.Equal(new[] { new Vector2(100, 300), new Vector2(50, 60) }, ups);
+        Assert.Equal(new Vector2(50, 60), taps[1]);
+        Assert.Equal(new[] { new Vector2(100, 300), new Vector2(50, 60) }, ups.GetRange(2, 2));
+
+        Fingers(new Vector2(200, 100), new Vector2(20, 0));
+        Assert.Equal(100f, PinchDetector.pinchDistance, 3);
+        Assert.Equal(20f, PinchDetector.pinchDistanceDelta, 3);
+        Fingers(new Vector2(100, 200), new Vector2(-100, 100));
+        Assert.Equal(90f * 1.5707964f, PinchDetector.turnAngleDelta, 2);
         MobileInputs.onSwipe = null;
         MobileInputs.onTap = MobileInputs.onUp = null;
     }

@@ -220,6 +220,7 @@ public class UnlockZoneTests
         TestUtil.Set(zone, "_enterTimer", 1f);
         TestUtil.Set(zone, "_curveTimer", 1f);
         TestUtil.Set(zone, "_paymentCurve", new AnimationCurve());
+        zone.Events = new Events { OnZoneUnlocked = new UnityEvent<bool>() };
         var visual = Add<VisualZone_OLD>(go, "Visual");
         var template = Add<PriceRender>(visual.gameObject, "Price");
         TestUtil.Set(template, "_text", template.gameObject.AddComponent<TextMeshProUGUI>());
@@ -238,13 +239,16 @@ public class UnlockZoneTests
         Assert.True(price.activeSelf);
         Assert.InRange(fill.transform.localScale.x, 0.05f, 0.99f);
         Assert.False(zone.Unlock);
+        hero.account.Gain(coin, 3);
+        EngineLoop.Run(0.1f);
+        Assert.Equal("2", price.GetComponent<TextMeshProUGUI>().text);
 
-        hero.account.Gain(coin, 5);
+        hero.account.Gain(coin, 2);
         EngineLoop.Run(0.2f);
         Assert.True(zone.Unlock);
+        Assert.False(timer.activeSelf);
         hero.transform.position = Away;
         EngineLoop.Run(0.1f);
-        Assert.False(timer.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

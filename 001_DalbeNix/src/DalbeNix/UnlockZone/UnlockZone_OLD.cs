@@ -213,8 +213,8 @@ namespace DalbeNix.UnlockZone
         }
 
         /// <summary>
-        /// Copies the current vault balance of each priced currency into CurrentAmount. The account
-        /// is looked up by this zone's account name.
+        /// Copies the current vault balance of each priced currency into CurrentAmount and reports
+        /// what is still missing of it. The account is looked up by this zone's account name.
         /// </summary>
         private void GetPlayerRessource()
         {
@@ -222,6 +222,7 @@ namespace DalbeNix.UnlockZone
             {
                 _unlockPrice[i].CurrentAmount = Vault.Vault.Instance.FindAccount(_account.AccountName
                     , _unlockPrice[i].Currency).Balance;
+                OnCharacterPaid?.Invoke(_unlockPrice[i].Currency, Mathf.CeilToInt(Mathf.Max(0f, _unlockPrice[i].Price - _unlockPrice[i].CurrentAmount)));
             }
         }
 
@@ -241,6 +242,7 @@ namespace DalbeNix.UnlockZone
             }
 
             Unlock = true;
+            Events.OnZoneUnlocked.Invoke(true);
         }
 
         public void SetCurrentVisualZone(VisualZone_OLD _zone) => _currentVisualZone = _zone;

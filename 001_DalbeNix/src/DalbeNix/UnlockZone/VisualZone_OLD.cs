@@ -47,6 +47,8 @@ namespace DalbeNix.UnlockZone
 			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged += this.OnPlayerInsideZoneChanged;
 			this._unlockZoneScript.OnCharacterInteracted += new Action(this.PlayerInteracted);
 			this._unlockZoneScript.OnCharacterTriggerStay += this.UpdateTimer;
+			this._unlockZoneScript.OnCharacterPaid += this.UpdatePrice;
+			this._unlockZoneScript.Events.OnZoneUnlocked.AddListener(this.ZoneUnlocked);
 			this.SetDisplay(this._unlockZoneScript.IsPlayerInsideZone.Value);
 			// This call overrides the one above, so the display stays visible while the zone is
 			// not unlocked.
@@ -66,7 +68,7 @@ namespace DalbeNix.UnlockZone
 		public void Init()
 		{
 			this._priceDisplayList = new List<PriceRender>(this._unlockZoneScript.UnlockPrice.Length);
-			foreach (Vault.Vault.Price price in this._unlockZoneScript.UnlockPrice)
+			foreach (Vault.Vault.SimplePrice price in this._unlockZoneScript.UnlockPrice)
 			{
 				GameObject gameObject = MonoBehaviour.Instantiate<GameObject>(this._priceRenderer);
 				gameObject.name = string.Format("{0}Text", price.Currency.ToString());
@@ -79,7 +81,7 @@ namespace DalbeNix.UnlockZone
 				PriceRender component = gameObject.GetComponent<PriceRender>();
 				if (component)
 				{
-					component.Render(price.Currency, 0, false);
+					component.Render(price.Currency, Mathf.CeilToInt(Mathf.Max(0f, price.Price - price.CurrentAmount)), false);
 					this._priceDisplayList.Add(component);
 				}
 			}
@@ -101,6 +103,8 @@ namespace DalbeNix.UnlockZone
 			// This pairs with the += on OnCharacterInteracted in Start.
 			this._unlockZoneScript.OnCharacterInteracted -= new Action(this.PlayerInteracted);
 			this._unlockZoneScript.OnCharacterTriggerStay -= this.UpdateTimer;
+			this._unlockZoneScript.OnCharacterPaid -= this.UpdatePrice;
+			this._unlockZoneScript.Events.OnZoneUnlocked.RemoveListener(this.ZoneUnlocked);
 		}
 
 		/// <summary>
@@ -188,6 +192,7 @@ namespace DalbeNix.UnlockZone
 
 		private void UpdatePrice(Currency currency, int _value)
 		{
+			this._priceDisplayList[Array.FindIndex(this._unlockZoneScript.UnlockPrice, p => p.Currency == currency)].Render(currency, _value, false);
 			Vector3 localScale = this._visualFillAmount.transform.localScale;
 			localScale.y = this._unlockZoneScript.NormalizedHardLockAmount;
 			this._visualFillAmount.transform.localScale = localScale;
