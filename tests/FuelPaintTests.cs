@@ -82,7 +82,7 @@ public class FuelPaintTests
         EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fuelpaint-tests-" + Guid.NewGuid()));
         Build<AudioManager>("Audio", null, audio => audio.channelsData = new List<AudioManager.ChannelData>());
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         Build<GameManager>("Game", null, game => game.enabled = false);
         Build<StationsManager>("Cars", null, cars => cars.enabled = false);
@@ -163,6 +163,7 @@ public class FuelPaintTests
                 ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
                 Set(s, field, value);
         });
+        EngineLoop.Step(0.02f);
         station.MainLane.SetActive(true, false);
     }
 

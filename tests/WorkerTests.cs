@@ -43,7 +43,7 @@ public class WorkerTests
         EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "worker-tests-" + Guid.NewGuid()));
         Build<AudioManager>("Audio", null, audio => audio.channelsData = new List<AudioManager.ChannelData>());
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         Build<GameManager>("Game", null, game => game.enabled = false);
         Build<StationsManager>("Cars", null, cars => cars.enabled = false);
@@ -127,7 +127,7 @@ public class WorkerTests
             lane.transform.position = new Vector3(0, 0, -20);
             var fields = new Dictionary<string, object>
             {
-                ["_station"] = station, ["_pos"] = lane.transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = name == "Main" ? new[] { worker } : new WorkerController[0],
+                ["_station"] = station, ["_pos"] = new GameObject("Stand").transform, ["_workerZone"] = zone, ["_revenueZone"] = zone, ["_workers"] = name == "Main" ? new[] { worker } : new WorkerController[0],
                 ["_characterToolBenches"] = laneBenches, ["_frontRoad"] = Path(Vector3.zero, new Vector3(10, 0, -20)).GetComponent<Road>(),
                 ["_traficLight"] = Build<TraficLight>("Light", lane.transform, light => Set(light, "_mesh",
                     Build<MeshRenderer>("Mesh", light.transform, mesh => mesh.materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) }))),
@@ -147,6 +147,7 @@ public class WorkerTests
                 ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
                 Set(s, field, value);
         });
+        EngineLoop.Step(0.02f);
         station.MainLane.SetActive(true, false);
         Set(worker, "_defaultLane", station.MainLane);
         Assert.False(go.activeSelf);
