@@ -6,6 +6,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.AI;
 using CAR.Tools;
+using Ticket;
 using DG.Tweening;
 using Lofelt.NiceVibrations;
 using PaintIn3D;
@@ -71,6 +72,8 @@ namespace CAR.CharacterStates
 
         public void LinkCar(Car car)
         {
+            DalbeNix.Menus.MenuManager.Instance.OnDragPanePainting();
+            TicketManager.GetCarPaint();
             HapticPatterns.PlayEmphasis();
 
             // Drives _dotInput toward _exitThreshold over the spin duration while the car is
@@ -181,12 +184,15 @@ namespace CAR.CharacterStates
         {
             base.Awake();
             _splineController.RelocateTransformOnSplint += FollowSplineCar;
+            // The sponge, and its collider, are out only while held.
+            _sponge.SetActive(false);
         }
 
         public override void EnterState(float dt, CharacterStateBase fromState)
         {
             base.EnterState(dt, fromState);
             _animator.SetInteger(Soap, 1);
+            _sponge.SetActive(true);
             _sponge.transform.localPosition = Vector3.zero;
             _splineController.ManualControl = true;
 
@@ -202,6 +208,8 @@ namespace CAR.CharacterStates
             SharedManager.Instance.DragWash -= Wash;
             SharedManager.Instance.DragWash -= FollowSplineCar;
 
+            TicketManager.EndCarPainting();
+
             _splineController.Position = 0;
             // Resets the sponge and its follow point so the next entry starts from the hand pose.
             _sponge.transform.localPosition = Vector3.zero;
@@ -210,12 +218,12 @@ namespace CAR.CharacterStates
             _sponge.FollowTransform.localRotation = Quaternion.identity;
 
             _animator.SetInteger(Soap, 0);
+            _sponge.SetActive(false);
 
-            // Removes the sponge only when progress reached the threshold.
-            // Otherwise the sponge is kept.
+            // Reports the job only when progress reached the threshold.
             if (_dotInput >= _exitThreshold)
             {
-                _sponge.DestroySelf();
+                TicketManager.CarPainted();
             }
         }
 
@@ -225,6 +233,8 @@ namespace CAR.CharacterStates
             base.UpdateState(dt);
             // The end of the spline forces full progress.
             if (_splineController.Position == 1) _dotInput = 1;
+            if (GameManager.Instance.GameplayState == EGameplayState.Ongoing)
+                UpdateMovement(dt);
 
             // Linked exactly while the spline controller has a root.
             _isLinkedToACar = _splineController != null && _splineController.SplineRoot != null;
@@ -233,6 +243,7 @@ namespace CAR.CharacterStates
         public void UpdateInput(Vector2 input)
         {
             _lastIntput = input;
+            _direction = new Vector3(input.x, 0, input.y);
             // Only a sponge linked to a car follows its path.
             if (!_isLinkedToACar) return;
 
