@@ -4,8 +4,6 @@ namespace UnityEngine
     public partial class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
         public int cullingMask = -1;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
@@ -25,7 +23,7 @@ namespace UnityEngine
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float aspect = Screen.width / (float) Screen.height;
-            float halfHeight = orthographic ? orthographicSize : local.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfHeight = local.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector3((local.x / (halfHeight * aspect) + 1f) * 0.5f * Screen.width,
                                (local.y / halfHeight + 1f) * 0.5f * Screen.height, local.z);
         }

@@ -9,11 +9,6 @@ namespace UnityEngine
         private float m_Height = 2f;
         private int m_Direction = 1;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-        public float height { get => m_Height; set => m_Height = value; }
-        public int direction { get => m_Direction; set => m_Direction = value; }
-
         internal override Bounds LocalBounds
         {
             get

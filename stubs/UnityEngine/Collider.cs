@@ -33,7 +33,5 @@ namespace UnityEngine
                 Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z);
             return new Bounds(m.MultiplyPoint3x4(local.center), world * 2f);
         }
-
-        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
     }
 }

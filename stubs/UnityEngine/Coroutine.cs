@@ -55,13 +55,6 @@ namespace UnityEngine
         public override bool keepWaiting => !m_predicate();
     }
 
-    public sealed partial class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
-    }
-
     public sealed partial class Coroutine : YieldInstruction
     {
         internal enum Phase { Update, EndOfFrame, Fixed }
@@ -69,7 +62,6 @@ namespace UnityEngine
 
         internal static readonly List<Coroutine> s_all = new List<Coroutine>();
         readonly MonoBehaviour m_owner;
-        readonly IEnumerator m_root;
         readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         readonly List<Coroutine> m_waiters = new List<Coroutine>();
         bool m_done;
@@ -78,7 +70,7 @@ namespace UnityEngine
         double m_until;
         YieldInstruction m_instruction;
 
-        Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_root = routine; m_stack.Push(routine); }
+        Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_stack.Push(routine); }
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
@@ -94,10 +86,10 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopAll(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in s_all.ToArray())
-                if (co.m_owner == (object)owner && (routine == null || co.m_root == routine)) co.Stop();
+                if (co.m_owner == (object)owner) co.Stop();
         }
 
         internal void Stop() { m_done = true; s_all.Remove(this); }

@@ -84,7 +84,6 @@ namespace UnityEngine
             s_fixedIndex = 0;
             Time.Reset();
             Screen.Reset();
-            Application.s_platform = RuntimePlatform.Android;
             PlayerPrefs.Clear();
             s_scenes.Clear();
             s_ddolScene = 0;
@@ -93,7 +92,6 @@ namespace UnityEngine
         }
 
         public static void SetScreen(int width, int height, float dpi) { Screen.s_width = width; Screen.s_height = height; Screen.s_dpi = dpi; }
-        public static void SetPlatform(RuntimePlatform platform) => Application.s_platform = platform;
         public static void SetPersistentDataPath(string path)
         {
             PlayerPrefs.Flush();
@@ -212,7 +210,7 @@ namespace UnityEngine
             else
             {
                 Disable(b);
-                if (b is MonoBehaviour mb) Coroutine.StopAll(mb, null);
+                if (b is MonoBehaviour mb) Coroutine.StopAll(mb);
             }
         }
 
@@ -240,7 +238,7 @@ namespace UnityEngine
             foreach (Component c in go.m_components.ToArray())
             {
                 Disable(c);
-                if (c is MonoBehaviour mb) Coroutine.StopAll(mb, null);
+                if (c is MonoBehaviour mb) Coroutine.StopAll(mb);
             }
             foreach (Transform child in go.m_transform.m_children.ToArray())
                 if (child.gameObject.m_activeSelf) Deactivate(child.gameObject);
@@ -275,21 +273,20 @@ namespace UnityEngine
             internal MonoBehaviour owner;
             internal string method;
             internal double due;
-            internal float repeat;
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-            => s_invokes.Add(new Invocation { owner = owner, method = method, due = Time.s_time + time, repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
+            => s_invokes.Add(new Invocation { owner = owner, method = method, due = Time.s_time + time });
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-            => s_invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+        internal static void CancelInvoke(MonoBehaviour owner)
+            => s_invokes.RemoveAll(i => i.owner == (object)owner);
 
         static void RunInvokes()
         {
             foreach (Invocation inv in s_invokes.ToArray())
             {
                 if (!s_invokes.Contains(inv) || Time.s_time + 1e-5 < inv.due) continue;
-                if (inv.repeat > 0f) inv.due += inv.repeat; else s_invokes.Remove(inv);
+                s_invokes.Remove(inv);
                 if (inv.owner.m_destroyed) { s_invokes.Remove(inv); continue; }
                 MethodInfo m = FindMethod(inv.owner.GetType(), inv.method);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
@@ -367,8 +364,8 @@ namespace UnityEngine
             if (s_looped.Remove(c)) s_sorted = null;
             s_pendingStart.Remove(c);
             if (!(c is MonoBehaviour mb)) return;
-            Coroutine.StopAll(mb, null);
-            CancelInvoke(mb, null);
+            Coroutine.StopAll(mb);
+            CancelInvoke(mb);
         }
 
         // ---- scenes (used by SceneManager) ----

@@ -1,5 +1,4 @@
-// Stand-in for Unity's LayerMask: a 32-bit layer mask, and the project's layer names
-// (Unity's built-in ones, plus those the host sets through EngineLoop.SetLayerName).
+// Stand-in for Unity's LayerMask: a 32-bit layer mask, and Unity's built-in layer names.
 using System;
 
 namespace UnityEngine
@@ -18,25 +17,11 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? LayerNames[layer] ?? "" : "";
-
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < 32; i++)
                 if (LayerNames[i] == layerName) return i;
             return -1;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 }

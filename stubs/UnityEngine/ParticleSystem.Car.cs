@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         MinMaxCurve m_StartSpeed = 5f;
 
-        public void Clear() { }
-
         public partial struct MainModule
         {
             public MinMaxCurve startSpeed

@@ -9,7 +9,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set { m_Materials = (Material[])value.Clone(); m_Instanced = false; } }
-        public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set => sharedMaterials = new[] { value }; }
 
         public Material[] materials
         {

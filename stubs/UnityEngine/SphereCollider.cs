@@ -7,9 +7,6 @@ namespace UnityEngine
         private Vector3 m_Center;
         private float m_Radius = 0.5f;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-
         internal override Bounds LocalBounds => new Bounds(m_Center, Vector3.one * (2f * m_Radius));
 
         internal override Bounds WorldBounds()

@@ -16,8 +16,6 @@ namespace KetchappLib.SignalsSystem
 
         public static void AddListener(T signal, Action listener) => Add(signal, listener);
         public static void AddListener<TArg>(T signal, Action<TArg> listener) => Add(signal, listener);
-        public static void RemoveListener(T signal, Action listener) => Remove(signal, listener);
-        public static void RemoveListener<TArg>(T signal, Action<TArg> listener) => Remove(signal, listener);
 
         public static void InvokeSignal(T signal)
         {
@@ -33,11 +31,6 @@ namespace KetchappLib.SignalsSystem
         {
             s_Listeners.TryGetValue(signal, out Delegate listeners);
             s_Listeners[signal] = Delegate.Combine(listeners, listener);
-        }
-
-        static void Remove(T signal, Delegate listener)
-        {
-            if (s_Listeners.TryGetValue(signal, out Delegate listeners)) s_Listeners[signal] = Delegate.Remove(listeners, listener);
         }
     }
 }

@@ -7,12 +7,10 @@ namespace UnityEngine.AI
         Vector3 m_Destination;
 
         public float speed = 3.5f;
-        public float angularSpeed = 120f;
         public float stoppingDistance;
         public bool updateRotation = true;
         public bool isStopped;
         public bool hasPath { get; private set; }
-        public bool pathPending => false;
         public bool isPathStale => false;
         public Vector3 velocity { get; set; }
 
@@ -35,12 +33,6 @@ namespace UnityEngine.AI
         {
             hasPath = false;
             velocity = Vector3.zero;
-        }
-
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            return true;
         }
 
         void Update()

@@ -4,7 +4,5 @@ namespace UnityEngine.SceneManagement
     public partial struct LoadSceneParameters
     {
         public LoadSceneMode loadSceneMode;
-
-        public LoadSceneParameters(LoadSceneMode mode) => loadSceneMode = mode;
     }
 }

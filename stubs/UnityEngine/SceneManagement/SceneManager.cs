@@ -33,20 +33,9 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => EngineLoop.ActiveScene;
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            EngineLoop.SetActiveScene(scene);
-            return true;
-        }
-
         public static Scene GetSceneByName(string name) => EngineLoop.LoadedScenes.FirstOrDefault(s => s.name == name);
         public static Scene GetSceneByPath(string scenePath) => EngineLoop.LoadedScenes.FirstOrDefault(s => s.path == scenePath);
         public static Scene GetSceneByBuildIndex(int buildIndex) => EngineLoop.LoadedScenes.FirstOrDefault(s => s.buildIndex == buildIndex);
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.transform.root.gameObject.m_scene = scene.handle;
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneName, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
             => Load(Array.FindIndex(s_buildScenes, p => p == sceneName || Path.GetFileNameWithoutExtension(p) == sceneName), sceneName, mode);
