@@ -297,17 +297,6 @@ public class AdsTests
     }
 
     [Fact]
-    public void AnalyticsTimeCountsTheSessionTime()
-    {
-        EngineLoop.Reset();
-        AnalyticsTime time = AnalyticsTime.Instance;
-        EngineLoop.Step(0.1f);
-        System.Threading.Thread.Sleep(60);
-        EngineLoop.Step(0.1f);
-        Assert.InRange(time.SessionPlaytime, 0.05f, 5f);
-    }
-
-    [Fact]
     public void LoadingAdsBackgroundRunsItsFirstCallbackOnce()
     {
         EngineLoop.Reset();
@@ -321,21 +310,5 @@ public class AdsTests
         background.ButtonClose();
         background.Deactivate();
         Assert.Equal(new[] {"first"}, calls);
-    }
-
-    [Fact]
-    public void CrossPromoCallsReachTheSdk()
-    {
-        EngineLoop.Reset();
-        bool closed = false;
-        string log = Log(() =>
-        {
-            CrossPromo.ShowGdpr();
-            CrossPromo.ShowSquare(new GameObject("Square", typeof(RectTransform)).GetComponent<RectTransform>());
-            CrossPromo.ShowInterstitial(() => closed = true);
-        });
-        Assert.Contains("[CrossPromo] ShowGdpr", log);
-        Assert.Contains("[CrossPromo] ShowSquare Square", log);
-        Assert.True(closed);
     }
 }

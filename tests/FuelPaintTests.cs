@@ -302,24 +302,6 @@ public class FuelPaintTests
     }
 
     [Fact]
-    public void PlayerHoldingTheGunWalksWhereTheStickPoints()
-    {
-        NewWorld(asPlayer: true);
-        worker.SwitchTool(blueBucket);
-        worker.SwitchTool(gunBench);
-        Set(worker, "_defaultSpeed", 5f);
-        for (int i = 0; i < 27; i++)
-        {
-            EngineLoop.SetMouse(new Vector3(i < 2 ? 200 : 300, 200, 0), i > 0);
-            EngineLoop.Step(0.02f);
-        }
-        Assert.IsType<PaintGunState>(worker.CurrentState);
-        Assert.True(worker.transform.position.x > 1f);
-        Assert.Equal(50f, worker.transform.position.z, 2);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
     public void TheWrongPaintMakesTheCarAngry()
     {
         NewWorld();

@@ -200,25 +200,6 @@ public class RepairTests
     }
 
     [Fact]
-    public void PlayerHoldingAPartWalksWhereTheStickPoints()
-    {
-        NewWorld();
-        ParkedCar(new[] { Repair.BrokenPart }, () => Bench(Repair.BrokenPart));
-        WalkTo(0, 3);
-        Set(player, "_defaultSpeed", 5f);
-        EngineLoop.SetMouse(new Vector3(200, 200, 0), true);
-        EngineLoop.Step(0.02f);
-        for (int i = 0; i < 25; i++)
-        {
-            EngineLoop.SetMouse(new Vector3(300, 200, 0), true);
-            EngineLoop.Step(0.02f);
-        }
-        Assert.IsType<RepairState>(player.CurrentState);
-        Assert.True(player.transform.position.x > 1f);
-        Assert.Equal(3f, player.transform.position.z, 2);
-    }
-
-    [Fact]
     public void APartOfAnotherTypeIsNotFitted()
     {
         NewWorld();

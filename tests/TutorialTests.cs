@@ -73,24 +73,6 @@ public class TutorialTests
         go.SetActive(true);
     }
 
-    VaultCharacter NewHero()
-    {
-        var go = new GameObject("Hero");
-        go.SetActive(false);
-        go.tag = "Character";
-        go.transform.position = Away;
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<Rigidbody>().isKinematic = true;
-        var hero = go.AddComponent<VaultCharacter>();
-        TestUtil.Set(hero, "_id", "hero");
-        hero._currency = coin;
-        hero.Factions = new VaultCharacter.FactionList { factions = new List<string> { "hero" } };
-        go.SetActive(true);
-        EngineLoop.Step(0.02f);
-        hero.account.Gain(coin, 100);
-        return hero;
-    }
-
     UnlockZone NewZone(string name, float x)
     {
         var go = new GameObject(name);
@@ -156,7 +138,7 @@ public class TutorialTests
         TestUtil.Set(manager, "defaultTransition", DalbeNix.CameraManager.Transition.Create(0.2f));
         ManagedCamera stepCam = Cam("StepCam", new Vector3(10, 5, 0)), playerCam = Cam("PlayerCam", Vector3.zero, true);
         var ftue = NewTutorial(out UnlockZone[] zones, stepCam.virtualCamera);
-        var hero = NewHero();
+        var hero = UnlockZoneTests.NewHero(coin, Away, 100);
         Assert.Equal(new[] { true, false, false }, zones.Select(z => z.gameObject.activeSelf));
         Assert.Equal(0, ftue.CurrentStep);
 
@@ -186,7 +168,7 @@ public class TutorialTests
         NewWorld();
         new GameObject("Main Camera").AddComponent<CameraManager>();
         var ftue = NewTutorial(out UnlockZone[] zones);
-        var hero = NewHero();
+        var hero = UnlockZoneTests.NewHero(coin, Away, 100);
         Pay(hero, zones[0]);
         EngineLoop.Run(1f);
         Pay(hero, zones[1]);

@@ -33,12 +33,13 @@ public class UnlockZoneTests
         go.SetActive(true);
     }
 
-    VaultCharacter NewHero(float money)
+    // A kinematic character of the hero faction at the given place, holding that money.
+    internal static VaultCharacter NewHero(Currency coin, Vector3 at, float money)
     {
         var go = new GameObject("Hero");
         go.SetActive(false);
         go.tag = "Character";
-        go.transform.position = Away;
+        go.transform.position = at;
         go.AddComponent<BoxCollider>();
         go.AddComponent<Rigidbody>().isKinematic = true;
         var hero = go.AddComponent<VaultCharacter>();
@@ -91,7 +92,7 @@ public class UnlockZoneTests
         NewWorld();
         var zone = NewZone(Flow.ByLevels, 0.5f, 10);
         zone.gameObject.SetActive(true);
-        var hero = NewHero(30);
+        var hero = NewHero(coin, Away, 30);
         var heard = new List<string>();
         zone.ConditionSuccess += z => heard.Add("success");
         zone.UnlockZoneEvent += () => heard.Add("unlocked");
@@ -115,7 +116,7 @@ public class UnlockZoneTests
         NewWorld();
         var byLevels = NewZone(Flow.ByLevels, 0f, 10, 20);
         byLevels.gameObject.SetActive(true);
-        var hero = NewHero(100);
+        var hero = NewHero(coin, Away, 100);
         for (int i = 0; i < 3; i++) Visit(hero);
         Assert.Equal(2, byLevels.Level);
         Assert.True(byLevels.IsUnlocked);
@@ -137,7 +138,7 @@ public class UnlockZoneTests
         NewWorld();
         var zone = NewZone(Flow.ByLevels, 0f, 10);
         zone.gameObject.SetActive(true);
-        var hero = NewHero(4);
+        var hero = NewHero(coin, Away, 4);
 
         Visit(hero);
         Assert.Equal(0, hero.account.Get(coin));
@@ -160,7 +161,7 @@ public class UnlockZoneTests
         string save = Path.Combine(Path.GetTempPath(), "unlock-tests-" + Guid.NewGuid());
         NewWorld(save);
         NewZone(Flow.ByLevels, 0f, 10, 20).gameObject.SetActive(true);
-        Visit(NewHero(10));
+        Visit(NewHero(coin, Away, 10));
 
         NewWorld(save);
         var zone = NewZone(Flow.ByLevels, 0f, 10, 20);
@@ -189,7 +190,7 @@ public class UnlockZoneTests
             ("_levelText", levelText), ("_priceRenderer", template.gameObject), ("_visualFillAmount", fill), ("_enterTimerDisplay", timer.gameObject), ("_onConditionSuccessFX", fx) })
             TestUtil.Set(visual, field, value);
         zone.gameObject.SetActive(true);
-        var hero = NewHero(4);
+        var hero = NewHero(coin, Away, 4);
         TMP_Text price = TestUtil.Get<List<PriceRender>>(visual, "_priceDisplayList").Single().GetComponent<TextMeshProUGUI>();
 
         hero.transform.position = Vector3.zero;
@@ -227,7 +228,7 @@ public class UnlockZoneTests
         var timer = Child(visual.gameObject, "Timer");
         foreach (var (field, value) in new (string, object)[] { ("_priceRenderer", template.gameObject), ("_visualFillAmount", fill), ("_enterTimerDisplay", timer) })
             TestUtil.Set(visual, field, value);
-        var hero = NewHero(5);
+        var hero = NewHero(coin, Away, 5);
         go.SetActive(true);
         EngineLoop.Step(0.02f);
         var price = TestUtil.Get<List<PriceRender>>(visual, "_priceDisplayList").Single().gameObject;
