@@ -73,7 +73,7 @@ namespace DG.Tweening
 
     public abstract partial class Tween
     {
-        public TweenCallback onStart, onUpdate, onStepComplete, onComplete, onKill;
+        public TweenCallback onUpdate, onStepComplete, onComplete, onKill;
         internal object target;
         internal float delay, elapsedDelay, duration, position;
         internal int loops = 1, completedLoops;
@@ -105,8 +105,6 @@ namespace DG.Tweening
             {
                 started = true;
                 Startup();
-                onStart?.Invoke();
-                if (!active) return;
             }
             bool done = loops >= 0 && to >= duration * loops;
             position = done ? duration * loops : to;
