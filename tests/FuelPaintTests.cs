@@ -163,6 +163,7 @@ public class FuelPaintTests
                 ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
                 Set(s, field, value);
         });
+        EngineLoop.Step(0.02f);
         station.MainLane.SetActive(true, false);
     }
 
@@ -298,6 +299,24 @@ public class FuelPaintTests
         Assert.True(Shown("Happy"));
         EngineLoop.Run(3f);
         Assert.Equal(new[] { car }, exited);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheGunPutAwayIsTakenAgain()
+    {
+        NewWorld();
+        // As the example's scene leaves it, each gun put away counts as a car painted.
+        Set(worker.PaintGunState, "_exitThreshold", 0f);
+        for (int i = 0; i < 2; i++)
+        {
+            worker.SwitchTool(blueBucket);
+            worker.SwitchTool(gunBench);
+            EngineLoop.Run(0.1f);
+            Assert.True(Get<PaintGunTool>(worker.PaintGunState, "_paintGun") != null);
+            worker.OnCarFinished();
+            EngineLoop.Run(0.1f);
+        }
         Assert.Empty(EngineLoop.Exceptions);
     }
 

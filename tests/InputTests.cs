@@ -218,18 +218,24 @@ public class InputTests
         EngineLoop.Step(0.02f);
     }
 
+    static void Finger(float x, float y, TouchPhase phase)
+    {
+        EngineLoop.SetTouches(new Touch { position = new Vector2(x, y), phase = phase });
+        EngineLoop.Step(0.02f);
+    }
+
     [Fact]
-    public void MobileInputsRaiseSwipeThenTapForSwipeShorterThanMinAndPinchReportsPinchAndTurn()
+    public void MobileInputsRaiseSwipeTapAndUpByMouseAndFingerAndPinchReportsPinchAndTurn()
     {
         EngineLoop.Reset();
         new GameObject("Touch").AddComponent<TouchInputManager>();
         MobileInputs.down = false;
         MobileInputs.SwipeInfo swipe = null;
         var taps = new List<Vector2>();
-        int ups = 0;
+        var ups = new List<Vector2>();
         MobileInputs.onSwipe = s => swipe = s;
         MobileInputs.onTap = taps.Add;
-        MobileInputs.onUp = _ => ups++;
+        MobileInputs.onUp = ups.Add;
         EngineLoop.Step(0.02f);
 
         Mouse(100, 100, true);
@@ -242,7 +248,17 @@ public class InputTests
         Mouse(100, 130, false);
         Assert.Null(swipe);
         Assert.Equal(new[] { new Vector2(100, 130) }, taps);
-        Assert.Equal(2, ups);
+        Assert.Equal(2, ups.Count);
+
+        Finger(100, 100, TouchPhase.Began);
+        Finger(100, 300, TouchPhase.Moved);
+        Finger(100, 300, TouchPhase.Ended);
+        Finger(50, 60, TouchPhase.Began);
+        Finger(50, 60, TouchPhase.Ended);
+        EngineLoop.Step(0.02f);
+        Assert.Equal((MobileInputs.SwipeInfo.Direction.UP, 200f), (swipe.direction, swipe.Length()));
+        Assert.Equal(new Vector2(50, 60), taps[1]);
+        Assert.Equal(new[] { new Vector2(100, 300), new Vector2(50, 60) }, ups.GetRange(2, 2));
 
         Fingers(new Vector2(200, 100), new Vector2(20, 0));
         Assert.Equal(100f, PinchDetector.pinchDistance, 3);

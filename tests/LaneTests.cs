@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CAR;
+using CAR.Tools;
 using DalbeNix.AudioManager;
 using DalbeNix.Core;
 using DalbeNix.Core.Save;
@@ -64,14 +65,14 @@ public class LaneTests
         EngineLoop.Step(0.02f);
         hero.account.Gain(coin, 100);
 
+        var stations = new GameObject("Station");
+        stations.SetActive(false);
+        station = stations.AddComponent<WashingStation>();
         var mainStat = ScriptableObject.CreateInstance<IncrementalStat>();
         stationZone = Zone(mainStat);
         nextZone = Zone(ScriptableObject.CreateInstance<IncrementalStat>());
         nextZone.SetLocked(true, false);
         TestUtil.Set(stationZone, "_nextZones", new[] { nextZone });
-        var stations = new GameObject("Station");
-        stations.SetActive(false);
-        station = stations.AddComponent<WashingStation>();
         TestUtil.Set(station, "_waterMesh", new[] { new GameObject("Water") });
         TestUtil.Set(station, "_stationZone", stationZone);
         TestUtil.Set(station, "_transitionWith", new[] { nextZone });
@@ -94,11 +95,13 @@ public class LaneTests
         return component;
     }
 
-    // A zone of one 10-coin level, levelling the stat given (the lane's revenue), away from the rest.
+    // A zone of one 10-coin level, levelling the stat given (the lane's revenue), away from the rest,
+    // in the station (it loads its save once the station is on).
     UnlockZone Zone(IncrementalStat stat)
     {
         var go = new GameObject("Zone");
         go.SetActive(false);
+        go.transform.SetParent(station.transform);
         go.transform.position = new Vector3(100 * ++zones, 0, 0);
         go.AddComponent<BoxCollider>().isTrigger = true;
         var zone = go.AddComponent<UnlockZone>();
@@ -200,6 +203,7 @@ public class LaneTests
         EngineLoop.Run(2.5f);
         Assert.True(bottom.CurrentCar == first && bottom.CarIsParked);
         Assert.True(main.CurrentCar == second && main.CarIsParked);
+        Assert.Equal((-5f, 0f), (first.transform.position.z, second.transform.position.z));
         Assert.Equal(new[] { third }, bottom.WaitingCars);
 
         first.GetComponent<Washed>().Finish();
@@ -248,6 +252,25 @@ public class LaneTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The locked station's main lane, on as the game's scene has it, holds a bench.
+    [Fact]
+    public void AClosedLanesWorkerZoneTakesNoMoneyAndItsBenchGivesNoTool()
+    {
+        NewWorld();
+        WashingTests.Managers();
+        PlayerController player = WashingTests.Player();
+        var bench = WashingTests.Bench<SpongeToolBench>(-1f, 1f, player.SpongeState, TestUtil.Get<SpongeTool>(player.SpongeState, "_sponge"));
+        bench.transform.SetParent(station.MainLane.transform);
+        TestUtil.Set(station.MainLane, "_characterToolBenches", new ToolBench[] { bench });
+        station.MainLane.gameObject.SetActive(true);
+        UnlockZone workerZone = TestUtil.Get<UnlockZone>(station.MainLane, "_workerZone");
+        Pay(workerZone);
+        WashingTests.Go(player, 5f, 0f);
+        Assert.Equal(0, workerZone.Level);
+        Assert.Null(player.CurrentToolBench);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Fact]
     public void PayingALaneZoneOpensTheLaneAndTheNextStationZoneAndComesBackAfterAReload()
     {
@@ -262,6 +285,7 @@ public class LaneTests
         Assert.False(stationZone.IsLocked || nextZone.IsLocked);
 
         NewWorld(save);
+        EngineLoop.Step(0.02f);
         Assert.True(station.MainLane.IsActive && station.BottomLane.IsActive);
         Assert.False(station.TopLane.IsActive);
         Assert.False(nextZone.IsLocked);
