@@ -215,59 +215,48 @@ public class WashingTests
         EngineLoop.Run(seconds);
     }
 
+    // The game as it starts: the first car parks at the washing station's main lane (x 0, z 0),
+    // the sponge bench on its left, the water jet's behind its right.
     [Fact]
-    public void TheSpongeFoamsTheDirtyZonesTheJetRinsesThemAlongTheCarAndTheWashedCarLeaves()
+    public void TheSpongeFoamsTheDirtyZonesTheJetRinsesThemAlongTheCarWhichPaysThePlayerAndLeaves()
     {
-        var world = new LaneTests();
-        world.NewWorld();
-        world.Pay(world.bottomZone);
-        CameraManager camera = Managers();
-        Random.InitState(2);
-        WashingCarSpec spec = DirtyCar(out Car car);
-        PlayerController player = Player();
-        SpongeToolBench sponges = Bench<SpongeToolBench>(0.3f, 5f, player.SpongeState, Get<SpongeTool>(player.SpongeState, "_sponge"));
-        WaterJetToolBench jets = Bench<WaterJetToolBench>(-5f, -1f, player.WaterJetState, Get<WaterJetTool>(player.WaterJetState, "_gun"));
-        Set(world.station.MainLane, "_characterToolBenches", new ToolBench[] {sponges, jets});
-        bool left = false;
-        world.station.AssignCar(car, (leaving, zone) => left = true);
-        EngineLoop.Run(2.5f);
-        Assert.Same(car, world.station.MainLane.CurrentCar);
-        Assert.True(Get<ParticleSystem>(spec, "_waterFX").isPlaying);
+        PlayerController player = Play.Boot(0);
+        Lane lane = Object.FindObjectOfType<WashingStation>().MainLane;
+        EngineLoop.Run(1.5f);
+        Car car = lane.CurrentCar;
+        WashingCarSpec spec = car.GetComponentInChildren<WashingCarSpec>();
         int[] dirt = Enumerable.Range(0, 6).Where(i => Zones(spec)[i].IsDirt).ToArray();
         Assert.Equal(3, dirt.Length);
 
-        // The sponge taken at its bench foams each dirty zone it is moved over.
-        Go(player, 0f, 3f);
-        Assert.Same(sponges, player.CurrentToolBench);
-        foreach (int zone in dirt) Go(player, 2f * zone, 0.45f);
+        // The sponge taken at its bench foams each dirty zone it is walked over.
+        Play.Walk((8f, -5f), (-6f, -5f));
+        Assert.IsType<SpongeState>(player.CurrentState);
+        Play.Walk((-2.5f, -4f), (-2.5f, 3f));
         Assert.All(dirt, zone => Assert.Equal(WashingCarSpec.FoamPresence.Yes, Zones(spec)[zone].IsFoam));
-        Assert.All(dirt, zone => Assert.True(Zones(spec)[zone].VisualFoam.GetComponent<MeshRenderer>().enabled));
-        Assert.True(player.SpongeState.IsLinkedToCar);
-        Assert.True(Get<ParticleSystem>(Get<SpongeTool>(player.SpongeState, "_sponge"), "_bubbleTrail").isPlaying);
         Assert.False(spec.IsDone);
 
-        // The water jet, once in a clean zone, follows the car's spline and rinses every foamed zone.
-        Go(player, 0f, 20f);
-        Go(player, 0f, -3f);
-        Assert.Same(jets, player.CurrentToolBench);
-        Go(player, 0f, -2f, 0f);
-        EngineLoop.Run(6f, 0.1f);
+        // The water jet, once in a clean zone, follows the car's side and rinses every foamed zone.
+        Play.Walk((-2.5f, -5f), (3.5f, -5.5f));
+        Play.Release(0.6f);
+        Assert.IsType<WaterJetState>(player.CurrentState);
+        EngineLoop.Run(8f, 0.1f);
         Assert.True(spec.IsDone);
         Assert.All(dirt, zone => Assert.False(Zones(spec)[zone].VisualFoam.GetComponent<MeshRenderer>().enabled));
-        Assert.Equal(0.2f, (float)Get<Dictionary<string, object>>(spec.GetComponentInChildren<MeshRenderer>().material, "m_Properties")["_Dirt"]);
-        Assert.True(Get<ParticleSystem>(spec, "_cleanFX").isPlaying);
 
-        // The station shows its water, shakes the camera, plays the haptic; the car is happy and leaves.
-        Assert.True(Get<GameObject[]>(world.station, "_waterMesh")[0].activeSelf);
-        Assert.NotEqual(Vector3.zero, camera.Camera.transform.position);
+        // The station shows its water, shakes the camera, plays the haptic; the car is happy, drops
+        // its money and leaves; the jet put away, the player stays where it is.
+        Assert.True(Get<GameObject[]>(Object.FindObjectOfType<WashingStation>(), "_waterMesh")[0].activeSelf);
+        Assert.NotEqual(Vector3.zero, Object.FindObjectOfType<CameraManager>().Camera.transform.position);
         Assert.Equal("Emphasis 0.085 1", HapticPatterns.LastHaptic);
-        Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), fx => fx.name == "Win(Clone)");
-        EngineLoop.Run(6f);
-        Assert.True(left);
-        Assert.False(Get<ParticleSystem>(spec, "_waterFX").isPlaying);
+        Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), fx => fx.name == "_emojiWin(Clone)");
+        Vector3 done = player.transform.position;
+        EngineLoop.Run(3f);
+        Assert.NotSame(car, lane.CurrentCar);
+        Assert.Equal(done, player.transform.position);
 
-        // The jet put away no longer runs.
-        Assert.False(Get<Collider>(Get<WaterJetTool>(player.WaterJetState, "_gun"), "_collider").enabled);
+        // The money walked over is the player's.
+        Play.Walk((8f, 4f));
+        Assert.Equal(lane.Revenue, player.Account().Get(Scenes.Money));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

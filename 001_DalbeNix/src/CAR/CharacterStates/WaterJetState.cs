@@ -114,6 +114,8 @@ namespace CAR.CharacterStates
             _splineController.Transform.position = Vector3.zero;
             _splineController.Spline = null;
             _gun.TurnOn(false);
+            // The path's pull on the body ends with it.
+            MyCharacter.Rigidbody.velocity = Vector3.zero;
             _washingCarSpec.IsCharacterOnSplinePath = false;
         }
 
