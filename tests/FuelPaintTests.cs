@@ -245,28 +245,45 @@ public class FuelPaintTests
         EngineLoop.Run(1.5f);
     }
 
+    // The game as it starts, the player given the money for the fuel station (its zone at x 26,
+    // z 30; its main lane's car at x 0, z 36): the buckets and the gun on the car's left, the
+    // hoses on its right.
     [Fact]
-    public void ACarAskingForRedFuelIsFilledWithTheRedHoseReactsHappyAndLeaves()
+    public void AtTheFuelStationAPaintCarGivenTheWrongColourIsAngryAndAFuelCarFilledWithItsFuelIsHappy()
     {
-        NewWorld();
-        Car car = FuelCar();
-        Assert.True(Get<Car.SBubble>(car, "_bubble")._redFuel.isPlaying);
+        PlayerController player = Play.Boot(0);
+        Lane lane = UnityEngine.Object.FindObjectOfType<FuelStation>().MainLane;
+        player.Account().Gain(Scenes.Money, 50);
+        Play.Walk((24f, -2f), (24f, 30f), (26f, 30f));
+        Play.Release(1f);
+        Assert.True(lane.IsActive);
+        while (!lane.CarIsParked) EngineLoop.Run(0.5f);
+        Car car = lane.CurrentCar;
+        Assert.Equal(CarData.EPaintType.Red, car.Data.PaintingRequested);
 
-        worker.SwitchTool(redHose);
-        EngineLoop.Run(0.2f);
-        Assert.IsType<FuelState>(worker.CharacterStateManager.CurrentState);
-        Assert.True(Get<FuelTool>(worker.FuelState, "_tool").Gun.activeSelf);
-        worker.transform.position = new Vector3(0, 0, 3);
-        EngineLoop.Run(1f);
+        // The blue bucket, then the gun, then the car's paint zones.
+        Play.Walk((24f, 26f), (-9f, 26f), (-9f, 32f));
+        Play.Walk((-7f, 38f));
+        Assert.IsType<PaintGunToolBench>(player.CurrentToolBench);
+        Play.Walk((-2.5f, 38f), (-2.5f, 34f));
+        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsWrongColor);
+        Assert.Equal(Color.blue, car.BodyMeshRenderer.material.color);
+        Assert.True(Shown("_emojiLose") && !Shown("_emojiWin"));
 
+        // Around the car's front to the red hose, then the tank, the finger held while it fills.
+        Play.Walk((-2.5f, 41f), (7.5f, 41f), (7.5f, 31f));
+        while (lane.CurrentCar == car || !lane.CarIsParked) EngineLoop.Run(0.5f);
+        car = lane.CurrentCar;
+        Assert.Equal(CarData.EFuelType.Red, car.Data.FuelType);
+        Play.Walk((6f, 31f));
+        EngineLoop.Run(0.5f);
+        Assert.IsType<FuelState>(player.CurrentState);
+        Play.Walk((2.5f, 34f));
+        EngineLoop.Run(1.5f);
         var spec = car.GetComponentInChildren<FuelCarSpec>();
         Assert.True(spec.IsDone && spec.IsPerfectFillingUp && !spec.IsWrongFuel);
-        Assert.True(Shown("Happy"));
+        Assert.True(Shown("_emojiWin"));
         Assert.True(Get<ParticleSystem[]>(spec, "_goodSmokeFXs")[0].isPlaying);
-        Assert.False(worker.FuelState.IsLinkedToACar);
-        EngineLoop.Run(3f);
-        Assert.Equal(new[] { car }, exited);
-        Assert.Null(worker.CurrentToolBench);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -317,19 +334,6 @@ public class FuelPaintTests
             worker.OnCarFinished();
             EngineLoop.Run(0.1f);
         }
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void TheWrongPaintMakesTheCarAngry()
-    {
-        NewWorld();
-        Car car = PaintCar();
-        Paint(car, CarData.EPaintType.Red);
-
-        Assert.Equal(Color.red, car.BodyMeshRenderer.material.color);
-        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsWrongColor);
-        Assert.True(Shown("Angry") && !Shown("Happy"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

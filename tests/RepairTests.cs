@@ -227,6 +227,20 @@ public class RepairTests
     }
 
     [Fact]
+    public void LeavingAZoneAnotherBodyEnteredSinceEndsThePlayersInteraction()
+    {
+        NewWorld();
+        ParkedCar(new[] { Repair.BurnedPart });
+        WalkTo(2);
+        Assert.True(player.IsInteracting);
+        new GameObject("Passing car", typeof(BoxCollider), typeof(Rigidbody)).transform.position = new Vector3(2, 0, 0);
+        EngineLoop.Run(0.1f);
+        WalkTo(20);
+        Assert.False(player.IsInteracting);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void BurnedPartIsPutOutTakenOffAndBinnedWithNoBenchPart()
     {
         NewWorld();

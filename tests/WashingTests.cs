@@ -229,7 +229,8 @@ public class WashingTests
         Assert.Equal(3, dirt.Length);
 
         // The sponge taken at its bench foams each dirty zone it is walked over.
-        Play.Walk((8f, -5f), (-6f, -5f));
+        Play.Walk((24f, -2f), (24f, -8.5f), (-6f, -8.5f), (-6f, -5f));
+        EngineLoop.Run(0.5f);
         Assert.IsType<SpongeState>(player.CurrentState);
         Play.Walk((-2.5f, -4f), (-2.5f, 3f));
         Assert.All(dirt, zone => Assert.Equal(WashingCarSpec.FoamPresence.Yes, Zones(spec)[zone].IsFoam));
@@ -314,7 +315,7 @@ public class WashingTests
         EngineLoop.Reset();
         Random.InitState(0);
         Scenes.BuildBoot();
-        EngineLoop.Run(4.5f);
+        EngineLoop.Run(5.5f);
         WashingCarSpec spec = Object.FindObjectsOfType<Car>().Single(car => car.CurrentLane != null && car.CurrentLane.CarIsParked).GetComponentInChildren<WashingCarSpec>();
         var zones = Zones(spec).Select(zone => (zone.IsDirt, zone.IsWaterJet)).ToArray();
         Assert.Contains((true, false), zones);

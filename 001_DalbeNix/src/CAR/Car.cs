@@ -802,9 +802,9 @@ namespace CAR
                 {
                     if (_repairZones[i].Trigger == triggerEvent)
                     {
-                        // Exits take their character from the trigger, just as entries do, so the
-                        // stop animation goes to that trigger's character.
-                        _currentCharacter = triggerEvent.CharacterController;
+                        // The character leaving, not the trigger's last entry (any collider
+                        // entering since, a passing car's, has replaced it).
+                        _currentCharacter = collider.GetComponentInParent<CharacterController>();
                         switch (_repairZones[i].RepairType)
                         {
                             case CarData.ERepairType.EmptyTank:
