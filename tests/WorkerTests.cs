@@ -277,18 +277,31 @@ public class WorkerTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The game as it starts, the player given the money for the fuel station (its zone at x 26,
+    // z 30) and its main lane's worker zone (x 6, z 43), whose painting worker then serves its car.
     [Fact]
-    public void PaintingWorkerPaintsACarWithTheBucketOfItsColourAndTheGunThenIdles()
+    public void APaintingWorkerHiredAtItsLanesWorkerZonePaintsTheCarWithTheBucketOfItsColourThenIdles()
     {
-        NewWorld<PaintingWorkerController>();
-        Car car = PaintCar();
-        EngineLoop.Run(15f);
+        PlayerController player = Play.Boot(0);
+        Lane lane = UnityEngine.Object.FindObjectOfType<FuelStation>().MainLane;
+        WorkerController painter = lane.GetComponentInChildren<PaintingWorkerController>(true);
+        Vector3 idle = painter.transform.position;
+        player.Account().Gain(Scenes.Money, 110);
+        Play.Walk((24f, -2f), (24f, 30f), (26f, 30f));
+        Play.Release(1f);
+        Assert.False(painter.gameObject.activeInHierarchy);
+        Play.Walk((24f, 30f), (24f, 43f), (6f, 43f));
+        Play.Release(1f);
+        Assert.True(painter.gameObject.activeInHierarchy);
 
-        Assert.Equal(Color.blue, car.BodyMeshRenderer.material.color);
-        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsFullPainted);
-        Assert.True(Shown("Happy"));
-        Assert.Equal(new[] { car }, exited);
-        Assert.True(AtIdle);
+        while (!lane.CarIsParked) EngineLoop.Run(0.5f);
+        Car car = lane.CurrentCar;
+        PaintingCarSpec spec = car.GetComponentInChildren<PaintingCarSpec>();
+        EngineLoop.Run(15f);
+        Assert.True(spec.IsFullPainted && !spec.IsWrongColor);
+        Assert.True(Shown("_emojiWin"));
+        Assert.NotSame(car, lane.CurrentCar);
+        Assert.True(Vector3.Distance(painter.transform.position, idle) <= 0.5f && !painter.HasATool);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
