@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using CAR;
 using DalbeNix.MayoManager;
 using DalbeNix.MayoManager.Advertisements;
 using DalbeNix.MayoManager.Advertisements.RewardedButtons;
@@ -337,5 +338,85 @@ public class AdsTests
         Assert.Contains("[CrossPromo] ShowGdpr", log);
         Assert.Contains("[CrossPromo] ShowSquare Square", log);
         Assert.True(closed);
+    }
+
+    // The stick pressed at its knob and pushed towards the point until the player stands on it, then
+    // let go: the time the walk took.
+    private static float Walk(PlayerController player, Vector3 to)
+    {
+        float start = Time.time;
+        Vector3 knob = UnityEngine.Object.FindObjectOfType<DalbeNix.VirtualJoysticks.VirtualJoystick>().StartPosition;
+        EngineLoop.SetMouse(knob, true);
+        EngineLoop.Step(0.02f);
+        for (int step = 0; step < 1000 && new Vector2(to.x - player.transform.position.x, to.z - player.transform.position.z).magnitude > 0.2f; step++)
+        {
+            EngineLoop.SetMouse(knob + 100 * new Vector3(to.x - player.transform.position.x, to.z - player.transform.position.z, 0).normalized, true);
+            EngineLoop.Step(0.02f);
+        }
+        EngineLoop.SetMouse(knob, false);
+        EngineLoop.Step(0.02f);
+        return Time.time - start;
+    }
+
+    [Fact]
+    public void ABonusAtALaneOffersItsBonusWhichOnlyAWatchedAdGrantsWithItsTimer()
+    {
+        EngineLoop.Reset();
+        EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "bonus-tests-" + Guid.NewGuid()));
+        Scenes.BuildBoot();
+        EngineLoop.Run(3f);
+        var spawner = UnityEngine.Object.FindObjectOfType<RvBonusSpawner>();
+        TestUtil.Set(spawner, "_bonusPrefabs", new[] {TestUtil.Get<RvBonus[]>(spawner, "_bonusPrefabs")[0]});
+        EngineLoop.Run(8.1f);
+        var bonus = UnityEngine.Object.FindObjectOfType<RvBonus>();
+        var player = UnityEngine.Object.FindObjectOfType<PlayerController>();
+        Vector3 spot = bonus.transform.position;
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Lane>(), lane => lane.IsActive && lane.RvBonusSpawnSpots[0].position == spot);
+        // Round the lane's benches, onto the bonus.
+        Walk(player, new Vector3(player.transform.position.x, 0, spot.z));
+        Walk(player, spot);
+        EngineLoop.Run(1f);
+        SpeedRVBonusMenu offer = SpeedRVBonusMenu.Instance;
+        Assert.True(offer.IsOpen);
+        Button watch = TestUtil.Get<Component>(offer, "_rewardedVideoButton").GetComponent<Button>();
+
+        EngineLoop.SetAdsFail(true);
+        watch.onClick.Invoke();
+        EngineLoop.Run(0.5f);
+        Assert.True(offer.IsOpen && bonus);
+        Assert.False(SpeedBonusTimerMenu.Instance);
+
+        EngineLoop.SetAdsFail(false);
+        watch.onClick.Invoke();
+        EngineLoop.Run(0.5f);
+        Assert.False(bonus || offer.gameObject.activeSelf);
+        Assert.True(SpeedBonusTimerMenu.Instance.IsOpen);
+        Assert.InRange(Walk(player, spot + new Vector3(0, 0, -4)), 0.4f, 0.5f);
+        EngineLoop.Run(5f);
+        Assert.False(SpeedBonusTimerMenu.Instance.gameObject.activeSelf);
+        Assert.InRange(Walk(player, spot), 0.8f, 0.9f);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AutoAdsEnabledRemotelyCountDownThenShowTheInterstitialEveryPeriod()
+    {
+        foreach (bool enabled in new[] {true, false})
+        {
+            EngineLoop.Reset();
+            RemoteSettings.SetBool("autoAdsEnable", enabled);
+            RemoteSettings.SetInt("autoAdsEvery", 10);
+            string log = Log(() =>
+            {
+                Scenes.BuildBoot();
+                TestUtil.Set(Advertisement.Instance, "m_lastAdsAt", 0f);
+                EngineLoop.Run(9.9f);
+                Assert.False(AutoAdsMenu.Instance);
+                EngineLoop.Run(1f);
+                Assert.Equal(enabled, AutoAdsMenu.Instance && AutoAdsMenu.Instance.IsOpen);
+                EngineLoop.Run(16f);
+            });
+            Assert.Equal(enabled ? 2 : 0, log.Split("[Ads] Interstitial auto_ads watched").Length - 1);
+        }
     }
 }

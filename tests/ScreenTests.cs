@@ -247,35 +247,6 @@ public class ScreenTests
     }
 
     [Fact]
-    public void BonusOfferOpensItsTimerGrantsOnAWatchedAdAndTheTimerRunsDownAndClosesItself()
-    {
-        EngineLoop.Reset();
-        AudioSource sound = Sound("speedBonus");
-        GameObject offer = Prefab<SpeedRVBonusMenu>(), gauge = Prefab<SpeedBonusTimerMenu>();
-        Part<RewardedVideoButton>(offer, "_rewardedVideoButton", typeof(Button));
-        Part<Image>(gauge, "_gauge");
-        MenuManager manager = Manager(offer, gauge);
-        manager.CreateManagedMenu<SpeedBonusTimerMenu>().TimerDuration = 1f;
-
-        SpeedRVBonusMenu menu = manager.Show<SpeedRVBonusMenu>();
-        var granted = new List<RVMenu>();
-        menu.RewardedVideoSuccessEvent += granted.Add;
-        EngineLoop.Run(0.4f);
-        SpeedBonusTimerMenu timer = SpeedBonusTimerMenu.Instance;
-        Assert.True(timer.IsOpen);
-        Assert.True(sound.isPlaying);
-        Click(menu, "_rewardedVideoButton");
-        EngineLoop.Run(0.1f);
-        Assert.Equal(new[] { menu }, granted);
-
-        Assert.InRange(TestUtil.Get<Image>(timer, "_gauge").fillAmount, 0.5f, 0.9f);
-        EngineLoop.Run(1f);
-        Assert.Equal(0f, TestUtil.Get<Image>(timer, "_gauge").fillAmount);
-        Assert.False(timer.gameObject.activeSelf);
-        Assert.True(menu.IsOpen);
-    }
-
-    [Fact]
     public void AutoAdCountsDownPlaysTheAdSoundSpinsTheCoinAndCloses()
     {
         EngineLoop.Reset();

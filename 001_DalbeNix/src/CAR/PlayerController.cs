@@ -37,6 +37,8 @@ namespace CAR
         [SerializeField] private AudioData _useMoneyAudio;
 
         public float InteractionDelay { get => _interactionDelay; }
+        public float SpeedBonusDuration => _speedBonusDuration;
+        public float MagnetBonusDuration => _magnetBonusDuration;
 
         private Tweener _interactionUITween;
         

@@ -8,7 +8,8 @@ using UnityEngine.UI;
 namespace Menus
 {
     /// <summary>
-    /// Speed offer; after it finishes showing it opens the speed gauge and plays its sound.
+    /// Speed offer; after it finishes showing it plays its sound. The speed gauge opens
+    /// only once the ad is watched (RvBonus).
     /// </summary>
     public class SpeedRVBonusMenu : RVMenu
     {
@@ -33,10 +34,6 @@ namespace Menus
         protected override void OnShowEnd()
         {
             base.OnShowEnd();
-            // The gauge menu reads its TimerDuration when it starts showing, so that value must be
-            // set before this point.
-            MenuManager.Instance.Show<SpeedBonusTimerMenu>();
-
             AudioManager.Instance.Play("speedBonus", SoundCategory.SFX);
         }
 

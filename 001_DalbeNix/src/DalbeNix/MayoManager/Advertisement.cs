@@ -8,6 +8,8 @@ using Command = DalbeNix.Orion.Orion.Command;
 using System.Collections;
 using Sirenix.OdinInspector;
 using Ketchapp.Ads;
+using DalbeNix.Menus;
+using Menus;
 
 namespace DalbeNix.MayoManager
 {
@@ -85,6 +87,7 @@ namespace DalbeNix.MayoManager
         
         protected void Update() {
             _elapsedTimeSinceLastInter += Time.unscaledDeltaTime;
+            ManageAutoAds();
             if (Time.unscaledTime - m_lastCheckTime < m_checkAdsAvailablityEvery)
                 return;
             m_lastCheckTime = Time.unscaledTime;
@@ -99,6 +102,7 @@ namespace DalbeNix.MayoManager
         
         public void Initialize() {
             m_lastCheckTime = Time.unscaledTime;
+            SetAutoAds(m_autoAdsEnable);
             CheckInterstitialAvailablity();
             CheckRewardVideoAvailablity();
             if (m_showBannerAtStart)
@@ -106,6 +110,7 @@ namespace DalbeNix.MayoManager
         }
         
         public void SetAutoAds(bool _value) {
+            autoAds = _value;
         }
         
         public void HideBanner() {
@@ -177,11 +182,31 @@ namespace DalbeNix.MayoManager
             _callback?.Invoke();
         }
 
+        /// <summary>
+        /// Every m_autoAdsEvery seconds after the last ad: the countdown menu (when previewed) counts
+        /// m_autoAdsCountdown seconds, then the interstitial shows and the wait starts again.
+        /// </summary>
         private void ManageAutoAds() {
+            if (!autoAds || m_isCountdownStarted || AdsTime() < m_autoAdsEvery)
+                return;
+            m_isCountdownStarted = true;
+            if (m_autoAdsPreview)
+                MenuManager.Instance.Show<AutoAdsMenu>().Init(m_autoAdsCountdown);
+            DelayedCall(m_autoAdsPreview ? m_autoAdsCountdown : 0f, () => ShowInterstitial(m_autoAdsPlacement, _watched => {
+                m_lastAdsAt = Time.unscaledTime;
+                m_isCountdownStarted = false;
+            }));
         }
 
         [OnRemoteConfigsUpdated]
         private static void OnRemoteConfigsUpdatedExample() {
+            Advertisement ads = Instance;
+            if (ads == null)
+                return;
+            ads.m_autoAdsEnable = RemoteSettingsKey.autoAdsEnable;
+            ads.m_autoAdsEvery = RemoteSettingsKey.autoAdsEvery;
+            ads.m_checkAdsAvailablityEvery = RemoteSettingsKey.checkAdsAvailablityEvery;
+            ads.SetAutoAds(ads.m_autoAdsEnable);
         }
 
         private void UpdateSafeArea(bool isBannerDisplayed) {

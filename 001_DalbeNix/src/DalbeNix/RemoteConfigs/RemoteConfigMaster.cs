@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Assertions;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using DalbeNix.Core.CSharp;
 using DalbeNix.Core.DesignPatterns;
@@ -60,6 +61,11 @@ namespace DalbeNix.RemoteConfigs
 			// Registration must run first so every key has a local fallback before callbacks read
 			// it.
 			this.RegisterRemoteConfigsAttributes();
+			// The static methods marked [OnRemoteConfigsUpdated] are called back once the values are fetched.
+			this.onRemoteConfigsUpdateds = typeof(RemoteConfigMaster).Assembly.GetTypes()
+				.SelectMany(type => type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(method => method.IsDefined(typeof(OnRemoteConfigsUpdatedAttribute)))
+				.Select(method => (Action)Delegate.CreateDelegate(typeof(Action), method)).ToList();
 
 		    switch (this.backend)
 	        {
@@ -78,6 +84,7 @@ namespace DalbeNix.RemoteConfigs
     		this.isRemoteConfigFetched = true;
     		// Each field takes its fetched value, converted to the field's type, before callbacks run.
     		foreach (RemoteConfig _remoteConfig in remoteConfigs) _remoteConfig.ResetToPlayerPrefValue();
+    		OnRemoteConfigsUpdatedEvent();
 
     		// The delegate is kept after firing, so calling this again invokes the same callbacks
     		// again.
