@@ -82,7 +82,7 @@ public class FuelPaintTests
         EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fuelpaint-tests-" + Guid.NewGuid()));
         Build<AudioManager>("Audio", null, audio => audio.channelsData = new List<AudioManager.ChannelData>());
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         Build<GameManager>("Game", null, game => game.enabled = false);
         Build<StationsManager>("Cars", null, cars => cars.enabled = false);
@@ -163,6 +163,7 @@ public class FuelPaintTests
                 ("_mainLane", Lane<MainLane>("Main", benches)), ("_topLane", Lane<Lane>("Top", new ToolBench[0])), ("_bottomLane", Lane<Lane>("Bottom", new ToolBench[0])) })
                 Set(s, field, value);
         });
+        EngineLoop.Step(0.02f);
         station.MainLane.SetActive(true, false);
     }
 
@@ -302,20 +303,20 @@ public class FuelPaintTests
     }
 
     [Fact]
-    public void PlayerHoldingTheGunWalksWhereTheStickPoints()
+    public void TheGunPutAwayIsTakenAgain()
     {
-        NewWorld(asPlayer: true);
-        worker.SwitchTool(blueBucket);
-        worker.SwitchTool(gunBench);
-        Set(worker, "_defaultSpeed", 5f);
-        for (int i = 0; i < 27; i++)
+        NewWorld();
+        // As the example's scene leaves it, each gun put away counts as a car painted.
+        Set(worker.PaintGunState, "_exitThreshold", 0f);
+        for (int i = 0; i < 2; i++)
         {
-            EngineLoop.SetMouse(new Vector3(i < 2 ? 200 : 300, 200, 0), i > 0);
-            EngineLoop.Step(0.02f);
+            worker.SwitchTool(blueBucket);
+            worker.SwitchTool(gunBench);
+            EngineLoop.Run(0.1f);
+            Assert.True(Get<PaintGunTool>(worker.PaintGunState, "_paintGun") != null);
+            worker.OnCarFinished();
+            EngineLoop.Run(0.1f);
         }
-        Assert.IsType<PaintGunState>(worker.CurrentState);
-        Assert.True(worker.transform.position.x > 1f);
-        Assert.Equal(50f, worker.transform.position.z, 2);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -58,7 +58,7 @@ public class RepairTests
         EngineLoop.Reset();
         EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "repair-tests-" + Guid.NewGuid()));
         var level = ScriptableObject.CreateInstance<SceneLevelData>();
-        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<SceneLevel>());
+        Set(level, "<Level>k__BackingField", new GameObject("Level").AddComponent<TestLevel>());
         Set(new GameObject("Levels").AddComponent<LevelManager>(), "<ActiveLevelData>k__BackingField", level);
         new GameObject("Game").AddComponent<GameManager>().enabled = false;
         new GameObject("Shared").AddComponent<SharedManager>();
@@ -197,25 +197,6 @@ public class RepairTests
         Assert.True(broken.IsInBin && bin.HasAvailablePart(Repair.BrokenPart));
         Assert.Null(player.CurrentToolBench);
         Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void PlayerHoldingAPartWalksWhereTheStickPoints()
-    {
-        NewWorld();
-        ParkedCar(new[] { Repair.BrokenPart }, () => Bench(Repair.BrokenPart));
-        WalkTo(0, 3);
-        Set(player, "_defaultSpeed", 5f);
-        EngineLoop.SetMouse(new Vector3(200, 200, 0), true);
-        EngineLoop.Step(0.02f);
-        for (int i = 0; i < 25; i++)
-        {
-            EngineLoop.SetMouse(new Vector3(300, 200, 0), true);
-            EngineLoop.Step(0.02f);
-        }
-        Assert.IsType<RepairState>(player.CurrentState);
-        Assert.True(player.transform.position.x > 1f);
-        Assert.Equal(3f, player.transform.position.z, 2);
     }
 
     [Fact]

@@ -27,8 +27,8 @@ namespace CAR
                     .SelectMany(lane => lane.RvBonusSpawnSpots).ToArray();
                 if (spots.Length == 0) continue;
 
-                Transform spot = spots[Random.Range(0, spots.Length)];
-                _bonus = Instantiate(_bonusPrefabs[Random.Range(0, _bonusPrefabs.Length)], spot.position, spot.rotation, transform);
+                _bonus = Instantiate(_bonusPrefabs[Random.Range(0, _bonusPrefabs.Length)], transform);
+                _bonus.transform.position = spots[Random.Range(0, spots.Length)].position;
             }
         }
     }
