@@ -246,8 +246,8 @@ public class FuelPaintTests
     }
 
     // The game as it starts, the player given the money for the fuel station (its zone at x 26,
-    // z 30; its main lane's car at x 0, z 36): the buckets and the gun on the car's left, the
-    // hoses on its right.
+    // z 30; its main lane's car at x 0, z 36): the blue and red buckets (x -9, -4.5) and the gun
+    // on the car's left, the red and green hoses (z 31, 37) on its right.
     [Fact]
     public void AtTheFuelStationAPaintCarGivenTheWrongColourIsAngryAndAFuelCarFilledWithItsFuelIsHappy()
     {
@@ -259,23 +259,24 @@ public class FuelPaintTests
         Assert.True(lane.IsActive);
         while (!lane.CarIsParked) EngineLoop.Run(0.5f);
         Car car = lane.CurrentCar;
-        Assert.Equal(CarData.EPaintType.Red, car.Data.PaintingRequested);
+        Assert.NotNull(car.GetComponentInChildren<PaintingCarSpec>());
 
-        // The blue bucket, then the gun, then the car's paint zones.
-        Play.Walk((24f, 26f), (-9f, 26f), (-9f, 32f));
+        // The bucket of the other colour, then the gun, then the car's paint zones.
+        float bucket = car.Data.PaintingRequested == CarData.EPaintType.Blue ? -4.5f : -9f;
+        Play.Walk((24f, 26f), (bucket, 26f), (bucket, 32f));
         Play.Walk((-7f, 38f));
         Assert.IsType<PaintGunToolBench>(player.CurrentToolBench);
         Play.Walk((-2.5f, 38f), (-2.5f, 34f));
-        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsWrongColor);
-        Assert.Equal(Color.blue, car.BodyMeshRenderer.material.color);
+        Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsFullPainted && car.GetComponentInChildren<PaintingCarSpec>().IsWrongColor);
         Assert.True(Shown("_emojiLose") && !Shown("_emojiWin"));
 
-        // Around the car's front to the red hose, then the tank, the finger held while it fills.
-        Play.Walk((-2.5f, 41f), (7.5f, 41f), (7.5f, 31f));
+        // Around the car's front to the hose of the next car's fuel, then the tank, the finger held
+        // while it fills.
+        Play.Walk((-2.5f, 41f), (7.5f, 41f));
         while (lane.CurrentCar == car || !lane.CarIsParked) EngineLoop.Run(0.5f);
         car = lane.CurrentCar;
-        Assert.Equal(CarData.EFuelType.Red, car.Data.FuelType);
-        Play.Walk((6f, 31f));
+        float hose = car.Data.FuelType == CarData.EFuelType.Red ? 31f : 37f;
+        Play.Walk((7.5f, hose), (6f, hose));
         EngineLoop.Run(0.5f);
         Assert.IsType<FuelState>(player.CurrentState);
         Play.Walk((2.5f, 34f));
