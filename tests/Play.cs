@@ -15,6 +15,8 @@ public static class Play
 {
     public static PlayerController Boot(int seed, string save = null)
     {
+        // The engine's reset forgets the prefs where it is left, not the save's: a restart.
+        EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid()));
         EngineLoop.Reset();
         UnityEngine.Random.InitState(seed);
         EngineLoop.SetPersistentDataPath(save ?? Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid()));

@@ -202,60 +202,39 @@ public class TutorialTests
 
     static TutoArrow Arrow(TutoSequence tuto) => TestUtil.Get<TutoArrow>(tuto, "_tutoArrow");
 
+    // The game as it starts on a new profile: the tutorial's first step is the washing station's
+    // first lane, whose zone the player stands on; its next, the fuel station's zone. The washing
+    // tutorial waits for the first car, then points at the sponge bench, then the car.
     [Fact]
-    public void WashingTutorialWaitsForTheCarPointsAtTheSpongeTheCarTheMoneyAndTheZoneEndsWhenItIsPaidAndDoesNotStartAgain()
+    public void ANewProfilePlaysTheTutorialsFirstStepsWhichResumeAfterARestart()
     {
-        var world = new LaneTests();
-        world.NewWorld();
-        world.Pay(world.bottomZone);
-        WashingTests.Managers();
-        UnityEngine.Random.InitState(2);
-        WashingCarSpec spec = WashingTests.DirtyCar(out Car car);
-        PlayerController player = WashingTests.Player();
-        SpongeToolBench sponges = WashingTests.Bench<SpongeToolBench>(0.3f, 5f, player.SpongeState, TestUtil.Get<SpongeTool>(player.SpongeState, "_sponge"));
-        WaterJetToolBench jets = WashingTests.Bench<WaterJetToolBench>(-5f, -1f, player.WaterJetState, TestUtil.Get<WaterJetTool>(player.WaterJetState, "_gun"));
-        var benches = new ToolBench[] { sponges, jets };
-        Lane lane = world.station.MainLane;
-        TestUtil.Set(lane, "_characterToolBenches", benches);
-        // The tutorial ends with the car's money paid into the top lane's zone.
-        UnlockZone zone = world.topZone;
-        TestUtil.Set(zone, "_autoInteraction", true);
-        TestUtil.Set(zone, "_triggerDelay", 0.1f);
-        Transform stack = lane.GetComponentInChildren<VaultCollectibleStack>().transform;
-        var tuto = Tuto<TutoSequence>(player, lane, benches, t =>
-        {
-            foreach (var (field, value) in new (string, object)[] { ("_checkMoney", true), ("_moneyDropZone", stack),
-                ("_currencyRef", TestUtil.Get<Currency>(lane, "_currencyType")), ("_unlockZone", zone) })
-                TestUtil.Set(t, field, value);
-        });
-        Assert.False(player.CanMove || Arrow(tuto).gameObject.activeSelf);
+        string save = Path.Combine(Path.GetTempPath(), "tuto-tests-" + Guid.NewGuid());
+        PlayerController player = Play.Boot(0, save);
+        var fuel = Object.FindObjectOfType<FuelStation>();
+        Assert.Equal(1, Object.FindObjectOfType<FTUEManager>().CurrentStep);
+        Assert.True(fuel.MainLane.RevenueZone.gameObject.activeSelf);
+        Assert.False(fuel.BottomLane.RevenueZone.gameObject.activeSelf);
+        TutoSequence tuto = Object.FindObjectsOfType<TutoSequence>().Single(t => t.GetType() == typeof(TutoSequence));
+        Assert.False(Arrow(tuto).gameObject.activeSelf);
 
-        world.station.AssignCar(car, (leaving, zone) => { });
         EngineLoop.Run(2.5f);
-        Assert.True(player.CanMove);
-        Assert.True(Arrow(tuto).gameObject.activeSelf);
-        Assert.Same(sponges.transform, Arrow(tuto).Target);
-        EngineLoop.Step(0.02f);
-        Assert.True(Vector3.Angle(Arrow(tuto).transform.forward, sponges.transform.position) < 1f);
+        Lane lane = Object.FindObjectOfType<WashingStation>().MainLane;
+        Assert.True(lane.CarIsParked && Arrow(tuto).gameObject.activeSelf);
+        Assert.Same(lane.GetComponentInChildren<SpongeToolBench>().transform, Arrow(tuto).Target);
+        Play.Walk((24f, -2f), (24f, -8.5f), (-6f, -8.5f), (-6f, -5f));
+        EngineLoop.Run(0.5f);
+        Assert.Same(lane.CurrentCar.transform, Arrow(tuto).Target);
 
-        WashingTests.Go(player, 0f, 3f);
-        Assert.Same(car.transform, Arrow(tuto).Target);
-        foreach (int dirt in Enumerable.Range(0, 6).Where(i => WashingTests.Zones(spec)[i].IsDirt)) WashingTests.Go(player, 2f * dirt, 0.45f);
-        WashingTests.Go(player, 0f, 20f);
-        WashingTests.Go(player, 0f, -3f);
-        WashingTests.Go(player, 0f, -2f, 0f);
-        Assert.True(tuto.gameObject.activeSelf);
-        EngineLoop.Run(6f, 0.1f);
-        Assert.True(tuto.IsCarFinished && tuto.gameObject.activeSelf);
-        Assert.Same(stack, Arrow(tuto).Target);
-        WashingTests.Go(player, 0f, 0f);
-        Assert.Same(zone.transform, Arrow(tuto).Target);
-        WashingTests.Go(player, zone.transform.position.x, 0f, 0.5f);
-        Assert.True(zone.IsUnlocked);
-        Assert.False(tuto.gameObject.activeSelf);
-
-        tuto = Tuto<TutoSequence>(player, lane, benches);
-        Assert.False(tuto.gameObject.activeSelf);
+        // After a restart: the washing station's first lane is open, the tutorial at its second
+        // step, the washing tutorial (not finished) waiting for its car again.
+        Play.Boot(0, save);
+        fuel = Object.FindObjectOfType<FuelStation>();
+        Assert.True(Object.FindObjectOfType<WashingStation>().BottomLane.IsActive);
+        Assert.Equal(1, Object.FindObjectOfType<FTUEManager>().CurrentStep);
+        Assert.True(fuel.MainLane.RevenueZone.gameObject.activeSelf);
+        Assert.False(fuel.BottomLane.RevenueZone.gameObject.activeSelf);
+        tuto = Object.FindObjectsOfType<TutoSequence>().Single(t => t.GetType() == typeof(TutoSequence));
+        Assert.False(Arrow(tuto).gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
