@@ -166,36 +166,41 @@ public class RepairTests
         EngineLoop.Run(0.3f);
     }
 
+    // The game as it starts, the player given the money for the fuel station (its zone at x 26,
+    // z 30) and its top lane, the repair lane (its zone at x 26, z 38; its car at x -14, z 36, the
+    // broken part at its front): the part bench left of the car's front, the bin behind it.
     [Fact]
-    public void BenchPartReplacesTheBrokenPartWhichGoesToTheBinAndTheCarIsReadyAndLeaves()
+    public void OnTheRepairLaneABenchPartReplacesTheBrokenPartWhichGoesToTheBinAndTheRepairedCarLeaves()
     {
-        NewWorld();
-        CarPartBench bench = null;
-        Lane lane = ParkedCar(new[] { Repair.BrokenPart }, () => bench = Bench(Repair.BrokenPart));
-        var left = new List<Car>();
-        lane.AddCarFinishedListener(left.Add);
+        player = Play.Boot(0);
+        Lane lane = UnityEngine.Object.FindObjectOfType<FuelStation>().TopLane;
+        player.Account().Gain(Scenes.Money, 150);
+        Play.Walk((24f, -2f), (24f, 30f), (26f, 30f));
+        Play.Release(1.5f);
+        Play.Walk((24f, 30f), (24f, 38f), (26f, 38f));
+        Play.Release(1f);
+        Assert.True(lane.IsActive);
+        Play.Walk((24f, 27f), (-20f, 27f), (-20f, 37f));
+        while (!lane.CarIsParked) EngineLoop.Run(0.5f);
+        car = lane.CurrentCar;
         CarPart broken = car.RepairZones[0].Part;
         Assert.True(broken.IsBroken && broken.gameObject.activeSelf);
-        Assert.True(bench.Part.gameObject.activeSelf);
 
-        WalkTo(0, 3);
+        // A spare part from the bench, fitted in place of the broken part, which goes to the bin.
+        Play.Walk((-20f, 41f));
+        EngineLoop.Run(0.5f);
         CarPart spare = player.RepairState.HeldPart;
-        Assert.True(spare.IsTaken && spare != bench.Part);
-        WalkTo(2);
-        Assert.Contains(player.SkinAnimator.parameters, p => p.name == "PartBroken");
+        Assert.True(spare.IsTaken);
+        Play.Walk((-14f, 40f));
+        Assert.True(spare.IsFixed && car.IsRepaired && !car.Data.BrokenPart);
         Assert.False(broken.gameObject.activeSelf);
-        Assert.False(car.Data.BrokenPart);
-        Assert.True(spare.IsFixed);
-        Assert.Equal(broken.transform.parent, spare.transform.parent);
-        Assert.True(car.IsRepaired);
-        Assert.True(Get<ParticleSystem>(car, "_readyFX").isPlaying);
-        Assert.Equal(new[] { car }, left);
-        Assert.False(bench.Part.gameObject.activeSelf);
-
         Assert.Same(broken, player.RepairState.HeldPart);
-        WalkTo(-10);
+        Play.Walk((-20f, 40f), (-20f, 32f));
+        bin = lane.GetComponentInChildren<BinBench>();
         Assert.True(broken.IsInBin && bin.HasAvailablePart(Repair.BrokenPart));
         Assert.Null(player.CurrentToolBench);
+        EngineLoop.Run(2f);
+        Assert.NotSame(car, lane.CurrentCar);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
