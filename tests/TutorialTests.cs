@@ -225,11 +225,12 @@ public class TutorialTests
         EngineLoop.Run(0.5f);
         Assert.Same(lane.CurrentCar.transform, Arrow(tuto).Target);
 
-        // After a restart: the washing station's first lane is open, the tutorial at its second
-        // step, the washing tutorial (not finished) waiting for its car again.
+        // After a restart: the washing station's first lane is open (not the fuel station's, its
+        // zone saved apart), the tutorial at its second step, the washing tutorial (not finished)
+        // waiting for its car again.
         Play.Boot(0, save);
         fuel = Object.FindObjectOfType<FuelStation>();
-        Assert.True(Object.FindObjectOfType<WashingStation>().BottomLane.IsActive);
+        Assert.True(Object.FindObjectOfType<WashingStation>().BottomLane.IsActive && !fuel.BottomLane.IsActive);
         Assert.Equal(1, Object.FindObjectOfType<FTUEManager>().CurrentStep);
         Assert.True(fuel.MainLane.RevenueZone.gameObject.activeSelf);
         Assert.False(fuel.BottomLane.RevenueZone.gameObject.activeSelf);
