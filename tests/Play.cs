@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using CAR;
-using DalbeNix.Core;
-using DalbeNix.Core.Save;
-using DalbeNix.Vault;
 using DalbeNix.VirtualJoysticks;
 using UnityEngine;
 using Xunit;
@@ -20,7 +17,6 @@ public static class Play
         EngineLoop.Reset();
         UnityEngine.Random.InitState(seed);
         EngineLoop.SetPersistentDataPath(save ?? Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid()));
-        Vault.data = DataManager.Get<Vault.VaultSaveData>(SaveType.Json, GameInfo.Name + "_Data");
         Scenes.BuildBoot();
         EngineLoop.Run(3f);
         return Object.FindObjectOfType<PlayerController>();
