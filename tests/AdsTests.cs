@@ -313,41 +313,18 @@ public class AdsTests
         Assert.Equal(new[] {"first"}, calls);
     }
 
-    // The stick pressed at its knob and pushed towards the point until the player stands on it, then
-    // let go: the time the walk took.
-    private static float Walk(PlayerController player, Vector3 to)
-    {
-        float start = Time.time;
-        Vector3 knob = UnityEngine.Object.FindObjectOfType<DalbeNix.VirtualJoysticks.VirtualJoystick>().StartPosition;
-        EngineLoop.SetMouse(knob, true);
-        EngineLoop.Step(0.02f);
-        for (int step = 0; step < 1000 && new Vector2(to.x - player.transform.position.x, to.z - player.transform.position.z).magnitude > 0.2f; step++)
-        {
-            EngineLoop.SetMouse(knob + 100 * new Vector3(to.x - player.transform.position.x, to.z - player.transform.position.z, 0).normalized, true);
-            EngineLoop.Step(0.02f);
-        }
-        EngineLoop.SetMouse(knob, false);
-        EngineLoop.Step(0.02f);
-        return Time.time - start;
-    }
-
     [Fact]
     public void ABonusAtALaneOffersItsBonusWhichOnlyAWatchedAdGrantsWithItsTimer()
     {
-        EngineLoop.Reset();
-        EngineLoop.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "bonus-tests-" + Guid.NewGuid()));
-        Scenes.BuildBoot();
-        EngineLoop.Run(3f);
+        var player = Play.Boot(0);
         var spawner = UnityEngine.Object.FindObjectOfType<RvBonusSpawner>();
         TestUtil.Set(spawner, "_bonusPrefabs", new[] {TestUtil.Get<RvBonus[]>(spawner, "_bonusPrefabs")[0]});
         EngineLoop.Run(8.1f);
         var bonus = UnityEngine.Object.FindObjectOfType<RvBonus>();
-        var player = UnityEngine.Object.FindObjectOfType<PlayerController>();
         Vector3 spot = bonus.transform.position;
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<Lane>(), lane => lane.IsActive && lane.RvBonusSpawnSpots[0].position == spot);
         // Round the lane's benches, onto the bonus.
-        Walk(player, new Vector3(player.transform.position.x, 0, spot.z));
-        Walk(player, spot);
+        Play.Walk((player.transform.position.x, spot.z), (spot.x, spot.z));
         EngineLoop.Run(1f);
         SpeedRVBonusMenu offer = SpeedRVBonusMenu.Instance;
         Assert.True(offer.IsOpen);
@@ -364,10 +341,10 @@ public class AdsTests
         EngineLoop.Run(0.5f);
         Assert.False(bonus || offer.gameObject.activeSelf);
         Assert.True(SpeedBonusTimerMenu.Instance.IsOpen);
-        Assert.InRange(Walk(player, spot + new Vector3(0, 0, -4)), 0.4f, 0.5f);
+        Assert.InRange(Play.Walk((spot.x, spot.z - 4)), 0.4f, 0.5f);
         EngineLoop.Run(5f);
         Assert.False(SpeedBonusTimerMenu.Instance.gameObject.activeSelf);
-        Assert.InRange(Walk(player, spot), 0.8f, 0.9f);
+        Assert.InRange(Play.Walk((spot.x, spot.z)), 0.8f, 0.9f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -23,9 +23,10 @@ public static class Play
     }
 
     /// <summary>Steers the player through the points (x, z) with the finger on the stick, which is
-    /// left held at its rest point.</summary>
-    public static void Walk(params (float x, float z)[] points)
+    /// left held at its rest point: the time the walk took.</summary>
+    public static float Walk(params (float x, float z)[] points)
     {
+        float start = Time.time;
         Vector2 rest = Object.FindObjectOfType<VirtualJoystick>().StartPosition;
         Transform player = Object.FindObjectOfType<PlayerController>().transform;
         foreach (var (x, z) in points)
@@ -41,6 +42,7 @@ public static class Play
             EngineLoop.SetMouse(rest, true);
             EngineLoop.Step(1f / 60f);
         }
+        return Time.time - start;
     }
 
     public static void Release(float seconds = 0.1f)
