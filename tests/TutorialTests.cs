@@ -204,7 +204,8 @@ public class TutorialTests
 
     // The game as it starts on a new profile: the tutorial's first step is the washing station's
     // first lane, whose zone the player stands on; its next, the fuel station's zone. The washing
-    // tutorial waits for the first car, then points at the sponge bench, then the car.
+    // tutorial waits for the first car, then points at the sponge bench, the car, the jet's bench
+    // (the sponge put back), the car.
     [Fact]
     public void ANewProfilePlaysTheTutorialsFirstStepsWhichResumeAfterARestart()
     {
@@ -219,11 +220,20 @@ public class TutorialTests
 
         EngineLoop.Run(2.5f);
         Lane lane = Object.FindObjectOfType<WashingStation>().MainLane;
+        Car car = lane.CurrentCar;
+        Transform sponge = lane.GetComponentInChildren<SpongeToolBench>().transform, jet = lane.GetComponentInChildren<WaterJetToolBench>().transform;
+        Vector3 start = player.transform.position, stand = lane.GetParkingPos();
         Assert.True(lane.CarIsParked && Arrow(tuto).gameObject.activeSelf);
-        Assert.Same(lane.GetComponentInChildren<SpongeToolBench>().transform, Arrow(tuto).Target);
-        Play.Walk((24f, -2f), (24f, -8.5f), (-6f, -8.5f), (-6f, -5f));
+        Assert.Same(sponge, Arrow(tuto).Target);
+        Play.Walk((start.x - 2f, start.z), (start.x - 2f, sponge.position.z - 4.5f), (sponge.position.x, sponge.position.z - 4.5f), (sponge.position.x, sponge.position.z));
         EngineLoop.Run(0.5f);
-        Assert.Same(lane.CurrentCar.transform, Arrow(tuto).Target);
+        Assert.Same(car.transform, Arrow(tuto).Target);
+        // Along the car's left, then behind it, out of the sponge's bench: the sponge goes back.
+        Play.Walk((stand.x - 2.5f, stand.z - 4f), (stand.x - 2.5f, stand.z + 3f), (stand.x - 2.5f, stand.z - 5f), (stand.x, stand.z - 5.5f));
+        Assert.Same(jet, Arrow(tuto).Target);
+        Play.Walk((jet.position.x, jet.position.z));
+        Play.Release(0.6f);
+        Assert.Same(car.transform, Arrow(tuto).Target);
 
         // After a restart: the washing station's first lane is open (not the fuel station's, its
         // zone saved apart), the tutorial at its second step, the washing tutorial (not finished)

@@ -300,12 +300,14 @@ namespace CAR
         }
 
         /// <summary>
-        /// Gives back the tool in use.
+        /// Gives back the tool in use, then tells OnStopTool's listeners which it was.
         /// </summary>
         public void OnCarFinished()
         {
+            Tools.ToolBench toolBench = CurrentToolBench;
             CurrentToolBench?.StopUsingTool();
             NoTool();
+            OnStopTool?.Invoke(toolBench);
         }
 
         protected void SetActiveBonusMagnetVisual(bool isAcquired)

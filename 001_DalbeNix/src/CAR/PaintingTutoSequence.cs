@@ -11,6 +11,8 @@ namespace CAR {
         /// An empty hand is led to the bucket of the car's colour, a bucket in hand to the gun.
         /// </summary>
         protected override bool FindToolBench() {
+            // The gun going back once the car is painted leads to no bench.
+            if (_lane.CurrentCar.TryGetCarSpec<PaintingCarSpec>() is { IsDone: true }) return false;
             for (int i = 0; i < _toolBenches.Length; i++) {
                 PaintBucketToolBench bucket = _toolBenches[i] as PaintBucketToolBench;
                 if (!_toolBenches[i].IsUsable(_player) || (bucket != null && bucket.PaintColor != _lane.CurrentCar.Data.PaintingRequested)) continue;

@@ -66,6 +66,8 @@ namespace CAR
             _player.AddOnEnterLaneListener(OnPlayerEnterLane);
             _player.AddOnExitLaneListener(OnPlayerExitLane);
             foreach (ToolBench toolBench in _toolBenches) toolBench.InteractEvent += OnToolTaken;
+            // A tool of the lane's going back leads to the bench now serving the car.
+            _player.OnStopTool += toolBench => { if (System.Array.IndexOf(_toolBenches, toolBench) >= 0) OnToolTaken(_player); };
             if (_startWithCar && _lane.CurrentCar != null) OnCarUpdated(_lane.CurrentCar);
         }
 
@@ -91,13 +93,15 @@ namespace CAR
         }
 
         /// <summary>
-        /// Targets the first bench serving the car, whose tool the player can take with empty hands.
+        /// Targets the first bench serving the car, whose tool the player can take with empty hands:
+        /// a washing car's sponge while it has dirt, its jet while it has foam.
         /// </summary>
         protected virtual bool FindToolBench()
         {
+            WashingCarSpec spec = _lane.CurrentCar.TryGetCarSpec<WashingCarSpec>();
             for (int i = 0; i < _toolBenches.Length; i++)
             {
-                if (!_toolBenches[i].IsCarMiniGamePlaying) continue;
+                if (!_toolBenches[i].IsCarMiniGamePlaying || (spec != null && !(_toolBenches[i] is SpongeToolBench ? spec.ThereIsDirt : spec.IsWaterJetUseful))) continue;
                 _currentTargetIndex = i;
                 _currentTarget = _toolBenches[i].transform;
                 IsTargetCar = false;
