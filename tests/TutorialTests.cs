@@ -205,7 +205,7 @@ public class TutorialTests
     // The game as it starts on a new profile: the tutorial's first step is the washing station's
     // first lane, whose zone the player stands on; its next, the fuel station's zone. The washing
     // tutorial waits for the first car, then points at the sponge bench, the car, the jet's bench
-    // (the sponge put back), the car.
+    // (the sponge put back), the car, its money, the fuel station's zone; the next car changes nothing.
     [Fact]
     public void ANewProfilePlaysTheTutorialsFirstStepsWhichResumeAfterARestart()
     {
@@ -222,7 +222,7 @@ public class TutorialTests
         Lane lane = Object.FindObjectOfType<WashingStation>().MainLane;
         Car car = lane.CurrentCar;
         Transform sponge = lane.GetComponentInChildren<SpongeToolBench>().transform, jet = lane.GetComponentInChildren<WaterJetToolBench>().transform;
-        Vector3 start = player.transform.position, stand = lane.GetParkingPos();
+        Vector3 start = player.transform.position, stand = lane.GetParkingPos(), money = lane.GetComponentInChildren<VaultCollectibleStack>().transform.position;
         Assert.True(lane.CarIsParked && Arrow(tuto).gameObject.activeSelf);
         Assert.Same(sponge, Arrow(tuto).Target);
         Play.Walk((start.x - 2f, start.z), (start.x - 2f, sponge.position.z - 4.5f), (sponge.position.x, sponge.position.z - 4.5f), (sponge.position.x, sponge.position.z));
@@ -234,6 +234,13 @@ public class TutorialTests
         Play.Walk((jet.position.x, jet.position.z));
         Play.Release(0.6f);
         Assert.Same(car.transform, Arrow(tuto).Target);
+        EngineLoop.Run(8f, 0.1f);
+        EngineLoop.Run(3f);
+        Assert.Same(lane.GetComponentInChildren<VaultCollectibleStack>().transform, Arrow(tuto).Target);
+        Play.Walk((money.x, money.z));
+        Assert.Same(fuel.MainLane.RevenueZone.transform, Arrow(tuto).Target);
+        while (lane.CurrentCar == car || !lane.CarIsParked) EngineLoop.Run(0.5f);
+        Assert.Same(fuel.MainLane.RevenueZone.transform, Arrow(tuto).Target);
 
         // After a restart: the washing station's first lane is open (not the fuel station's, its
         // zone saved apart), the tutorial at its second step, the washing tutorial (not finished)

@@ -154,6 +154,8 @@ namespace CAR
 
         private void OnCarParked(Car car)
         {
+            // Once the tutorial's car is finished, the lane's next cars change nothing.
+            if (IsCarFinished) return;
             _player.SetLock(false);
             UpdateCurrentTarget();
             Move();
