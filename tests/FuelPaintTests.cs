@@ -75,8 +75,8 @@ public class FuelPaintTests
 
     // The managers, a worker with its no-tool, fuel and paint gun states away from the car, the
     // benches (red and green hoses, blue and red buckets, a gun) and a fuel station whose main
-    // lane, open, holds them. The worker may be the player.
-    internal void NewWorld(bool asPlayer = false)
+    // lane, open, holds them.
+    internal void NewWorld()
     {
         EngineLoop.Reset();
         EngineLoop.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fuelpaint-tests-" + Guid.NewGuid()));
@@ -97,7 +97,6 @@ public class FuelPaintTests
         go.SetActive(false);
         go.transform.position = new Vector3(0, 0, 50);
         go.AddComponent<UnityEngine.CharacterController>();
-        if (asPlayer) Set(go.AddComponent<Rigidbody>().gameObject.AddComponent<PlayerController>(), "_joystick", InputTests.Joystick());
         worker = go.AddComponent<CharacterMover>().GetComponent<CharacterController>();
         Set(worker, "_mecanimAnimator", go.AddComponent<Animator>());
         go.AddComponent<CharacterAnimator>();

@@ -241,10 +241,14 @@ public class TutorialTests
         Assert.Same(fuel.MainLane.RevenueZone.transform, Arrow(tuto).Target);
         while (lane.CurrentCar == car || !lane.CarIsParked) EngineLoop.Run(0.5f);
         Assert.Same(fuel.MainLane.RevenueZone.transform, Arrow(tuto).Target);
+        Vector3 zone = fuel.MainLane.RevenueZone.transform.position;
+        Play.Walk((zone.x - 2f, money.z), (zone.x - 2f, zone.z), (zone.x, zone.z));
+        Play.Release(1f);
+        Assert.False(tuto.gameObject.activeSelf);
 
         // After a restart: the washing station's first lane is open (not the fuel station's, its
-        // zone saved apart), the tutorial at its second step, the washing tutorial (not finished)
-        // waiting for its car again.
+        // zone saved apart), the tutorial at its second step, the washing tutorial (the first-time
+        // state ends at the fuel station's first car) waiting for its car again.
         Play.Boot(0, save);
         fuel = Object.FindObjectOfType<FuelStation>();
         Assert.True(Object.FindObjectOfType<WashingStation>().BottomLane.IsActive && !fuel.BottomLane.IsActive);
@@ -252,28 +256,46 @@ public class TutorialTests
         Assert.True(fuel.MainLane.RevenueZone.gameObject.activeSelf);
         Assert.False(fuel.BottomLane.RevenueZone.gameObject.activeSelf);
         tuto = Object.FindObjectsOfType<TutoSequence>().Single(t => t.GetType() == typeof(TutoSequence));
-        Assert.False(Arrow(tuto).gameObject.activeSelf);
+        Assert.True(tuto.gameObject.activeSelf && !Arrow(tuto).gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The fuel station opened by the player (given the money), its main lane's first car is a fuel
+    // car, left to the player (its hose, its tank); the painting tutorial then guides the first
+    // painting car: the bucket of its colour, the gun, the car; painted, the tutorial hides.
     [Fact]
-    public void PaintingTutorialPointsAtTheBucketOfTheCarsColourThenTheGunThenTheCarAndEndsWhenItIsPainted()
+    public void ThePaintingTutorialGuidesTheFuelStationsFirstPaintingCar()
     {
-        var world = new FuelPaintTests();
-        world.NewWorld(asPlayer: true);
-        var player = (PlayerController)world.worker;
-        var tuto = Tuto<PaintingTutoSequence>(player, world.station.MainLane, new ToolBench[] { world.redBucket, world.blueBucket, world.gunBench });
-        Assert.False(player.CanMove);
+        PlayerController player = Play.Boot(2);
+        Lane lane = Object.FindObjectOfType<FuelStation>().MainLane;
+        TutoSequence tuto = Object.FindObjectOfType<PaintingTutoSequence>();
+        Vector3 zone = lane.RevenueZone.transform.position, stand = lane.GetParkingPos();
+        player.Account().Gain(Scenes.Money, 50);
+        Play.Walk((zone.x - 2f, player.transform.position.z), (zone.x - 2f, zone.z), (zone.x, zone.z));
+        Play.Release(1f);
+        while (!lane.CarIsParked) EngineLoop.Run(0.5f);
+        Car car = lane.CurrentCar;
+        Assert.Null(car.TryGetCarSpec<PaintingCarSpec>());
+        Assert.False(Arrow(tuto).gameObject.activeSelf);
+        Transform hose = lane.GetComponentsInChildren<FuelToolBench>().Single(h => h.FuelType == car.Data.FuelType).transform;
+        Play.Walk((zone.x - 2f, stand.z - 10f), (hose.position.x + 1.5f, stand.z - 10f), (hose.position.x + 1.5f, hose.position.z), (hose.position.x, hose.position.z));
+        EngineLoop.Run(0.5f);
+        Play.Walk((stand.x + 2.5f, stand.z - 2f));
+        EngineLoop.Run(1.5f);
 
-        Car car = world.PaintCar();
-        Assert.True(player.CanMove);
-        Assert.Same(world.blueBucket.transform, Arrow(tuto).Target);
-        player.SwitchTool(world.blueBucket);
-        Assert.Same(world.gunBench.transform, Arrow(tuto).Target);
-        world.Paint(car, CarData.EPaintType.Blue);
+        while (lane.CurrentCar == car || !lane.CarIsParked) EngineLoop.Run(0.5f);
+        car = lane.CurrentCar;
+        Transform bucket = lane.GetComponentsInChildren<PaintBucketToolBench>().Single(b => b.PaintColor == car.Data.PaintingRequested).transform, gun = lane.GetComponentInChildren<PaintGunToolBench>().transform;
+        Assert.Same(bucket, Arrow(tuto).Target);
+        Play.Walk((hose.position.x + 1.5f, stand.z - 10f), (bucket.position.x, stand.z - 10f), (bucket.position.x, bucket.position.z));
+        Play.Release(1f);
+        Assert.Same(gun, Arrow(tuto).Target);
+        Play.Walk((gun.position.x, gun.position.z - 1f));
         Assert.Same(car.transform, Arrow(tuto).Target);
-        EngineLoop.Run(3f);
-        Assert.True(tuto.IsCarFinished);
+        Play.Walk((stand.x - 2.5f, stand.z + 2f), (stand.x - 2.5f, stand.z - 2f));
+        Assert.True(car.TryGetCarSpec<PaintingCarSpec>().IsDone);
+        Assert.Same(car.transform, Arrow(tuto).Target);
+        EngineLoop.Run(2f);
         Assert.False(tuto.gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }

@@ -24,6 +24,9 @@ namespace CAR {
             return false;
         }
 
+        // A fuel car before the first painting car is left to the player.
+        protected override bool IsTutoCar(Car car) => car != null && car.TryGetCarSpec<PaintingCarSpec>() != null;
+
         protected override void UpdateCurrentTarget() {
             if (!(_player.CurrentToolBench is PaintGunToolBench) && FindToolBench()) return;
             _currentTarget = _lane.CurrentCar.transform;

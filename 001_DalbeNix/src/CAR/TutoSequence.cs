@@ -48,7 +48,9 @@ namespace CAR
             // The stored value defaults to 1, so a player with no saved entry counts as
             // first-time.
             get => LongData.Get(FIRST_TIME, 1) == 1;
-            set => LongData.Set(FIRST_TIME, value ? 1 : 0);
+            // Any assignment stores 0, whatever value is assigned; this property can only end the
+            // first-time state, never restore it.
+            set => LongData.Set(FIRST_TIME, 0);
         }
 
         protected virtual void Start()
@@ -83,6 +85,11 @@ namespace CAR
             if (lane != _lane) return;
             if (IsTargetCar && !IsCarFinished) _tutoArrow.gameObject.SetActive(true);
         }
+
+        /// <summary>
+        /// Whether the tutorial guides the car; the lane's other cars come and go unseen.
+        /// </summary>
+        protected virtual bool IsTutoCar(Car car) => true;
 
         protected void Hide(bool withAnim)
         {
@@ -133,7 +140,7 @@ namespace CAR
         {
             if (currency != _currencyRef || value <= 0f) return;
             _unlockZone.Account.Changed -= OnUnlockZoneCollectMoney;
-            IsFirstTime = false;
+            // The first-time state is FuelStation's to end, at its first car.
             Hide(true);
         }
 
@@ -147,7 +154,7 @@ namespace CAR
 
         protected void OnToolTaken(CharacterController characterController)
         {
-            if (characterController != _player || IsCarFinished) return;
+            if (characterController != _player || IsCarFinished || !IsTutoCar(_lane.CurrentCar)) return;
             UpdateCurrentTarget();
             Move();
         }
@@ -155,7 +162,7 @@ namespace CAR
         private void OnCarParked(Car car)
         {
             // Once the tutorial's car is finished, the lane's next cars change nothing.
-            if (IsCarFinished) return;
+            if (IsCarFinished || !IsTutoCar(car)) return;
             _player.SetLock(false);
             UpdateCurrentTarget();
             Move();
@@ -163,6 +170,7 @@ namespace CAR
 
         private void OnCarFinished(Car car)
         {
+            if (!IsTutoCar(car)) return;
             IsCarFinished = true;
             if (!_checkMoney)
             {
@@ -178,8 +186,9 @@ namespace CAR
 
         private void OnCarUpdated(Car car)
         {
-            // Parking is tracked only during the first-time tutorial.
-            if (IsFirstTime)
+            // Parking is tracked until the tutorial's car is finished (the first-time state may end
+            // before, at the fuel station's first car).
+            if (!IsCarFinished)
             {
                 car.ParkedEvent += lane => OnCarParked(car);
             }
