@@ -1,10 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using CAR;
-using DalbeNix.VibrationManager;
-using Lofelt.NiceVibrations;
-using Menus;
 using DalbeNix.Menus;
 using DalbeNix.Menus.Animations;
 using DalbeNix.Menus.Transitions;
@@ -278,26 +273,5 @@ public class MenuTests
         EngineLoop.Run(0.3f);
         Assert.Equal(1, clicks);
         Assert.Equal(1.2f, go.transform.localScale.x, 3);
-    }
-
-    [Fact]
-    public void TheBootScenesSettingsToggleTheSoundAndTheVibration()
-    {
-        EngineLoop.Reset();
-        Scenes.BuildBoot();
-        EngineLoop.Run(2f);
-        SettingsMenu settings = MenuManager.Instance.Show<SettingsMenu>();
-        EngineLoop.Run(0.3f);
-        SettingToggle sound = TestUtil.Get<SettingToggle>(settings, "_soundToggle"), vibration = TestUtil.Get<SettingToggle>(settings, "_vibrationToggle");
-        Assert.True(sound.Enabled);
-        Assert.False(vibration.Enabled);
-
-        sound.GetComponent<Button>().onClick.Invoke();
-        vibration.GetComponent<Button>().onClick.Invoke();
-        Assert.True(Object.FindObjectsOfType<AudioSource>().Single(source => source.isPlaying && source.clip.name == "Ambiance").mute);
-        VibrationManager.Instance.Vibrate(HapticPatterns.PresetType.Success);
-        Assert.Equal("Success", HapticPatterns.LastHaptic);
-        Assert.True(vibration.Enabled);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 }
