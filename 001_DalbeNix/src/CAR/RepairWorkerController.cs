@@ -215,9 +215,9 @@ namespace CAR
         }
         protected override bool FindToolBench()
         {
-            Debug.Log((_currentCar == null) + "|| (" + (_currentCar != null ? _currentCar.name : "") + "==null)");
+            Debug.Log((_currentCar == null) + "|| (" + (_currentCar != null ? _currentCar.name : "") + "==null)||" + (_currentCar != null && _currentCar.CarController == null) + "|| (" + (_currentCar != null ? _currentCar.CarController : null) + "==null)");
 
-            if (_currentCar == null)
+            if (_currentCar == null||_currentCar.CarController==null)
                 return false;
 
             Car carController = _currentCar;
