@@ -288,6 +288,47 @@ public class FuelPaintTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The game as it starts, the cars drawn from the seed, the fuel station's zone paid by the stick
+    // (walked to beside the column of zones): its main lane, whose first car has parked.
+    static Lane OpenedFuelStation(int seed, out PlayerController player)
+    {
+        player = Play.Boot(seed);
+        FuelStation station = UnityEngine.Object.FindObjectOfType<FuelStation>();
+        Vector3 zone = Get<UnlockZone>(station, "_stationZone").transform.position;
+        player.Account().Gain(Scenes.Money, 50);
+        Play.Walk((zone.x - 2f, player.transform.position.z), (zone.x - 2f, zone.z), (zone.x, zone.z));
+        Play.Release(1f);
+        while (!station.MainLane.CarIsParked) EngineLoop.Run(0.5f);
+        return station.MainLane;
+    }
+
+    static Vector3 At<T>(Lane lane, Func<T, bool> which) where T : Component => lane.GetComponentsInChildren<T>().Single(which).transform.position;
+
+    // Seed 0: the car wants red paint. The wrong bucket taken and put back, the right one, then the
+    // gun, carried to the car's zones through the wrong bucket's area, which offers its bucket again.
+    [Fact]
+    public void TheGunTakenWithTheRightBucketAfterTheWrongOneStaysInHandAndPaintsTheCarInItsColour()
+    {
+        Lane lane = OpenedFuelStation(0, out PlayerController player);
+        Car car = lane.CurrentCar;
+        PaintingCarSpec spec = car.GetComponentInChildren<PaintingCarSpec>();
+        Vector3 right = At<PaintBucketToolBench>(lane, b => b.PaintColor == car.Data.PaintingRequested),
+            wrong = At<PaintBucketToolBench>(lane, b => b.PaintColor != car.Data.PaintingRequested), gun = At<PaintGunToolBench>(lane, b => true);
+        Play.Walk((wrong.x, wrong.z - 6f), (wrong.x, wrong.z));
+        EngineLoop.Run(0.6f);
+        Play.Walk((wrong.x, wrong.z - 3f), (right.x, right.z - 3f), (right.x, right.z));
+        EngineLoop.Run(0.6f);
+        Play.Walk((gun.x, gun.z));
+        EngineLoop.Run(0.6f);
+        foreach (PaintingCarSpec.SPaintingZone zone in Get<PaintingCarSpec.SPaintingZone[]>(spec, "_paintingZone"))
+            Play.Walk((zone.Trigger.transform.position.x, zone.Trigger.transform.position.z));
+        Assert.True(spec.IsFullPainted && !spec.IsWrongColor);
+        Assert.True(Shown("_emojiWin"));
+        EngineLoop.Run(3f);
+        Assert.NotSame(car, lane.CurrentCar);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Fact]
     public void TheWrongFuelMakesTheCarAngry()
     {

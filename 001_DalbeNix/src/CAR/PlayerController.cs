@@ -110,10 +110,12 @@ namespace CAR
         }
 
         /// <summary>
-        /// The player takes a bench's tool once the interaction gauge has filled.
+        /// The player takes a bench's tool once the interaction gauge has filled; holding a tool,
+        /// only as the bench allows (the gun with a bucket in hand).
         /// </summary>
         public override void OnNewToolInteraction(Tools.ToolBench toolBench)
         {
+            if (HasATool && !toolBench.IsUsable(this)) return;
             StartAutoInteraction(true, () => SwitchTool(toolBench), _interactionDelay);
         }
 
