@@ -329,6 +329,33 @@ public class FuelPaintTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Seed 2: the car wants red fuel. The wrong hose taken and put back, the right one, then the
+    // tank, through the wrong hose's area: the finger let go midway drains the bar; back at the tank
+    // the fill is done, the right hose in hand.
+    [Fact]
+    public void AFillLetGoMidwayIsDoneAgainAtTheTankWithTheRightHose()
+    {
+        Lane lane = OpenedFuelStation(2, out PlayerController player);
+        Car car = lane.CurrentCar;
+        FuelCarSpec spec = car.GetComponentInChildren<FuelCarSpec>();
+        FuelToolBench right = lane.GetComponentsInChildren<FuelToolBench>().Single(b => b.FuelType == car.Data.FuelType);
+        Vector3 wrong = At<FuelToolBench>(lane, b => b != right), tank = Get<TriggerEvent>(spec, "_trigger").transform.position;
+        Play.Walk((wrong.x + 1.5f, wrong.z), (wrong.x, wrong.z));
+        EngineLoop.Run(0.6f);
+        Play.Walk((wrong.x + 1.5f, wrong.z), (right.transform.position.x + 1.5f, right.transform.position.z), (right.transform.position.x, right.transform.position.z));
+        EngineLoop.Run(0.6f);
+        Play.Walk((tank.x, tank.z));
+        EngineLoop.Run(0.3f);
+        Play.Release(1f);
+        Assert.False(spec.IsDone);
+        Play.Walk((tank.x + 1.5f, tank.z), (tank.x, tank.z));
+        EngineLoop.Run(0.5f);
+        Assert.Same(right, player.CurrentToolBench);
+        EngineLoop.Run(1f);
+        Assert.True(spec.IsDone && spec.IsPerfectFillingUp && !spec.IsWrongFuel);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Fact]
     public void TheWrongFuelMakesTheCarAngry()
     {

@@ -77,7 +77,20 @@ namespace CAR
             _currentCharacter = character;
             IsWrongFuel = fuelToolBench.FuelType != Car.Data.FuelType;
             character.LinkFuelTank(Car);
+            // The player's bar drained (the finger let go) ends the fill without the callback.
+            if (character is PlayerController player)
+                player.FillingUpFailEvent += OnFillingUpFail;
             character.StartPressedInteraction(true, OnFillingUpEnd);
+        }
+
+        /// <summary>
+        /// A fill let go: the hose is unlinked and the tank waits for a hose again.
+        /// </summary>
+        private void OnFillingUpFail()
+        {
+            ((PlayerController)_currentCharacter).FillingUpFailEvent -= OnFillingUpFail;
+            _currentCharacter.FuelState.UnlinkToFuelTank();
+            _currentCharacter = null;
         }
 
         private void OnFillingUpEnd(bool isFilled, bool isTooMuch)
@@ -92,6 +105,8 @@ namespace CAR
             foreach (ParticleSystem smokeFX in IsWrongFuel ? _badSmokeFXs : _goodSmokeFXs)
                 smokeFX.Play();
 
+            if (_currentCharacter is PlayerController player)
+                player.FillingUpFailEvent -= OnFillingUpFail;
             _currentCharacter.FuelState.UnlinkToFuelTank();
             _currentCharacter = null;
 
