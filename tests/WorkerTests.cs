@@ -305,6 +305,32 @@ public class WorkerTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The game as it starts, the fuel station and its top lane, the repair lane, opened by the stick;
+    // once the lane's first car has parked, its worker zone paid: the repair worker repairs that car.
+    [Fact]
+    public void ARepairWorkerHiredBesideItsLanesParkedCarRepairsIt()
+    {
+        PlayerController player = Play.Boot(0);
+        FuelStation station = UnityEngine.Object.FindObjectOfType<FuelStation>();
+        Lane lane = station.TopLane;
+        Vector3 open = Get<UnlockZone>(station, "_stationZone").transform.position, top = lane.RevenueZone.transform.position,
+            hire = Get<UnlockZone>(lane, "_workerZone").transform.position;
+        player.Account().Gain(Scenes.Money, 210);
+        Play.Walk((open.x - 2f, player.transform.position.z), (open.x - 2f, open.z), (open.x, open.z));
+        Play.Release(1.5f);
+        Play.Walk((open.x - 2f, open.z), (top.x - 2f, top.z), (top.x, top.z));
+        Play.Release(1f);
+        while (!lane.CarIsParked) EngineLoop.Run(0.5f);
+        Car car = lane.CurrentCar;
+        Play.Walk((top.x - 2f, hire.z - 2f), (hire.x, hire.z - 2f), (hire.x, hire.z));
+        Play.Release(1f);
+        Assert.True(lane.GetComponentInChildren<RepairWorkerController>().isActiveAndEnabled);
+        EngineLoop.Run(6f);
+        Assert.True(car.IsRepaired && !car.Data.BrokenPart);
+        Assert.NotSame(car, lane.CurrentCar);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // A repair worker, its bench and bin set, and a car wanting the repair, parked.
     Car RepairCar(Repair repair)
     {

@@ -56,12 +56,9 @@ namespace CAR
             _defaultLane.AddCarParkedListener(OnCarParked);
             _defaultLane.AddCarFinishedListener(OnCarFinished);
             
-            _workerData.Car = _defaultLane.CurrentCar;
-            if (_workerData.Car != null)
-            {
-                bool found = FindToolBench();
-                Assert.IsTrue(found, "Tool Bench not found");
-            }
+            // A worker hired beside a parked car serves it as if it had just parked.
+            if (_defaultLane.CarIsParked)
+                OnCarParked(_defaultLane.CurrentCar);
             
             if (_audioObjectReaction != null)
                 _audioObjectReaction = AudioManager.GetAudioByID(_audioObjectReaction.AudioID);
