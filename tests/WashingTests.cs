@@ -261,6 +261,37 @@ public class WashingTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The car foamed as above, its rinse begun, the player steps off the jet bench's area (the path
+    // holds it from the stick: it is set down there), which puts the jet away; the jet taken again
+    // and walked into the car's path rinses on: the car is washed and leaves.
+    [Fact]
+    public void TheJetPutAwayMidRinseAndTakenAgainRinsesTheCarOn()
+    {
+        PlayerController player = Play.Boot(0);
+        Lane lane = Object.FindObjectOfType<WashingStation>().MainLane;
+        EngineLoop.Run(1.5f);
+        Car car = lane.CurrentCar;
+        WashingCarSpec spec = car.GetComponentInChildren<WashingCarSpec>();
+        ToolBench jet = lane.GetComponentInChildren<WaterJetToolBench>();
+        Vector3 sponge = lane.GetComponentInChildren<SpongeToolBench>().transform.position, at = jet.transform.position, path = spec.WaterJetSpline.Interpolate(0.5f);
+        Play.Walk((24f, -2f), (24f, sponge.z - 4.5f), (sponge.x, sponge.z - 4.5f), (sponge.x, sponge.z - 1f));
+        EngineLoop.Run(0.5f);
+        Play.Walk((car.transform.position.x - 2.5f, car.transform.position.z - 4f), (car.transform.position.x - 2.5f, car.transform.position.z + 3f),
+            (car.transform.position.x - 2.5f, at.z), (at.x, at.z));
+        Play.Release(1.5f);
+        Assert.True(spec.IsCharacterOnSplinePath);
+        Go(player, Get<BoxCollider>(jet, "_trigger").bounds.max.x + 1f, player.transform.position.z);
+        Assert.IsType<NoToolState>(player.CurrentState);
+        Play.Walk((at.x, at.z));
+        EngineLoop.Run(0.6f);
+        Play.Walk((path.x, path.z));
+        EngineLoop.Run(2f);
+        Assert.True(spec.IsDone);
+        EngineLoop.Run(3f);
+        Assert.NotSame(car, lane.CurrentCar);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // The player, away from any car, holding the sponge or the jet of its bench.
     static PlayerController Holding(bool jet)
     {

@@ -242,8 +242,10 @@ namespace CAR
                 character.transform.parent = null;
                 character.CurrentCar = this;
                 character.SetControlledByCar(Car.SplineController.Distance);
-                IsCharacterOnSplinePath = true;
             }
+
+            // Every entry (re)starts the path, so a jet put away mid-rinse and taken again rinses on.
+            IsCharacterOnSplinePath = true;
 
             if (IsGrouped)
             {
