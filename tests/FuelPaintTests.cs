@@ -245,26 +245,27 @@ public class FuelPaintTests
         EngineLoop.Run(1.5f);
     }
 
-    // The game as it starts, the player given the money for the fuel station (its zone at x 26,
-    // z 30; its main lane's car at x 0, z 36): the blue and red buckets (x -9, -4.5) and the gun
-    // on the car's left, the red and green hoses (z 31, 37) on its right.
+    // The game as it starts, the player given the money for the fuel station (its zone at x 34,
+    // z 30; its main lane's car at x 0, z 36): the blue and red buckets (z 30, 42) and the gun
+    // between them (z 36) on the car's left, the red and green hoses (z 31, 37) on its right.
     [Fact]
     public void AtTheFuelStationAPaintCarGivenTheWrongColourIsAngryAndAFuelCarFilledWithItsFuelIsHappy()
     {
         PlayerController player = Play.Boot(0);
         Lane lane = UnityEngine.Object.FindObjectOfType<FuelStation>().MainLane;
         player.Account().Gain(Scenes.Money, 50);
-        Play.Walk((24f, -2f), (24f, 30f), (26f, 30f));
+        Play.Walk((32f, -2f), (32f, 30f), (34f, 30f));
         Play.Release(1f);
         Assert.True(lane.IsActive);
         while (!lane.CarIsParked) EngineLoop.Run(0.5f);
         Car car = lane.CurrentCar;
         Assert.NotNull(car.GetComponentInChildren<PaintingCarSpec>());
 
-        // The bucket of the other colour, then the gun, then the car's paint zones.
-        float bucket = car.Data.PaintingRequested == CarData.EPaintType.Blue ? -4.5f : -9f;
-        Play.Walk((24f, 26f), (bucket, 26f), (bucket, 32f));
-        Play.Walk((-7f, 38f));
+        // The bucket of the other colour (round the blue one to the red), then the gun, then the
+        // car's paint zones.
+        float bucket = car.Data.PaintingRequested == CarData.EPaintType.Blue ? 42f : 30f;
+        Play.Walk((32f, 26f), (-8.5f, 26f), (-8.5f, bucket), (-5.5f, bucket));
+        Play.Walk((-5.5f, 36f));
         Assert.IsType<PaintGunToolBench>(player.CurrentToolBench);
         Play.Walk((-2.5f, 38f), (-2.5f, 34f));
         Assert.True(car.GetComponentInChildren<PaintingCarSpec>().IsFullPainted && car.GetComponentInChildren<PaintingCarSpec>().IsWrongColor);

@@ -166,8 +166,8 @@ public class RepairTests
         EngineLoop.Run(0.3f);
     }
 
-    // The game as it starts, the player given the money for the fuel station (its zone at x 26,
-    // z 30) and its top lane, the repair lane (its zone at x 26, z 38; its car at x -14, z 36, the
+    // The game as it starts, the player given the money for the fuel station (its zone at x 34,
+    // z 30) and its top lane, the repair lane (its zone at x 34, z 38; its car at x -20, z 36, the
     // broken part at its front): the part bench left of the car's front, the bin behind it.
     [Fact]
     public void OnTheRepairLaneABenchPartReplacesTheBrokenPartWhichGoesToTheBinAndTheRepairedCarLeaves()
@@ -175,27 +175,27 @@ public class RepairTests
         player = Play.Boot(0);
         Lane lane = UnityEngine.Object.FindObjectOfType<FuelStation>().TopLane;
         player.Account().Gain(Scenes.Money, 150);
-        Play.Walk((24f, -2f), (24f, 30f), (26f, 30f));
+        Play.Walk((32f, -2f), (32f, 30f), (34f, 30f));
         Play.Release(1.5f);
-        Play.Walk((24f, 30f), (24f, 38f), (26f, 38f));
+        Play.Walk((32f, 30f), (32f, 38f), (34f, 38f));
         Play.Release(1f);
         Assert.True(lane.IsActive);
-        Play.Walk((24f, 27f), (-20f, 27f), (-20f, 37f));
+        Play.Walk((32f, 27f), (-26f, 27f), (-26f, 37f));
         while (!lane.CarIsParked) EngineLoop.Run(0.5f);
         car = lane.CurrentCar;
         CarPart broken = car.RepairZones[0].Part;
         Assert.True(broken.IsBroken && broken.gameObject.activeSelf);
 
         // A spare part from the bench, fitted in place of the broken part, which goes to the bin.
-        Play.Walk((-20f, 41f));
+        Play.Walk((-26f, 41f));
         EngineLoop.Run(0.5f);
         CarPart spare = player.RepairState.HeldPart;
         Assert.True(spare.IsTaken);
-        Play.Walk((-14f, 40f));
+        Play.Walk((-20f, 40f));
         Assert.True(spare.IsFixed && car.IsRepaired && !car.Data.BrokenPart);
         Assert.False(broken.gameObject.activeSelf);
         Assert.Same(broken, player.RepairState.HeldPart);
-        Play.Walk((-20f, 40f), (-20f, 32f));
+        Play.Walk((-26f, 40f), (-26f, 32f));
         bin = lane.GetComponentInChildren<BinBench>();
         Assert.True(broken.IsInBin && bin.HasAvailablePart(Repair.BrokenPart));
         Assert.Null(player.CurrentToolBench);

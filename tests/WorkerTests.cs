@@ -277,7 +277,7 @@ public class WorkerTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The game as it starts, the player given the money for the fuel station (its zone at x 26,
+    // The game as it starts, the player given the money for the fuel station (its zone at x 34,
     // z 30) and its main lane's worker zone (x 6, z 43), whose painting worker then serves its car.
     [Fact]
     public void APaintingWorkerHiredAtItsLanesWorkerZonePaintsTheCarWithTheBucketOfItsColourThenIdles()
@@ -287,10 +287,10 @@ public class WorkerTests
         WorkerController painter = lane.GetComponentInChildren<PaintingWorkerController>(true);
         Vector3 idle = painter.transform.position;
         player.Account().Gain(Scenes.Money, 110);
-        Play.Walk((24f, -2f), (24f, 30f), (26f, 30f));
+        Play.Walk((32f, -2f), (32f, 30f), (34f, 30f));
         Play.Release(1f);
         Assert.False(painter.gameObject.activeInHierarchy);
-        Play.Walk((24f, 30f), (24f, 43f), (6f, 43f));
+        Play.Walk((32f, 30f), (32f, 43f), (6f, 43f));
         Play.Release(1f);
         Assert.True(painter.gameObject.activeInHierarchy);
 
