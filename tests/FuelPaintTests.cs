@@ -305,7 +305,7 @@ public class FuelPaintTests
     static Vector3 At<T>(Lane lane, Func<T, bool> which) where T : Component => lane.GetComponentsInChildren<T>().Single(which).transform.position;
 
     // Seed 0: the car wants red paint. The wrong bucket taken and put back, the right one, then the
-    // gun, carried to the car's zones through the wrong bucket's area, which offers its bucket again.
+    // gun, carried to the edge of the wrong bucket's area, which offers its bucket again.
     [Fact]
     public void TheGunTakenWithTheRightBucketAfterTheWrongOneStaysInHandAndPaintsTheCarInItsColour()
     {
@@ -316,9 +316,9 @@ public class FuelPaintTests
             wrong = At<PaintBucketToolBench>(lane, b => b.PaintColor != car.Data.PaintingRequested), gun = At<PaintGunToolBench>(lane, b => true);
         Play.Walk((wrong.x, wrong.z - 6f), (wrong.x, wrong.z));
         EngineLoop.Run(0.6f);
-        Play.Walk((wrong.x, wrong.z - 3f), (right.x, right.z - 3f), (right.x, right.z));
+        Play.Walk((wrong.x - 2.5f, wrong.z), (right.x - 2.5f, right.z), (right.x, right.z));
         EngineLoop.Run(0.6f);
-        Play.Walk((gun.x, gun.z));
+        Play.Walk((gun.x, gun.z), (gun.x, wrong.z + 4f));
         EngineLoop.Run(0.6f);
         foreach (PaintingCarSpec.SPaintingZone zone in Get<PaintingCarSpec.SPaintingZone[]>(spec, "_paintingZone"))
             Play.Walk((zone.Trigger.transform.position.x, zone.Trigger.transform.position.z));
@@ -330,8 +330,8 @@ public class FuelPaintTests
     }
 
     // Seed 2: the car wants red fuel. The wrong hose taken and put back, the right one, then the
-    // tank, through the wrong hose's area: the finger let go midway drains the bar; back at the tank
-    // the fill is done, the right hose in hand.
+    // tank's edge from behind: the finger let go midway drains the bar; walked back to the tank, the
+    // fill is done, the right hose in hand.
     [Fact]
     public void AFillLetGoMidwayIsDoneAgainAtTheTankWithTheRightHose()
     {
@@ -344,11 +344,11 @@ public class FuelPaintTests
         EngineLoop.Run(0.6f);
         Play.Walk((wrong.x + 1.5f, wrong.z), (right.transform.position.x + 1.5f, right.transform.position.z), (right.transform.position.x, right.transform.position.z));
         EngineLoop.Run(0.6f);
-        Play.Walk((tank.x, tank.z));
+        Play.Walk((tank.x, tank.z - 0.9f));
         EngineLoop.Run(0.3f);
         Play.Release(1f);
         Assert.False(spec.IsDone);
-        Play.Walk((tank.x + 1.5f, tank.z), (tank.x, tank.z));
+        Play.Walk((tank.x, tank.z - 2f), (tank.x, tank.z - 0.9f));
         EngineLoop.Run(0.5f);
         Assert.Same(right, player.CurrentToolBench);
         EngineLoop.Run(1f);

@@ -287,7 +287,7 @@ public class TutorialTests
         car = lane.CurrentCar;
         Transform bucket = lane.GetComponentsInChildren<PaintBucketToolBench>().Single(b => b.PaintColor == car.Data.PaintingRequested).transform, gun = lane.GetComponentInChildren<PaintGunToolBench>().transform;
         Assert.Same(bucket, Arrow(tuto).Target);
-        Play.Walk((hose.position.x + 1.5f, stand.z - 10f), (bucket.position.x, stand.z - 10f), (bucket.position.x, bucket.position.z));
+        Play.Walk((hose.position.x + 1.5f, stand.z - 10f), (bucket.position.x - 3f, stand.z - 10f), (bucket.position.x - 3f, bucket.position.z), (bucket.position.x, bucket.position.z));
         Play.Release(1f);
         Assert.Same(gun, Arrow(tuto).Target);
         Play.Walk((gun.position.x, gun.position.z - 1f));

@@ -229,7 +229,7 @@ public class WashingTests
         Assert.NotEmpty(dirt);
 
         // The sponge taken at its bench foams each dirty zone it is walked over.
-        Play.Walk((24f, -2f), (24f, -8.5f), (-6f, -8.5f), (-6f, -5f));
+        Play.Walk((32f, -2f), (32f, -8.5f), (-6f, -8.5f), (-6f, -5f));
         EngineLoop.Run(0.5f);
         Assert.IsType<SpongeState>(player.CurrentState);
         Play.Walk((-2.5f, -4f), (-2.5f, 3f));
@@ -274,7 +274,7 @@ public class WashingTests
         WashingCarSpec spec = car.GetComponentInChildren<WashingCarSpec>();
         ToolBench jet = lane.GetComponentInChildren<WaterJetToolBench>();
         Vector3 sponge = lane.GetComponentInChildren<SpongeToolBench>().transform.position, at = jet.transform.position, path = spec.WaterJetSpline.Interpolate(0.5f);
-        Play.Walk((24f, -2f), (24f, sponge.z - 4.5f), (sponge.x, sponge.z - 4.5f), (sponge.x, sponge.z - 1f));
+        Play.Walk((32f, -2f), (32f, sponge.z - 4.5f), (sponge.x, sponge.z - 4.5f), (sponge.x, sponge.z - 1f));
         EngineLoop.Run(0.5f);
         Play.Walk((car.transform.position.x - 2.5f, car.transform.position.z - 4f), (car.transform.position.x - 2.5f, car.transform.position.z + 3f),
             (car.transform.position.x - 2.5f, at.z), (at.x, at.z));
