@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using DalbeNix.LevelManager;
 using DalbeNix.LevelManager.Levels.LevelSequences;
 using DalbeNix.LevelManager.Levels.Scenes;
@@ -58,9 +59,12 @@ public class LevelTests
         int loaded = 0;
         manager.LevelLoadedEvent.AddListener(() => loaded++);
 
+        // Another scene that loads first does not set up the level.
+        SceneManager.LoadSceneAsync("Main", LoadSceneMode.Additive);
         manager.ChooseLevelOnStart();
         manager.TryLoadLastLevel();
         EngineLoop.Run(0.1f);
+        Assert.Empty(EngineLoop.Exceptions);
         Assert.Equal(1, loaded);
         Assert.Same(levels[0], manager.ActiveLevelData);
         Assert.True(manager.CurrentLevel.IsActivated);
@@ -185,7 +189,15 @@ public class LevelTests
         Assert.Equal(45, RemoteSettingsKey.autoAdsEvery);
         Assert.True(config.ResetToPlayerPrefValue());
         Assert.Equal(60, RemoteSettingsKey.autoAdsEvery);
+
+        // A string field that is still null takes its saved value too.
+        RemoteSettings.SetString("text", "saved");
+        var text = new RemoteConfig("text", typeof(string).ToString(), null, typeof(LevelTests).GetField(nameof(s_text), BindingFlags.Static | BindingFlags.NonPublic));
+        Assert.True(text.ResetToPlayerPrefValue());
+        Assert.Equal("saved", s_text);
     }
+
+    static string s_text;
 
     [Fact]
     public void AConfigValueThatDoesNotConvertKeepsTheField()

@@ -53,23 +53,22 @@ namespace DalbeNix.RemoteConfigs
 
         	try
         	{
-        		// Throws when a string field is null, because GetType is called on the value; the
-        		// catch then drops the cached key.
+        		// The field's declared type is read, so a string field that is null reads too.
         		var _value = field.GetValue(null);
-        		if(_value.GetType() == typeof(bool))
+        		if(field.FieldType == typeof(bool))
     			{			    
     		        // The current field value is the default used if the remote read fails.
     		        field.SetValue(null, RemoteSettings.GetBool(key, (bool)_value));		        
     			}
-    			else if(_value.GetType() == typeof(int))
+    			else if(field.FieldType == typeof(int))
     			{              
     		        field.SetValue(null, RemoteSettings.GetInt(key, (int)_value));	            
     			}
-    			else if(_value.GetType() == typeof(float))
+    			else if(field.FieldType == typeof(float))
     			{				
     	            field.SetValue(null, RemoteSettings.GetFloat(key, (float)_value));	            
     			}
-    			else if(_value.GetType() == typeof(string))
+    			else if(field.FieldType == typeof(string))
     			{				
     	            field.SetValue(null, RemoteSettings.GetString(key, (string)_value));
     			}

@@ -142,9 +142,8 @@ namespace DalbeNix.RemoteConfigs
 		        }
 		        
 
-		        // Throws when a static string field is null, because ToString is called on its
-		        // value.
-		        remoteConfigs.Add(new RemoteConfig(key, field.FieldType.ToString(), field.GetValue(null).ToString(), field));
+		        // A static string field that is null registers a null value.
+		        remoteConfigs.Add(new RemoteConfig(key, field.FieldType.ToString(), field.GetValue(null)?.ToString(), field));
 		    }
       	}
 

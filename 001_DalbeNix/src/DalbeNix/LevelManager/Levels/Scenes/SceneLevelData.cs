@@ -56,12 +56,12 @@ namespace DalbeNix.LevelManager.Levels.Scenes
         }
 
         /// <summary>
-        /// Ignores the scene passed in and reads the referenced scene by name, so any scene loaded
-        /// while subscribed runs this setup on that one.
+        /// Reads the referenced scene by name; another scene loaded while subscribed is skipped.
         /// </summary>
         private void OnSceneLoaded(Scene newScene, LoadSceneMode loadSceneMode)
         {
             var scene           = m_sceneReference.Scene;
+            if (newScene != scene) return;
             var rootGameObjects = scene.GetRootGameObjects();
 
             // Without a custom id the id becomes the scene name, which is what unload reports.
