@@ -102,6 +102,8 @@ public class CoreTests
         TestUtil.Set(collision, "m_Contacts", new[] { Contact(Vector3.zero, Vector3.up), Contact(new Vector3(2, 0, 4), Vector3.right) });
         Assert.Equal(new Vector3(0.5f, 0.5f, 0f), collision.GetAverageNormal());
         Assert.Equal(new Vector3(1f, 0f, 2f), collision.GetAverageCenter());
+        Assert.Equal(Vector3.zero, new Collision().GetAverageNormal());
+        Assert.Equal(Vector3.zero, new Collision().GetAverageCenter());
 
         Assert.Equal(Color.red, "#FF0000".HexToColor());
         Assert.Equal(Color.black, "not a colour".HexToColor());

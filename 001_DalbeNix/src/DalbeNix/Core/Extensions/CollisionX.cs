@@ -7,11 +7,11 @@ namespace DalbeNix.Core.Extensions
         public static Vector3 GetAverageNormal(this Collision collision)
         {
             Vector3 normal = Vector3.zero;
-            if (collision == null) return normal;
+            if (collision == null || collision.contacts.Length == 0) return normal;
             foreach (ContactPoint contact in collision.contacts)
                 normal += contact.normal;
             // The average of unit normals is not normalised. For example, two opposite normals
-            // average to zero. With no contacts this divides by zero.
+            // average to zero. With no contacts it is zero.
             normal /= collision.contacts.Length;
             return normal;
         }
@@ -19,7 +19,7 @@ namespace DalbeNix.Core.Extensions
         public static Vector3 GetAverageCenter(this Collision collision)
         {
             Vector3 point = Vector3.zero;
-            if (collision == null) return point;
+            if (collision == null || collision.contacts.Length == 0) return point;
             foreach (ContactPoint contact in collision.contacts)
                 point += contact.point;
             point /= collision.contacts.Length;
