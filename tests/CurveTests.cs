@@ -89,6 +89,20 @@ public class CurveTests
     }
 
     [Fact]
+    public void CurvePointWithAutoInitLinksItsHandles()
+    {
+        EngineLoop.Reset();
+        var point = Inactive<CurvePoint>(out GameObject go);
+        point.AutoInit = true;
+        point.HandleA = At(Vector3.left, go.transform).gameObject.AddComponent<CurveHandle>();
+        point.HandleB = At(Vector3.right, go.transform).gameObject.AddComponent<CurveHandle>();
+        go.SetActive(true);
+
+        Assert.True(point.IsEdge);
+        Assert.Same(point.HandleB, point.HandleA.ChainedHandle);
+    }
+
+    [Fact]
     public void PolylineCurveColoursItsPointsAlongTheCurveAndFollowsEndPos()
     {
         EngineLoop.Reset();

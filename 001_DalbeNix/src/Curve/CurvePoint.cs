@@ -92,7 +92,7 @@ namespace Curve
 
 		private void Awake()
 		{
-			if (IsEdge && AutoInit)
+			if (AutoInit)
 				Init();
 		}
 

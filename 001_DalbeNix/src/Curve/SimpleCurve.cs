@@ -80,7 +80,7 @@ namespace Curve {
             _smoothness = Mathf.Floor(_smoothness);
             _lineRenderer = GetComponent<LineRenderer>();
             
-            RefreshCurve();
+            if (_start && _handleA && _handleB && _end) RefreshCurve();
         }
 
         private void OnDrawGizmos() {
@@ -105,6 +105,7 @@ namespace Curve {
         }
 
         private void OnEnable() {
+            if (_refresher != null) StopCoroutine(_refresher);
             _refresher = StartCoroutine(routine: Refreshing());
         }
 
