@@ -211,14 +211,26 @@ public class MenuTests
         EngineLoop.Reset();
         Camera main = new GameObject("Main", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
         Camera camera = new GameObject("ScreenSpace", typeof(RectTransform), typeof(Camera), typeof(ScreenSpaceCamera)).GetComponent<Camera>();
-        MenuManager manager = Manager(Prefab<ShopMenu>(m => m.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera));
+        MenuManager manager = Manager(Prefab<ShopMenu>(m => m.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera),
+            Prefab<PauseMenu>(m => m.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera));
         manager.UseScreenSpaceCamera = true;
 
-        manager.Show<ShopMenu>();
+        ShopMenu shop = manager.Show<ShopMenu>();
         EngineLoop.Run(1f);
         Assert.Equal(CameraRenderType.Base, main.GetUniversalAdditionalCameraData().renderType);
         Assert.Equal(CameraRenderType.Overlay, camera.GetUniversalAdditionalCameraData().renderType);
         Assert.Contains(camera, main.GetUniversalAdditionalCameraData().cameraStack);
+
+        // A second one while the first is open stacks nothing more; the camera leaves with the last.
+        PauseMenu pause = manager.Show<PauseMenu>();
+        EngineLoop.Run(1f);
+        Assert.Single(main.GetUniversalAdditionalCameraData().cameraStack);
+        pause.Hide();
+        EngineLoop.Run(1f);
+        Assert.Contains(camera, main.GetUniversalAdditionalCameraData().cameraStack);
+        shop.Hide();
+        EngineLoop.Run(1f);
+        Assert.Empty(main.GetUniversalAdditionalCameraData().cameraStack);
     }
 
     [Fact]

@@ -235,12 +235,10 @@ namespace DalbeNix.Menus
                 }
             }
 
-            // Recounted after any stacking, leaving out the menu just enabled, so the count lags
-            // by one: the camera is stacked only when no other open or opening screen-space menu
-            // with a renderer exists.
+            // Recounted after any stacking, the menu just enabled included: the camera is stacked
+            // only when no other open or opening screen-space menu with a renderer exists.
             _screenSpaceMenusShowing = menusInList.Count(m => m.UseScreenSpace &&
                                                               (m.IsOpen || m.IsOpening) &&
-                                                              m != menu &&
                                                               m.Renderer != null);
 
             OnMenuEnabled?.Invoke(menu);
@@ -248,9 +246,11 @@ namespace DalbeNix.Menus
 
         public void MenuWasDisabled(Menu menu)
         {
-            // Unstacks only when the last count found no other screen-space menu showing, and only
-            // if a camera was recorded as stacked; _screenSpaceMenusShowing is not recomputed
-            // here, so it still holds the value from the last MenuWasEnabled.
+            // Recounted without the menu, now hiding: unstacks only when no other screen-space
+            // menu is showing, and only if a camera was recorded as stacked.
+            _screenSpaceMenusShowing = menusInList.Count(m => m.UseScreenSpace &&
+                                                              (m.IsOpen || m.IsOpening) &&
+                                                              m.Renderer != null);
             if (menu.UseScreenSpace &&
                 _screenSpaceMenusShowing <= 0 &&
                 ScreenSpaceCamera != null &&
