@@ -65,12 +65,19 @@ public class AdsTests
     {
         EngineLoop.Reset();
         var rewarded = RewardedButton(out Button button, out Image image, out List<bool> rewards);
+        // Its icon turns by steps while no video is ready.
+        foreach (var (field, value) in new (string, object)[] { ("rotateVideoNotAvailable", true), ("rotateSpeed", 360f), ("rotateStep", 8) })
+            TestUtil.Set(rewarded, field, value);
+        rewarded.gameObject.SetActive(false);
+        rewarded.gameObject.SetActive(true);
         Assert.False(button.interactable);
         Assert.Equal("notAvailable", image.sprite.name);
 
         EngineLoop.Run(10.1f);
         Assert.True(button.interactable);
         Assert.Equal("available", image.sprite.name);
+        EngineLoop.Run(0.4f);
+        Assert.Equal(Quaternion.identity, image.rectTransform.localRotation);
         rewarded.OnClick();
         Assert.Equal(new[] {true}, rewards);
 

@@ -93,9 +93,11 @@ namespace DalbeNix.MayoManager.Advertisements.RewardedButtons
                 return;
 
             link.Play();
+            rotateTweener.Kill();
             image.sprite = spriteVideoAvailable;
             button.gameObject.SetActive(true);
             image.rectTransform.localPosition = Vector3.zero;
+            image.rectTransform.localRotation = Quaternion.identity;
         }
         /// <summary>Video not available</summary>
         protected override void OnRewardedVideoNotAvailable()
