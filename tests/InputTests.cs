@@ -100,6 +100,23 @@ public class InputTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    [Fact]
+    public void TouchDuringFadeInShowsStickAndReactivationKeepsLayout()
+    {
+        EngineLoop.Reset();
+        var joystick = Joystick();
+        joystick.transform.GetChild(0).GetChild(0).GetChild(0).localPosition = new Vector3(10, 10, 0);
+        EngineLoop.Step(0.02f);
+        var start = joystick.StartPosition;
+        joystick.Deactivate();
+        EngineLoop.Run(0.2f);
+        joystick.Activate();
+        Mouse(200, 200, true);
+        EngineLoop.Run(0.2f);
+        Assert.Equal(1f, joystick.GetComponentInChildren<CanvasGroup>().alpha);
+        Assert.Equal(start, joystick.StartPosition);
+    }
+
     [Theory]
     [InlineData(JT.Fixed)]
     [InlineData(JT.Reset)]
@@ -248,7 +265,15 @@ public class InputTests
         Mouse(100, 130, false);
         Assert.Null(swipe);
         Assert.Equal(new[] { new Vector2(100, 130) }, taps);
-        Assert.Equal(2, ups.Count);
+        Mouse(300, 100, true);
+        Mouse(100, 110, false);
+        Assert.Equal((MobileInputs.SwipeInfo.Direction.LEFT, 200f), (swipe.direction, swipe.Length()));
+        swipe = null;
+        Mouse(100, 100, true);
+        EngineLoop.Run(1f);
+        Mouse(100, 300, false);
+        Assert.Null(swipe);
+        Assert.Equal(4, ups.Count);
 
         Finger(100, 100, TouchPhase.Began);
         Finger(100, 300, TouchPhase.Moved);
@@ -258,7 +283,7 @@ public class InputTests
         EngineLoop.Step(0.02f);
         Assert.Equal((MobileInputs.SwipeInfo.Direction.UP, 200f), (swipe.direction, swipe.Length()));
         Assert.Equal(new Vector2(50, 60), taps[1]);
-        Assert.Equal(new[] { new Vector2(100, 300), new Vector2(50, 60) }, ups.GetRange(2, 2));
+        Assert.Equal(new[] { new Vector2(100, 300), new Vector2(50, 60) }, ups.GetRange(4, 2));
 
         Fingers(new Vector2(200, 100), new Vector2(20, 0));
         Assert.Equal(100f, PinchDetector.pinchDistance, 3);

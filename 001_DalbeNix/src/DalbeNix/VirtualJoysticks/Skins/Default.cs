@@ -84,10 +84,10 @@ namespace DalbeNix.VirtualJoysticks.Skins
 
         public override void OnDown()
         {
-            // Touching cuts the fade-in short and leaves alpha wherever it had reached.
+            // Touching cuts a running fade short and ends it on its target alpha.
             if (displaySequence != null)
             {
-                displaySequence.Kill();
+                displaySequence.Kill(true);
                 displaySequence = null;
             }
         }
