@@ -170,6 +170,15 @@ public class MenuAnimationTests
         EngineLoop.Run(1f);
         Assert.Equal(stoppedAt, rt.localScale);
 
+        bool firstEnded = false;
+        var first = AnimationService.Play(rt, Settings<ScaleSettings>(1f, "_from", 1f, "_to", 2f), () => firstEnded = true);
+        EngineLoop.Run(0.2f);
+        Assert.NotSame(first, AnimationService.Play(rt, Settings<ScaleSettings>(1f, "_from", 2f, "_to", 3f), 0.1f));
+        EngineLoop.Run(0.2f);
+        Assert.True(firstEnded);
+        Assert.True(AnimationService.IsAnimated(rt));
+        AnimationService.Stop(rt);
+
         var group = rt.gameObject.AddComponent<CanvasGroup>();
         group.alpha = 0;
         int faded = 0;

@@ -116,11 +116,12 @@ namespace DalbeNix.Menus.Animations
 
             // A null setting falls back to the shared default animation instead of failing.
             if (animationToPlay == null) animationToPlay = AnimationSettings.defaultAnimation;
+            AnimationInstance instance = null;
             Instance.StartCoroutine(PlayCoroutine());
 
-            // Without a delay the coroutine has created the instance by now; with one, a replay
-            // returns the previous instance (or null once it finished).
-            return _animationInstances.TryGetValue(rt, out AnimationInstance current) ? current : null;
+            // Without a delay the coroutine has created the instance by now; with one, it is made
+            // only once the delay has passed, so null is returned.
+            return instance;
 
             IEnumerator PlayCoroutine()
             {
@@ -140,13 +141,12 @@ namespace DalbeNix.Menus.Animations
                 {
                     Stop(_animationInstances[rt]);
                 }
-                _animationInstances[rt] = animationToPlay.Animate(rt);
+                _animationInstances[rt] = instance = animationToPlay.Animate(rt);
                 int counter = 0;
                 
-                // Waits while this RectTransform's entry is still present, non-null and
-                // unfinished; Stop(rt) removing the key or a newer Play replacing it also ends
-                // this wait.
-                while(_animationInstances.ContainsKey(rt) && _animationInstances[rt] != null && !_animationInstances[rt].Finished)
+                // Waits while this RectTransform's entry is still this play's unfinished instance;
+                // Stop(rt) removing the key or a newer Play replacing it also ends this wait.
+                while(_animationInstances.ContainsKey(rt) && _animationInstances[rt] == instance && instance != null && !instance.Finished)
                 {
                     counter++;
                     // Caps the wait at 3000 frames, so onEnd still runs for an animation that
@@ -158,11 +158,12 @@ namespace DalbeNix.Menus.Animations
                     yield return null;
                 }
                 
-                // The entry is set to null rather than removed, so the key stays and IsAnimated
-                // keeps reporting false until Stop(rt) clears it.
+                // This play's entry is set to null rather than removed (a newer play's entry is
+                // left), so the key stays and IsAnimated keeps reporting false until Stop(rt)
+                // clears it.
                 if (rt && _animationInstances.ContainsKey(rt))
                 {
-                    if (_animationInstances[rt] != null)
+                    if (_animationInstances[rt] == instance)
                     {
                         _animationInstances[rt] = null;
                     }
