@@ -76,6 +76,16 @@ public class MenuAnimationTests
     }
 
     [Fact]
+    public void PingPongPlaysItsSecondPassBackward()
+    {
+        EngineLoop.Reset();
+        var rt = Element();
+        Settings<ScaleSettings>(0.5f, "_from", 1f, "_to", 2f, "_playBackType", AnimationSettings.AnimationPlayBackType.PingPong).Play(rt, 0f);
+        EngineLoop.Run(0.7f);
+        Assert.InRange(rt.localScale.x, 1.5f, 2f);
+    }
+
+    [Fact]
     public void PlayerAndDispatcherPlayOnEnable()
     {
         EngineLoop.Reset();

@@ -166,6 +166,8 @@ namespace DalbeNix.Menus.Animations
 				}
 				
 				yield return Wait.For(_delay);
+				// PingPong turns the direction for the next pass.
+				reversed ^= _playBackType == AnimationPlayBackType.PingPong;
 			} while (_playBackType != AnimationPlayBackType.PlayOnce);
 			
 			instance.IsPlaying = false;
@@ -213,6 +215,7 @@ namespace DalbeNix.Menus.Animations
 				}
 				
 				yield return Wait.For(_delay);
+				reversed ^= _playBackType == AnimationPlayBackType.PingPong;
 			} while (_playBackType != AnimationPlayBackType.PlayOnce);
 			
 			instance.IsPlaying = false;
@@ -248,6 +251,7 @@ namespace DalbeNix.Menus.Animations
 				
 				// Mirrors the main loop: repeats with no end unless playback is PlayOnce.
 				yield return new WaitForSeconds(_delay);
+				reversed ^= _playBackType == AnimationPlayBackType.PingPong;
 			} while (_playBackType != AnimationPlayBackType.PlayOnce);
 			
 			endCallback?.Invoke();
