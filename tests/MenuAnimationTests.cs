@@ -158,6 +158,16 @@ public class MenuAnimationTests
     }
 
     [Fact]
+    public void SequenceSkipsANullStep()
+    {
+        EngineLoop.Reset();
+        var rt = Element();
+        rt.gameObject.AddComponent<AnimationSequencePlayer>().Play(new[] { null, Move(Vector3.zero, new Vector3(100, 0, 0), 0.2f) });
+        EngineLoop.Run(1f);
+        Near(new Vector3(100, 0, 0), rt.localPosition);
+    }
+
+    [Fact]
     public void AnimationServicePlaysStopsAndFades()
     {
         EngineLoop.Reset();

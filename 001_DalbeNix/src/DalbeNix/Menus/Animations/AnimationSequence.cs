@@ -34,6 +34,7 @@ namespace DalbeNix.Menus.Animations
         public void Play()
         {
             AnimationInstance a = null;
+            AnimationSettings previous = null;
 
             //Position
             Vector3 startingPos = Vector3.zero, startingScale = Vector3.zero;
@@ -52,17 +53,18 @@ namespace DalbeNix.Menus.Animations
                 if (_animationsToPlay[i] == null) continue;
                 // Each step is delayed by the previous step's delay plus duration; with steps of
                 // 1s and 2s duration and first delay 0, the third starts at 3s. The settings
-                // objects are modified in place.
-                if (i - 1 >= 0)
-                    _animationsToPlay[i].Delay = _animationsToPlay[i - 1].Delay + _animationsToPlay[i - 1].Duration;
+                // objects are modified in place. Null steps are skipped, so the previous step is
+                // the last one played.
+                if (previous != null)
+                    _animationsToPlay[i].Delay = previous.Delay + previous.Duration;
 
                 //Position
-                if (i == 0)
+                if (previous == null)
                 {
-                    startingPos = _animationsToPlay[0].From.Position;
-                    startingScale = _animationsToPlay[0].From.Scale;
-                    startingRot = _animationsToPlay[0].From.Rotation;
-                    startingMatrix = _animationsToPlay[0].From.Matrix;
+                    startingPos = _animationsToPlay[i].From.Position;
+                    startingScale = _animationsToPlay[i].From.Scale;
+                    startingRot = _animationsToPlay[i].From.Rotation;
+                    startingMatrix = _animationsToPlay[i].From.Matrix;
                 }
                 else if(_animationsToPlay[i].SelfUpdating)
                 {
@@ -73,10 +75,10 @@ namespace DalbeNix.Menus.Animations
                 }
                 else
                 {
-                    startingPos = _animationsToPlay[i - 1].To.Position;
-                    startingScale = _animationsToPlay[i - 1].To.Scale;
-                    startingRot = _animationsToPlay[i - 1].To.Rotation;
-                    startingMatrix = _animationsToPlay[i - 1].To.Matrix;
+                    startingPos = previous.To.Position;
+                    startingScale = previous.To.Scale;
+                    startingRot = previous.To.Rotation;
+                    startingMatrix = previous.To.Matrix;
                 }
 
                 //Start Position
@@ -113,6 +115,7 @@ namespace DalbeNix.Menus.Animations
                 // delays.
                 a.Play(_animationsToPlay[i].Delay);
                 AddInstance(a);
+                previous = _animationsToPlay[i];
 
                 _rt.localPosition = c;
                 _rt.localRotation = r;
