@@ -245,6 +245,8 @@ public class MenuAnimationTests
         var calls = new List<string>();
 
         canvas.GetComponent<UiCollect>().Play(data, 3, from, to, () => calls.Add("end"), () => calls.Add("each"));
+        EngineLoop.Run(0.15f);
+        Assert.All(canvas.GetComponentsInChildren<UiCollectObject>(), c => Assert.InRange((c.transform.position - to.position).magnitude, 0f, 700f));
         EngineLoop.Run(1f);
 
         Assert.Equal(new[] { "each", "each", "each", "end" }, calls);

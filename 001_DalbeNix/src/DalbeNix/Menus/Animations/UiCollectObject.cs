@@ -52,14 +52,14 @@ namespace DalbeNix.Menus.Animations
 				// Recomputed each frame so a moving target is still followed.
 				var progressOnDirection = to.position - startPosition;
 
-				var wayHorizontal = Vector3.Dot(progressOnDirection, transform.right);
-				// The shift scales with the distance along each axis, so a flight with no
-				// horizontal distance never bends sideways.
+				var wayHorizontal = Vector3.Dot(progressOnDirection.normalized, transform.right);
+				// The shift (in pixels) scales with the direction's share along each axis, so a
+				// flight with no horizontal distance never bends sideways.
 				progressOnDirection += new Vector3(1, 0, 0) *
 				                       (collectData.HorizontalShiftCurve.Evaluate(progress) * wayHorizontal *
 				                        rollHorizontalShift);
 
-				var wayVertical = Vector3.Dot(progressOnDirection, (Vector3.up));
+				var wayVertical = Vector3.Dot(progressOnDirection.normalized, (Vector3.up));
 				progressOnDirection += (Vector3.up) *
 				                       (collectData.VerticalShiftCurve.Evaluate(progress) * wayVertical *
 				                        rollVerticalShift);
