@@ -76,6 +76,16 @@ public class MenuAnimationTests
     }
 
     [Fact]
+    public void PingPongPlaysItsSecondPassBackward()
+    {
+        EngineLoop.Reset();
+        var rt = Element();
+        Settings<ScaleSettings>(0.5f, "_from", 1f, "_to", 2f, "_playBackType", AnimationSettings.AnimationPlayBackType.PingPong).Play(rt, 0f);
+        EngineLoop.Run(0.7f);
+        Assert.InRange(rt.localScale.x, 1.5f, 2f);
+    }
+
+    [Fact]
     public void PlayerAndDispatcherPlayOnEnable()
     {
         EngineLoop.Reset();
@@ -148,6 +158,16 @@ public class MenuAnimationTests
     }
 
     [Fact]
+    public void SequenceSkipsANullStep()
+    {
+        EngineLoop.Reset();
+        var rt = Element();
+        rt.gameObject.AddComponent<AnimationSequencePlayer>().Play(new[] { null, Move(Vector3.zero, new Vector3(100, 0, 0), 0.2f) });
+        EngineLoop.Run(1f);
+        Near(new Vector3(100, 0, 0), rt.localPosition);
+    }
+
+    [Fact]
     public void AnimationServicePlaysStopsAndFades()
     {
         EngineLoop.Reset();
@@ -169,6 +189,15 @@ public class MenuAnimationTests
         Assert.False(AnimationService.IsAnimated(rt));
         EngineLoop.Run(1f);
         Assert.Equal(stoppedAt, rt.localScale);
+
+        bool firstEnded = false;
+        var first = AnimationService.Play(rt, Settings<ScaleSettings>(1f, "_from", 1f, "_to", 2f), () => firstEnded = true);
+        EngineLoop.Run(0.2f);
+        Assert.NotSame(first, AnimationService.Play(rt, Settings<ScaleSettings>(1f, "_from", 2f, "_to", 3f), 0.1f));
+        EngineLoop.Run(0.2f);
+        Assert.True(firstEnded);
+        Assert.True(AnimationService.IsAnimated(rt));
+        AnimationService.Stop(rt);
 
         var group = rt.gameObject.AddComponent<CanvasGroup>();
         group.alpha = 0;
@@ -216,6 +245,8 @@ public class MenuAnimationTests
         var calls = new List<string>();
 
         canvas.GetComponent<UiCollect>().Play(data, 3, from, to, () => calls.Add("end"), () => calls.Add("each"));
+        EngineLoop.Run(0.15f);
+        Assert.All(canvas.GetComponentsInChildren<UiCollectObject>(), c => Assert.InRange((c.transform.position - to.position).magnitude, 0f, 700f));
         EngineLoop.Run(1f);
 
         Assert.Equal(new[] { "each", "each", "each", "end" }, calls);
