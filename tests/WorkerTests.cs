@@ -277,6 +277,23 @@ public class WorkerTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Arrived with no stopping distance, then sent to a spot just behind it, within that distance.
+    [Fact]
+    public void AnAIMoverReportsArrivalAtItsTargetAndAtOneBehindItWithinItsStoppingDistance()
+    {
+        EngineLoop.Reset();
+        var mover = new GameObject("Agent").AddComponent<AIMover>();
+        int reached = 0;
+        mover.TargetReachedEvent += () => reached++;
+        mover.Move(new Vector3(0, 0, 2));
+        EngineLoop.Run(1f);
+        Assert.Equal(1, reached);
+        mover.GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 0.3f;
+        mover.Move(new Vector3(0, 0, 1.8f));
+        EngineLoop.Run(0.5f);
+        Assert.Equal(2, reached);
+    }
+
     // The game as it starts, the player given the money for the fuel station (its zone at x 34,
     // z 30) and its main lane's worker zone (x 6, z 43), whose painting worker then serves its car.
     [Fact]

@@ -58,9 +58,9 @@ namespace CAR
             while (true)
             {
                 yield return null;
-                // Distance is checked only when the path is not stale, and one frame is skipped
-                // first so SetDestination can start.
-                if (_navMeshAgent.isPathStale == false)
+                // Distance is checked only when the path is computed and not stale, and one frame
+                // is skipped first so SetDestination can start.
+                if (_navMeshAgent.pathPending == false && _navMeshAgent.isPathStale == false)
                 {
                     if (_navMeshAgent.remainingDistance <= _navMeshAgent.stoppingDistance)
                     {
@@ -68,8 +68,9 @@ namespace CAR
                         Vector3 direction = (_navMeshAgent.destination - _transform.position).normalized;
                         float dot = Vector3.Dot(direction, _transform.forward);
                         // Arrival also needs the destination to lie roughly ahead: dot above 0.7
-                        // is within about 45 degrees of forward.
-                        if (dot > .7f) break;
+                        // is within about 45 degrees of forward. A stopped agent turns no more, so
+                        // it has arrived wherever the destination lies.
+                        if (dot > .7f || _navMeshAgent.velocity == Vector3.zero) break;
                     }
                 }
             }

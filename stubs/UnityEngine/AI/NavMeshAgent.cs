@@ -1,5 +1,5 @@
-// Stand-in for Unity's NavMeshAgent: no nav mesh; the agent walks straight to its destination at
-// its speed each frame, until it is within its stopping distance.
+// Stand-in for Unity's NavMeshAgent: no nav mesh, so no path is ever pending; the agent walks
+// straight to its destination at its speed each frame, until it is within its stopping distance.
 namespace UnityEngine.AI
 {
     public partial class NavMeshAgent : MonoBehaviour
@@ -12,6 +12,7 @@ namespace UnityEngine.AI
         public bool isStopped;
         public bool hasPath { get; private set; }
         public bool isPathStale => false;
+        public bool pathPending => false;
         public Vector3 velocity { get; set; }
 
         public Vector3 destination
