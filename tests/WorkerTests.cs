@@ -372,6 +372,21 @@ public class WorkerTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The worker's level unloaded: a part taken off a car of the next one reaches it no more.
+    [Fact]
+    public void ADestroyedRepairWorkerHearsNoMorePartSignals()
+    {
+        RepairCar(Repair.BrokenPart);
+        UnityEngine.Object.Destroy(worker.gameObject);
+        EngineLoop.Step(0.02f);
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try { KetchappLib.SignalsSystem.SignalSystem<CAR.Entity.CarSignals>.InvokeSignal(CAR.Entity.CarSignals.OnCarPartRemoved, Repair.BrokenPart); }
+        finally { Console.SetOut(console); }
+        Assert.Equal("", log.ToString());
+    }
+
     [Fact]
     public void RepairWorkerBinsABurnedPartWithNoBenchPart()
     {

@@ -40,6 +40,7 @@ namespace CAR
 
         private Coroutine _toBinRoutine;
         private Collider _detector;
+        private Action _onCarPointReached;
 
         protected override void Awake()
         {
@@ -52,6 +53,14 @@ namespace CAR
             SignalSystem<CarSignals>.AddListener<CarData.ERepairType>(CarSignals.OnCarPartFixFinished, OnPartFixedToCar);
             SignalSystem<CarSignals>.AddListener<CarData.ERepairType>(CarSignals.OnCarPartReturned, OnSomeoneTookBenchPart);
             SignalSystem<CarSignals>.AddListener<CarData.ERepairType>(CarSignals.OnCarPartThrown, OnPartWasThrown);
+        }
+
+        private void OnDisable()
+        {
+            SignalSystem<CarSignals>.RemoveListener<CarData.ERepairType>(CarSignals.OnCarPartRemoved, OnPartRemovedFromCar);
+            SignalSystem<CarSignals>.RemoveListener<CarData.ERepairType>(CarSignals.OnCarPartFixFinished, OnPartFixedToCar);
+            SignalSystem<CarSignals>.RemoveListener<CarData.ERepairType>(CarSignals.OnCarPartReturned, OnSomeoneTookBenchPart);
+            SignalSystem<CarSignals>.RemoveListener<CarData.ERepairType>(CarSignals.OnCarPartThrown, OnPartWasThrown);
         }
 
         protected override void UpdateCurrentTarget()
@@ -140,9 +149,10 @@ namespace CAR
                 }
             }
 
-            // A new handler is added on every park and none is ever removed, so earlier handlers
-            // also run when the car point is reached.
-            _aiMover.OnCarPointReached += () =>
+            // The handler added for an earlier park is replaced, so only one runs when the car
+            // point is reached.
+            _aiMover.OnCarPointReached -= _onCarPointReached;
+            _onCarPointReached = () =>
             {
                 Car currentCarController = _currentCar;
                 currentCarController.SplineController.StopMove();
@@ -151,6 +161,7 @@ namespace CAR
                 // the car is stopped.
                 StartAutoInteraction(true, null, 1);
             };
+            _aiMover.OnCarPointReached += _onCarPointReached;
 
             // The worker heads for the bench, then the zone; a burned part needs no bench part: the
             // worker takes it off, then heads for the bin.

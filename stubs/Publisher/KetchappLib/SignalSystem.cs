@@ -1,5 +1,5 @@
 // Stand-in for the publisher library's SignalSystem: signals named by an enum value; listeners
-// added to a signal are called, in order, each time it is invoked.
+// added to a signal (and not removed) are called, in order, each time it is invoked.
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +16,7 @@ namespace KetchappLib.SignalsSystem
 
         public static void AddListener(T signal, Action listener) => Add(signal, listener);
         public static void AddListener<TArg>(T signal, Action<TArg> listener) => Add(signal, listener);
+        public static void RemoveListener<TArg>(T signal, Action<TArg> listener) => Remove(signal, listener);
 
         public static void InvokeSignal(T signal)
         {
@@ -31,6 +32,11 @@ namespace KetchappLib.SignalsSystem
         {
             s_Listeners.TryGetValue(signal, out Delegate listeners);
             s_Listeners[signal] = Delegate.Combine(listeners, listener);
+        }
+
+        static void Remove(T signal, Delegate listener)
+        {
+            if (s_Listeners.TryGetValue(signal, out Delegate listeners)) s_Listeners[signal] = Delegate.Remove(listeners, listener);
         }
     }
 }
