@@ -133,6 +133,21 @@ public class UnlockZoneTests
     }
 
     [Fact]
+    public void ACollecterStillWaitingWhenAnotherPaysWaitsAgainAndPaysTheNextLevel()
+    {
+        NewWorld();
+        var zone = NewZone(Flow.ByLevels, 0.5f, 10, 20);
+        zone.gameObject.SetActive(true);
+        NewHero(coin, Vector3.zero, 30);
+        EngineLoop.Run(0.3f);
+        NewHero(coin, Vector3.zero, 0);
+        EngineLoop.Run(0.4f);
+        Assert.Equal(1, zone.Level);
+        EngineLoop.Run(0.6f);
+        Assert.Equal(2, zone.Level);
+    }
+
+    [Fact]
     public void CollecterShortOfMoneyPaysWhatItHoldsAndLeavingStopsThePayment()
     {
         NewWorld();
