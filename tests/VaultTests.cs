@@ -92,6 +92,10 @@ public class VaultTests
         Assert.Equal(4500, Vault.Open("player").Get(coin));
         Assert.Same(Vault.Open("player"), Vault.mainAccount);
         Assert.Equal(new[] { "3999", "5M" }, new[] { 3999f, 5000000f }.Select(Vault.FormatCurrencyAmount));
+
+        var gem = ScriptableObject.CreateInstance<Currency>();
+        Vault.Items = new[] { null, coin };
+        Assert.True(Vault.TryGetCurrency(gem, out var same) && same == coin);
     }
 
     [Fact]
@@ -221,7 +225,8 @@ public class VaultTests
     [Fact]
     public void AVisualStackShowsOneItemPerUnitInAMessyLayout()
     {
-        var coin = NewVault("Coin")[0];
+        var currencies = NewVault("Coin", "Gem");
+        Currency coin = currencies[0], gem = currencies[1];
         var stack = NewStack<VaultVisualStack, MessyStackSettings>(layout =>
         {
             TestUtil.Set(layout, "_stackingZone", MessyStackSettings.StackingZoneType.Circle);
@@ -229,11 +234,13 @@ public class VaultTests
             TestUtil.Set(layout, "_max", 5);
             TestUtil.Set(layout, "_minDistance", 0.5f);
         });
+        TestUtil.Set(stack, "_currencies", new[] { gem });
         UnityEngine.Random.InitState(7);
         stack.gameObject.SetActive(true);
         EngineLoop.Step(0.02f);
         var account = Vault.Open("account");
         account.Gain(coin, 3);
+        account.Gain(gem, 2);
 
         stack.Link(account);
         account.Gain(coin, 1);
@@ -245,6 +252,10 @@ public class VaultTests
         Assert.Equal(2, items.Length);
         Assert.True(Vector3.Distance(items[0], items[1]) >= 0.5f);
         Assert.All(items, p => Assert.True(p.magnitude >= 0.5f && p.magnitude <= 3f && Mathf.Abs(Mathf.Abs(p.x) - Mathf.Abs(p.z)) > 1e-4f));
+
+        for (int i = 0; i < 4; i++) account.Gain(coin, 1);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(5, Shown(stack));
     }
 
     [Fact]

@@ -219,14 +219,14 @@ namespace DalbeNix.Vault
 
         /// <summary>
         /// Matches on the anim field rather than identity, so the first entry sharing that anim is
-        /// returned.
+        /// returned; null slots are skipped.
         /// </summary>
         public static bool TryGetCurrency(Currency _currency, out Currency currency)
         {
             currency = null;
             foreach (var _currencyCat in Items)
             {
-                if (_currency.anim != _currencyCat.anim) continue;
+                if (_currencyCat == null || _currency.anim != _currencyCat.anim) continue;
                 currency = _currencyCat;
                 return true;
             }

@@ -26,15 +26,16 @@ namespace DalbeNix.Vault
         {
             base.Link(account);
 
-            // Builds one object per unit already held when linking, so the stack matches the
-            // account before any change events arrive.
+            // Builds one object per unit already held when linking, skipping filtered currencies
+            // and positions as change events do, so the stack matches the account before any
+            // change events arrive.
             foreach (var currency in Vault.Items)
             {
                 var qty = account.Get(currency);
 
                 for (int i = 0; i < qty; i++)
                 {
-                    Create(currency, i);
+                    SpawnOne(currency);
                 }
             }
         }
@@ -85,10 +86,10 @@ namespace DalbeNix.Vault
             }
 
             // The new object's index is the current instance count, so objects are numbered in the
-            // order they are added.
+            // order they are added; none is made past the layout's last slot.
             var count = GetAllInstances(currency).Count;
 
-            if (!IsFiltered(count))
+            if (!IsFiltered(count) && count < Max())
             {
                 return Create(currency, count);
             }
@@ -105,7 +106,7 @@ namespace DalbeNix.Vault
 
             var count = GetAllInstances(currency).Count;
 
-            if (!IsFiltered(count))
+            if (!IsFiltered(count) && count < Max())
             {
                 var instance = Create(currency, count);
 
