@@ -326,5 +326,10 @@ public class VaultTests
         Assert.Equal(new[] { "30", "MAX", "3" }, new[] { demo.moneyCounterText.text, button.costText.text, button.levelIndexText.text });
         Assert.Equal(new[] { false, true }, new[] { button.activeWhenEnabled[0].activeSelf, button.activeWhenDisabled[0].activeSelf });
         Assert.Equal(30, demo.Money);
+
+        stat.maxLevel = 3;
+        go.GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Run(0.3f);
+        Assert.Equal(new[] { 30, 2 }, new[] { demo.Money, stat.CurrentLevel });
     }
 }

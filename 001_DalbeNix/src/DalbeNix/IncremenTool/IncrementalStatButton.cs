@@ -37,7 +37,8 @@ namespace DalbeNix.IncremenTool {
             if (stat != null) {
                 var cost = stat.GetRelativeCost();
 
-                // Tap feedback plays even when the stat is maxed and Upgrade does nothing.
+                // Tap feedback plays even when the stat is maxed or unaffordable and Upgrade does
+                // nothing.
                 Feedback.TapImpact();
 
                 Upgrade(cost);
@@ -45,7 +46,7 @@ namespace DalbeNix.IncremenTool {
         }
 
         private void Upgrade(float cost) {
-            if (!stat.IsMaxLevel) {
+            if (!stat.IsMaxLevel && cost <= Game.Instance.Money) {
                 // Listeners get the cost read before the click, because this class never changes
                 // money itself.
                 OnUpgrade?.Invoke(cost);
