@@ -89,6 +89,28 @@ public class CameraTests
     }
 
     [Fact]
+    public void TransitionKilledAfterItsEndOrPlayedAgainCallsBackOnceAndLeavesNoEntry()
+    {
+        CameraManager manager = Manager();
+        ManagedCamera b = Cam("B", Vector3.right), a = Cam("A", Vector3.zero, true);
+        Transition transition = Transition.Create(0.5f);
+        int calls = 0;
+        b.Transition(transition, () => calls++);
+        EngineLoop.Run(0.6f);
+        transition.Kill(true);
+        Assert.Equal(1, calls);
+        a.Transition(transition, () => calls++);
+        EngineLoop.Run(0.25f);
+        b.Transition(transition, () => calls++);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(1, a.ongoingTransitions.Count);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(3, calls);
+        Assert.Equal(0, a.ongoingTransitions.Count + b.ongoingTransitions.Count);
+        Assert.Equal(Vector3.right, Output(manager));
+    }
+
+    [Fact]
     public void TimedShakeMovesTheCameraThenLeavesItAtTheLiveCamera()
     {
         CameraManager manager = Manager();

@@ -163,6 +163,8 @@ namespace DalbeNix.CameraManager
         /// <param name="_callback">Call back for more effect need like spawn</param>
         public void Play(ManagedCamera _managedCameraOut, ManagedCamera _managedCameraIn, Action _callback = null)
         {
+            // A play still running ends here, calling back, so only one coroutine runs at a time.
+            Kill(true);
             managedCameraOut = _managedCameraOut;
             managedCameraIn = _managedCameraIn;
 
@@ -206,6 +208,7 @@ namespace DalbeNix.CameraManager
             
             managedCameraIn.SetDefaultPriority();
             managedCameraOut.ongoingTransitions.TryDequeue(out _, out _);
+            managedCameraOut = null;
         }
     }
 }
