@@ -19,13 +19,13 @@ public class CameraTests
     }
 
     // Scene order: the camera set current at Awake wakes after the other virtual cameras.
-    static ManagedCamera Cam(string name, Vector3 position, bool current = false)
+    static ManagedCamera Cam(string name, Vector3 position, bool current = false, bool freeLook = false)
     {
         GameObject go = new GameObject(name);
         go.SetActive(false);
         go.transform.position = position;
-        CinemachineVirtualCamera vcam = go.AddComponent<CinemachineVirtualCamera>();
-        ManagedCamera managed = go.AddComponent<ManagedVirtualCamera>();
+        CinemachineVirtualCameraBase vcam = freeLook ? go.AddComponent<CinemachineFreeLook>() : go.AddComponent<CinemachineVirtualCamera>();
+        ManagedCamera managed = freeLook ? go.AddComponent<ManagedFreeLook>() : go.AddComponent<ManagedVirtualCamera>();
         TestUtil.Set(managed, "cinemachineVirtualCameraBase", vcam);
         TestUtil.Set(managed, "setCurrentAtAwake", current);
         go.SetActive(true);
@@ -53,6 +53,22 @@ public class CameraTests
         Assert.True(called);
         Assert.Equal(0, a.ongoingTransitions.Count);
         Assert.Equal(b.transform.position, Output(manager));
+    }
+
+    [Fact]
+    public void FirstTransitionBySpeedCutsToItsCameraAndAFreeLookOneIsReached()
+    {
+        CameraManager manager = Manager();
+        ManagedCamera b = Cam("B", Vector3.right), f = Cam("F", Vector3.up, freeLook: true);
+        b.TransitionBySpeed(10f);
+        EngineLoop.Step(0.1f);
+        Assert.Equal(Vector3.right, Output(manager));
+        f.Transition(0.2f);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(Vector3.up, Output(manager));
+        b.Transition(0.2f);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(Vector3.right, Output(manager));
     }
 
     [Fact]

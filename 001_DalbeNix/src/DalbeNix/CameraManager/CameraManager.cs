@@ -178,13 +178,13 @@ namespace DalbeNix.CameraManager {
 
         /// <summary>
         /// Example: a distance of 10 at a speed of 4 gives 2.5 seconds, at most _maxDuration. A speed
-        /// of exactly 0 returns _maxDuration.
+        /// of exactly 0 returns _maxDuration. The first transition, with no camera to leave, takes 0.
         /// </summary>
         protected float DurationFromSpeed(ManagedCamera _managedCamera, float _speed, float _maxDuration) {
             if (_speed == 0)
                 return _maxDuration;
 
-            return Mathf.Min(Vector3.Distance(currentManagedCamera.CinemachineVirtualCameraBase.transform.position, _managedCamera.CinemachineVirtualCameraBase.transform.position) / _speed, _maxDuration);
+            return Mathf.Min(Vector3.Distance((currentManagedCamera != null ? currentManagedCamera : _managedCamera).CinemachineVirtualCameraBase.transform.position, _managedCamera.CinemachineVirtualCameraBase.transform.position) / _speed, _maxDuration);
         }
 
         /// <summary>

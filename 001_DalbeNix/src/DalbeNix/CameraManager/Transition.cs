@@ -169,17 +169,19 @@ namespace DalbeNix.CameraManager
             managedCameraIn = _managedCameraIn;
 
 
-            // Lens is copied first so the blend starts without a jump in field of view.
-            managedCameraIn.virtualCamera.m_Lens = managedCameraOut.virtualCamera.m_Lens;
+            // Lens is copied first so the blend starts without a jump in field of view; only plain
+            // virtual cameras have one.
+            if (managedCameraIn.virtualCamera != null && managedCameraOut.virtualCamera != null)
+                managedCameraIn.virtualCamera.m_Lens = managedCameraOut.virtualCamera.m_Lens;
  
             callback = _callback;
-            managedCameraOut.virtualCamera.enabled = false;
-            managedCameraOut.virtualCamera.Priority = 0;
-            managedCameraIn.virtualCamera.enabled = true;
+            managedCameraOut.CinemachineVirtualCameraBase.enabled = false;
+            managedCameraOut.CinemachineVirtualCameraBase.Priority = 0;
+            managedCameraIn.CinemachineVirtualCameraBase.enabled = true;
             // Priority rises one above the default on every play, even for a camera left before or
             // the one being left; SetDefaultPriority at the end of the coroutine puts it back.
             managedCameraIn.SetDefaultPriority();
-            managedCameraIn.virtualCamera.Priority++;
+            managedCameraIn.CinemachineVirtualCameraBase.Priority++;
 
             managedCameraOut.ongoingTransitions.Enqueue(this, duration);
             
