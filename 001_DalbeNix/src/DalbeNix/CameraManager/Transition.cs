@@ -163,21 +163,25 @@ namespace DalbeNix.CameraManager
         /// <param name="_callback">Call back for more effect need like spawn</param>
         public void Play(ManagedCamera _managedCameraOut, ManagedCamera _managedCameraIn, Action _callback = null)
         {
+            // A play still running ends here, calling back, so only one coroutine runs at a time.
+            Kill(true);
             managedCameraOut = _managedCameraOut;
             managedCameraIn = _managedCameraIn;
 
 
-            // Lens is copied first so the blend starts without a jump in field of view.
-            managedCameraIn.virtualCamera.m_Lens = managedCameraOut.virtualCamera.m_Lens;
+            // Lens is copied first so the blend starts without a jump in field of view; only plain
+            // virtual cameras have one.
+            if (managedCameraIn.virtualCamera != null && managedCameraOut.virtualCamera != null)
+                managedCameraIn.virtualCamera.m_Lens = managedCameraOut.virtualCamera.m_Lens;
  
             callback = _callback;
-            managedCameraOut.virtualCamera.enabled = false;
-            managedCameraOut.virtualCamera.Priority = 0;
-            managedCameraIn.virtualCamera.enabled = true;
+            managedCameraOut.CinemachineVirtualCameraBase.enabled = false;
+            managedCameraOut.CinemachineVirtualCameraBase.Priority = 0;
+            managedCameraIn.CinemachineVirtualCameraBase.enabled = true;
             // Priority rises one above the default on every play, even for a camera left before or
             // the one being left; SetDefaultPriority at the end of the coroutine puts it back.
             managedCameraIn.SetDefaultPriority();
-            managedCameraIn.virtualCamera.Priority++;
+            managedCameraIn.CinemachineVirtualCameraBase.Priority++;
 
             managedCameraOut.ongoingTransitions.Enqueue(this, duration);
             
@@ -206,6 +210,7 @@ namespace DalbeNix.CameraManager
             
             managedCameraIn.SetDefaultPriority();
             managedCameraOut.ongoingTransitions.TryDequeue(out _, out _);
+            managedCameraOut = null;
         }
     }
 }
