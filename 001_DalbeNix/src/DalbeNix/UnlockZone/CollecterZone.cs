@@ -116,6 +116,9 @@ namespace DalbeNix.UnlockZone
                     yield break;
                 }
 
+                // Still waiting: interaction starts only once the delay is reached.
+                collecterData.CanInteract = false;
+
                 // Progress runs from 0 to 1: with a 2 s delay, 0.5 s in gives 0.25. A zero delay
                 // never runs this loop.
                 EventCollecterWaitingInteraction?.Invoke(Mathf.Clamp01((time - collecterData.EnterTime) / _triggerDelay));
