@@ -340,6 +340,22 @@ public class WashingTests
         }
     }
 
+    // Beside a car driving on its nav-mesh, the held jet's anchor follows the car.
+    [Fact]
+    public void TheJetsAnchorFollowsACarDrivingOnItsNavMesh()
+    {
+        PlayerController player = Holding(true);
+        DirtyCar(out Car car);
+        car.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        car.IsMoving = true;
+        car.transform.position = new Vector3(10f, 0f, 0f);
+        foreach (var (field, value) in new (string, object)[] {("_car", car), ("_waterJetTargetSpeed", 2f), ("_visualFollowSpeedWithWaterGunOn", 5f)})
+            Set(player.WaterJetState, field, value);
+        EngineLoop.Run(0.3f);
+        Assert.True(Get<WaterJetTool>(player.WaterJetState, "_gun").Anchor.transform.position.x > 1f);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Fact]
     public void AnEmptyHandedPlayerWalkingAlongAParkedCarWashesNothing()
     {

@@ -177,12 +177,10 @@ namespace CAR.CharacterStates
                     Vector3.Slerp(MyCharacter.VisualTransform.forward, MyCharacter.Rigidbody.velocity.normalized,
                                   _visualFollowSpeedWithWaterGunOn * dt);
 
-                // This early return also skips the gun and anchor updates below while the heading
-                // is nearly unchanged.
-                if (Vector3.Dot(visualforward, MyCharacter.VisualTransform.forward.normalized) > 0.99f)
-                    return;
-
-                MyCharacter.VisualTransform.forward = visualforward;
+                // Turns that would barely change the heading are skipped; the gun and anchor below
+                // follow the car either way.
+                if (Vector3.Dot(visualforward, MyCharacter.VisualTransform.forward.normalized) <= 0.99f)
+                    MyCharacter.VisualTransform.forward = visualforward;
                 
                 _gun.Gun.transform.forward = MyCharacter.VisualTransform.forward;
                 
