@@ -372,6 +372,25 @@ public class FuelPaintTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Linked to a tank twice, the worker's fuel state holds one handler on the game's start, none
+    // once the worker is gone.
+    [Fact]
+    public void LinksToATankLeaveOneStartHandlerReleasedWithTheWorker()
+    {
+        NewWorld();
+        Car car = FuelCar();
+        FuelState fuel = worker.FuelState;
+        int Handlers() => (typeof(GameManager).GetField(nameof(GameManager.OnStartAndOngoingStateEnter), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .GetValue(null) as Action)?.GetInvocationList().Count(handler => handler.Target == fuel) ?? 0;
+        int before = Handlers();
+        worker.LinkFuelTank(car);
+        worker.LinkFuelTank(car);
+        Assert.Equal(before + 1, Handlers());
+        UnityEngine.Object.Destroy(worker.gameObject);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(0, Handlers());
+    }
+
     [Fact]
     public void ACarAskingForBluePaintIsPaintedBlueWithTheBucketAndGunReactsHappyAndLeaves()
     {

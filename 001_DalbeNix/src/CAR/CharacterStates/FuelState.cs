@@ -75,15 +75,23 @@ namespace CAR.CharacterStates
             _positionInCarForFueling = car.transform.InverseTransformPoint(transform.position);
             _tool.Fill(_visualGunLocalEulerRotation);
 
-            // Adds a new lambda on every link and never removes it, so repeated links stack
-            // handlers that set the pose on each game start.
-            GameManager.OnStartAndOngoingStateEnter += () => _animator.SetBool(FuelGun, true);
+            // Held once, however many links; each game start then raises the pose again.
+            GameManager.OnStartAndOngoingStateEnter -= RaiseFuelGun;
+            GameManager.OnStartAndOngoingStateEnter += RaiseFuelGun;
             // Same 25/75 split of the display delay as the base settings; with a delay of 0 the
             // gun moves instantly.
             DOVirtual.DelayedCall(_displayToolDelay * 0.25f, () =>
             {
                 _followTransform.DOLocalMove(_tool.LocalPositionWithWaterGun, _displayToolDelay * 0.75f);
             });
+        }
+
+        private void RaiseFuelGun() => _animator.SetBool(FuelGun, true);
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            GameManager.OnStartAndOngoingStateEnter -= RaiseFuelGun;
         }
 
         public void UnlinkToFuelTank()
