@@ -258,6 +258,28 @@ public class PlayerTests
         Assert.True(player.CanMove);
     }
 
+    // The gauge hidden and shown again before its fade-out ends stays shown, at its alpha.
+    [Fact]
+    public void GaugeShownAgainDuringItsFadeOutStaysShown()
+    {
+        EngineLoop.Reset();
+        var go = new GameObject("Gauge");
+        go.SetActive(false);
+        var gauge = go.AddComponent<CircleGaugeUI>();
+        var discs = new[] { Child(go, "_background").AddComponent<Disc>(), Child(go, "_fillAmount").AddComponent<Disc>() };
+        Set(gauge, "_background", discs[0]);
+        Set(gauge, "_fillAmount", discs[1]);
+        Set(gauge, "_fadeDuration", 0.2f);
+        go.SetActive(true);
+        gauge.SetActive(true);
+        EngineLoop.Run(0.3f);
+        gauge.SetActive(false);
+        EngineLoop.Run(0.1f);
+        gauge.SetActive(true);
+        EngineLoop.Run(0.3f);
+        Assert.All(discs, disc => Assert.True(disc.gameObject.activeSelf && disc.Color.a == 1f));
+    }
+
     [Fact]
     public void PickupsGoToThePlayersAccountWhichPaysTheUnlockZoneItStandsIn()
     {

@@ -31,6 +31,10 @@ namespace CAR
             if (_isDisplayed == value) return false;
             _isDisplayed = value;
 
+            // A fade still running from the last change is stopped, so it can't undo this one.
+            _background.DOKill();
+            _fillAmount.DOKill();
+
             switch (_isDisplayed)
             {
                 case true:

@@ -14,7 +14,7 @@ namespace DalbeNix
 
         public static Tweener DOFade(this Disc disc, float endValue, float duration)
         {
-            return DOTween.To(() => disc.Color.a, disc.SetAlpha, endValue, duration);
+            return DOTween.To(() => disc.Color.a, disc.SetAlpha, endValue, duration).SetTarget(disc);
         }
     }
 }
