@@ -103,16 +103,21 @@ public class AudioTests
     }
 
     [Theory, InlineData(false), InlineData(true)]
-    public void AFullChannelTakesItsOldestSourceOnlyWhenItCanOverride(bool canOverride)
+    public void AFullChannelTakesItsOldestSourceWhenItCanOverrideElseAddsAMutedOneLikeTheOthers(bool canOverride)
     {
         EngineLoop.Reset();
         AudioData first = Data("First"), second = Data("Second");
         AudioSource[] sources = Manager(out AudioManager manager, 1, canOverride, first, second);
 
+        manager.MuteAllChannels(true);
         manager.Play(first);
         manager.Play(second);
 
+        AudioSource[] now = manager.GetComponentsInChildren<AudioSource>();
         Assert.Same(canOverride ? second.clip : first.clip, sources[0].clip);
+        Assert.Equal(canOverride ? 1 : 2, now.Length);
+        Assert.Same(second.clip, now[now.Length - 1].clip);
+        Assert.All(now, source => Assert.True(source.isPlaying && source.mute));
     }
 
     [Fact]

@@ -11,7 +11,8 @@ namespace DalbeNix.AudioManager
         {
             public string      name;
             /// <summary>
-            /// Range keeps every channel at 1 to 15 pooled sources, all created in Setup.
+            /// Range keeps every channel at 1 to 15 pooled sources at Setup; a channel that can't
+            /// override adds one when all of them are busy.
             /// </summary>
             [Tooltip("This number represents how many sounds can be played in an instant before the AudioManager start to re-use old reference")]
             [Range(1, 15)]
@@ -145,11 +146,17 @@ namespace DalbeNix.AudioManager
                             }
 
                             // With no idle source, the front one, the oldest played, is taken
-                            // again if the channel can override.
+                            // again if the channel can override; else a new source joins the channel.
                             if (freeAudioObject == null)
                             {
-                                if (queue.Count <= 0 || !channel.canOverride) return;
-                                freeAudioObject = queue.Dequeue();
+                                if (queue.Count <= 0) return;
+                                if (channel.canOverride) freeAudioObject = queue.Dequeue();
+                                else
+                                {
+                                    freeAudioObject = new GameObject("Audio Source").AddComponent<AudioObject>();
+                                    freeAudioObject.transform.SetParent(queue.Peek().transform.parent);
+                                    freeAudioObject.source.mute = queue.Peek().source.mute;
+                                }
                             }
                             AudioObject audioObject = freeAudioObject;
                             // The chosen source goes to the back, so the least recently used
