@@ -627,9 +627,9 @@ namespace CAR
             // Unity's materials property returns a per-renderer array. Wrapping the model index by
             // its length keeps it in range: model 4 with 3 materials picks index 1. The chosen
             // entry then becomes the single body material.
-            int meshIndex = (int)_data.Model % _bodyMeshRenderer.materials.Length;
+            int materialIndex = (int)_data.Model % _bodyMeshRenderer.materials.Length;
             
-            _bodyMeshRenderer.material = _bodyMeshRenderer.materials[meshIndex];
+            _bodyMeshRenderer.material = _bodyMeshRenderer.materials[materialIndex];
             
         }
 
