@@ -389,16 +389,16 @@ namespace CAR
         public void DisplayRepairZones()
         {
             // The integer overload of Random.Range excludes the max, so this is only ever 0 or 1.
-            int nbActiveLights = Random.Range(0, 2);
+            int startOffset = Random.Range(0, 2);
             // This draws from 0 to Length - 1. With no zones it returns 0, and the modulo below
             // would then divide by zero, so at least one zone is expected.
-            int actualBeginningLightIndex = Random.Range(0, _repairZones.Length);
+            int startZoneIndex = Random.Range(0, _repairZones.Length);
 
             for (int i = 0; i < _nbRepairParts; i++)
             {
                 // The start index is offset by 0 or 1, then by the pass, and wrapped by the zone
                 // count. For example, start 4 plus offset 1 with 5 zones gives index 0 first.
-                int newIndex = (nbActiveLights + actualBeginningLightIndex + i) % _repairZones.Length;
+                int newIndex = (startOffset + startZoneIndex + i) % _repairZones.Length;
                 float rotation = Random.Range(_repairZones[newIndex].MinAndMaxRotations.x,
                     _repairZones[newIndex].MinAndMaxRotations.y);
                 
