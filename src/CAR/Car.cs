@@ -673,8 +673,7 @@ namespace CAR
                                 {
 
                                     Animator animator = _currentCharacter.SkinAnimator;
-                                    Vector3 lookTarget = _repairZones[i].Part.transform.position;
-                                    animator.transform.LookAt(lookTarget);
+                                    animator.transform.LookAt(_repairZones[i].Part.transform.position);
 
                                     // The painting animation variant is picked from the car
                                     // model's integer value.
