@@ -9,8 +9,8 @@ namespace CAR
     public partial class CarZone : MonoBehaviour
     {
         /// <summary>
-        /// Null on either link marks this zone as an end of the chain; IsPreviousCarZone and
-        /// IsNextCarZone report true exactly when the link is null.
+        /// Null on either link marks this zone as an end of the chain; IsFirstCarZone and
+        /// IsLastCarZone report true exactly when the link is null.
         /// </summary>
         [SerializeField] private CarZone _previousCarZone;
         [SerializeField] private CarZone _nextCarZone;
@@ -47,8 +47,8 @@ namespace CAR
 
         public bool IsUnlocked => _isUnlocked;
 
-        public bool IsPreviousCarZone => _previousCarZone == null;
-        public bool IsNextCarZone => _nextCarZone == null;
+        public bool IsFirstCarZone => _previousCarZone == null;
+        public bool IsLastCarZone => _nextCarZone == null;
         
         public CarZone PreviousCarZone => _previousCarZone;
         public CarZone NextCarZone => _nextCarZone;
