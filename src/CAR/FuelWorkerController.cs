@@ -15,11 +15,9 @@ namespace CAR
             var slots = _workerData.Car.TryGetCarSpec<FuelCarSpec>() is { IsUsed: true, IsDone: false } ? GetFreeSlots(CarData.ERepairType.EmptyTank) : new List<Car.SRepairZone>();
             if (slots.Count > 0)
             {
-                int nbPart = slots.Count;
-
                 _workerData.NoGoalLeft = false;
                 _workerData.Target =
-                    slots[Random.Range(0, nbPart)].Trigger.transform;
+                    slots[Random.Range(0, slots.Count)].Trigger.transform;
                 // The hose of the car's fuel nearest the slot.
                 _currentTarget = _toolBenches.OfType<FuelToolBench>().Where(x => x.FuelType == _workerData.Car.Data.FuelType).OrderBy(x => Vector3.Distance(x.transform.position, _workerData.Target.position)).First().transform;
                 return true;
