@@ -78,8 +78,7 @@ namespace CAR
                     // above is replaced by BAD.
                     if (LookingForRepairedPart && _carSplineTarget != null)
                     {
-                        Car carController = _currentCar;
-                        if (_carSplineTarget == carController.RepairZones[_defaultPartToRepair].TutoTarget)
+                        if (_carSplineTarget == _currentCar.RepairZones[_defaultPartToRepair].TutoTarget)
                             CurrentObjectiveType = CarData.ERepairType.BAD;
                     }
                 }
@@ -113,7 +112,6 @@ namespace CAR
             Debug.Log("Car is parked and now repairing the car!");
 
             _workerData.Car = car;
-            Car carController = car;
 
             // A target kept from before this park is reused, so a new zone is chosen only after
             // OnPartRemovedFromCar has cleared it.
@@ -133,7 +131,7 @@ namespace CAR
                             ZonePercentage(_defaultPartToRepair) <=
                             SegmentStart(i + 1))
                         {
-                            _carSplineTarget = carController.RepairZones[_defaultPartToRepair].TutoTarget;
+                            _carSplineTarget = car.RepairZones[_defaultPartToRepair].TutoTarget;
                             LookingForRepairedPart = true;
                             found = true;
                             break;
@@ -144,8 +142,7 @@ namespace CAR
                 // LookingForRepairedPart stays false.
                 if (found == false)
                 {
-                    int r = UnityEngine.Random.Range(0, _carZoneIndexes.Length);
-                    _carSplineTarget = carController.RepairZones[_carZoneIndexes[r]].TutoTarget;
+                    _carSplineTarget = car.RepairZones[_carZoneIndexes[Random.Range(0, _carZoneIndexes.Length)]].TutoTarget;
                 }
             }
 
@@ -154,8 +151,7 @@ namespace CAR
             _aiMover.OnCarPointReached -= _onCarPointReached;
             _onCarPointReached = () =>
             {
-                Car currentCarController = _currentCar;
-                currentCarController.SplineController.StopMove();
+                _currentCar.SplineController.StopMove();
 
                 // Delay 1 overrides the random delay, so the interaction starts one second after
                 // the car is stopped.
@@ -231,7 +227,6 @@ namespace CAR
             if (_currentCar == null||_currentCar.CarController==null)
                 return false;
 
-            Car carController = _currentCar;
             if (LookingForRepairedPart)
             {
                 // _currentCar can't be null here, since that case already returned above, so only
@@ -261,13 +256,13 @@ namespace CAR
                 {
                     // -1 means the stored target doesn't belong to this car's zones, and the
                     // search stops without changing the target.
-                    int repairedPartIndex = Array.FindIndex(carController.RepairZones, zone => zone.TutoTarget == _carSplineTarget);
+                    int repairedPartIndex = Array.FindIndex(_currentCar.RepairZones, zone => zone.TutoTarget == _carSplineTarget);
                     if (repairedPartIndex == -1)
                         return false;
 
                     if (LookingForRepairedPart && _carSplineTarget != null)
                     {
-                        if (_carSplineTarget == carController.RepairZones[_defaultPartToRepair].TutoTarget)
+                        if (_carSplineTarget == _currentCar.RepairZones[_defaultPartToRepair].TutoTarget)
                             _currentCar.HaveSpecificPart(_availabledBenches[_currentCar.CarIndex].transform,
                                 CarData.ERepairType.BAD, _currentCar.CarIndex);
                     }
