@@ -195,7 +195,7 @@ namespace CAR
             });
         }
 
-        private void OnPartRemovedFromCar(CarData.ERepairType obj)
+        private void OnPartRemovedFromCar(CarData.ERepairType type)
         {
             LookingForRepairedPart = false;
             // Clearing the target lets the next OnCarParked choose a zone again.
@@ -207,7 +207,7 @@ namespace CAR
             StartCoroutine(WaitBeforeUpdating());
         }
 
-        private void OnPartFixedToCar(CarData.ERepairType obj)
+        private void OnPartFixedToCar(CarData.ERepairType type)
         {
             _currentTarget = null;
             StartCoroutine(WaitBeforeUpdating());
@@ -309,7 +309,7 @@ namespace CAR
             }
             return true;
         }
-        private void OnPartWasThrown(CarData.ERepairType obj)
+        private void OnPartWasThrown(CarData.ERepairType type)
         {
             // Only reacts when the bin is the current target; otherwise a thrown part leaves the
             // route unchanged.
