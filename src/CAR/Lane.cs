@@ -145,7 +145,7 @@ namespace CAR
 
                 // Example: with 3 waiting cars and _maxWaitingCars at 4 this gives 0.75; it can
                 // pass 1 if the queue outgrows the limit.
-                return (float)NbWaitingCars / (float)(_maxWaitingCars);
+                return (float)NbWaitingCars / _maxWaitingCars;
             }
         }
 
