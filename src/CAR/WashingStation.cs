@@ -56,7 +56,7 @@ namespace CAR
             }
             CameraManager.Instance.ShakeStopAll();
             CameraManager.Instance.ShakePlay(Shake.SmoothTypes.EaseOut, Shake.NoiseTypes.Perlin, Vector3.one * 0.5f, Vector3.zero, 1f, 1f);
-            HapticPatterns.PlayEmphasis(0.085f * 1, 1f * 1);
+            HapticPatterns.PlayEmphasis(0.085f, 1f);
             if (displayWater == false)
             {
                 if (_carAnimator != null)
