@@ -322,11 +322,11 @@ namespace CAR {
 
         //ASSIGN CAR TO FRONT ROAD --> Car - 3
         private void AssignToFrontRoad(Car newCar) {
-            SplineMeshInstantiator prefab;
+            SplineMeshInstantiator splineMesh;
             Lane lane;
             //GO TO CENTER LANE
             if(_mainLane.IsActive) {
-                prefab = _mainLane.PrecomputedSplineMesh;
+                splineMesh = _mainLane.PrecomputedSplineMesh;
                 lane = _mainLane;
             }
             //GO TO LAST LANE
@@ -338,7 +338,7 @@ namespace CAR {
                     return;
                 }
 
-                prefab = nextLane.PrecomputedSplineMesh;
+                splineMesh = nextLane.PrecomputedSplineMesh;
                 lane = nextLane;
             }
             Vector3 initCarPosition = newCar.GetInitPosition();
@@ -380,7 +380,7 @@ namespace CAR {
             };
             // The stand's lane is free once the car has driven this path.
             newCar.CurrentLane.OnCarIsExiting(SplineTriggerToCarController.MoveAlongSpline(
-                prefab,
+                splineMesh,
                 newCar,
                 this._exitStationEase,
                 exitingCar => handleCarExiting(exitingCar, false),
@@ -494,17 +494,17 @@ namespace CAR {
                 return;
             }
 
-            foreach(UnlockZone nextZonesLocked in nextStationZonesLocked) {
+            foreach(UnlockZone nextZoneLocked in nextStationZonesLocked) {
                 // Zones that do not follow this station are skipped.
-                if(!this._stationZone.IsNextZone(nextZonesLocked)) {
+                if(!this._stationZone.IsNextZone(nextZoneLocked)) {
                     continue;
                 }
 
                 if(_stationZone is { IsLocked: false }) {
-                    nextZonesLocked.UnlockByNextZoneUnlocked();
+                    nextZoneLocked.UnlockByNextZoneUnlocked();
                 }
                 else {
-                    nextZonesLocked.LockByNextZoneLocked();
+                    nextZoneLocked.LockByNextZoneLocked();
                 }
             }
         }
