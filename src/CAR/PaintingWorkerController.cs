@@ -30,8 +30,7 @@ namespace CAR
             var slots = _workerData.Car.TryGetCarSpec<PaintingCarSpec>() is { IsUsed: true, IsDone: false } ? GetFreeSlots(CarData.ERepairType.BrokenPaint) : new List<Car.SRepairZone>();
             if (slots.Count > 0)
             {
-                int nbPart = slots.Count;
-                var slot = slots[Random.Range(0, nbPart)];
+                var slot = slots[Random.Range(0, slots.Count)];
 
                 _workerData.NoGoalLeft = false;
                 _workerData.Target = slot.Trigger.transform;
