@@ -55,9 +55,9 @@ namespace CAR
         protected override void UpdateCurrentTarget()
         {
             // Search in radar list closest
-            Vector3 stationPos = _workerData.Target.position;
+            Vector3 targetPos = _workerData.Target.position;
             var radarSlots = GetFreeSlots(CarData.ERepairType.BrokenPaint);
-            var sortedSlots = radarSlots.OrderBy(x => Vector3.Distance(x.Trigger.transform.position, stationPos));
+            var sortedSlots = radarSlots.OrderBy(x => Vector3.Distance(x.Trigger.transform.position, targetPos));
 
             _workerData.NoGoalLeft = true;
             foreach (var radarSlot in sortedSlots)
@@ -69,7 +69,7 @@ namespace CAR
             }
 
             if (CurrentToolBench is PaintBucketToolBench)
-                _workerData.Target = _toolBenches.OfType<PaintGunToolBench>().OrderBy(x => Vector3.Distance(x.transform.position, stationPos)).First().transform;
+                _workerData.Target = _toolBenches.OfType<PaintGunToolBench>().OrderBy(x => Vector3.Distance(x.transform.position, targetPos)).First().transform;
         }
 
         #endregion
