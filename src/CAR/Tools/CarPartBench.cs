@@ -86,10 +86,10 @@ public class CarPartBench : TakableToolBench
 
 	public override bool IsUsable()
 	{
-		bool flag = true;
+		bool laneAllowsAccess = true;
 		if (base.Lane != null)
 		{
-			flag = RepairType switch
+			laneAllowsAccess = RepairType switch
 			{
 				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
 				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
@@ -99,15 +99,15 @@ public class CarPartBench : TakableToolBench
 				_ => true, 
 			};
 		}
-		return _canBeUsed && flag;
+		return _canBeUsed && laneAllowsAccess;
 	}
 
 	public override bool IsUsable(CharacterController character)
 	{
-		bool flag = true;
+		bool laneAllowsAccess = true;
 		if (base.Lane != null)
 		{
-			flag = RepairType switch
+			laneAllowsAccess = RepairType switch
 			{
 				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
 				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
@@ -117,7 +117,7 @@ public class CarPartBench : TakableToolBench
 				_ => true, 
 			};
 		}
-		return _canBeUsed && flag;
+		return _canBeUsed && laneAllowsAccess;
 	}
 
 	public override void OnCarAssigned(Car car)
@@ -204,16 +204,16 @@ public class CarPartBench : TakableToolBench
 				if (repairType == CarData.ERepairType.SideFront || repairType == CarData.ERepairType.DeepFront || repairType == CarData.ERepairType.SideBack || repairType == CarData.ERepairType.Back)
 				{
 					// SideFront and DeepFront report as Front; SideBack and Back report as Back.
-					CarData.ERepairType repairType2 = ((RepairType == CarData.ERepairType.SideFront || RepairType == CarData.ERepairType.DeepFront) ? CarData.ERepairType.Front : CarData.ERepairType.Back);
-					OnPartTaken?.Invoke(repairType2);
+					CarData.ERepairType reportedType = ((RepairType == CarData.ERepairType.SideFront || RepairType == CarData.ERepairType.DeepFront) ? CarData.ERepairType.Front : CarData.ERepairType.Back);
+					OnPartTaken?.Invoke(reportedType);
 				}
 			}
 			else
 			{
 				// Side resolves by car versus character x position: car to the right gives
 				// SideRight, otherwise SideLeft.
-				CarData.ERepairType repairType3 = ((!(Car.transform.position.x > CharacterController.I.transform.position.x)) ? CarData.ERepairType.SideLeft : CarData.ERepairType.SideRight);
-				OnPartTaken?.Invoke(repairType3);
+				CarData.ERepairType reportedType = ((!(Car.transform.position.x > CharacterController.I.transform.position.x)) ? CarData.ERepairType.SideLeft : CarData.ERepairType.SideRight);
+				OnPartTaken?.Invoke(reportedType);
 			}
 		}
 	}
@@ -243,10 +243,10 @@ public class CarPartBench : TakableToolBench
 		}
 		if (withToolBenchTrigger)
 		{
-			Vector3 vector = (CharacterController.I.HasATool ? CharacterController.I.transform.position : CharacterController.I.GetLastToolPosition());
+			Vector3 referencePosition = (CharacterController.I.HasATool ? CharacterController.I.transform.position : CharacterController.I.GetLastToolPosition());
 			// The trigger is reset only when the character, or the last tool position if
 			// empty-handed, is within 4 units.
-			if (Vector3.Distance(base.transform.position, vector) < 4f)
+			if (Vector3.Distance(base.transform.position, referencePosition) < 4f)
 			{
 				StartCoroutine(ResetDetectorTrigger());
 			}
