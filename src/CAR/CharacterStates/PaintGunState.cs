@@ -25,7 +25,7 @@ namespace CAR.CharacterStates
         [SerializeField] private float _splineFollowSpeed;
 
         /// <summary>
-        /// Progress _dotInput must reach this to count the job as done. Kept in 0..1 because
+        /// _progress must reach this to count the job as done. Kept in 0..1 because
         /// reaching the end of the spline forces progress to 1.
         /// </summary>
         [SerializeField] [Range(0, 1)] private float _exitThreshold;
@@ -43,7 +43,7 @@ namespace CAR.CharacterStates
         private Vector2 _lastIntput;
         private bool _isLinkedToACar;
         
-        private float _dotInput;
+        private float _progress;
         private float _dotDirection;
         private float _dotExit;
 
@@ -147,9 +147,9 @@ namespace CAR.CharacterStates
 
             HapticPatterns.PlayEmphasis();
 
-            // Drives _dotInput toward _exitThreshold over the spin duration, so progress builds up
+            // Drives _progress toward _exitThreshold over the spin duration, so progress builds up
             // while the car is linked.
-            DOTween.To(() => _dotInput, x => _dotInput = x, _exitThreshold, GameManager.SpinDuration);
+            DOTween.To(() => _progress, x => _progress = x, _exitThreshold, GameManager.SpinDuration);
 
             DalbeNix.VibrationManager.VibrationManager.Instance.Vibrate(Lofelt.NiceVibrations.HapticPatterns.PresetType.HeavyImpact);
 
@@ -157,7 +157,7 @@ namespace CAR.CharacterStates
 
             _splineController.Position = 0;
 
-            _dotInput = 0;
+            _progress = 0;
             _dotDirection = 0;
             _dotExit = 0;
 
@@ -228,7 +228,7 @@ namespace CAR.CharacterStates
 
             // Finished jobs are reported and the gun put away. Otherwise the gun is reopened for
             // another try.
-            if (_dotInput >= _exitThreshold)
+            if (_progress >= _exitThreshold)
             {
                 TicketManager.CarPainted();
                 _paintGun.SetState(0);
@@ -245,7 +245,7 @@ namespace CAR.CharacterStates
             base.UpdateState(dt);
             // Reaching the spline's end counts as full progress, at or above any threshold in
             // 0..1.
-            if (_splineController.Position == 1) _dotInput = 1;
+            if (_splineController.Position == 1) _progress = 1;
             if (GameManager.Instance.GameplayState == EGameplayState.Ongoing)
                 UpdateMovement(dt);
 
@@ -273,11 +273,11 @@ namespace CAR.CharacterStates
                 _dotDirection = -_dotDirection;
                 // Going backward with any progress forces the value negative, so the exit check
                 // below can fire.
-                if (_dotInput > 0) _dotDirection = -1;
+                if (_progress > 0) _dotDirection = -1;
             }
 
             // Leaves the car only after enough progress and with a drag against the path.
-            if (_dotInput >= _exitThreshold && _dotDirection < 0) // exit car
+            if (_progress >= _exitThreshold && _dotDirection < 0) // exit car
             {
                 UnlinkCar();
             }

@@ -28,7 +28,7 @@ namespace CAR.CharacterStates
         [SerializeField] private float _splineFollowSpeed;
         
         /// <summary>
-        /// Progress _dotInput must reach this for ExitState to report the car done.
+        /// _progress must reach this for ExitState to report the car done.
         /// </summary>
         [SerializeField] [Range(0, 1)] private float _exitThreshold;
         [SerializeField] private float _hideSpongeDelay;
@@ -50,7 +50,7 @@ namespace CAR.CharacterStates
 
         private bool _isLinkedToACar;
 
-        private float _dotInput;
+        private float _progress;
         private float _dotDirection;
         private float _dotExit;
 
@@ -76,9 +76,9 @@ namespace CAR.CharacterStates
             TicketManager.GetCarPaint();
             HapticPatterns.PlayEmphasis();
 
-            // Drives _dotInput toward _exitThreshold over the spin duration while the car is
+            // Drives _progress toward _exitThreshold over the spin duration while the car is
             // linked.
-            DOTween.To(() => _dotInput, x => _dotInput = x, _exitThreshold, GameManager.SpinDuration);
+            DOTween.To(() => _progress, x => _progress = x, _exitThreshold, GameManager.SpinDuration);
 
             DalbeNix.VibrationManager.VibrationManager.Instance.Vibrate(Lofelt.NiceVibrations.HapticPatterns.PresetType.HeavyImpact);
 
@@ -86,7 +86,7 @@ namespace CAR.CharacterStates
 
             _splineController.Position = 0;
 
-            _dotInput = 0;
+            _progress = 0;
             _dotDirection = 0;
             _dotExit = 0;
 
@@ -221,7 +221,7 @@ namespace CAR.CharacterStates
             _sponge.SetActive(false);
 
             // Reports the job only when progress reached the threshold.
-            if (_dotInput >= _exitThreshold)
+            if (_progress >= _exitThreshold)
             {
                 TicketManager.CarPainted();
             }
@@ -232,7 +232,7 @@ namespace CAR.CharacterStates
             _dt = dt;
             base.UpdateState(dt);
             // The end of the spline forces full progress.
-            if (_splineController.Position == 1) _dotInput = 1;
+            if (_splineController.Position == 1) _progress = 1;
             if (GameManager.Instance.GameplayState == EGameplayState.Ongoing)
                 UpdateMovement(dt);
 
@@ -261,11 +261,11 @@ namespace CAR.CharacterStates
                 _dotDirection = -_dotDirection;
                 // Any progress while moving backward forces a negative value so the exit check can
                 // fire.
-                if (_dotInput > 0) _dotDirection = -1;
+                if (_progress > 0) _dotDirection = -1;
             }
 
             // Exit needs both progress past the threshold and a drag against the path.
-            if (_dotInput >= _exitThreshold && _dotDirection < 0) // exit car
+            if (_progress >= _exitThreshold && _dotDirection < 0) // exit car
             {
                 UnlinkCar();
             }
