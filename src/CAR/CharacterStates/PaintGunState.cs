@@ -83,12 +83,12 @@ namespace CAR.CharacterStates
                       forward *
                       ((Camera.main.transform.position.z - _followTransform.position.z) -
                        5f);
-            Quaternion quaternion = Quaternion.Euler(0, cameraTransformYRotation, 0);
+            Quaternion cameraYaw = Quaternion.Euler(0, cameraTransformYRotation, 0);
 
             // Turns the drag by -45° and then by the camera yaw, so screen drags map to the
             // isometric view. UpdateInput applies the same -45° to the tangent.
             Vector3 moveDirection = Quaternion.Euler(0, -45, 0) * direction;
-            moveDirection = quaternion * moveDirection;
+            moveDirection = cameraYaw * moveDirection;
 
 
             // Scaled by the last frame's dt from UpdateState, so the step shrinks with frame time.
@@ -121,10 +121,10 @@ namespace CAR.CharacterStates
                       ((Camera.main.transform.position.z - _followTransform.position.z) -
                        5f);
 
-            Quaternion quaternion = Quaternion.Euler(0, cameraTransformYRotation, 0);
+            Quaternion cameraYaw = Quaternion.Euler(0, cameraTransformYRotation, 0);
 
             Vector3 moveDirection = Quaternion.Euler(0, -45, 0) * direction;
-            moveDirection = quaternion * moveDirection;
+            moveDirection = cameraYaw * moveDirection;
 
 
             // No dt here: the move is a fixed distance per drag event, whatever the frame rate.

@@ -135,12 +135,12 @@ namespace CAR.CharacterStates
                       forward *
                       ((Camera.main.transform.position.z - _followTransform.position.z) -
                        5f);
-            Quaternion quaternion = Quaternion.Euler(0, cameraTransformYRotation, 0);
+            Quaternion cameraYaw = Quaternion.Euler(0, cameraTransformYRotation, 0);
 
             // -45° and then camera yaw map screen drags onto the isometric ground. The tangent in
             // UpdateInput gets the same -45°.
             Vector3 moveDirection = Quaternion.Euler(0, -45, 0) * direction;
-            moveDirection = quaternion * moveDirection;
+            moveDirection = cameraYaw * moveDirection;
 
 
             // Uses the last dt stored by UpdateState.
@@ -169,10 +169,10 @@ namespace CAR.CharacterStates
                       ((Camera.main.transform.position.z - _followTransform.position.z) -
                        5f);
 
-            Quaternion quaternion = Quaternion.Euler(0, cameraTransformYRotation, 0);
+            Quaternion cameraYaw = Quaternion.Euler(0, cameraTransformYRotation, 0);
 
             Vector3 moveDirection = Quaternion.Euler(0, -45, 0) * direction;
-            moveDirection = quaternion * moveDirection;
+            moveDirection = cameraYaw * moveDirection;
 
 
             // Fixed step per drag event, not scaled by frame time.
