@@ -198,11 +198,8 @@ namespace CAR.CharacterStates
             Vector3 offset = _gun.Anchor.transform.position - MyCharacter.CachedTransform.position;
             offset.y = 0;
 
-            Vector3 visualTargetDir = offset;
-            visualTargetDir.y = 0;
-
             MyCharacter.VisualTransform.forward =
-                Vector3.Slerp(MyCharacter.VisualTransform.forward, visualTargetDir.normalized, _visualFollowSpeedWithWaterGunOn * dt);
+                Vector3.Slerp(MyCharacter.VisualTransform.forward, offset.normalized, _visualFollowSpeedWithWaterGunOn * dt);
             
 
             float distance = Mathf.Abs(Vector3.Distance(MyCharacter.VisualTransform.position, _gun.Anchor.transform.position));
@@ -210,7 +207,7 @@ namespace CAR.CharacterStates
             // character does not oscillate around the anchor.
             if (distance < 0.05f)
             {
-                MyCharacter.VisualTransform.forward = visualTargetDir.normalized;
+                MyCharacter.VisualTransform.forward = offset.normalized;
                 MyCharacter.Rigidbody.velocity = Vector3.zero;
                 return;
             }
