@@ -85,9 +85,9 @@ public class CarPart : MonoBehaviour
 		_initialRotation = base.transform.rotation;
 	}
 
-	public void SetRepairType(CarData.ERepairType t)
+	public void SetRepairType(CarData.ERepairType repairType)
 	{
-		RepairType = t;
+		RepairType = repairType;
 	}
 
 	/// <summary>
