@@ -44,7 +44,7 @@ namespace CAR.CharacterStates
             // Any player input marks the character as following its start direction, even zero
             // input.
             _isFollowingStartDirection = true;
-            _direction = new Vector3(input.x, 0, input.y);;
+            _direction = new Vector3(input.x, 0, input.y);
         }
         public void UpdateTarget(Vector3 target)
         {
