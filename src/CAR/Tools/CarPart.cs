@@ -80,9 +80,9 @@ public class CarPart : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		_initialParent = base.transform.parent;
-		_initialLocalPosition = base.transform.localPosition;
-		_initialRotation = base.transform.rotation;
+		_initialParent = transform.parent;
+		_initialLocalPosition = transform.localPosition;
+		_initialRotation = transform.rotation;
 	}
 
 	public void SetRepairType(CarData.ERepairType repairType)
@@ -109,12 +109,12 @@ public class CarPart : MonoBehaviour
 
 	public void Hide()
 	{
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(value: false);
 	}
 
 	public void Show()
 	{
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(value: true);
 	}
 
 	public void OnPick()
@@ -142,7 +142,7 @@ public class CarPart : MonoBehaviour
 	public void DisplayBroken(float rotation = 0f)
 	{
 		IsBroken = true;
-		base.transform.localEulerAngles = new Vector3(0f, 0f, rotation);
+		transform.localEulerAngles = new Vector3(0f, 0f, rotation);
 		Show();
 	}
 
@@ -213,7 +213,7 @@ public class CarPart : MonoBehaviour
 	{
 		if (!IsFixed)
 		{
-			Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
@@ -221,7 +221,7 @@ public class CarPart : MonoBehaviour
 	{
 		IsInBin = true;
 		IsTaken = false;
-		base.transform.SetPositionAndRotation(binPosition, rotation);
+		transform.SetPositionAndRotation(binPosition, rotation);
 		OnThrownInBin?.Invoke(brokenPartIndex);
 		SignalSystem<CarSignals>.InvokeSignal(CarSignals.OnCarPartThrown, RepairType);
 	}

@@ -64,7 +64,7 @@ public class CarPartBench : TakableToolBench
 	{
 		base.Awake();
 		// Until a character hands it over, the bench assists itself.
-		base.AssistToolBench = this;
+		AssistToolBench = this;
 	}
 
 	private void OnEnable()
@@ -87,15 +87,15 @@ public class CarPartBench : TakableToolBench
 	public override bool IsUsable()
 	{
 		bool laneAllowsAccess = true;
-		if (base.Lane != null)
+		if (Lane != null)
 		{
 			laneAllowsAccess = RepairType switch
 			{
-				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
-				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideBack => base.Lane.RightCanAccessSideBackCar, 
-				CarData.ERepairType.Back => base.Lane.RightCanAccessBackCar, 
+				CarData.ERepairType.Front => Lane.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => Lane.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => Lane.RightCanAccessBackCar, 
 				_ => true, 
 			};
 		}
@@ -105,15 +105,15 @@ public class CarPartBench : TakableToolBench
 	public override bool IsUsable(CharacterController character)
 	{
 		bool laneAllowsAccess = true;
-		if (base.Lane != null)
+		if (Lane != null)
 		{
 			laneAllowsAccess = RepairType switch
 			{
-				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
-				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideBack => base.Lane.RightCanAccessSideBackCar, 
-				CarData.ERepairType.Back => base.Lane.RightCanAccessBackCar, 
+				CarData.ERepairType.Front => Lane.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => Lane.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => Lane.RightCanAccessBackCar, 
 				_ => true, 
 			};
 		}
@@ -157,7 +157,7 @@ public class CarPartBench : TakableToolBench
 			// Registered on every assignment that finds a match, so repeated cars add the listener
 			// again.
 			SignalSystem<CarSignals>.AddListener(CarSignals.OnCarDepart, modelPart.Part.Hide);
-			base.AssistToolBench.OnStartUseToolBench += _disk.SetActive;
+			AssistToolBench.OnStartUseToolBench += _disk.SetActive;
 			break;
 		}
 		// Usable only if the car has a broken part of this bench's type and its model value is
@@ -168,11 +168,11 @@ public class CarPartBench : TakableToolBench
 			// Neighbouring part benches are released too, so an unusable bench does not leave
 			// assist slots held.
 			LeaveUsableSlot();
-			if (base.LeftAssistSlot is CarPartBench leftBench)
+			if (LeftAssistSlot is CarPartBench leftBench)
 			{
 				leftBench.LeaveUsableSlot();
 			}
-			if (base.RightAssistSlot is CarPartBench rightBench)
+			if (RightAssistSlot is CarPartBench rightBench)
 			{
 				rightBench.LeaveUsableSlot();
 			}
@@ -220,22 +220,22 @@ public class CarPartBench : TakableToolBench
 
 	protected override void OnCharacterStartTool()
 	{
-		if (base.Character.HasATool && base.LeftAssistSlot != null && (base.Character.CurrentToolBench.LeftAssistSlot == null || base.Character.CurrentToolBench.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == base.AssistToolBench.RepairType)
+		if (Character.HasATool && LeftAssistSlot != null && (Character.CurrentToolBench.LeftAssistSlot == null || Character.CurrentToolBench.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == AssistToolBench.RepairType)
 		{
-			base.AssistToolBench = null;
+			AssistToolBench = null;
 		}
 		_displayedPart?.Show();
 		// The character takes a part like the one shown, for this bench's car.
 		CarPart part = Instantiate(_displayedPart);
-		part.Initialize(broken: true, base.Car.GetBrokenPartIndex(part.RepairType), base.Car);
-		base.Character.RepairState.SetCarPart(part);
+		part.Initialize(broken: true, Car.GetBrokenPartIndex(part.RepairType), Car);
+		Character.RepairState.SetCarPart(part);
 	}
 
 	protected override void OnCharacterReturnTool(bool withToolBenchTrigger)
 	{
 		if (CharacterController.I.HasATool && (CharacterController.I.CurrentToolBench.LeftAssistSlot != this || CharacterController.I.CurrentToolBench.RightAssistSlot != null) && Part.IsBroken)
 		{
-			base.AssistToolBench = this;
+			AssistToolBench = this;
 		}
 		if (_displayedPart != null)
 		{
@@ -246,7 +246,7 @@ public class CarPartBench : TakableToolBench
 			Vector3 referencePosition = (CharacterController.I.HasATool ? CharacterController.I.transform.position : CharacterController.I.GetLastToolPosition());
 			// The trigger is reset only when the character, or the last tool position if
 			// empty-handed, is within 4 units.
-			if (Vector3.Distance(base.transform.position, referencePosition) < 4f)
+			if (Vector3.Distance(transform.position, referencePosition) < 4f)
 			{
 				StartCoroutine(ResetDetectorTrigger());
 			}
@@ -272,7 +272,7 @@ public class CarPartBench : TakableToolBench
 
 	protected override bool IsCharacterToolStateDifferent(CharacterController character)
 	{
-		return base.IsCharacterToolStateDifferent(character) || (base.LastInteractingTool != RepairType && !character.IsCarryingGeneric);
+		return base.IsCharacterToolStateDifferent(character) || (LastInteractingTool != RepairType && !character.IsCarryingGeneric);
 	}
 
 	protected override bool CheckIfIsInteractible(CharacterController characterTrigger)
