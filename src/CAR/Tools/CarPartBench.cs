@@ -64,7 +64,7 @@ public class CarPartBench : TakableToolBench
 	{
 		base.Awake();
 		// Until a character hands it over, the bench assists itself.
-		base.AssistToolBench = this;
+		AssistToolBench = this;
 	}
 
 	private void OnEnable()
@@ -86,38 +86,38 @@ public class CarPartBench : TakableToolBench
 
 	public override bool IsUsable()
 	{
-		bool flag = true;
-		if (base.Lane != null)
+		bool laneAllowsAccess = true;
+		if (Lane != null)
 		{
-			flag = RepairType switch
+			laneAllowsAccess = RepairType switch
 			{
-				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
-				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideBack => base.Lane.RightCanAccessSideBackCar, 
-				CarData.ERepairType.Back => base.Lane.RightCanAccessBackCar, 
+				CarData.ERepairType.Front => Lane.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => Lane.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => Lane.RightCanAccessBackCar, 
 				_ => true, 
 			};
 		}
-		return _canBeUsed && flag;
+		return _canBeUsed && laneAllowsAccess;
 	}
 
 	public override bool IsUsable(CharacterController character)
 	{
-		bool flag = true;
-		if (base.Lane != null)
+		bool laneAllowsAccess = true;
+		if (Lane != null)
 		{
-			flag = RepairType switch
+			laneAllowsAccess = RepairType switch
 			{
-				CarData.ERepairType.Front => base.Lane.RightCanAccessFrontCar, 
-				CarData.ERepairType.DeepFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideFront => base.Lane.RightCanAccessSideFrontCar, 
-				CarData.ERepairType.SideBack => base.Lane.RightCanAccessSideBackCar, 
-				CarData.ERepairType.Back => base.Lane.RightCanAccessBackCar, 
+				CarData.ERepairType.Front => Lane.RightCanAccessFrontCar, 
+				CarData.ERepairType.DeepFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideFront => Lane.RightCanAccessSideFrontCar, 
+				CarData.ERepairType.SideBack => Lane.RightCanAccessSideBackCar, 
+				CarData.ERepairType.Back => Lane.RightCanAccessBackCar, 
 				_ => true, 
 			};
 		}
-		return _canBeUsed && flag;
+		return _canBeUsed && laneAllowsAccess;
 	}
 
 	public override void OnCarAssigned(Car car)
@@ -157,7 +157,7 @@ public class CarPartBench : TakableToolBench
 			// Registered on every assignment that finds a match, so repeated cars add the listener
 			// again.
 			SignalSystem<CarSignals>.AddListener(CarSignals.OnCarDepart, modelPart.Part.Hide);
-			base.AssistToolBench.OnStartUseToolBench += _disk.SetActive;
+			AssistToolBench.OnStartUseToolBench += _disk.SetActive;
 			break;
 		}
 		// Usable only if the car has a broken part of this bench's type and its model value is
@@ -168,11 +168,11 @@ public class CarPartBench : TakableToolBench
 			// Neighbouring part benches are released too, so an unusable bench does not leave
 			// assist slots held.
 			LeaveUsableSlot();
-			if (base.LeftAssistSlot is CarPartBench leftBench)
+			if (LeftAssistSlot is CarPartBench leftBench)
 			{
 				leftBench.LeaveUsableSlot();
 			}
-			if (base.RightAssistSlot is CarPartBench rightBench)
+			if (RightAssistSlot is CarPartBench rightBench)
 			{
 				rightBench.LeaveUsableSlot();
 			}
@@ -204,38 +204,38 @@ public class CarPartBench : TakableToolBench
 				if (repairType == CarData.ERepairType.SideFront || repairType == CarData.ERepairType.DeepFront || repairType == CarData.ERepairType.SideBack || repairType == CarData.ERepairType.Back)
 				{
 					// SideFront and DeepFront report as Front; SideBack and Back report as Back.
-					CarData.ERepairType repairType2 = ((RepairType == CarData.ERepairType.SideFront || RepairType == CarData.ERepairType.DeepFront) ? CarData.ERepairType.Front : CarData.ERepairType.Back);
-					OnPartTaken?.Invoke(repairType2);
+					CarData.ERepairType reportedType = ((RepairType == CarData.ERepairType.SideFront || RepairType == CarData.ERepairType.DeepFront) ? CarData.ERepairType.Front : CarData.ERepairType.Back);
+					OnPartTaken?.Invoke(reportedType);
 				}
 			}
 			else
 			{
 				// Side resolves by car versus character x position: car to the right gives
 				// SideRight, otherwise SideLeft.
-				CarData.ERepairType repairType3 = ((!(Car.transform.position.x > CharacterController.I.transform.position.x)) ? CarData.ERepairType.SideLeft : CarData.ERepairType.SideRight);
-				OnPartTaken?.Invoke(repairType3);
+				CarData.ERepairType reportedType = ((!(Car.transform.position.x > CharacterController.I.transform.position.x)) ? CarData.ERepairType.SideLeft : CarData.ERepairType.SideRight);
+				OnPartTaken?.Invoke(reportedType);
 			}
 		}
 	}
 
 	protected override void OnCharacterStartTool()
 	{
-		if (base.Character.HasATool && base.LeftAssistSlot != null && (base.Character.CurrentToolBench.LeftAssistSlot == null || base.Character.CurrentToolBench.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == base.AssistToolBench.RepairType)
+		if (Character.HasATool && LeftAssistSlot != null && (Character.CurrentToolBench.LeftAssistSlot == null || Character.CurrentToolBench.LeftAssistSlot == this) && Part.IsBroken && !Part.IsFixed && Part.RepairType == AssistToolBench.RepairType)
 		{
-			base.AssistToolBench = null;
+			AssistToolBench = null;
 		}
 		_displayedPart?.Show();
 		// The character takes a part like the one shown, for this bench's car.
 		CarPart part = Instantiate(_displayedPart);
-		part.Initialize(broken: true, base.Car.GetBrokenPartIndex(part.RepairType), base.Car);
-		base.Character.RepairState.SetCarPart(part);
+		part.Initialize(broken: true, Car.GetBrokenPartIndex(part.RepairType), Car);
+		Character.RepairState.SetCarPart(part);
 	}
 
 	protected override void OnCharacterReturnTool(bool withToolBenchTrigger)
 	{
 		if (CharacterController.I.HasATool && (CharacterController.I.CurrentToolBench.LeftAssistSlot != this || CharacterController.I.CurrentToolBench.RightAssistSlot != null) && Part.IsBroken)
 		{
-			base.AssistToolBench = this;
+			AssistToolBench = this;
 		}
 		if (_displayedPart != null)
 		{
@@ -243,10 +243,10 @@ public class CarPartBench : TakableToolBench
 		}
 		if (withToolBenchTrigger)
 		{
-			Vector3 vector = (CharacterController.I.HasATool ? CharacterController.I.transform.position : CharacterController.I.GetLastToolPosition());
+			Vector3 referencePosition = (CharacterController.I.HasATool ? CharacterController.I.transform.position : CharacterController.I.GetLastToolPosition());
 			// The trigger is reset only when the character, or the last tool position if
 			// empty-handed, is within 4 units.
-			if (Vector3.Distance(base.transform.position, vector) < 4f)
+			if (Vector3.Distance(transform.position, referencePosition) < 4f)
 			{
 				StartCoroutine(ResetDetectorTrigger());
 			}
@@ -272,7 +272,7 @@ public class CarPartBench : TakableToolBench
 
 	protected override bool IsCharacterToolStateDifferent(CharacterController character)
 	{
-		return base.IsCharacterToolStateDifferent(character) || (base.LastInteractingTool != RepairType && !character.IsCarryingGeneric);
+		return base.IsCharacterToolStateDifferent(character) || (LastInteractingTool != RepairType && !character.IsCarryingGeneric);
 	}
 
 	protected override bool CheckIfIsInteractible(CharacterController characterTrigger)
