@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Picks a colour by moving an aim over a palette texture or by typing a hex code.
 /// </summary>
-public class ColorPicker : global::UnityEngine.MonoBehaviour
+public class ColorPicker : MonoBehaviour
 {
 	public RectTransform textureRectTransform;
 
@@ -46,7 +46,7 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 
 	public Action onCancel;
 
-	private List<global::PaletteButton> paletteButtons;
+	private List<PaletteButton> paletteButtons;
 
 	/// <summary>
 	/// Previous pointer position; movement is the difference from it on each frame.
@@ -57,14 +57,14 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 
 	public void Initialize()
 	{
-		paletteButtons = new List<global::PaletteButton>();
+		paletteButtons = new List<PaletteButton>();
 		LoadPaletteButtons();
 		SelectPaletteButon(0);
 	}
 
-	public global::PaletteButton CreatePaletteButton(global::UnityEngine.Sprite _sprite)
+	public PaletteButton CreatePaletteButton(Sprite _sprite)
 	{
-		global::PaletteButton paletteButton = Instantiate(paletteButtonPrefab, paletteHolder).GetComponent<global::PaletteButton>();
+		PaletteButton paletteButton = Instantiate(paletteButtonPrefab, paletteHolder).GetComponent<PaletteButton>();
 		paletteButton.Initialize(this, _sprite, paletteButtons.Count);
 		return paletteButton;
 	}
@@ -80,7 +80,7 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 
 	public void ClearPaletteButtons()
 	{
-		foreach (global::PaletteButton paletteButton in paletteButtons)
+		foreach (PaletteButton paletteButton in paletteButtons)
 		{
 			Destroy(paletteButton.gameObject);
 		}
@@ -111,14 +111,14 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 		pPosition = pointer;
 	}
 
-	public void SetTexture(global::UnityEngine.Sprite _sprite)
+	public void SetTexture(Sprite _sprite)
 	{
 		textureImage.sprite = _sprite;
 		texture = _sprite.texture;
 		Move(Vector2.zero);
 	}
 
-	private void Move(global::UnityEngine.Vector2 movement)
+	private void Move(Vector2 movement)
 	{
 		Rect rect = Rect();
 		position = new Vector2(Mathf.Clamp(position.x + movement.x, rect.xMin, rect.xMax), Mathf.Clamp(position.y + movement.y, rect.yMin, rect.yMax));
@@ -129,7 +129,7 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// <summary>
 	/// Coordinates outside the texture are rejected, leaving the current colour unchanged.
 	/// </summary>
-	public void TrySetColor(global::UnityEngine.Vector2Int _coord)
+	public void TrySetColor(Vector2Int _coord)
 	{
 		if (_coord.x >= 0 && _coord.y >= 0 && _coord.x < texture.width && _coord.y < texture.height)
 		{
@@ -179,7 +179,7 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 		return 1f - (0.299f * color.r + 0.587f * color.g + 0.114f * color.b);
 	}
 
-	public void SetColor(global::UnityEngine.Color _color)
+	public void SetColor(Color _color)
 	{
 		color = _color;
 		foreach (Image preview in previews)
@@ -190,7 +190,7 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 		text.color = GetColorDarknessRatio() > 0.5f ? Color.white : Color.black;
 	}
 
-	private global::UnityEngine.Color GetColor()
+	private Color GetColor()
 	{
 		return color;
 	}
@@ -198,7 +198,7 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// <summary>
 	/// Converts a screen position to a position within the displayed image.
 	/// </summary>
-	private global::UnityEngine.Vector2 ImageCoordinate(global::UnityEngine.Vector2 pos)
+	private Vector2 ImageCoordinate(Vector2 pos)
 	{
 		return textureRectTransform.InverseTransformPoint(pos);
 	}
@@ -206,18 +206,18 @@ public class ColorPicker : global::UnityEngine.MonoBehaviour
 	/// <summary>
 	/// Maps an image position to pixel coordinates of the source texture for sampling.
 	/// </summary>
-	private global::UnityEngine.Vector2Int TextureCoordinate(global::UnityEngine.Vector2 pos)
+	private Vector2Int TextureCoordinate(Vector2 pos)
 	{
 		Rect rect = Rect();
 		return new Vector2Int(Mathf.FloorToInt((pos.x - rect.x) / rect.width * texture.width), Mathf.FloorToInt((pos.y - rect.y) / rect.height * texture.height));
 	}
 
-	private bool Inside(global::UnityEngine.Vector2 pos)
+	private bool Inside(Vector2 pos)
 	{
 		return Rect().Contains(pos);
 	}
 
-	public global::UnityEngine.Rect Rect()
+	public Rect Rect()
 	{
 		return textureRectTransform.rect;
 	}

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Command = DalbeNix.Orion.Orion.Command;
 
-public class Dummy : global::UnityEngine.MonoBehaviour
+public class Dummy : MonoBehaviour
 {
 	/// <summary>
 	/// Fields and methods marked [Command] are exposed to the debug console, so renaming one
@@ -21,7 +21,7 @@ public class Dummy : global::UnityEngine.MonoBehaviour
 	public string message;
 
 	[Command]
-	public global::Dummy.Animal animal;
+	public Animal animal;
 
 	public void Awake()
 	{
@@ -30,7 +30,7 @@ public class Dummy : global::UnityEngine.MonoBehaviour
 	[Command]
 	public void LogTime()
 	{
-		global::UnityEngine.Debug.Log(global::UnityEngine.Time.time);
+		Debug.Log(Time.time);
 	}
 
 	/// <summary>
@@ -39,7 +39,7 @@ public class Dummy : global::UnityEngine.MonoBehaviour
 	[Command]
 	public void LogMessage(string message = "Hey", bool capslock = false)
 	{
-		global::UnityEngine.Debug.Log(capslock ? message.ToUpper() : message);
+		Debug.Log(capslock ? message.ToUpper() : message);
 	}
 
 	[Command]
@@ -49,9 +49,9 @@ public class Dummy : global::UnityEngine.MonoBehaviour
 	}
 
 	[Command]
-	public void Log(global::UnityEngine.LogType type)
+	public void Log(LogType type)
 	{
-		global::UnityEngine.Debug.LogFormat(type, global::UnityEngine.LogOption.None, this, "{0}", type);
+		Debug.LogFormat(type, LogOption.None, this, "{0}", type);
 	}
 
 	[Command]
@@ -61,21 +61,21 @@ public class Dummy : global::UnityEngine.MonoBehaviour
 	}
 
 	[Command]
-	public void TeleportCoord(global::UnityEngine.Vector2 coord)
+	public void TeleportCoord(Vector2 coord)
 	{
-		transform.position = new global::UnityEngine.Vector3(coord.x, transform.position.y, coord.y);
+		transform.position = new Vector3(coord.x, transform.position.y, coord.y);
 	}
 
 	[Command]
-	public void TeleportPos(global::UnityEngine.Vector3 position)
+	public void TeleportPos(Vector3 position)
 	{
 		transform.position = position;
 	}
 
 	[Command]
-	public void LogAnimal(global::Dummy.Animal anim)
+	public void LogAnimal(Animal anim)
 	{
-		global::UnityEngine.Debug.Log(anim);
+		Debug.Log(anim);
 	}
 
 	/// <summary>

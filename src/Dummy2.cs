@@ -1,7 +1,7 @@
 using UnityEngine;
 using Command = DalbeNix.Orion.Orion.Command;
 
-public class Dummy2 : global::UnityEngine.MonoBehaviour
+public class Dummy2 : MonoBehaviour
 {
 	/// <summary>
 	/// Marked fields here cover float, vector and colour types, giving the console one member of
@@ -11,13 +11,13 @@ public class Dummy2 : global::UnityEngine.MonoBehaviour
 	public float euh;
 
 	[Command]
-	public global::UnityEngine.Vector2 coord;
+	public Vector2 coord;
 
 	[Command]
-	public global::UnityEngine.Vector3 pos;
+	public Vector3 pos;
 
 	[Command]
-	public global::UnityEngine.Color color;
+	public Color color;
 
 	public void Test()
 	{

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Two-state toggle whose look comes from trueSet or falseSet depending on the current value.
 /// </summary>
-public class NiceToggle : global::UnityEngine.MonoBehaviour
+public class NiceToggle : MonoBehaviour
 {
 	public Image centerImage;
 

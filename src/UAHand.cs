@@ -6,7 +6,7 @@ using Command = DalbeNix.Orion.Orion.Command;
 /// <summary>
 /// Tutorial hand driven by an Animator; the flags below are console commands.
 /// </summary>
-public class UAHand : global::UnityEngine.MonoBehaviour
+public class UAHand : MonoBehaviour
 {
 	public Animator anim;
 
