@@ -63,8 +63,7 @@ public class VaultCharacter : MonoBehaviour, ICollecter
     /// interface
     public bool Active()
     {
-        bool l_e_result = isActiveAndEnabled;
-        return l_e_result;
+        return isActiveAndEnabled;
     }
     public void OnCollect(Collectible collectible)
     {
