@@ -324,24 +324,24 @@ namespace Curve
 
         private void RebuildGroups(bool refresh = true)
         {
-            List<Bezier.Group> list = new List<Bezier.Group>();
-            List<Bezier.Points> list2 = new List<Bezier.Points>();
+            List<Bezier.Group> groups = new List<Bezier.Group>();
+            List<Bezier.Points> bezierPoints = new List<Bezier.Points>();
             if (_points.Count > 1)
             {
                 for (int i = 0; i < _points.Count - 1; i++)
                 {
-                    list.Add(_points[i].GetGroup(_points[i + 1]));
-                    list2.Add(list[i].CreatePoints(_points.Count));
+                    groups.Add(_points[i].GetGroup(_points[i + 1]));
+                    bezierPoints.Add(groups[i].CreatePoints(_points.Count));
                 }
 
                 // A closing group from the last point back to the first is always built, so the
                 // loop can be drawn without rebuilding.
-                list.Add(_points[^1].GetGroup(_points[0]));
-                list2.Add(list[^1].CreatePoints(_points.Count));
+                groups.Add(_points[^1].GetGroup(_points[0]));
+                bezierPoints.Add(groups[^1].CreatePoints(_points.Count));
             }
 
-            _groups = list;
-            _bezierPoints = list2;
+            _groups = groups;
+            _bezierPoints = bezierPoints;
             if (refresh) RefreshCurve(false);
         }
 
