@@ -37,7 +37,7 @@ public class NiceToggle : MonoBehaviour
 
 	private float position;
 
-	private float p;
+	private float progress;
 
 	/// <summary>
 	/// Raised with the toggle's value; subscribers may be null, so invoke with a null check.
@@ -49,30 +49,30 @@ public class NiceToggle : MonoBehaviour
 	/// </summary>
 	public void Update()
 	{
-		p = Mathf.MoveTowards(p, value ? 1f : 0f, Time.deltaTime * 4f);
+		progress = Mathf.MoveTowards(progress, value ? 1f : 0f, Time.deltaTime * 4f);
 		Refresh();
 	}
 
 	public void Teleport()
 	{
-		p = value ? 1f : 0f;
+		progress = value ? 1f : 0f;
 		Refresh();
 	}
 
 	public void Refresh()
 	{
-		position = Mathf.Lerp(-offset, offset, p);
-		backColor = Color.Lerp(falseSet.backColor, trueSet.backColor, p);
-		textColor = Color.Lerp(falseSet.textColor, trueSet.textColor, p);
+		position = Mathf.Lerp(-offset, offset, progress);
+		backColor = Color.Lerp(falseSet.backColor, trueSet.backColor, progress);
+		textColor = Color.Lerp(falseSet.textColor, trueSet.textColor, progress);
 		centerRT.anchoredPosition = new Vector2(position, centerRT.anchoredPosition.y);
 		backImage.color = backColor;
 		text.color = textColor;
 		text.text = value ? trueSet.text : falseSet.text;
 	}
 
-	public void Initialize(bool b)
+	public void Initialize(bool _value)
 	{
-		value = b;
+		value = _value;
 		offset = (backRT.rect.width - centerRT.rect.width) * 0.5f;
 		Teleport();
 	}
