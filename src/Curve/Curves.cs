@@ -17,18 +17,18 @@ namespace Curve
         /// </summary>
         public static List<Vector2> GetVector2List(Vector3[] points)
         {
-            var p = new List<Vector2>(points.Length);
+            var points2D = new List<Vector2>(points.Length);
             foreach (var point in points)
-                p.Add(GetVector2(point));
-            return p;
+                points2D.Add(GetVector2(point));
+            return points2D;
         }
 
         public static List<Vector2> GetVector2List(List<Vector3> points)
         {
-            var p = new List<Vector2>(points.Count);
+            var points2D = new List<Vector2>(points.Count);
             foreach (var point in points)
-                p.Add(GetVector2(point));
-            return p;
+                points2D.Add(GetVector2(point));
+            return points2D;
         }
 
 	    /// <summary>
