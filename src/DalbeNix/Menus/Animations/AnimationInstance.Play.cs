@@ -38,11 +38,11 @@ namespace DalbeNix.Menus.Animations
 
         public static T Create<T>(MonoBehaviour caster, AnimationSettings settings, RectTransform rt) where T : AnimationInstance
         {
-            var a = rt.gameObject.AddComponent<T>();
-            a._caster = caster;
-            a._settings = settings;
-            a._rt = rt;
-            return a;
+            var instance = rt.gameObject.AddComponent<T>();
+            instance._caster = caster;
+            instance._settings = settings;
+            instance._rt = rt;
+            return instance;
         }
 
         /// <summary>

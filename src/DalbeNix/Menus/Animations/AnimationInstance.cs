@@ -28,11 +28,11 @@ namespace DalbeNix.Menus.Animations
             AnimationSettings animation)
         {
             // Translate keeps identity rotation and scale and only writes the position column.
-            var a = Posed(caster, rt, Matrix4x4.identity, Matrix4x4.identity, animation);
-            a.FromPos = from;
-            a.ToPos = to;
+            var instance = Posed(caster, rt, Matrix4x4.identity, Matrix4x4.identity, animation);
+            instance.FromPos = from;
+            instance.ToPos = to;
 
-            return a;
+            return instance;
         }
 
         public static AnimationInstance Rotate(MonoBehaviour caster, RectTransform rt, Quaternion from, Quaternion to,
@@ -50,17 +50,17 @@ namespace DalbeNix.Menus.Animations
         private static AnimationInstance Posed(MonoBehaviour caster, RectTransform rt, Matrix4x4 from, Matrix4x4 to,
             AnimationSettings animation)
         {
-            var a = Create<AnimationInstance>(caster, animation, rt);
-            a._posed = true;
-            a._fromMatrix = from;
-            a._toMatrix = to;
+            var instance = Create<AnimationInstance>(caster, animation, rt);
+            instance._posed = true;
+            instance._fromMatrix = from;
+            instance._toMatrix = to;
 
             // The CanvasGroup is looked up only when fading is enabled; without one on the element
             // the field stays null.
             if (animation.Fade)
-                a._canvasGroup = rt.GetComponent<CanvasGroup>();
+                instance._canvasGroup = rt.GetComponent<CanvasGroup>();
 
-            return a;
+            return instance;
         }
 
         public AnimationSettings Settings => _settings;
@@ -139,6 +139,6 @@ namespace DalbeNix.Menus.Animations
         /// <summary>
         /// Lets an instance be yielded from a coroutine; yields null if Play has not started one.
         /// </summary>
-        public static implicit operator Coroutine(AnimationInstance a) => a._coroutine;
+        public static implicit operator Coroutine(AnimationInstance instance) => instance._coroutine;
     }
 }

@@ -55,7 +55,7 @@ namespace DalbeNix.Menus.Animations
         [ContextMenu("Play Animations")]
         public void Play()
         {
-            AnimationInstance a = null;
+            AnimationInstance instance = null;
 
             if (AnimationToPlay == null)
                 return;
@@ -76,23 +76,23 @@ namespace DalbeNix.Menus.Animations
             // One instance carries the three channels; a channel without a valid curve holds the
             // element's current pose.
             if (AnimationToPlay.Curves.LocMove.isValid)
-                a = AnimationInstance.Translate(this, rt, AnimationToPlay.From.Position,
+                instance = AnimationInstance.Translate(this, rt, AnimationToPlay.From.Position,
                     AnimationToPlay.To.Position, AnimationToPlay);
             else
-                a = AnimationInstance.Translate(this, rt, c, c, AnimationToPlay);
+                instance = AnimationInstance.Translate(this, rt, c, c, AnimationToPlay);
             if (AnimationToPlay.Curves.Rotation.isValid)
-                a.MultiplyFromMatrix(Matrix4x4.Rotate(AnimationToPlay.From.Rotation))
+                instance.MultiplyFromMatrix(Matrix4x4.Rotate(AnimationToPlay.From.Rotation))
                     .MultiplyToMatrix(Matrix4x4.Rotate(AnimationToPlay.To.Rotation));
             else
-                a.MultiplyFromMatrix(Matrix4x4.Rotate(r)).MultiplyToMatrix(Matrix4x4.Rotate(r));
+                instance.MultiplyFromMatrix(Matrix4x4.Rotate(r)).MultiplyToMatrix(Matrix4x4.Rotate(r));
             if (AnimationToPlay.Curves.Scale.isValid)
-                a.MultiplyFromMatrix(Matrix4x4.Scale(AnimationToPlay.From.Scale))
+                instance.MultiplyFromMatrix(Matrix4x4.Scale(AnimationToPlay.From.Scale))
                     .MultiplyToMatrix(Matrix4x4.Scale(AnimationToPlay.To.Scale));
             else
-                a.MultiplyFromMatrix(Matrix4x4.Scale(s)).MultiplyToMatrix(Matrix4x4.Scale(s));
+                instance.MultiplyFromMatrix(Matrix4x4.Scale(s)).MultiplyToMatrix(Matrix4x4.Scale(s));
 
             if (AnimationToPlay.Curves.Matrix.isValid)
-                a.MultiplyFromMatrix(AnimationToPlay.From.Matrix).MultiplyToMatrix(AnimationToPlay.To.Matrix);
+                instance.MultiplyFromMatrix(AnimationToPlay.From.Matrix).MultiplyToMatrix(AnimationToPlay.To.Matrix);
 
             // The element's pose is restored after building the instance, so the transform is
             // unchanged until the animation moves it.
@@ -102,7 +102,7 @@ namespace DalbeNix.Menus.Animations
 
             _rt = rt;
             // Passing -1 means no override delay is supplied.
-            a.Play(OverrideDelay ? Delay : -1, PlayEndCallback);
+            instance.Play(OverrideDelay ? Delay : -1, PlayEndCallback);
         }
         
         [ContextMenu("Stop Animations")]

@@ -33,7 +33,7 @@ namespace DalbeNix.Menus.Animations
         /// </summary>
         public void Play()
         {
-            AnimationInstance a = null;
+            AnimationInstance instance = null;
             AnimationSettings previous = null;
 
             //Position
@@ -89,32 +89,32 @@ namespace DalbeNix.Menus.Animations
 
                 //Create AnimationInstance, one per step with every channel
                 if (_animationsToPlay[i].Curves.LocMove.isValid)
-                    a = AnimationInstance.Translate(null, _rt, _animationsToPlay[i].From.Position,
+                    instance = AnimationInstance.Translate(null, _rt, _animationsToPlay[i].From.Position,
                         _animationsToPlay[i].To.Position, _animationsToPlay[i]);
                 else
-                    a = AnimationInstance.Translate(null, _rt, startingPos, startingPos, _animationsToPlay[i]);
+                    instance = AnimationInstance.Translate(null, _rt, startingPos, startingPos, _animationsToPlay[i]);
 
                 if (_animationsToPlay[i].Curves.Rotation.isValid)
-                    a.MultiplyFromMatrix(Matrix4x4.Rotate(_animationsToPlay[i].From.Rotation))
+                    instance.MultiplyFromMatrix(Matrix4x4.Rotate(_animationsToPlay[i].From.Rotation))
                         .MultiplyToMatrix(Matrix4x4.Rotate(_animationsToPlay[i].To.Rotation));
                 else
-                    a.MultiplyFromMatrix(Matrix4x4.Rotate(startingRot)).MultiplyToMatrix(Matrix4x4.Rotate(startingRot));
+                    instance.MultiplyFromMatrix(Matrix4x4.Rotate(startingRot)).MultiplyToMatrix(Matrix4x4.Rotate(startingRot));
 
                 if (_animationsToPlay[i].Curves.Scale.isValid)
-                    a.MultiplyFromMatrix(Matrix4x4.Scale(_animationsToPlay[i].From.Scale))
+                    instance.MultiplyFromMatrix(Matrix4x4.Scale(_animationsToPlay[i].From.Scale))
                         .MultiplyToMatrix(Matrix4x4.Scale(_animationsToPlay[i].To.Scale));
                 else
-                    a.MultiplyFromMatrix(Matrix4x4.Scale(startingScale)).MultiplyToMatrix(Matrix4x4.Scale(startingScale));
+                    instance.MultiplyFromMatrix(Matrix4x4.Scale(startingScale)).MultiplyToMatrix(Matrix4x4.Scale(startingScale));
                 
                 if(_animationsToPlay[i].Curves.Matrix.isValid)
-                    a.MultiplyFromMatrix(_animationsToPlay[i].From.Matrix).MultiplyToMatrix(_animationsToPlay[i].To.Matrix);
+                    instance.MultiplyFromMatrix(_animationsToPlay[i].From.Matrix).MultiplyToMatrix(_animationsToPlay[i].To.Matrix);
                 else
-                    a.MultiplyFromMatrix(startingMatrix).MultiplyToMatrix(startingMatrix);
+                    instance.MultiplyFromMatrix(startingMatrix).MultiplyToMatrix(startingMatrix);
 
                 // All steps are started at once; sequencing comes only from the accumulated
                 // delays.
-                a.Play(_animationsToPlay[i].Delay);
-                AddInstance(a);
+                instance.Play(_animationsToPlay[i].Delay);
+                AddInstance(instance);
                 previous = _animationsToPlay[i];
 
                 _rt.localPosition = c;
@@ -128,11 +128,11 @@ namespace DalbeNix.Menus.Animations
         /// </summary>
         public void Stop()
         {
-            foreach (var a in _instances)
+            foreach (var instance in _instances)
             {
                 // Finished steps are already gone.
-                if (a)
-                    a.Stop();
+                if (instance)
+                    instance.Stop();
             }
         }
     }
