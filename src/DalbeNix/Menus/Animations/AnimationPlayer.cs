@@ -62,9 +62,9 @@ namespace DalbeNix.Menus.Animations
 
             var rt = GetComponent<RectTransform>();
 
-            var c = rt.localPosition;
-            var r = rt.localRotation;
-            var s = rt.localScale;
+            var savedPos = rt.localPosition;
+            var savedRot = rt.localRotation;
+            var savedScale = rt.localScale;
 
             var curves = AnimationToPlay.Curves;
 
@@ -79,26 +79,26 @@ namespace DalbeNix.Menus.Animations
                 instance = AnimationInstance.Translate(this, rt, AnimationToPlay.From.Position,
                     AnimationToPlay.To.Position, AnimationToPlay);
             else
-                instance = AnimationInstance.Translate(this, rt, c, c, AnimationToPlay);
+                instance = AnimationInstance.Translate(this, rt, savedPos, savedPos, AnimationToPlay);
             if (AnimationToPlay.Curves.Rotation.isValid)
                 instance.MultiplyFromMatrix(Matrix4x4.Rotate(AnimationToPlay.From.Rotation))
                     .MultiplyToMatrix(Matrix4x4.Rotate(AnimationToPlay.To.Rotation));
             else
-                instance.MultiplyFromMatrix(Matrix4x4.Rotate(r)).MultiplyToMatrix(Matrix4x4.Rotate(r));
+                instance.MultiplyFromMatrix(Matrix4x4.Rotate(savedRot)).MultiplyToMatrix(Matrix4x4.Rotate(savedRot));
             if (AnimationToPlay.Curves.Scale.isValid)
                 instance.MultiplyFromMatrix(Matrix4x4.Scale(AnimationToPlay.From.Scale))
                     .MultiplyToMatrix(Matrix4x4.Scale(AnimationToPlay.To.Scale));
             else
-                instance.MultiplyFromMatrix(Matrix4x4.Scale(s)).MultiplyToMatrix(Matrix4x4.Scale(s));
+                instance.MultiplyFromMatrix(Matrix4x4.Scale(savedScale)).MultiplyToMatrix(Matrix4x4.Scale(savedScale));
 
             if (AnimationToPlay.Curves.Matrix.isValid)
                 instance.MultiplyFromMatrix(AnimationToPlay.From.Matrix).MultiplyToMatrix(AnimationToPlay.To.Matrix);
 
             // The element's pose is restored after building the instance, so the transform is
             // unchanged until the animation moves it.
-            rt.localPosition = c;
-            rt.localRotation = r;
-            rt.localScale = s;
+            rt.localPosition = savedPos;
+            rt.localRotation = savedRot;
+            rt.localScale = savedScale;
 
             _rt = rt;
             // Passing -1 means no override delay is supplied.

@@ -42,9 +42,9 @@ namespace DalbeNix.Menus.Animations
             Matrix4x4 startingMatrix = Matrix4x4.identity;
             // The current pose is saved so the temporary start pose set for each step below can be
             // undone once its instance is created.
-            Vector3 c = _rt.localPosition;
-            Quaternion r = _rt.localRotation;
-            Vector3 s = _rt.localScale;
+            Vector3 savedPos = _rt.localPosition;
+            Quaternion savedRot = _rt.localRotation;
+            Vector3 savedScale = _rt.localScale;
             Matrix4x4 m = _rt.localToWorldMatrix;
 
             //Time
@@ -117,9 +117,9 @@ namespace DalbeNix.Menus.Animations
                 AddInstance(instance);
                 previous = _animationsToPlay[i];
 
-                _rt.localPosition = c;
-                _rt.localRotation = r;
-                _rt.localScale = s;
+                _rt.localPosition = savedPos;
+                _rt.localRotation = savedRot;
+                _rt.localScale = savedScale;
             }
         }
 
