@@ -45,7 +45,6 @@ namespace DalbeNix.Menus.Animations
             Vector3 savedPos = _rt.localPosition;
             Quaternion savedRot = _rt.localRotation;
             Vector3 savedScale = _rt.localScale;
-            Matrix4x4 m = _rt.localToWorldMatrix;
 
             //Time
             for (int i = 0; i < _animationsToPlay.Length; i++)
