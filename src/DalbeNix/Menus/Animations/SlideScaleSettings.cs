@@ -29,15 +29,15 @@ namespace DalbeNix.Menus.Animations
             return instance;
         }
 
-        public override void UpdateCallback(AnimationInstance data, float ratio)
+        public override void UpdateCallback(AnimationInstance instance, float ratio)
         {
-            base.UpdateCallback(data, ratio);
+            base.UpdateCallback(instance, ratio);
 
-            var dat = (UpdateInstanceData) data.Data;
+            var dat = (UpdateInstanceData) instance.Data;
 
             // Vector2.Lerp clamps ratio to 0..1 while the slide beneath uses LerpUnclamped, so an
             // overshooting ease moves the element past its target but holds the scale.
-            data.RectTransform.localScale = Vector2.Lerp(dat.Scale, new Vector2(_useInitialScaleTo ? dat.InitialScale.x : _to, _useInitialScaleTo ? dat.InitialScale.y : _to), ratio);
+            instance.RectTransform.localScale = Vector2.Lerp(dat.Scale, new Vector2(_useInitialScaleTo ? dat.InitialScale.x : _to, _useInitialScaleTo ? dat.InitialScale.y : _to), ratio);
         }
     }
 }
