@@ -123,21 +123,21 @@ namespace DalbeNix.Menus.Animations
 		private void CreateObject(Transform at, Transform moveTo, UiCollectData collectData, System.Action onEachObjectMoveEnd)
 		{
 			// Make sure the pool has been initialized
-			var pool = uiPool.GetPool(collectData).CreateEachDuplicatedObject();
+			var idleObjects = uiPool.GetPool(collectData).GetIdleObjects();
 
 			// Use a random object
-			int index = Random.Range(0, pool.Count);
-			var o = pool[index];
+			int index = Random.Range(0, idleObjects.Count);
+			var go = idleObjects[index];
 			// Taking the object out of the list keeps one icon from being used twice; RemoveObject
 			// puts it back at the end when it lands.
-			pool.RemoveAt(index);
+			idleObjects.RemoveAt(index);
 
 			// Initialize the object
-			var collectObject = o.GetComponent<UiCollectObject>();
+			var collectObject = go.GetComponent<UiCollectObject>();
 			collectObject.canvas = canvas;
 
 			// Store the object (removed when it's been used)
-			_movingObjects.Add(o);
+			_movingObjects.Add(go);
 
 			// Start the animation
 			collectObject.Move(at, moveTo, collectData, x =>

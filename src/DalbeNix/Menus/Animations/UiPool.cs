@@ -43,7 +43,7 @@ namespace DalbeNix.Menus.Animations
 			/// <summary>
 			/// The idle objects; a new copy of the prefab is added when none is left.
 			/// </summary>
-			public List<GameObject> CreateEachDuplicatedObject()
+			public List<GameObject> GetIdleObjects()
 			{
 				if (_objects.Count == 0)
 					ReplaceAtEnd(Duplicate());
