@@ -267,9 +267,9 @@ namespace DalbeNix.Menus.Transitions
             {
                 case EMode.ColorFade:
                     {
-                        var go = Fader;
-                        if (go != null)
-                            go.gameObject.SetActive(false);
+                        var fader = Fader;
+                        if (fader != null)
+                            fader.gameObject.SetActive(false);
                         break;
                     }
             }
