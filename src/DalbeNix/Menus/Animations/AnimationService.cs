@@ -230,9 +230,9 @@ namespace DalbeNix.Menus.Animations
             // enumerating the dictionary would throw.
             RectTransform[] rectTransforms = new RectTransform[_animationInstances.Keys.Count];
             _animationInstances.Keys.CopyTo(rectTransforms, 0);
-            foreach (var keys in rectTransforms)
+            foreach (var rt in rectTransforms)
             {
-                Stop(keys);
+                Stop(rt);
             }
         }
 
