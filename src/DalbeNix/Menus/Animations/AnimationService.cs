@@ -243,10 +243,9 @@ namespace DalbeNix.Menus.Animations
         /// <returns>bool with true if the RectTransform is animating or false if not.</returns>
         public static bool IsAnimated(RectTransform rt)
         {
-            bool value = _animationInstances.ContainsKey(rt);
             // A present key with a null value means the animation already ended; only a non-null,
             // active and enabled instance counts as animating.
-            return value && _animationInstances[rt] != null && _animationInstances[rt].isActiveAndEnabled;
+            return _animationInstances.ContainsKey(rt) && _animationInstances[rt] != null && _animationInstances[rt].isActiveAndEnabled;
         }
 
         /// <summary>
