@@ -18,7 +18,7 @@ namespace DalbeNix.Menus.Animations
             instance.pos = instance.target;
             // Offset from local position to anchored position. For example, local (100, 50) and
             // anchored (120, 40) give (20, -10).
-            instance.anchor = (Vector2)rt.anchoredPosition - instance.target;
+            instance.anchor = rt.anchoredPosition - instance.target;
             instance.size = rt.sizeDelta;
             instance.Delay = animationToPlay.Delay;
 
@@ -37,7 +37,7 @@ namespace DalbeNix.Menus.Animations
             instance.onEnd = onEnd;
             instance.target = (Vector2)rt.transform.localPosition;
             instance.pos = instance.target;
-            instance.anchor = (Vector2)rt.anchoredPosition - instance.target;
+            instance.anchor = rt.anchoredPosition - instance.target;
             instance.size = rt.sizeDelta;
             instance.Delay = delay;
 
@@ -58,7 +58,7 @@ namespace DalbeNix.Menus.Animations
             
             instance.target = (Vector2) rt.transform.localPosition;
             instance.pos = instance.target;
-            instance.anchor = (Vector2) rt.anchoredPosition - instance.target;
+            instance.anchor = rt.anchoredPosition - instance.target;
             instance.size = rt.sizeDelta;
             
             sequence.Target = rt;
