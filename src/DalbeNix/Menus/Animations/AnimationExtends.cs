@@ -75,7 +75,7 @@ namespace DalbeNix.Menus.Animations
             
             for (int i = 0; i < rts.Length; i++)
             {
-                animations[i] = rts[i].PlayAnimation(animationToPlay);;
+                animations[i] = rts[i].PlayAnimation(animationToPlay);
             }
 
             return animations;
