@@ -21,7 +21,7 @@ namespace DalbeNix.Menus.Utils
         [SerializeField] private ParticleSystem _particleSystem;
 
         private Button m_button;
-        private UnityEngine.UI.Button button => m_button;
+        private Button button => m_button;
 
         private RectTransform m_rectTransform;
         protected RectTransform rectTransform => m_rectTransform;
