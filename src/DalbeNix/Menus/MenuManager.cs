@@ -405,14 +405,14 @@ namespace DalbeNix.Menus
 
             // Counts down one per hide callback; the caller's callback runs once the last menu
             // reports, or immediately when nothing is shown.
-            int menuToHide = menusToHide.Count;
+            int menusLeftToHide = menusToHide.Count;
 
             menusToHide.ForEach(menu =>
             {
                 menu.Hide(delegate
                 {
-                    menuToHide--;
-                    if (menuToHide <= 0)
+                    menusLeftToHide--;
+                    if (menusLeftToHide <= 0)
                         callback?.Invoke();
                 });
             });
