@@ -10,7 +10,7 @@ namespace DalbeNix.CharacterController.Examples.Scripts
 
         private void Awake()
         {
-            _riderCharacterController = GetComponent<DalbeNix.CharacterController.Scripts.Runtime.SimpleJoystickCharacterController>();
+            _riderCharacterController = GetComponent<SimpleJoystickCharacterController>();
         }
 
         public void Ride(Scooter scooter)
@@ -19,14 +19,14 @@ namespace DalbeNix.CharacterController.Examples.Scripts
             Scooter = scooter;
             // The rider inherits the scooter's speed and keeps it after GetOff, since it is never
             // restored.
-            _riderCharacterController.Speed = Scooter.GetComponent<DalbeNix.CharacterController.Scripts.Runtime.SimpleJoystickCharacterController>().Speed;
-            GetComponent<DalbeNix.CharacterController.Scripts.Runtime.CharacterStateManager>().SetState<RidingState>(false);
+            _riderCharacterController.Speed = Scooter.GetComponent<SimpleJoystickCharacterController>().Speed;
+            GetComponent<CharacterStateManager>().SetState<RidingState>(false);
         }
 
         public void GetOff()
         {
             // Returns to walking; leaving RidingState unparents the rider.
-            GetComponent<DalbeNix.CharacterController.Scripts.Runtime.CharacterStateManager>().SetState<DalbeNix.CharacterController.Scripts.Runtime.SimpleMovementState>(false);
+            GetComponent<CharacterStateManager>().SetState<SimpleMovementState>(false);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace DalbeNix.CharacterController.Examples.Scripts
 
         private void Awake()
         {
-            _scooterCharacterController = GetComponent<DalbeNix.CharacterController.Scripts.Runtime.SimpleJoystickCharacterController>();
+            _scooterCharacterController = GetComponent<SimpleJoystickCharacterController>();
         }
 
         public void Ride()
