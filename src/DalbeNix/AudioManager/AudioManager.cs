@@ -158,11 +158,10 @@ namespace DalbeNix.AudioManager
                                     freeAudioObject.source.mute = queue.Peek().source.mute;
                                 }
                             }
-                            AudioObject audioObject = freeAudioObject;
                             // The chosen source goes to the back, so the least recently used
                             // sources stay at the front.
-                            queue.Enqueue(audioObject);
-                            audioObject.Play(pAudioData, pVolume, pPitch);
+                            queue.Enqueue(freeAudioObject);
+                            freeAudioObject.Play(pAudioData, pVolume, pPitch);
 
                             break;
                     }
