@@ -32,8 +32,7 @@ namespace DalbeNix.Core.Helpers
         {
             get
             {
-                float ratio = (700 * ResolutionDpi) / (FixedTargetDpi * 1000f); //1 = 700px / 160dpi
-                return ratio;
+                return (700 * ResolutionDpi) / (FixedTargetDpi * 1000f); //1 = 700px / 160dpi
             }
         }
         public static float ResolutionDpi
