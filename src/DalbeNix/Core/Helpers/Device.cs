@@ -14,7 +14,7 @@ namespace DalbeNix.Core.Helpers
         private const float fallbackDpi       = 160f;
 
         private static float ratio;
-        private static float b_ratio;
+        private static float lastScreenRatio;
         public static float Ratio { get { return ratio; } }
         public static event Action OnRatioChanged;
 
@@ -120,16 +120,16 @@ namespace DalbeNix.Core.Helpers
 
             ratio = (FixedTargetDpi - Screen.dpi) / 1000;
 
-            b_ratio = (700 * ResolutionDownScale) / (Screen.dpi * 1000f);
+            lastScreenRatio = (700 * ResolutionDownScale) / (Screen.dpi * 1000f);
             OnRatioChanged?.Invoke();
         }
 
         private void Update()
         {
-            float r_ratio = (700 * ResolutionDownScale) / (Screen.dpi * 1000f);
-            if (!b_ratio.Equals(r_ratio))
+            float screenRatio = (700 * ResolutionDownScale) / (Screen.dpi * 1000f);
+            if (!lastScreenRatio.Equals(screenRatio))
             {
-                b_ratio = r_ratio;
+                lastScreenRatio = screenRatio;
                 ratio = (FixedTargetDpi - Screen.dpi) / 1000;
                 OnRatioChanged?.Invoke();
             }
