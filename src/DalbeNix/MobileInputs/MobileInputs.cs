@@ -42,7 +42,7 @@ namespace DalbeNix.MobileInputs
         
         public static bool up = false;
 
-        private static Vector2 pFingerPosition;
+        private static Vector2 previousFingerPosition;
 
         private static float swipeTimer;
 
@@ -158,10 +158,10 @@ namespace DalbeNix.MobileInputs
         /// Returns the offset since the previous call and stores the current point as the new
         /// reference. For example, previous (100,200) and current (130,190) give (30,-10).
         /// </summary>
-        private static Vector2 GetMovement(Vector2 cPosition)
+        private static Vector2 GetMovement(Vector2 currentPosition)
         {
-            Vector2 move = cPosition - pFingerPosition;
-            pFingerPosition = cPosition;
+            Vector2 move = currentPosition - previousFingerPosition;
+            previousFingerPosition = currentPosition;
             return move;
         }
 
@@ -174,7 +174,7 @@ namespace DalbeNix.MobileInputs
         private static void Down([Optional] Vector2 pos)
         {
             position = pos;
-            pFingerPosition = position;
+            previousFingerPosition = position;
             downPosition = position;
             down = true;
             up = false;
