@@ -103,7 +103,7 @@ namespace DalbeNix.CameraManager
 
             // Removes the front entry of the queue, which is not always this transition when
             // several are queued.
-            managedCameraOut.ongoingTransitions.TryDequeue(out Transition transition, out _);
+            managedCameraOut.ongoingTransitions.TryDequeue(out _, out _);
             managedCameraOut = null;
             managedCameraIn = null;
             isKilled = true;
