@@ -65,7 +65,7 @@ namespace DalbeNix.CameraManager {
         /// Kills any DOTween tweens whose target is this component.
         /// </summary>
         private void OnDestroy() {
-            DG.Tweening.DOTween.Kill(this);
+            DOTween.Kill(this);
         }
         #endregion
 

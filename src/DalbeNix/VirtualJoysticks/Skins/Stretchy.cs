@@ -41,7 +41,7 @@ namespace DalbeNix.VirtualJoysticks.Skins
             displaySequence.Kill();
             displaySequence = DOTween.Sequence();
             displaySequence.Insert(0, mainCanvasGroup.DOFade(1, displayAnimationDuration));
-            displaySequence.Insert(0, rootRectTransfrom.DOScale(1, displayAnimationDuration).SetEase(DG.Tweening.Ease.OutSine));
+            displaySequence.Insert(0, rootRectTransfrom.DOScale(1, displayAnimationDuration).SetEase(Ease.OutSine));
         }
         public override void OnDown()
         {
@@ -63,7 +63,7 @@ namespace DalbeNix.VirtualJoysticks.Skins
             displaySequence.Kill();
             displaySequence = DOTween.Sequence();
             displaySequence.Insert(0, mainCanvasGroup.DOFade(0, displayAnimationDuration));
-            displaySequence.Insert(0, rootRectTransfrom.DOScale(0, displayAnimationDuration).SetEase(DG.Tweening.Ease.InSine));
+            displaySequence.Insert(0, rootRectTransfrom.DOScale(0, displayAnimationDuration).SetEase(Ease.InSine));
         }
 
         /// <summary>
