@@ -107,15 +107,15 @@ namespace DalbeNix.Vault
             /// </summary>
             public Dictionary<int, float> SpendAllCurrencies(Vector3 _position = default)
             {
-                var dicci = new Dictionary<int, float>();
+                var spent = new Dictionary<int, float>();
 
                 for (int i = 0; i < Currencies.Count; i++)
                 {
-                    float l         = Get(i);
+                    float balance   = Get(i);
                     // Always evaluates to zero.
-                    float remaining = Mathf.Max(0, l - l);
+                    float remaining = Mathf.Max(0, balance - balance);
 
-                    dicci.Add(i, Get(i));
+                    spent.Add(i, Get(i));
                     Store(i, remaining);
 
                     if (!BlockEvents)
@@ -126,11 +126,11 @@ namespace DalbeNix.Vault
                             Items[i].OnEmpty?.Invoke(_position);
                     }
 
-                    Changed?.Invoke(Items[i], -l, _position);
-                    Stored?.Invoke(i, -l);
+                    Changed?.Invoke(Items[i], -balance, _position);
+                    Stored?.Invoke(i, -balance);
                 }
 
-                return dicci;
+                return spent;
             }
 
             public void Push(Currency _currency, float _amount) => Gain(_currency, _amount);
