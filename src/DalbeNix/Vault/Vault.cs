@@ -190,8 +190,7 @@ namespace DalbeNix.Vault
             if (_currency is VirtualCurrency)
                 return null;
 
-            GameObject currency = Instantiate(_currency.prefab, _position, Quaternion.identity);
-            return currency;
+            return Instantiate(_currency.prefab, _position, Quaternion.identity);
         }
 
         public static CurrencyCollectible CreateCurrencyCollectible(Currency currency, int amountGain,
@@ -208,10 +207,9 @@ namespace DalbeNix.Vault
         public static CurrencyCollectible CreateCurrencyCollectible(Currency currency, int amountGain,
             Vector3  position, bool          randomizeRotation = true)
         {
-            bool getRotation = randomizeRotation;
             GameObject go = CreateCurrencyPrefab(currency, position);
             if (go == null) return null;
-            go.transform.rotation = getRotation ? Random.rotation : Quaternion.identity;
+            go.transform.rotation = randomizeRotation ? Random.rotation : Quaternion.identity;
             CurrencyCollectible script = go.AddComponent<CurrencyCollectible>();
             script.item = new Currency.Item(currency,amountGain);
             return script;
