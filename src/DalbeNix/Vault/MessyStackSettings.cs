@@ -69,7 +69,7 @@ namespace DalbeNix.Vault
                 iteration++;
 
 
-                float q=0;
+                float distance=0;
                 switch (_stackingZone)
                 {
                     case StackingZoneType.Square:
@@ -77,10 +77,10 @@ namespace DalbeNix.Vault
                         break;
                     case StackingZoneType.Circle:
 
-                        // A random distance q from the center in a random direction.
-                        q = _rand.NextFloat(0, 1 * _radius);
+                        // A random distance from the center in a random direction.
+                        distance = _rand.NextFloat(0, 1 * _radius);
                         float angle = _rand.NextFloat(0, 2 * Mathf.PI);
-                        candidate = new Vector3(Mathf.Cos(angle) * q, 0, Mathf.Sin(angle) * q);
+                        candidate = new Vector3(Mathf.Cos(angle) * distance, 0, Mathf.Sin(angle) * distance);
 
                         break;
                     default:
