@@ -71,16 +71,16 @@ namespace DalbeNix.UnlockZone
 
         public override EReturnCondition CheckCurrentCondition(UnlockConditionArgs unlockCondition)
         {
-            var createConditionDebitArgs = (UnlockPriceConditionArgs) unlockCondition;
+            var priceArgs = (UnlockPriceConditionArgs) unlockCondition;
 
             // Every level is paid once the index passes the end of the list, unless the flow loops on
             // its last condition.
-            if (IsFinished(createConditionDebitArgs.UnlockZone))
+            if (IsFinished(priceArgs.UnlockZone))
             {
                 return EReturnCondition.Finished;
             }
 
-            return Check(createConditionDebitArgs, GetIndex(createConditionDebitArgs.UnlockZone));
+            return Check(priceArgs, GetIndex(priceArgs.UnlockZone));
         }
 
         public override bool IsFinished(UnlockZone unlockZone)
@@ -100,8 +100,8 @@ namespace DalbeNix.UnlockZone
 
         private EReturnCondition Check(UnlockPriceConditionArgs unlockPriceCondition, int index)
         {
-            var tmpCollecterBag = unlockPriceCondition.Collecter.Vault;
-            var tmpUnlockLevelBag = unlockPriceCondition.UnlockZone.Account;
+            var collecterAccount = unlockPriceCondition.Collecter.Vault;
+            var zoneAccount = unlockPriceCondition.UnlockZone.Account;
 
             EReturnCondition result;
             if (_useByFormula)
@@ -114,13 +114,13 @@ namespace DalbeNix.UnlockZone
                 };
                 // The zone vault withdraws the price from the collecter's vault; a failed
                 // withdrawal reports Failed and the level stays the same.
-                result = tmpUnlockLevelBag.Withdraw(_conditionsByFormulaPrices[index].GetPriceAndUpdate(byFormulaArgs), tmpCollecterBag) ?
+                result = zoneAccount.Withdraw(_conditionsByFormulaPrices[index].GetPriceAndUpdate(byFormulaArgs), collecterAccount) ?
                     EReturnCondition.Executed : EReturnCondition.Failed;
             }
             else
             {
                 var simplePrice = _conditionsBySimplePrices[index].Prices;
-                var widthdrawSimplePrice = tmpUnlockLevelBag.Withdraw(simplePrice, tmpCollecterBag);
+                var widthdrawSimplePrice = zoneAccount.Withdraw(simplePrice, collecterAccount);
                 result = widthdrawSimplePrice ?
                     EReturnCondition.Executed : EReturnCondition.Failed;
             }
