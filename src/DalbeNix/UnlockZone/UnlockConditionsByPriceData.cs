@@ -120,8 +120,7 @@ namespace DalbeNix.UnlockZone
             else
             {
                 var simplePrice = _conditionsBySimplePrices[index].Prices;
-                var widthdrawSimplePrice = zoneAccount.Withdraw(simplePrice, collecterAccount);
-                result = widthdrawSimplePrice ?
+                result = zoneAccount.Withdraw(simplePrice, collecterAccount) ?
                     EReturnCondition.Executed : EReturnCondition.Failed;
             }
 
