@@ -83,9 +83,9 @@ namespace DalbeNix.UnlockZone
             for (int i = 0; i < keys.Count; i++)
             {
                 var collecter = keys[i];
-                var stackData = _collecters[collecter];
+                var collecterData = _collecters[collecter];
 
-                RemoveCollecter(collecter, stackData);
+                RemoveCollecter(collecter, collecterData);
             }
 
             _collecters.Clear();
