@@ -156,15 +156,15 @@ namespace DalbeNix.LevelManager.Levels.Scenes
         protected override void Unload([Optional] Action<string> _onFinishUnloadCallback)
         {
             var scene = m_sceneReference.Scene;
-            var go    = scene.GetRootGameObjects().GetComponent<IOnDestroyComponent>();
+            var onDestroyComponent = scene.GetRootGameObjects().GetComponent<IOnDestroyComponent>();
 
             // Manage UnityCallback
-            go.TryDestroy();
+            onDestroyComponent.TryDestroy();
 
             if (LevelManager.Instance.UseOdinSerialization)
             {
                 // Manage Serialization
-                go.TrySerialize();
+                onDestroyComponent.TrySerialize();
             }
 
             m_asyncOperation = SceneManager.UnloadSceneAsync(scene.path);
