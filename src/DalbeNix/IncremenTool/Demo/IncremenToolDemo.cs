@@ -35,7 +35,7 @@ namespace DalbeNix.IncremenTool.Demo {
             moneyCounterText.text = Money.ToString();
         }
 
-        private int          tmpMoney;
+        private int          shownMoney;
         private DG.Tweening.Tweener moneyTweener;
 
         private void RefreshButtons(int money) {
@@ -57,13 +57,13 @@ namespace DalbeNix.IncremenTool.Demo {
             }
 
             moneyTweener = DOTween.To(value => {
-                this.tmpMoney = (int) value;
+                this.shownMoney = (int) value;
 
-                moneyCounterText.text = tmpMoney.ToString();
+                moneyCounterText.text = shownMoney.ToString();
 
                 // Buttons follow the displayed count and settle on the final amount when the tween
                 // ends.
-                RefreshButtons(tmpMoney);
+                RefreshButtons(shownMoney);
             }, int.Parse(moneyCounterText.text), money, 0.2f);
         }
     }
