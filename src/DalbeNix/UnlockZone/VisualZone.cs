@@ -116,23 +116,23 @@ namespace DalbeNix.UnlockZone
 			this._priceDisplayList = new List<PriceRender>(this._unlockZone.PriceList.Count);
 			foreach (Vault.Vault.Price price in this._unlockZone.PriceList)
 			{
-				GameObject gameObject = Instantiate<GameObject>(this._priceRenderer);
-				gameObject.name = string.Format("{0}Text", price.Currency.ToString());
+				GameObject clone = Instantiate<GameObject>(this._priceRenderer);
+				clone.name = string.Format("{0}Text", price.Currency.ToString());
 				// Without a parent transform, clones go under this object. The local pose is
 				// copied after parenting so each clone matches the template's local pose under its
 				// new parent.
-				gameObject.transform.SetParent((this._parentTransform != null) ? this._parentTransform : base.transform);
-				gameObject.transform.localPosition = this._priceRenderer.transform.localPosition;
-				gameObject.transform.localRotation = this._priceRenderer.transform.localRotation;
-				gameObject.transform.localScale = this._priceRenderer.transform.localScale;
+				clone.transform.SetParent((this._parentTransform != null) ? this._parentTransform : base.transform);
+				clone.transform.localPosition = this._priceRenderer.transform.localPosition;
+				clone.transform.localRotation = this._priceRenderer.transform.localRotation;
+				clone.transform.localScale = this._priceRenderer.transform.localScale;
 				// Clones stay hidden until SetDisplay, PlayerEnter or PlayerExit decides their
 				// visibility.
-				gameObject.SetActive(false);
-				PriceRender component = gameObject.GetComponent<PriceRender>();
-				if (component)
+				clone.SetActive(false);
+				PriceRender priceRender = clone.GetComponent<PriceRender>();
+				if (priceRender)
 				{
-					component.Render(price.Currency, 0, false);
-					this._priceDisplayList.Add(component);
+					priceRender.Render(price.Currency, 0, false);
+					this._priceDisplayList.Add(priceRender);
 				}
 			}
 		}

@@ -70,19 +70,19 @@ namespace DalbeNix.UnlockZone
 			this._priceDisplayList = new List<PriceRender>(this._unlockZoneScript.UnlockPrice.Length);
 			foreach (Vault.Vault.SimplePrice price in this._unlockZoneScript.UnlockPrice)
 			{
-				GameObject gameObject = MonoBehaviour.Instantiate<GameObject>(this._priceRenderer);
-				gameObject.name = string.Format("{0}Text", price.Currency.ToString());
-				gameObject.transform.SetParent((this._parentTransform != null) ? this._parentTransform : base.transform);
+				GameObject clone = MonoBehaviour.Instantiate<GameObject>(this._priceRenderer);
+				clone.name = string.Format("{0}Text", price.Currency.ToString());
+				clone.transform.SetParent((this._parentTransform != null) ? this._parentTransform : base.transform);
 				// Clones get an identity local pose under their parent, not the template's pose.
-				gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-				gameObject.transform.localRotation = new Quaternion(0f, 0f, 0f, 1f);
-				gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-				gameObject.SetActive(false);
-				PriceRender component = gameObject.GetComponent<PriceRender>();
-				if (component)
+				clone.transform.localPosition = new Vector3(0f, 0f, 0f);
+				clone.transform.localRotation = new Quaternion(0f, 0f, 0f, 1f);
+				clone.transform.localScale = new Vector3(1f, 1f, 1f);
+				clone.SetActive(false);
+				PriceRender priceRender = clone.GetComponent<PriceRender>();
+				if (priceRender)
 				{
-					component.Render(price.Currency, Mathf.CeilToInt(Mathf.Max(0f, price.Price - price.CurrentAmount)), false);
-					this._priceDisplayList.Add(component);
+					priceRender.Render(price.Currency, Mathf.CeilToInt(Mathf.Max(0f, price.Price - price.CurrentAmount)), false);
+					this._priceDisplayList.Add(priceRender);
 				}
 			}
 		}
