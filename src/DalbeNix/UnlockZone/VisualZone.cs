@@ -65,9 +65,9 @@ namespace DalbeNix.UnlockZone
 		/// </summary>
 		private void OnDestroy()
 		{
-			EventManager.RemoveListener<float>(EventID.OnUnlockZoneTimerUpdated, new Action<float>(this.UpdateTimer));
-			EventManager.RemoveListener<Currency, int>(EventID.OnUnlockZonePriceUpdated, new Action<Currency, int>(this.UpdatePrice));
-			EventManager.RemoveListener<UnlockZone>(EventID.OnUnlockZoneConditionSuccess, new Action<UnlockZone>(this.OnConditionSuccess));
+			EventManager.RemoveListener<float>(EventID.OnUnlockZoneTimerUpdated, this.UpdateTimer);
+			EventManager.RemoveListener<Currency, int>(EventID.OnUnlockZonePriceUpdated, this.UpdatePrice);
+			EventManager.RemoveListener<UnlockZone>(EventID.OnUnlockZoneConditionSuccess, this.OnConditionSuccess);
 		}
 
 		private void OnPlayerInsideZoneChanged(bool _value)
@@ -102,9 +102,9 @@ namespace DalbeNix.UnlockZone
 				}
 			}
 			this._enterTimerDisplay.SetActive(this._unlockZone.TriggerDelay > 0f);
-			EventManager.AddListener<float>(EventID.OnUnlockZoneTimerUpdated, new Action<float>(this.UpdateTimer));
-			EventManager.AddListener<Currency, int>(EventID.OnUnlockZonePriceUpdated, new Action<Currency, int>(this.UpdatePrice));
-			EventManager.AddListener<UnlockZone>(EventID.OnUnlockZoneConditionSuccess, new Action<UnlockZone>(this.OnConditionSuccess));
+			EventManager.AddListener<float>(EventID.OnUnlockZoneTimerUpdated, this.UpdateTimer);
+			EventManager.AddListener<Currency, int>(EventID.OnUnlockZonePriceUpdated, this.UpdatePrice);
+			EventManager.AddListener<UnlockZone>(EventID.OnUnlockZoneConditionSuccess, this.OnConditionSuccess);
 			// Passing false here means the first refresh never plays the success effect or sound.
 			this.Refresh(false);
 		}
@@ -219,14 +219,14 @@ namespace DalbeNix.UnlockZone
 
 		public void OnEnable()
 		{
-			SaveData.RegisterToLoaded(new Action(this.RefreshAfterLoadingSave));
+			SaveData.RegisterToLoaded(this.RefreshAfterLoadingSave);
 			this._unlockZone.IsPlayerInsideZone.OnValueChanged += this.OnPlayerInsideZoneChanged;
 		}
 
 		public void OnDisable()
 		{
 			// This pairs with the registration in OnEnable.
-			SaveData.UnregisterToLoaded(new Action(this.RefreshAfterLoadingSave));
+			SaveData.UnregisterToLoaded(this.RefreshAfterLoadingSave);
 			this._unlockZone.IsPlayerInsideZone.OnValueChanged -= this.OnPlayerInsideZoneChanged;
 		}
 

@@ -45,7 +45,7 @@ namespace DalbeNix.UnlockZone
 			// list.
 			this.Init();
 			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged += this.OnPlayerInsideZoneChanged;
-			this._unlockZoneScript.OnCharacterInteracted += new Action(this.PlayerInteracted);
+			this._unlockZoneScript.OnCharacterInteracted += this.PlayerInteracted;
 			this._unlockZoneScript.OnCharacterTriggerStay += this.UpdateTimer;
 			this._unlockZoneScript.OnCharacterPaid += this.UpdatePrice;
 			this._unlockZoneScript.Events.OnZoneUnlocked.AddListener(this.ZoneUnlocked);
@@ -101,7 +101,7 @@ namespace DalbeNix.UnlockZone
 		{
 			this._unlockZoneScript.IsPlayerInsideZone.OnValueChanged -= this.OnPlayerInsideZoneChanged;
 			// This pairs with the += on OnCharacterInteracted in Start.
-			this._unlockZoneScript.OnCharacterInteracted -= new Action(this.PlayerInteracted);
+			this._unlockZoneScript.OnCharacterInteracted -= this.PlayerInteracted;
 			this._unlockZoneScript.OnCharacterTriggerStay -= this.UpdateTimer;
 			this._unlockZoneScript.OnCharacterPaid -= this.UpdatePrice;
 			this._unlockZoneScript.Events.OnZoneUnlocked.RemoveListener(this.ZoneUnlocked);
