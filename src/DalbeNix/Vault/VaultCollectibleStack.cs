@@ -12,7 +12,7 @@ namespace DalbeNix.Vault {
         /// Only events for this currency spawn or remove pickups; every other currency is ignored.
         /// </summary>
         [SerializeField, Space] private Currency _currency; 
-        private List<ItemIndex> _dictIndex;
+        private List<ItemIndex> _slots;
         private int _lastCreationIndex;
         private float _accountChangeBuffer;
 
@@ -30,11 +30,11 @@ namespace DalbeNix.Vault {
         /// </summary>
         protected override void Start() {
             base.Start();
-            _dictIndex = new List<ItemIndex>();
+            _slots = new List<ItemIndex>();
             _items = new List<GameObject>(new GameObject[Max()]);
             for (var i = 0; i < Max(); i++) {
                 var item = new ItemIndex {index = i};
-                _dictIndex.Add(item);
+                _slots.Add(item);
             }
         }
 
@@ -81,7 +81,7 @@ namespace DalbeNix.Vault {
                     // Losses remove one pickup per whole ItemValue and stop once no pickup is
                     // left. Any deficit that is not yet removed stays in the buffer and cancels
                     // out later gains.
-                    while (_accountChangeBuffer <= -ItemValue && _dictIndex.Exists(x => x.collectible != null)) {
+                    while (_accountChangeBuffer <= -ItemValue && _slots.Exists(x => x.collectible != null)) {
                         DeSpawnOne(currency);
                         _accountChangeBuffer += ItemValue;
                     }
@@ -117,12 +117,12 @@ namespace DalbeNix.Vault {
         public override void DeSpawnOne(Currency currency) {
             if (currency == _currency) {
                 // Works from the top of the stack down, so the most recent slot empties first.
-                for (int i = _dictIndex.Count - 1; i >= 0; i--) {
-                    if (_dictIndex[i].collectible != null) {
-                        var item = _dictIndex[i].collectible;
+                for (int i = _slots.Count - 1; i >= 0; i--) {
+                    if (_slots[i].collectible != null) {
+                        var item = _slots[i].collectible;
                         // The slot is freed at once, while the object is only destroyed when its
                         // shrink tween finishes.
-                        _dictIndex[i] = new ItemIndex { index = _dictIndex[i].index, collectible = null };
+                        _slots[i] = new ItemIndex { index = _slots[i].index, collectible = null };
                         item.transform.DOScale(Vector3.zero, _duration).SetEase(_ease).OnComplete(() => Destroy(item.gameObject));
                         break;
                     }
@@ -132,10 +132,10 @@ namespace DalbeNix.Vault {
 
         public override void Clear() {
             base.Clear();
-            for (var i = 0; i < _dictIndex.Count; i++) {
+            for (var i = 0; i < _slots.Count; i++) {
                 // Slots are rebuilt with index equal to position and no collectible, matching the
                 // fresh list made in Start.
-                _dictIndex[i] = new ItemIndex {index = i};
+                _slots[i] = new ItemIndex {index = i};
             }
             _lastCreationIndex = 0;
         }
@@ -158,8 +158,8 @@ namespace DalbeNix.Vault {
             // account, one ItemValue is also credited to the profile.
             itemContainer.onCollected.AddListener((collecter,collectible) => {
                 Debug.Log("OnCollected : " + collectible.name);
-                var collectedIndex = _dictIndex.FindIndex(x => x.collectible == collectible);
-                if (collectedIndex != -1) _dictIndex[collectedIndex] = new ItemIndex {index = collectedIndex};
+                var collectedIndex = _slots.FindIndex(x => x.collectible == collectible);
+                if (collectedIndex != -1) _slots[collectedIndex] = new ItemIndex {index = collectedIndex};
                 Destroy(collectible.gameObject);
                 if(_account is PlayerAccount playerAccount) playerAccount.Profile.Gain(currency, ItemValue);
             });
@@ -170,7 +170,7 @@ namespace DalbeNix.Vault {
             }
             
             _items[index] = item.gameObject;
-            _dictIndex[index] = new ItemIndex{collectible = itemContainer ,index = index};
+            _slots[index] = new ItemIndex{collectible = itemContainer ,index = index};
             // ItemValue takes the rounded amount just assigned, so a fractional ItemValue becomes
             // a whole number after the first creation.
             ItemValue = itemContainer.amount;
@@ -185,8 +185,8 @@ namespace DalbeNix.Vault {
         /// </summary>
         private int FindFirstAvailableIndex(out int order) {
             order = -1;
-            for (var i = 0; i < _dictIndex.Count; i++) {
-                if (_dictIndex[i].collectible == null) {
+            for (var i = 0; i < _slots.Count; i++) {
+                if (_slots[i].collectible == null) {
                     if (i < _lastCreationIndex) continue;
                     _lastCreationIndex = i;
                     order = i;
@@ -202,9 +202,9 @@ namespace DalbeNix.Vault {
         }
 
         public override Vector3 GetNextExistingPosition() {
-            for (int i = _dictIndex.Count - 1; i >= 0; i--) {
-                if (_dictIndex[i].collectible != null) {
-                    return _dictIndex[i].collectible.transform.position;
+            for (int i = _slots.Count - 1; i >= 0; i--) {
+                if (_slots[i].collectible != null) {
+                    return _slots[i].collectible.transform.position;
                 }
             }
             
