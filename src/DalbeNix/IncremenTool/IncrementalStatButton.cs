@@ -21,7 +21,7 @@ namespace DalbeNix.IncremenTool {
             get { return button ?? (button = GetComponentInChildren<Button>()); }
         }
 
-        private UnityEngine.UI.Button button;
+        private Button button;
         private float money;
         private bool? isEnabled;
 

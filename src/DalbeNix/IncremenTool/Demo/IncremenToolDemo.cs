@@ -36,7 +36,7 @@ namespace DalbeNix.IncremenTool.Demo {
         }
 
         private int          shownMoney;
-        private DG.Tweening.Tweener moneyTweener;
+        private Tweener moneyTweener;
 
         private void RefreshButtons(int money) {
             foreach (IncrementalStatButton incrementalStatButton in buttons) {
