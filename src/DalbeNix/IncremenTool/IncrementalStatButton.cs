@@ -53,8 +53,8 @@ namespace DalbeNix.IncremenTool {
                 stat.CurrentLevel++;
 
                 foreach (ParticleSystem particleSystem in upgradeEffectsToInstantiate) {
-                    var obj  = Instantiate(particleSystem.gameObject, transform);
-                    var ps   = obj.GetComponent<ParticleSystem>();
+                    var copy = Instantiate(particleSystem.gameObject, transform);
+                    var ps   = copy.GetComponent<ParticleSystem>();
                     var main = ps.main;
                     // Each clone destroys itself when its particles stop; otherwise every purchase
                     // would leave another child under the button.
