@@ -137,15 +137,15 @@ public class TrafficTests
         manager.RequestVIPCar();
 
         EngineLoop.Run(0.1f);
-        Assert.True(Assert.Single(Cars(manager))._isVip);
+        Assert.True(Assert.Single(Cars(manager)).HasVipSpec);
         manager.RequestVIPCar();
 
         EngineLoop.Run(2f);
-        Assert.Equal(new[] {true, false, false}, Cars(manager).Select(car => car._isVip));
+        Assert.Equal(new[] {true, false, false}, Cars(manager).Select(car => car.HasVipSpec));
 
         // The VIP car is deleted at 2.5 s; the waiting request gives the car spawned at 3 s.
         EngineLoop.Run(1f);
-        Assert.Equal(new[] {false, false, true}, Cars(manager).Select(car => car._isVip));
+        Assert.Equal(new[] {false, false, true}, Cars(manager).Select(car => car.HasVipSpec));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

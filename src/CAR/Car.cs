@@ -182,7 +182,6 @@ namespace CAR
         /// <summary>
         /// A car is a VIP car when it carries a VIP spec.
         /// </summary>
-        public bool _isVip => HasVipSpec;
         public bool HasVipSpec => VIPSpec != null;
         public VIPCarSpec VIPSpec => TryGetCarSpec<VIPCarSpec>();
         public bool InStation => CurrentCarZone != null && CurrentCarZone.IsStation;

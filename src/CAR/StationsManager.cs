@@ -157,7 +157,7 @@ namespace CAR
 
             // Clearing the request here means a VIP request made while one VIP car is alive waits
             // until that car is deleted.
-            if (newCar._isVip == true)
+            if (newCar.HasVipSpec == true)
             {
                 _currentVIPCar      = newCar;
                 _vipCarIsResquested = false;
